@@ -1,0 +1,14 @@
+namespace Velvobex.Portal.Blazor.Shared.Domain.Surveys.Components.AdditionalComponents
+{
+	/// <summary>
+	/// Lists the tab the answer details view opens on.
+	/// </summary>
+	public enum AnswerDetailsDefaultTab
+	{
+		Picture,
+		Audit,
+		Notes,
+		ApprovalNotes,
+		Actions
+	}
+}

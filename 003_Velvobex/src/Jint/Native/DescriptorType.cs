@@ -1,0 +1,10 @@
+namespace Jint.Native;
+
+/// <summary>
+/// Being internal, these kinds can be named only within this assembly.
+/// </summary>
+internal enum DescriptorType{
+    Value,
+    Accessor,
+    Clr
+}

@@ -1,0 +1,11 @@
+using ReportCommand = Velvobex.Portal.ServiceModel.Domain.Report.Commands;
+using ServiceStack;
+
+namespace Velvobex.Portal.ServiceModel.Domain.Report.Queries
+{
+    /// <summary>
+    /// Empty DTO; serves a static script.
+    /// </summary>
+    [Route("/Report/GetDesignerScript")]
+    public class GetDesignerScript { }
+}

@@ -1,0 +1,58 @@
+using Velvobex.Portal.ServiceModel.Types.Surveys;
+
+namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models.Questions
+{
+    /// <summary>
+    /// SurveyRepeatQuestionModel
+    /// </summary>
+    /// <seealso cref="SurveyQuestionModel" />
+    public class SurveyRepeatQuestionModel : SurveyQuestionModel
+    {
+        /// <summary>
+        /// Gets the name of the answer view.
+        /// </summary>
+        /// <value>
+        /// The name of the answer view.
+        /// </value>
+        public override string AnswerViewName
+        {
+            get
+            {
+                // A container for nested questions; its children are numbered in ReNumberInternal
+                // by the pass-through rule.
+                return "AnswerRepeatTemplate";
+            }
+        }
+
+        /// <summary>
+        /// Gets the name of the template.
+        /// </summary>
+        /// <value>
+        /// The name of the template.
+        /// </value>
+        public override string TemplateName
+        {
+            get
+            {
+                // Read-only, since the section's children take the answers.
+                return "Repeatable Section";
+            }
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether this instance is ready only.
+        /// </summary>
+        /// <value>
+        /// <c>true</c> if this instance is ready only; otherwise, <c>false</c>.
+        /// </value>
+        public override bool IsReadOnly => true;
+
+        /// <summary>
+        /// Gets a value indicating whether [supports automatic fill].
+        /// </summary>
+        /// <value>
+        /// <c>true</c> if [supports automatic fill]; otherwise, <c>false</c>.
+        /// </value>
+        public override bool SupportsAutoFill => true;
+    }
+}
