@@ -1,3 +1,4 @@
+using SyncTableData = Velvobex.Portable.Synchronization.SyncTableData;
 using System.Runtime.Serialization;
 using Velvobex.Portal.ServiceModel.Domain.Device.Models;
 

@@ -1,3 +1,4 @@
+using SyncSchemaTable = Velvobex.Portable.Synchronization.SyncSchemaTable;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;

@@ -1,3 +1,4 @@
+using SyncSchemaTable = Velvobex.Portable.Synchronization.SyncSchemaTable;
 using Velvobex.Portable.Serialization;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System.Data;
 using System.IO;
  
-using Velvobex.Portal.SyncEngine.Enums;
  
 namespace Velvobex.Portal.SyncEngine.Interfaces.Repository
 {

@@ -1,6 +1,5 @@
 using ServiceStack;
 using ServiceStack.Velvobex;
-using Velvobex.Portal.ServiceModel.Domain.Models;
 using Velvobex.Portal.ServiceModel.Types;
 
 namespace Velvobex.Portal.ServiceModel.Domain.Application.Commands;

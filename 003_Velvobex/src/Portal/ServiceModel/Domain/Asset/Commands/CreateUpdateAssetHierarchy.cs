@@ -2,7 +2,6 @@ using FluentValidation;
 using ServiceStack;
 using ServiceStack.Velvobex;
 using Velvobex.Portal.ServiceModel.Domain.Asset.Models;
-using Velvobex.Portal.ServiceModel.Domain.Models;
 using Velvobex.Portal.ServiceModel.Types;
 
 namespace Velvobex.Portal.ServiceModel.Domain.Asset.Commands;

@@ -1,7 +1,6 @@
 using FluentValidation;
 using ServiceStack;
 using ServiceStack.Velvobex;
-using Velvobex.Portal.ServiceModel.Domain.Models;
 using Velvobex.Portal.ServiceModel.Types;
 using Velvobex.Portal.ServiceModel.Interfaces;
 using Velvobex.Portal.ServiceModel.Domain.Asset.Models;

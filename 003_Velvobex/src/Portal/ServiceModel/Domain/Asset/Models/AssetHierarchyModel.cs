@@ -1,4 +1,3 @@
-using Velvobex.Portal.ServiceModel.Domain.Framework.Models;
 using Velvobex.Portal.ServiceModel.Objects;
 using ServiceStack;
 using System;

@@ -3,9 +3,7 @@ using ServiceStack.DataAnnotations;
 using Velvobex.Portal.FrameworkModel.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Asset.Models;
 using Velvobex.Portal.ServiceModel.Objects;
-using Velvobex.Portal.ServiceModel.Settings;
 using Velvobex.Portal.ServiceModel.Messages;
-using Velvobex.Portal.ServiceModel.Exceptions;
 using Velvobex.Portal.ServiceModel.Types;
 
 namespace Velvobex.Portal.ServiceModel.Domain.Asset.Queries

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FluentValidation;
 using ServiceStack;
-using Velvobex.Portal.Operations;
 using Velvobex.Portal.ServiceModel.Interfaces;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.ServiceModel.Types;

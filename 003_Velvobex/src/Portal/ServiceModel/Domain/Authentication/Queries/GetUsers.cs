@@ -1,5 +1,4 @@
 using Velvobex.Portal.FrameworkModel.Queries;
-using Velvobex.Portal.ServiceModel.Domain.Roles.Queries;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Messages;

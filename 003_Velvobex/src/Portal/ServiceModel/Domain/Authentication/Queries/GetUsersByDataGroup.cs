@@ -1,4 +1,3 @@
-using Velvobex.Portal.ServiceModel.Domain.Roles.Queries;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Types;

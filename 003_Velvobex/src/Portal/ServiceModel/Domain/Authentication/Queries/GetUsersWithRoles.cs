@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
-using Velvobex.Portal.ServiceModel.Domain.Roles.Queries;
 using Velvobex.Portal.ServiceModel.Types;
 using ServiceStack;
 

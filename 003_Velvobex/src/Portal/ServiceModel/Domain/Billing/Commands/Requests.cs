@@ -3,13 +3,11 @@ using Velvobex.Portable.Serialization;
 using Velvobex.Portal.FrameworkModel.Commands;
 using Velvobex.Portal.FrameworkModel.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Models;
-using Velvobex.Portal.ServiceModel.FrameworkModel.Validation;
 using Velvobex.Portal.ServiceModel.Messages;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.ServiceModel.Types;
 using ServiceStack;
 using Velvobex.Portal.ServiceModel.Attributes;
-using Velvobex.Portal.ServiceModel.Helpers;
 
 namespace Velvobex.Portal.ServiceModel.Domain.Billing.Commands;
 

@@ -1,6 +1,5 @@
 using Velvobex.Portal.FrameworkModel.Messages;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Models;
-using Velvobex.Portal.ServiceModel.Domain.Media.Models;
 using Velvobex.Portal.ServiceModel.Messages;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.ServiceModel.Types;

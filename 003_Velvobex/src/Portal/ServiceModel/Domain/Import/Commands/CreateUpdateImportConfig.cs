@@ -7,7 +7,6 @@ using ServiceStack;
 using ServiceStack.Velvobex;
 using System;
 using FluentValidation;
-using Velvobex.Portal.ServiceModel.Validators;
 using FluentValidation.Validators;
 
 namespace Velvobex.Portal.ServiceModel.Domain.Import.Commands

@@ -1,6 +1,7 @@
 using Velvobex.Portal.FrameworkModel.Queries;
 using Velvobex.Portal.ServiceModel.Objects;
 using ServiceStack;
+using ServiceStack.DataAnnotations;
 using ServiceStack.Velvobex;
 using Velvobex.Portal.ServiceModel.Domain.Import.Models;
 using Velvobex.Portal.ServiceModel.Types;

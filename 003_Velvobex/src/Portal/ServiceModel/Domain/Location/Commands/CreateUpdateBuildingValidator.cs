@@ -1,7 +1,6 @@
 using FluentValidation;
 using ServiceStack;
 using ServiceStack.Velvobex;
-using Velvobex.Portal.ServiceModel.Dtos;
 using Velvobex.Portal.ServiceModel.Types;
 
 namespace Velvobex.Portal.ServiceModel.Domain.Location.Commands

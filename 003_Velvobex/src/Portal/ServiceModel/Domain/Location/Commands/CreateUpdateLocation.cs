@@ -2,7 +2,6 @@ using System;
 using FluentValidation;
 using ServiceStack;
 using ServiceStack.Velvobex;
-using Velvobex.Portal.ServiceModel.Dtos;
 using Velvobex.Portal.ServiceModel.Types;
 
 namespace Velvobex.Portal.ServiceModel.Domain.Location.Commands

@@ -6,7 +6,6 @@ using Velvobex.Portal.ServiceModel.Messages;
 using ServiceStack;
 using ServiceStack.Velvobex;
 using FluentValidation;
-using Velvobex.Portal.ServiceModel.Validators;
 using FluentValidation.Validators;
 
 namespace Velvobex.Portal.ServiceModel.Domain.Location.Commands

@@ -1,6 +1,4 @@
 using Velvobex.Portal.ServiceModel.Types;
-using Authenticate = ServiceStack.Velvobex.AuthenticateAttribute;
-using RequiresAnyRole = ServiceStack.Velvobex.RequiresAnyRoleAttribute;
 namespace Velvobex.Portal.ServiceModel.Domain.Pinning.Commands;
 
 /// <summary>

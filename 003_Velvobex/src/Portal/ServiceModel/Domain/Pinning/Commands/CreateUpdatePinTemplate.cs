@@ -1,8 +1,6 @@
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Models;
 using Velvobex.Portal.ServiceModel.Domain.Pinning.Models;
 using Velvobex.Portal.ServiceModel.Types;
-using Authenticate = ServiceStack.Velvobex.AuthenticateAttribute;
-using RequiresAnyRole = ServiceStack.Velvobex.RequiresAnyRoleAttribute;
 
 namespace Velvobex.Portal.ServiceModel.Domain.Pinning.Commands;
 

@@ -18,7 +18,7 @@ public class PinTemplateModel: PortalModel
     /// The Ensure term makes a Type filter apply in every query, even when other fields are joined
     /// with Or.
     /// </summary>
-    [QueryData(Term = QueryTerms.Ensure)]
+    [QueryDataField(Term = QueryTerms.Ensure)]
     public PinType Type { get; set; }
     public bool IsNew { get; set; }
     public string SurveyTemplateId { get; set; }
@@ -26,6 +26,6 @@ public class PinTemplateModel: PortalModel
 
 public class PinTemplatesModel : PinTemplateModel
 {
-    [QueryData(Term = QueryTerms.Or)]
+    [QueryDataField(Term = QueryTerms.Or)]
     public string SurveyTemplateName { get; set; }
 }

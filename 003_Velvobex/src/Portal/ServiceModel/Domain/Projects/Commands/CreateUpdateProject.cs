@@ -4,7 +4,6 @@ using FluentValidation;
 using ServiceStack;
 using ServiceStack.Velvobex;
 using Velvobex.Portal.FrameworkModel;
-using Velvobex.Portal.ServiceModel.Validators;
 using Velvobex.Portal.ServiceModel.Domain.Location.Models;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Models;

@@ -2,7 +2,6 @@ using FluentValidation;
 using Velvobex.Portal.FrameworkModel;
 using ServiceStack;
 using ServiceStack.Velvobex;
-using Velvobex.Portal.ServiceModel.Validators;
 using Velvobex.Portal.ServiceModel.Attributes;
 using Velvobex.Portal.ServiceModel.Types;
 

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using Velvobex.Portal.ServiceModel.Domain.Location.Models;
 using Velvobex.Portal.ServiceModel.Domain.Projects.Models;
 using ServiceStack;
-using ServiceStack.Configuration;
 using DataAnnotations = ServiceStack.DataAnnotations;
 
 namespace Velvobex.Portal.ServiceModel.Domain.Projects.Queries;

@@ -1,7 +1,6 @@
 using Velvobex.Portal.ServiceModel.Types.Surveys;
 using System;
 using System.Runtime.Serialization;
-using Velvobex.Portal.ServiceModel.Domain.Checklist.Models;
 using Velvobex.Portal.ServiceModel.Objects;
 
 namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Authorization;
 using Velvobex.Portal.FrameworkModel.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Models;
-using Velvobex.Portal.ServiceModel.Domain.Survey.Services;
 using Velvobex.Portal.ServiceModel.Messages;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.ServiceModel.Types;

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Authorization;
 using Velvobex.Portal.FrameworkModel.Queries;
-using Velvobex.Portal.ServiceModel.Domain.Survey.Services;
 using Velvobex.Portal.ServiceModel.Objects;
 using ServiceStack;
 using ServiceStack.Velvobex;

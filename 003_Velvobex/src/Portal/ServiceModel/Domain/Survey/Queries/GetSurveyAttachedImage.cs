@@ -1,5 +1,4 @@
 using Velvobex.Portal.FrameworkModel.Queries;
-using Velvobex.Portal.ServiceModel.Domain.Survey.Services;
 using Velvobex.Portal.ServiceModel.Objects;
 using ServiceStack;
 using ServiceStack.Velvobex;

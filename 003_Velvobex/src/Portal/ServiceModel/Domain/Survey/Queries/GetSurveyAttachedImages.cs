@@ -1,6 +1,5 @@
 using Velvobex.Portal.FrameworkModel.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Models;
-using Velvobex.Portal.ServiceModel.Domain.Survey.Services;
 using Velvobex.Portal.ServiceModel.Objects;
 using ServiceStack;
 using ServiceStack.Velvobex;

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Authorization;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Models;
-using Velvobex.Portal.ServiceModel.Domain.Survey.Services;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.ServiceModel.Types;
 using ServiceStack;

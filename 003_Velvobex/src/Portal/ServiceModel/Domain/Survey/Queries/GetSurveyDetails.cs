@@ -1,11 +1,7 @@
 using Microsoft.AspNetCore.Authorization;
 using Velvobex.Portal.FrameworkModel.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Security.Models;
-using Velvobex.Portal.ServiceModel.Domain.Security.Models.Response;
-using Velvobex.Portal.ServiceModel.Domain.Security.Services;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Models;
-using Velvobex.Portal.ServiceModel.Domain.Survey.Services;
-using Velvobex.Portal.ServiceModel.Interfaces.Providers;
 using Velvobex.Portal.ServiceModel.Messages;
 using Velvobex.Portal.ServiceModel.Objects;
 using ServiceStack;

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Authorization;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Models;
 using Velvobex.Portal.ServiceModel.Objects;
-using Velvobex.Portal.ServiceModel.Domain.Survey.Services;
 using ServiceStack;
 using ServiceStack.Velvobex;
 using System;

@@ -1,5 +1,4 @@
 using FluentValidation;
-using Microsoft.AspNetCore.Components;
 using Velvobex.Portal.FrameworkModel.Queries;
 using Velvobex.Portal.ServiceModel.Domain.VatRegister.Models;
 using Velvobex.Portal.ServiceModel.Objects;

@@ -1,4 +1,3 @@
-using Velvobex.Portal.ServiceModel.Domain.UrlResolver.Models;
 
 using System;
 using System.Collections.Generic;

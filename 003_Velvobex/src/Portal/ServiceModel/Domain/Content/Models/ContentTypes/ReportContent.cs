@@ -1,6 +1,3 @@
-using Velvobex.Portal.ServiceModel.Domain.Authorisation.Tables;
-using Velvobex.Portal.ServiceModel.Domain.Content.Tables;
-using Velvobex.Portal.ServiceModel.Domain.Management.Entities;
 
 using System;
 

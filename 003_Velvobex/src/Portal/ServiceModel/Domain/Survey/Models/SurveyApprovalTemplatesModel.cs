@@ -1,0 +1,10 @@
+using Velvobex.Portal.ServiceModel.Types;
+
+namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
+{
+    /// <summary>The email sent when a survey is approved (or rejected).</summary>
+    public class SurveyApprovalTemplatesModel
+    {
+        public EmailTemplate SurveyApprovalEmail { get; set; } = new();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Velvobex.Portal
+{
+    public static class StringExtensions
+    {
+        /// <summary>The Guid the text holds, or Guid.Empty when it holds none.</summary>
+        public static Guid AsGuid(this string value) => Guid.TryParse(value, out var guid) ? guid : Guid.Empty;
+    }
+}
