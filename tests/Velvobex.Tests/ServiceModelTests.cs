@@ -86,4 +86,16 @@ public class ServiceModelTests
         Assert.Equal("'Name' must not be empty.", error.Message);
         Assert.Equal("Name", Assert.Single(error.ToResponseStatus().Errors).FieldName);
     }
+
+    [Fact]
+    public async Task Delete_sends_the_navigation_entry_id_in_the_path_with_the_delete_verb()
+    {
+        var (client, handler) = Client(HttpStatusCode.OK, "{}");
+
+        await client.DeleteAsync(new Velvobex.Portal.ServiceModel.Domain.Navigation.Commands.DeleteNavigationCommand { Id = "n1" });
+
+        Assert.Equal(HttpMethod.Delete, handler.Request.Method);
+        Assert.Equal("/api/Navigation/n1", handler.Request.RequestUri.AbsolutePath);
+        Assert.Equal("", handler.Request.RequestUri.Query);
+    }
 }
