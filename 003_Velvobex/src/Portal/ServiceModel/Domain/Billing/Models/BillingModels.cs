@@ -75,7 +75,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Billing.Models
         public DateTime DatedOn { get; set; }
         public decimal TotalValue { get; set; }
         public string Currency { get; set; }
-        public bool HasRestriction { get; set; }
+        public bool? HasRestriction { get; set; }
     }
 
     public class AppStorePurchase
