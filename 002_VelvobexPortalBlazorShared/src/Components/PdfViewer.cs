@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
-using ServiceStack.Blazor;
 using System;
 
 namespace Velvobex.Portal.Blazor.Shared.Components;

@@ -14,10 +14,8 @@ using Velvobex.Portal.Blazor.Shared.Components.Widgets;
 using Velvobex.Portal.Blazor.Shared.Components.Widgets.Interfaces;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.Blazor.Shared.Models;
-using Velvobex.Portal.Blazor.Shared.Services;
 using Velvobex.Portal.Blazor.Shared.Widgets.Models;
 using Velvobex.Portal.ServiceModel;
-using Velvobex.Portal.ServiceModel.Resources;
 
 using ServiceStack.Velvobex;
 using ServiceStack.Text;

@@ -9,8 +9,9 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Administration
     [System.AttributeUsage(System.AttributeTargets.Class, AllowMultiple = false)]
     public class ModalAttribute : Attribute
     {
-        public ModalAttribute(string name, ModalSize size = ModalSize.Large, string[] roles = null, bool requireAuthentication = true, bool hide = false)
+        public ModalAttribute(string name, ModalSize size = ModalSize.Large, string[] roles = null, bool requireAuthentication = true, bool hide = false, bool backdrop = true, bool keyboard = true)
         {
+            Backdrop = backdrop;
             Name = name;
             Size = size;
             // A null role list becomes empty, so readers never need a null check.
@@ -28,6 +29,9 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Administration
         public ModalSize Size { get; set; }
 
         public bool Hide { get; set; }
+
+        /// <summary>False: a click beside the dialog does not cancel it.</summary>
+        public bool Backdrop { get; set; }
     }
 
    

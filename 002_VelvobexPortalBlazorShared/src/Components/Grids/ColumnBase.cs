@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components.Rendering;
+using ServiceStack.DataAnnotations;
 using Velvobex.Portal.Blazor.Shared.Components.Grids.Interfaces;
 
 namespace Velvobex.Portal.Blazor.Shared.Components.Grids

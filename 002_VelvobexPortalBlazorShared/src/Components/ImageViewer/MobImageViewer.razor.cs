@@ -14,6 +14,8 @@ using Velvobex.Portal.ServiceModel.Domain.Pinning.Models;
 using Velvobex.Portal.ServiceModel.Domain.Pinning.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Projects.Models;
 using Velvobex.Portal.ServiceModel.Domain.Projects.Queries;
+using GetProjects = Velvobex.Portal.ServiceModel.Domain.Projects.Queries.GetProjects;
+using ProjectModel = Velvobex.Portal.ServiceModel.Domain.Projects.Models.ProjectModel;
 using Velvobex.Portal.ServiceModel.Domain.Location.Models;
 using Velvobex.Portal.ServiceModel.Domain.Location.Queries;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Models;

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using ServiceStack;
-using ServiceStack.Blazor;
 
 namespace Velvobex.Portal.Blazor.Shared.Components.Menus
 {

@@ -15,10 +15,11 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
             _parameters = new Dictionary<string, object>();
         }
 
-        public void Add(string parameterName, object value)
+        public ModalParameters Add(string parameterName, object value)
         {
             // The indexer overwrites an existing name instead of throwing on duplicates.
             _parameters[parameterName] = value;
+            return this;
         }
 
         public T Get<T>(string parameterName)

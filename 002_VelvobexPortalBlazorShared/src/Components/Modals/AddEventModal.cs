@@ -6,10 +6,8 @@ using Velvobex.Portal.Blazor.Shared.Components.Inputs;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Services;
 using Velvobex.Portal.Blazor.Shared.Extensions;
-using Velvobex.Portal.Blazor.Shared.Helpers;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.ServiceModel;
-using Velvobex.Portal.ServiceModel.Constants;
 using Velvobex.Portal.ServiceModel.Objects;
 using Microsoft.Extensions.Localization;
 using ServiceStack;
@@ -20,7 +18,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modals
     /// A small modal for adding an event of a chosen type with notes. Save either posts Request to
     /// the server or, when ReturnResult is set, hands Request back to the caller unsent.
     /// </summary>
-    [Administration.Modal("Add Event", Modal.ModalSize.Small)]
+    [Administration.Modal("Add Event", Components.Modal.ModalSize.Small)]
     public class AddEventModal : VelvobexComponentBase
     {
         [CascadingParameter] private ModalInstance ModalInstance { get; set; }

@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using Velvobex.Portal.Blazor.Shared.Components.Grids.Enums;
 using Velvobex.Portal.Blazor.Shared.Components.Grids.Interfaces;
 using Humanizer;
 using ServiceStack;

@@ -2,7 +2,6 @@ using System.Linq;
 using ServiceStack.Velvobex;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Velvobex.Portal.ServiceModel.Constants;
 using Velvobex.Portal.ServiceModel.Infrastructure;
 using System.Net.Http;
 

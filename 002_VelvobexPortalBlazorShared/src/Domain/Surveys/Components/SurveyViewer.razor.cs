@@ -13,7 +13,6 @@ using Velvobex.Portal.Blazor.Shared.Components.Modal.Services;
 using Velvobex.Portal.Blazor.Shared.Domain.Surveys.Components.AdditionalComponents;
 using Velvobex.Portal.Blazor.Shared.Domain.Surveys.Factories;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
-using Velvobex.Portal.Blazor.Shared.Reports;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Commands;

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Models;
-using ServiceStack.Logging;
 using System;
 using System.Collections.Generic;
 

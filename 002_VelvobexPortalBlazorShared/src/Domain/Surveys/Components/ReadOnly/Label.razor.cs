@@ -9,7 +9,6 @@ using Velvobex.Portal.Blazor.Shared.Domain.Surveys.Factories;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Models;
-using Velvobex.Portal.ServiceModel.Operations.Surveys.Survey;
 using Velvobex.Portal.ServiceModel.Types;
 using Velvobex.Portal.ServiceModel.Types.Surveys;
 
