@@ -10,10 +10,12 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 
 using Velvobex.Portal.Blazor.Shared.Components;
+using Velvobex.Portal.Blazor.Shared.Components.Inputs;
 using Velvobex.Portal.Blazor.Shared.Components.Widgets;
 using Velvobex.Portal.Blazor.Shared.Components.Widgets.Interfaces;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.Blazor.Shared.Models;
+using Velvobex.Portal.Blazor.Shared.Services;
 using Velvobex.Portal.Blazor.Shared.Widgets.Models;
 using Velvobex.Portal.ServiceModel;
 

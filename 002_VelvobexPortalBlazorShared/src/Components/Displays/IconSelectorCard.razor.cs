@@ -85,7 +85,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Displays
                     builder.AddContent(15, Icon.Id);
                     builder.CloseElement();
                 }
-                else if (Icon.Source == IconSource.IcoMoon)
+                else if (Icon.Source == IconSource.Icomoon)
                 {
                     builder.OpenElement(16, "div");
                     builder.AddAttribute(17, "class", "col-3");

@@ -547,7 +547,7 @@ public partial class MobImageViewer : VelvobexComponentBase
                 LevelId = selectedLevelId,
                 ProjectId = selectedProjectId ?? selectedProjectId,
                 DocumentId = selectedDrawingId,
-                Type = ServiceModel.Types.WorkOrder.WorkOrderType.Pinning
+                Type = ServiceModel.Types.WorkOrder.WorkOrderType.PIN
             });
 
             var workOrderResponse = await Client.GetAsync<QuerySingleton<WorkOrderModel>>(new GetWorkOrderDetail(createWorkOrderResponse.Value));
@@ -1069,7 +1069,7 @@ public partial class MobImageViewer : VelvobexComponentBase
         string svgContent = string.Empty;
         var svg = new SKSvg();
         SKPicture picture = null;
-        if (source == IconSource.Standard)
+        if (source == IconSource.FontAwesome)
         {
             using (var sr = GetType().Assembly.GetManifestResourceStream("Velvobex.Portal.Blazor.Shared.Components.ImageViewer.Sprites." + sprite + ".svg"))
             {
@@ -1421,7 +1421,7 @@ public partial class MobImageViewer : VelvobexComponentBase
     {
         if (_selectedPoint != null && !string.IsNullOrWhiteSpace(_selectedPoint.SurveyHeaderId))
         {
-            var result = await Modal.Show<SurveyViewerModal>("SurveyViewer", new { SelectedSurveyHeaderId = _selectedPoint.SurveyHeaderId }, new ModalOptions { Size = ModalSize.FullSize }).Result;
+            var result = await Modal.Show<SurveyViewerModal>("SurveyViewer", new { SurveyHeaderId = _selectedPoint.SurveyHeaderId }, new ModalOptions { Size = ModalSize.FullSize }).Result;
         }
     }
 
@@ -1429,7 +1429,7 @@ public partial class MobImageViewer : VelvobexComponentBase
     {
         if (_selectedPoint != null && !string.IsNullOrWhiteSpace(_selectedPoint.SurveyHeaderId))
         {
-            var result = await Modal.Show<SurveyEditorModal>("SurveyEditor", new { SelectedSurveyHeaderId = _selectedPoint.SurveyHeaderId }, new ModalOptions { Size = ModalSize.FullSize }).Result;
+            var result = await Modal.Show<SurveyEditorModal>("SurveyEditor", new { SurveyHeaderId = _selectedPoint.SurveyHeaderId }, new ModalOptions { Size = ModalSize.FullSize }).Result;
         }
     }
 

@@ -79,7 +79,7 @@ public class DataGroupSelect : VelvobexComponentBase
 
     private async Task LoadDataGroups()
     {
-        this.dataGroupList = await this.Client.GetAsync(new GetDataGroups());
+        this.dataGroupList = await this.Client.GetAsync<QueryList<DataGroupModel>>(new GetDataGroups());
         // The placeholder goes in at index 0 with a localized name and no Id.
         this.dataGroupList.Results.Insert(0, new DataGroupModel()
         { Name = @T["SelectDataGroupLabel|Select Data Group"] });

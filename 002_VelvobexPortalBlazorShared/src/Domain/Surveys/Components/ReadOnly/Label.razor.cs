@@ -197,11 +197,11 @@ namespace Velvobex.Portal.Blazor.Shared.Domain.Surveys.Components.ReadOnly
 		}
 
 		#region helper methods
-		private bool IsTabbedQuestion() => question.Template == SurveyQuestionTemplate.TAB;
-		private bool IsRepeatQuestion() => question.Template == SurveyQuestionTemplate.REPEAT;
-		private bool IsLabelQuestion() => question.Template == SurveyQuestionTemplate.LABEL;
-		private bool IsButtonQuestion() => question.Template == SurveyQuestionTemplate.BUTTON;
-		private bool IsLinkQuestion() => question.Template == SurveyQuestionTemplate.LINK;
+		private bool IsTabbedQuestion() => question.Template == SurveyQuestionTemplate.Tabbed;
+		private bool IsRepeatQuestion() => question.Template == SurveyQuestionTemplate.Repeat;
+		private bool IsLabelQuestion() => question.Template == SurveyQuestionTemplate.Label;
+		private bool IsButtonQuestion() => question.Template == SurveyQuestionTemplate.Button;
+		private bool IsLinkQuestion() => question.Template == SurveyQuestionTemplate.Link;
 		private bool IsTabbedOrRepeatQuestion() => IsTabbedQuestion() || IsRepeatQuestion();
 		/// <summary>
 		/// Details need both the customer feature flag and the survey config flag. A null
@@ -221,7 +221,7 @@ namespace Velvobex.Portal.Blazor.Shared.Domain.Surveys.Components.ReadOnly
 			if (!ShowSpinner && !AllowClick) style += "cursor: default;";
 			// The underline appears only for tab questions while hovered. Repeat questions get the
 			// pointer cursor without it.
-			if (AllowClick) style += $"cursor: pointer; text-decoration: {(_hovering && question.Template == SurveyQuestionTemplate.TAB && AllowClick ? "underline" : "")}";
+			if (AllowClick) style += $"cursor: pointer; text-decoration: {(_hovering && question.Template == SurveyQuestionTemplate.Tabbed && AllowClick ? "underline" : "")}";
 
 			return style;
 		}
@@ -292,7 +292,7 @@ namespace Velvobex.Portal.Blazor.Shared.Domain.Surveys.Components.ReadOnly
 		/// </summary>
 		private RenderFragment RenderTabbedChevronIcon()
 		{
-			if (question.Template == SurveyQuestionTemplate.TAB)
+			if (question.Template == SurveyQuestionTemplate.Tabbed)
 			{
 				return (RenderTreeBuilder builder) =>
 				{

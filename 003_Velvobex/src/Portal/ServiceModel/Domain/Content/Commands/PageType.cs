@@ -9,6 +9,8 @@ namespace Velvobex.Portal.ServiceModel.Domain.Content.Commands
 
         Report = 2,
 
-        Dashboard = 3
+        Dashboard = 3,
+
+        Html = 4
     }
 }

@@ -7,6 +7,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Navigation.Models
     public class NavigationModel : PortalModel
     {
         public string Name { get; set; }
+        public string Key { get; set; }
         public string CustomerId { get; set; }
         public string ParentNavigationId { get; set; }
         public string ContentId { get; set; }

@@ -28,8 +28,8 @@ public class ImagePoint
     public string SurveyHeaderId { get; set; }
     public PinTemplateModel PinTemplate { get; set; }
 
-    [IgnoreDataMember]
-    public ImageLayer Layer { get; set; }
+    /// <summary>The number of the layer the pin is on.</summary>
+    public int Layer { get; set; }
     public DateTimeOffset Created { get; set; }
     public DateTimeOffset? Deleted { get; set; }
 }

@@ -29,5 +29,11 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
         public int SectionProgress { get; set; }
         public byte[] Thumbnail { get; set; }
         public int Pictures { get; set; }
+
+        /// <summary>The name of the question's template (SurveyQuestionTemplate), which picks the component that shows it.</summary>
+        public string QuestionTemplate { get; set; }
+
+        /// <summary>False when the question's display condition does not hold, so it is not shown; null when it has none.</summary>
+        public bool? DependencyConditionMatch { get; set; }
     }
 }
