@@ -51,9 +51,9 @@ namespace Velvobex.Portal.Blazor.Shared.Infrastructure
 
         public virtual async Task OnEdit(WidgetInstance instance)
         {
-            // The shared editor opens at extra-large size and receives this instance as Instance
+            // The shared editor opens at extra-large size and receives this instance as WidgetInstance
             // and this widget as Widget.
-            await this.Modal.Show<VelvobexWidgetBaseEditor>("Edit Widget", new { Instance = instance, Widget = this }, ModalSize.ExtraLarge).Result;
+            await this.Modal.Show<VelvobexWidgetBaseEditor>("Edit Widget", new { WidgetInstance = instance, Widget = this }, ModalSize.ExtraLarge).Result;
         }
     }
 
@@ -65,7 +65,7 @@ namespace Velvobex.Portal.Blazor.Shared.Infrastructure
         /// </summary>
         public override async Task OnEdit(WidgetInstance instance)
         {
-            await this.Modal.Show<TWidgetEditor>("Edit Widget", new { Instance = instance, Widget = this }, ModalSize.FullSize).Result;
+            await this.Modal.Show<TWidgetEditor>("Edit Widget", new { WidgetInstance = instance, Widget = this }, ModalSize.FullSize).Result;
         }
     }
 }
