@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 
 using Velvobex.Portal.Blazor.Shared.Components;
+using Velvobex.Portal.Blazor.Shared.Components.Inputs;
 using Velvobex.Portal.Blazor.Shared.Components.Widgets;
 using Velvobex.Portal.Blazor.Shared.Components.Widgets.Interfaces;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
@@ -17,7 +18,6 @@ using Velvobex.Portal.Blazor.Shared.Models;
 using Velvobex.Portal.Blazor.Shared.Services;
 using Velvobex.Portal.Blazor.Shared.Widgets.Models;
 using Velvobex.Portal.ServiceModel;
-using Velvobex.Portal.ServiceModel.Resources;
 
 using ServiceStack.Velvobex;
 using ServiceStack.Text;
