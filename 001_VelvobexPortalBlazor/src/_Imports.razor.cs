@@ -7,16 +7,11 @@ using Microsoft.JSInterop;
 using Velvobex.Portal.Blazor;
 using Velvobex.Portal.Blazor.Infrastructure;
 using Velvobex.Portal.Blazor.Shared;
-using Velvobex.Portal.Blazor.Shared.Domain.Authentication;
-using Velvobex.Portal.Blazor.Shared.Domain.General.Requests;
-using Velvobex.Portal.Blazor.Shared.Domain.Navigation.Models;
-using Velvobex.Portal.Blazor.Shared.Domain.Navigation.Responses;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.WebAssembly.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
-using Velvobex.Portal.Blazor.Layouts;
 using Velvobex.Portal.Blazor.Shared.Components;
 using Velvobex.Portal.Blazor.Shared.Components.Notification;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
@@ -24,17 +19,9 @@ using Velvobex.Portal.Blazor.Shared.Components.Notification.Services;
 using Velvobex.Portal.Blazor.Shared.Components.RootComponent;
 using Velvobex.Portal.Blazor.Shared.Components.TourGuide;
 using Velvobex.Portal.Blazor.Shared.Components.Widgets;
-using Velvobex.Portal.Blazor.Shared.Domain.Authentication.Responses;
-using Velvobex.Portal.Blazor.Shared.Domain.Common.Requests;
-using Velvobex.Portal.Blazor.Shared.Domain.Common.Responses;
-using Velvobex.Portal.Blazor.Shared.Domain.Navigation.Queries;
-using Velvobex.Portal.Blazor.Shared.Domain.Product.Requests;
-using Velvobex.Portal.Blazor.Shared.Domain.Product.Responses;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.ServiceModel.Infrastructure;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
-using Velvobex.Portal.ServiceModel.Domain.Authentication.Requests;
-using Velvobex.Portal.ServiceModel.Infrastructure.Http;
 using QueryDataTableResponse = Velvobex.Portal.ServiceModel.Framework.QueryDataTableResponse;
 
 namespace Velvobex.Portal.Blazor;
@@ -44,6 +31,6 @@ namespace Velvobex.Portal.Blazor;
 /// Razor files in this namespace share, including the alias that pins QueryDataTableResponse to the
 /// ServiceModel.Framework type.
 /// </summary>
-public class _Imports : ComponentBase
+public partial class _Imports : ComponentBase
 {
 }

@@ -4,14 +4,10 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components.Authorization;
 using System.Threading.Tasks;
 using ServiceStack;
-using Velvobex.Portal.ServiceModel.Domain.Userdashboard.Dtos;
-using Velvobex.Portal.ServiceModel.Domain.Userdashboard.Queries;
-using Velvobex.Portal.ServiceModel.Domain.Userdashboard.Requests;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.Blazor.Shared.Components.Modals;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using Velvobex.Portal.Blazor.Proxy;
 using Velvobex.Portal.Blazor.Shared.Components;
 using Velvobex.Portal.Blazor.Pages;
 

@@ -13,7 +13,6 @@ using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.ServiceModel.Attributes;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Models;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Queries;
-using Velvobex.Portal.ServiceModel.Domain.Shared.Crud;
 using Velvobex.Portal.ServiceModel.Infrastructure;
 
 namespace Velvobex.Portal.Blazor.Components.Billing

@@ -6,7 +6,6 @@ using Microsoft.JSInterop;
 using Microsoft.Extensions.Localization;
 using Velvobex.Portal.Blazor.Modals;
 using Velvobex.Portal.Blazor.Modals.Device;
-using Velvobex.Portal.Blazor.Shared.Components.Forms;
 using Velvobex.Portal.Blazor.Shared.Components.Grids;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Forms;
 using Velvobex.Portal.Blazor.Shared.Components;
 using Velvobex.Portal.Blazor.Shared.Components.Administration;
 using Velvobex.Portal.Blazor.Shared.Components.Displays;
-using Velvobex.Portal.Blazor.Shared.Components.Forms.Device;
 using Velvobex.Portal.Blazor.Shared.Components.Inputs;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;

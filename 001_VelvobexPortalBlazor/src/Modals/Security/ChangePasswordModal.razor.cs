@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Velvobex.Portal.Blazor.Shared.Authorization;
 using Velvobex.Portal.Blazor.Shared.Components;
 using Velvobex.Portal.Blazor.Shared.Components.Administration;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;

@@ -14,7 +14,6 @@ using Velvobex.Portal.ServiceModel.Domain.Resources.Models;
 using Velvobex.Portal.ServiceModel.Domain.Resources.Queries;
 using Velvobex.Portal.ServiceModel.Infrastructure;
 using Velvobex.Portal.ServiceModel.Objects;
-using Velvobex.Portal.ServiceModel.Domain.Content.Enums;
 using Velvobex.Portal.Blazor.Shared.Extensions;
 
 namespace Velvobex.Portal.Blazor.Pages.Content

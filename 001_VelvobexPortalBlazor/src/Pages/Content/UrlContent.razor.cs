@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using Velvobex.Portal.Blazor.Components.Content;
 using Velvobex.Portal.Blazor.Objects;
 using Velvobex.Portal.Blazor.Shared.Extensions;
 using Velvobex.Portal.ServiceModel.Domain.Content.Commands;

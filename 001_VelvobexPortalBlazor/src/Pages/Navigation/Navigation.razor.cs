@@ -10,7 +10,6 @@ using Velvobex.Portal.ServiceModel.Domain.Navigation.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models;
 using Velvobex.Portal.ServiceModel.Domain.Content.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Queries;
-using Velvobex.Portal.ServiceModel.Domain.Navigation.Mappers;
 using Velvobex.Portal.ServiceModel.Objects;
 
 namespace Velvobex.Portal.Blazor.Pages.Navigation

@@ -1,7 +1,6 @@
 using FisSst.BlazorMaps;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
-using Velvobex.Portal.FrameworkModel.Common.Extensions;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models;
 using Velvobex.Portal.ServiceModel.Domain.Content.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Commands;

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using Velvobex.Portal.Blazor.Localization;
 using Velvobex.Portal.Blazor.Shared.Components;
 using Velvobex.Portal.Blazor.Shared.Components.Grids;
 using Velvobex.Portal.Blazor.Shared.Components.Grids.Columns;
@@ -9,10 +8,7 @@ using Velvobex.Portal.Blazor.Shared.Components.Grids.Filters;
 using Velvobex.Portal.Blazor.Shared.Components.ImageViewer;
 using Velvobex.Portal.Blazor.Shared.Components.Displays;
 using Velvobex.Portal.Blazor.Shared.Components.Menus;
-using Velvobex.Portal.Blazor.Shared.Components.Upload;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
-using Velvobex.Portal.Blazor.Shared.Infrastructure.Services;
-using Velvobex.Portal.Blazor.Shared.Infrastructure.Services.Route;
 using Velvobex.Portal.FrameworkModel.Queries;
 using Velvobex.Portal.ServiceModel;
 
@@ -23,8 +19,6 @@ using Velvobex.Portal.ServiceModel.Domain.Location.Models;
 using Velvobex.Portal.ServiceModel.Domain.Location.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Projects.Models;
 using Velvobex.Portal.ServiceModel.Domain.Projects.Queries;
-using Velvobex.Portal.ServiceModel.Messages.Responses.Drawing;
-using Velvobex.Portal.ServiceModel.Messages.Responses.Project;
 using Velvobex.Portal.ServiceModel.Objects;
 using System;
 using System.Collections.Generic;

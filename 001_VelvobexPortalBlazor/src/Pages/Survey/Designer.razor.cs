@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Velvobex.Portal.Blazor.Pages.Survey.Templates;
 using Velvobex.Portal.Blazor.Shared.Components;
-using Velvobex.Portal.Blazor.Shared.Enums;
 using Velvobex.Portal.Blazor.Shared.Extensions;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;

@@ -10,7 +10,6 @@ using Velvobex.Portal.Blazor.Shared.Components.Menus;
 using Velvobex.Portal.Blazor.Shared.Components.Modals;
 using Velvobex.Portal.Blazor.Shared.Extensions;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
-using Velvobex.Portal.Blazor.Shared.Reports;
 using Velvobex.Portal.FrameworkModel.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Queries;

@@ -2,8 +2,6 @@ using Velvobex.Portal.Blazor.Shared.Components;
 using Microsoft.AspNetCore.Components;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
-using Velvobex.Portal.ServiceModel.Domain.Storage.Queries;
-using Velvobex.Portal.ServiceModel.Domain.Membership.Queries;
 using Velvobex.Portal.ServiceModel.Domain.ExternalDocument.Models;
 using Velvobex.Portal.ServiceModel.Domain.ExternalDocument.Queries;
 

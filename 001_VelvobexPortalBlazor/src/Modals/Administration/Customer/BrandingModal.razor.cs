@@ -11,20 +11,15 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
 using Velvobex.Portal.Blazor.Shared.Components;
 using Velvobex.Portal.Blazor.Shared.Components.Administration;
-using Velvobex.Portal.Blazor.Shared.Components.Button;
-using Velvobex.Portal.Blazor.Shared.Components.Data;
 using Velvobex.Portal.Blazor.Shared.Components.Displays;
 using Velvobex.Portal.Blazor.Shared.Components.Inputs;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Command;
-using Velvobex.Portal.Blazor.Shared.Components.ToastNotification;
 using Velvobex.Portal.ServiceModel;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Queries;
-using Velvobex.Portal.ServiceModel.Domain.Lookup.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Security.Models;
-using Velvobex.Portal.ServiceModel.Domain.Security.Queries;
 using ServiceStack;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Customer

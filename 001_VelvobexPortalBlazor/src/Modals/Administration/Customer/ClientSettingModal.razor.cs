@@ -14,7 +14,6 @@ using Velvobex.Portal.ServiceModel;
 using Velvobex.Portal.ServiceModel.Attributes;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
-using Velvobex.Portal.ServiceModel.Domain.Customers;
 using Velvobex.Portal.ServiceModel.Domain.LookUps.Models;
 using Velvobex.Portal.ServiceModel.Domain.LookUps.Queries;
 using Velvobex.Portal.ServiceModel.Objects;

@@ -21,7 +21,6 @@ using Velvobex.Portal.ServiceModel.Domain.Database.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Translation.Models;
 using Velvobex.Portal.ServiceModel.Domain.Translation.Queries;
 using Velvobex.Portal.ServiceModel.Objects;
-using Velvobex.Portal.ServiceModel.Validation;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
 {

@@ -1,13 +1,10 @@
-using Velvobex.Portal.ServiceModel.Domain.Translation.Requests;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
 using Velvobex.Portal.Blazor.Shared.Components.Administration;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Command;
-using Velvobex.Portal.Blazor.EventSystem.Administration.Customer.Events;
 using Microsoft.AspNetCore.Components.WebAssembly.Http;
 using Microsoft.Extensions.Localization;
 using Velvobex.Portal.Blazor.Shared.Extensions;
-using Velvobex.Workflow.Blazor.Extensions;
 using Velvobex.Portal.ServiceModel.Domain.Translation.Models;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Customer;

@@ -34,7 +34,6 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Document
     using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Queries;
     using Velvobex.Portal.ServiceModel.Objects;
     using ServiceStack;
-    using Serilog.Core;
     using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Commands;
 
     #region DocumentsModal

@@ -11,8 +11,6 @@ using Velvobex.Portal.Blazor.Shared.Components.Administration;
 using Velvobex.Portal.Blazor.Shared.Components.Displays;
 using Velvobex.Portal.Blazor.Shared.Components.Inputs;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
-using Velvobex.Portal.Blazor.Shared.Components.Modal.Command.Authentication;
-using Velvobex.Portal.Blazor.Shared.Components.Modal.CommonModals;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Services;
 using Velvobex.Portal.Blazor.Shared.Extensions;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;

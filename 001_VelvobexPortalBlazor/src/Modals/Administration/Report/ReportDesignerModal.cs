@@ -1,10 +1,7 @@
 using Velvobex.Portal.Blazor.Shared.Components;
 using Velvobex.Portal.Blazor.Shared.Components.Administration;
-using Velvobex.Portal.Blazor.Shared.Components.Memberships;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Command;
-using Velvobex.Portal.Blazor.Shared.Components.Modal.CommonModals;
-using Velvobex.Portal.Blazor.Shared.Components.UserManagement;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Report
 {

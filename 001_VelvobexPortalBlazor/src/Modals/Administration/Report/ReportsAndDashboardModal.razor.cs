@@ -9,7 +9,6 @@ using Velvobex.Portal.Blazor.Shared.Components.Menus;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Command;
 using Velvobex.Portal.Blazor.Shared.Components.Modals;
-using Velvobex.Portal.FrameworkModel.Infrastructure;
 using Velvobex.Portal.ServiceModel.Attributes;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Models;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Queries;

@@ -13,7 +13,6 @@ using Velvobex.Portal.Blazor.Shared.Components.Buttons;
 using Velvobex.Portal.Blazor.Shared.Components.Grids;
 using Velvobex.Portal.Blazor.Shared.Components.Grids.Columns;
 using Velvobex.Portal.Blazor.Shared.Components.Grids.Filters;
-using Velvobex.Portal.Blazor.Shared.Components.Grids.SearchFilters;
 using Velvobex.Portal.Blazor.Shared.Components.Menus;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Command;

@@ -22,7 +22,6 @@ using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Command;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Services;
 using Velvobex.Portal.Blazor.Shared.Components.Notification.Interfaces;
-using Velvobex.Portal.Blazor.Shared.Components.Settings;
 using Velvobex.Portal.Blazor.Shared.Components.Modals;
 using Velvobex.Portal.Blazor.Shared.Extensions;
 using Velvobex.Portal.ServiceModel.Attributes;

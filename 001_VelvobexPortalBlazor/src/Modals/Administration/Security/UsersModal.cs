@@ -17,7 +17,6 @@ using Velvobex.Portal.Blazor.Shared.Components.Grids.Columns;
 using Velvobex.Portal.Blazor.Shared.Components.Menus;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Command;
-using Velvobex.Portal.Blazor.Shared.Components.Modal.Interfaces;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Services;
 using Velvobex.Portal.Blazor.Shared.Components.Modals;
 using Velvobex.Portal.Blazor.Shared.Components.Notification.Interfaces;

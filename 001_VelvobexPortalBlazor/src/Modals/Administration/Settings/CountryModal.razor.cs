@@ -21,13 +21,10 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings {
     using Velvobex.Portal.ServiceModel.Domain.DataGroup.Models;
     using Velvobex.Portal.ServiceModel.Domain.DataGroup.Queries;
     using Velvobex.Portal.ServiceModel.Objects;
-    using Velvobex.Portal.ServiceModel.Services.Responses;
-    using Velvobex.Portal.ServiceModel.Utils;
     using Velvobex.Portal.Blazor.Shared.Components.Modal;
     using Velvobex.Portal.Blazor.Shared.Components.Administration;
     using Velvobex.Portal.Blazor.Shared.Components;
     using Velvobex.Portal.Blazor.Shared.Components.Displays;
-    using Velvobex.Portal.Blazor.Shared.Components.General;
     using Velvobex.Portal.Blazor.Shared.Components.Inputs;
     using Velvobex.Portal.ServiceModel.Attributes;
     

@@ -16,7 +16,6 @@ using Velvobex.Portal.Blazor.Shared.Components.Grids.Filters;
 using Velvobex.Portal.Blazor.Shared.Components.Menus;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Command;
-using Velvobex.Portal.Blazor.Shared.Components.Modal.Models;
 using Velvobex.Portal.Blazor.Shared.Components.Modals;
 using Velvobex.Portal.FrameworkModel.Queries;
 using Velvobex.Portal.ServiceModel.Attributes;

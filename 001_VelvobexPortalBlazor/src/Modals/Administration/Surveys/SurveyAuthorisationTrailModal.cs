@@ -17,9 +17,6 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
     using Velvobex.Portal.Blazor.Shared.Components;
     using Velvobex.Portal.Blazor.Shared.Components.Administration;
     using Velvobex.Portal.Blazor.Shared.Components.Buttons;
-    using Velvobex.Portal.Blazor.Shared.Components.Fields;
-    using Velvobex.Portal.Blazor.Shared.Components.Panels;
-    using Velvobex.Portal.Blazor.Shared.Components.Dropdowns;
     using Velvobex.Portal.Blazor.Shared.Components.Grids;
     using Velvobex.Portal.Blazor.Shared.Components.Grids.Columns;
     using Velvobex.Portal.Blazor.Shared.Components.Modal;

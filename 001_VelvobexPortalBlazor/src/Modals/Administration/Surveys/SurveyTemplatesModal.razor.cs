@@ -33,10 +33,8 @@ using Velvobex.Portal.Blazor.Shared.Components.Grids.Filters;
 using Velvobex.Portal.Blazor.Shared.Components.Menus;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Command;
-using Velvobex.Portal.Blazor.Shared.Components.Modal.Primitives;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Services;
 using Velvobex.Portal.Blazor.Shared.Components.Modals;
-using Velvobex.Portal.Blazor.Modals.Administration.SurveyTemplate;
 using Velvobex.Portal.Blazor.Shared.Extensions;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys

@@ -10,12 +10,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Velvobex.Portal.Blazor.Shared.Components.Inputs;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
-using Velvobex.Portal.FrameworkModel.Models;
-using Velvobex.Portal.FrameworkModel.Models.Lookup;
-using Velvobex.Portal.ServiceModel.Domain.Survey.DataModels;
-using Velvobex.Portal.ServiceModel.Domain.Survey.DataModels.Survey;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Models;
-using Velvobex.Portal.ServiceModel.Domain.Survey.RequestModels;
 
 namespace Velvobex.Portal.Blazor.Pages.Survey.Templates
 {

@@ -18,7 +18,6 @@ namespace Velvobex.Portal.Blazor.Pages.Survey.Templates
     using Velvobex.Portal.Blazor.Shared;
     using Velvobex.Portal.Blazor.Shared.Components.Inputs;
     using Velvobex.Portal.ServiceInterface;
-    using Velvobex.Portal.ServiceInterface.Extensions;
     using Velvobex.Portal.ServiceModel;
     using Velvobex.Portal.ServiceModel.Extensions;
     using Velvobex.Portal.FrameworkModel;
