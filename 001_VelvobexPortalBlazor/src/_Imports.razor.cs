@@ -22,15 +22,13 @@ using Velvobex.Portal.Blazor.Shared.Components.Widgets;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.ServiceModel.Infrastructure;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
-using QueryDataTableResponse = Velvobex.Portal.ServiceModel.Framework.QueryDataTableResponse;
 
 namespace Velvobex.Portal.Blazor;
 
 /// <summary>
-/// Holds no members and renders nothing. The file exists for the using directives above, which
-/// Razor files in this namespace share, including the alias that pins QueryDataTableResponse to the
-/// ServiceModel.Framework type.
+/// Holds no members and renders nothing. The using directives that the Razor files in this
+/// namespace share are in _Imports.razor, which makes the other half of this class.
 /// </summary>
-public partial class _Imports : ComponentBase
+public partial class _Imports
 {
 }

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using ServiceStack;
+using RouteAttribute = Microsoft.AspNetCore.Components.RouteAttribute;
 
 namespace Velvobex.Portal.Blazor.Pages.Authentication;
 
