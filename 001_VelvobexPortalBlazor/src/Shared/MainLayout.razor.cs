@@ -11,6 +11,7 @@ using System;
 using System.Threading.Tasks;
 using Velvobex.Portal.Blazor.Modals.Security;
 using Microsoft.Extensions.Primitives;
+using Microsoft.AspNetCore.WebUtilities;
 
 namespace Velvobex.Portal.Blazor.Shared
 {

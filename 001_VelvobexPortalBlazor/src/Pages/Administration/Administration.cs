@@ -185,13 +185,13 @@ public class Administration : VelvobexPageBase
                 AuthenticationState.User.IsPartnerAdmin());
             if (roles.Any())
             {
-                NotificationService.ShowNotification(NotificationType.Warning,
+                NotificationService.ShowNotification(NotificationType.Alert,
                     $"{T["RolesRequiredAlert|You need the following roles to access this:"]} {string.Join(",", roles)}",
                     2500);
             }
             else
             {
-                NotificationService.ShowNotification(NotificationType.Warning,
+                NotificationService.ShowNotification(NotificationType.Alert,
                     T["RequireAuthenticationAlert|You do not have access to this functionality."], 2500);
             }
 

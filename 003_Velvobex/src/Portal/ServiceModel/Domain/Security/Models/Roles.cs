@@ -18,7 +18,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Security.Models
         /// Returns the roles the caller may see. A Velvobex admin check wins over a partner admin
         /// check when both flags are set.
         /// </summary>
-        public static string[] FilterVisibleRoles(string[] roles, bool isVelvobexAdmin, bool isPartnerAdmin)
+        public static string[] FilterVisibleRoles(this string[] roles, bool isVelvobexAdmin, bool isPartnerAdmin)
         {
             if (isVelvobexAdmin)
             {
