@@ -30,7 +30,7 @@ public class PortalServerTests : IDisposable
     private async Task<JsonHttpClient> SignedIn(string userName)
     {
         var client = Client();
-        await client.PostAsync<Authenticate, AuthenticateResponse>("/auth/credentials", new Authenticate { UserName = userName, Password = userName });
+        await client.PostAsync<Authenticate, AuthenticateResponse>("/auth/credentials", new Authenticate { UserName = userName + "@velvobex.test", Password = userName });
         return client;
     }
 
@@ -49,7 +49,7 @@ public class PortalServerTests : IDisposable
         var user = await client.GetAsync(new GetAuthenticatedUser());
 
         Assert.True(user.IsAuthenticated);
-        Assert.Equal("admin", user.UserName);
+        Assert.Equal("admin@velvobex.test", user.UserName);
         Assert.Contains("GodMode", user.Roles);
     }
 
@@ -59,7 +59,7 @@ public class PortalServerTests : IDisposable
         var client = Client();
 
         var error = await Refused(401, () => client.PostAsync<Authenticate, AuthenticateResponse>("/auth/credentials",
-            new Authenticate { UserName = "admin", Password = "wrong" }));
+            new Authenticate { UserName = "admin@velvobex.test", Password = "wrong" }));
 
         Assert.Equal("Invalid UserName or Password", error.Message);
         Assert.False((await client.GetAsync(new GetAuthenticatedUser())).IsAuthenticated);
