@@ -14,6 +14,7 @@ using Velvobex.Portal.Blazor.Pages;
 namespace Velvobex.Portal.Blazor.Pages
 {
     [Authorize]
+    [Microsoft.AspNetCore.Components.Route("/{*catchall}")]
     public class HomePage : VelvobexPageBase
     {
         [Parameter]

@@ -302,8 +302,9 @@ public class NavHeader : ComponentBase
         builder.AddContent(22, Name);
         builder.CloseElement();
 
-        // The mobile menu lists the same account actions as the desktop dropdown.
-        if (_isAuthenticated)
+        // The mobile menu lists the same account actions as the desktop dropdown, once the
+        // signed-in user has been read.
+        if (_isAuthenticated && _currentUser != null)
         {
             if (!_currentUser.HasTwoFactor)
             {
@@ -516,7 +517,7 @@ public class NavHeader : ComponentBase
         builder.OpenElement(144, "div");
         builder.AddAttribute(145, "class", "dropdown-menu dropdown-menu-right");
 
-        if (_isAuthenticated)
+        if (_isAuthenticated && _currentUser != null)
         {
             // In the desktop dropdown, the 2FA entry also needs the customer's Enable2FA feature.
             // The null check on Features keeps a customer without features from throwing here.

@@ -81,9 +81,10 @@ namespace Velvobex.Portal.Blazor.Shared.Components
                 url = url.Substring(3);
             } 
             
-            // SetLocation is looked up by name at runtime and called with the new absolute address
-            // and true. If no method of that name is found, the null-forgiving access throws.
-            NavManager!.GetType().GetMethod("SetLocation")!.Invoke(NavManager, new object[] {NavManager.BaseUri + Prefix + url, true});
+            // SetLocation is looked up by name at runtime and called with the new absolute address,
+            // no history state and true. If no method of that name is found, the null-forgiving
+            // access throws.
+            NavManager!.GetType().GetMethod("SetLocation")!.Invoke(NavManager, new object[] {NavManager.BaseUri + Prefix + url, null, true});
         }
 
         #region IAsyncDisposable
