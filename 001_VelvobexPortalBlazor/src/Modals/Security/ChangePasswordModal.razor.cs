@@ -19,7 +19,7 @@ namespace Velvobex.Portal.Blazor.Modals.Security;
 /// Dialog for changing an expired password or completing a reset; a non-empty ActivationId switches
 /// the title to the reset wording.
 /// </summary>
-[Modal("Change Password", ModalSize.Medium)]
+[Modal("Change Password", ModalSize.Default)]
 public class ChangePasswordModal: VelvobexComponentBase
 {
     [CascadingParameter] private ModalInstance ModalInstance { get; set; }

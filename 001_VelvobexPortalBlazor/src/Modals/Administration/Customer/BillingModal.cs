@@ -39,7 +39,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
     /// alone.
     /// </summary>
     [AdministrationModal("Billing", "Customer", "money-bill",
-        modalSize: Shared.Components.Modal.ModalSize.ExtraLarge,
+        size: Shared.Components.Modal.ModalSize.ExtraLarge,
         roles: new[] {RoleNames.GodMode, RoleNames.Billing})]
     [StringLocalizerKey("Billing")]
     [ModelsModal(typeof(BillingDetails), "/Admin/Billing")]

@@ -25,11 +25,11 @@ using ServiceStack;
 namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
 {
     [AdministrationModal(
-        editorName: "Branding",
-        menuGroup: "Customer", 
-        menuIcon: "sitemap", 
+        name: "Branding",
+        category: "Customer", 
+        icon: "sitemap", 
         ModalSize.Large,
-          originalRoles: new[]
+          roles: new[]
               {nameof(SecurityRoles.GodMode), nameof(SecurityRoles.KingMode), nameof(SecurityRoles.Administrator)})]
     public class BrandingModal : AdministrationComponent
     {

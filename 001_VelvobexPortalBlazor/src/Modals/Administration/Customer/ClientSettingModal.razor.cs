@@ -23,6 +23,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Queries;
+using LookUpModel = Velvobex.Portal.ServiceModel.Domain.Customer.Models.LookUpModel;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
 {

@@ -23,7 +23,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
     /// <summary>
     /// Administrator is also allowed here, unlike the client settings modal.
     /// </summary>
-    [AdministrationModal("Customer Details", "Customer", "info", ModalSize.XLarge, true, new[] { "GodMode", "Administrator", "KingMode" }, true, false)]
+    [AdministrationModal("Customer Details", "Customer", "info", ModalSize.ExtraLarge, true, new[] { "GodMode", "Administrator", "KingMode" }, true, false)]
     [StringLocalizerKey("CustomerDetails")]
     public class CustomerDetailsModal : AdministrationComponent
     {

@@ -60,10 +60,6 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
         private List<RoleModel> _defaultUserRoles = new();
         private QueryList<TranslationGroupModel> _translationGroupList = new();
 
-        private Velvobex.Portal.ServiceModel.Domain.Customer.Models.CustomerModel _selectedCustomer;
-        private string _abortTaskOption;
-        private string _selfDeliverOption;
-        private TranslationGroupModel _translationGroupModel;
         private FeatureFieldsModel _fieldsModel = new();
 
         private Dictionary<string, BooleanWrapper> _surveyHiddenFields = new();
@@ -75,7 +71,6 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
         private Dictionary<string, BooleanWrapper> _globalHiddenFields = new();
         private Dictionary<string, BooleanWrapper> _globalOptionalFields = new();
 
-        private WebServiceValidator _webServiceValidator;
 
         public EditContext editContext { get; set; }
 

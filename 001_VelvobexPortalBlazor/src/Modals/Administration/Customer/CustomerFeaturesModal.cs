@@ -13,7 +13,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer;
     "Customer Features",
     "Customer",
     "cog",
-    ModalSize.Medium,
+    ModalSize.Default,
     true,
     new string[] { "GodMode", "KingMode" },
     true,

@@ -33,7 +33,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Database
     /// role list and shown without a save button, since edits and deletes run through their own
     /// dialogs.
     /// </summary>
-    [AdministrationModal("Contents", "Database", "brackets-curly", ModalSize.XL, true, new[] { "GodMode" }, true, false, HasSaveButton = false)]
+    [AdministrationModal("Contents", "Database", "brackets-curly", ModalSize.ExtraLarge, true, new[] { "GodMode" }, true, false, HasSaveButton = false)]
     [StringLocalizerKey("Contents")]
     [ModelsModal(typeof(ContentModel), "/Settings/Contents")]
     public class ContentsModal : AdministrationComponent
@@ -259,7 +259,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Database
                 var modalResult = await Modal.Show<ContentModal>("ContentCreateUpdate", new
                 {
                     Id = content.Id.ToString()
-                }, new ModalOptions() {Size = ModalSize.LG}).Result;
+                }, new ModalOptions() {Size = ModalSize.Large}).Result;
 
                 // The list is reloaded only when the edit dialog returns without cancelling, which
                 // avoids a server query after a plain close.

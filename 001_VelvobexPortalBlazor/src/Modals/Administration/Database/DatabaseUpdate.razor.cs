@@ -24,7 +24,7 @@ using ServiceStack.Text;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Database;
 
-[AdministrationModal("Database Update", "Database", "database", ModalSize.Double, true, new[] { "GodMode" }, true, false)]
+[AdministrationModal("Database Update", "Database", "database", ModalSize.ExtraLarge, true, new[] { "GodMode" }, true, false)]
 [ModelsModal(typeof(DatabaseStateModel), "/DatabaseUpdate")]
 public class DatabaseUpdateModal : AdministrationComponent
 {

@@ -1,12 +1,27 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
+using Velvobex.Portal.Blazor.Shared.Components.Administration;
+using Velvobex.Portal.Blazor.Shared.Components.Modal;
+using Velvobex.Portal.Blazor.Shared.Components.Modal.Services;
+using Velvobex.Portal.Blazor.Shared.Extensions;
+using Velvobex.Portal.Blazor.Shared.Infrastructure;
+using Velvobex.Portal.ServiceModel.Attributes;
+using Velvobex.Portal.ServiceModel.Domain.Database.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Database.Models;
+using Velvobex.Portal.ServiceModel.Domain.Database.Queries;
+using Velvobex.Portal.ServiceModel.Objects;
+using ServiceStack;
+
 namespace Velvobex.Portal.Blazor.Modals.Administration.Enterprise;
 
 [Authorize]
 [StringLocalizerKey("Database")]
 [ModelModal(typeof(RawDatasetModel))]
 [Modal("Database", ModalSize.Large, RequireAuthentication = true)]
-public partial class DatabaseModal
+public partial class DatabaseModal : VelvobexComponentBase
 {
-    [CascadingParameter] Modal.ModalInstance ModalInstance { get; set; }
+    [CascadingParameter] ModalInstance ModalInstance { get; set; }
     [Parameter] public string Id { get; set; }
 
     EditContext _editContext;
@@ -67,7 +82,7 @@ public partial class DatabaseModal
 
 
             // Reached only when the post did not throw a WebServiceException.
-            await ModalInstance.ForceCloseAsync(Modal.Services.ModalResult.Ok(true));
+            await ModalInstance.ForceCloseAsync(ModalResult.Ok(true));
             return true;
         }
         catch (WebServiceException webServiceException)

@@ -22,7 +22,7 @@ using ServiceStack;
 namespace Velvobex.Portal.Blazor.Modals.Administration.Icon;
 
 [StringLocalizerKey("Icon")]
-[Velvobex.Portal.Blazor.Shared.Components.Administration.Modal("Icon", ModalSize.Medium, null, true, false)]
+[Velvobex.Portal.Blazor.Shared.Components.Administration.Modal("Icon", ModalSize.Default, null, true, false)]
 public class IconModal : VelvobexComponentBase
 {
     /// <summary>

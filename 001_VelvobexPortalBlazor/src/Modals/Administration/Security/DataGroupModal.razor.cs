@@ -1,3 +1,20 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.Extensions.Localization;
+using Velvobex.Portal.Blazor.Shared.Components.Administration;
+using Velvobex.Portal.Blazor.Shared.Components.Modal;
+using Velvobex.Portal.Blazor.Shared.Components.Modal.Services;
+using Velvobex.Portal.Blazor.Shared.Extensions;
+using Velvobex.Portal.Blazor.Shared.Infrastructure;
+using Velvobex.Portal.ServiceModel.Attributes;
+using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
+using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
+using Velvobex.Portal.ServiceModel.Domain.DataGroup.Commands;
+using Velvobex.Portal.ServiceModel.Domain.DataGroup.Models;
+using Velvobex.Portal.ServiceModel.Domain.DataGroup.Queries;
+using Velvobex.Portal.ServiceModel.Objects;
+using ServiceStack;
+
 namespace Velvobex.Portal.Blazor.Modals.Administration.Security;
 
 /// <summary>

@@ -31,7 +31,7 @@ using Block = Velvobex.Portal.Blazor.Shared.Components.Block;
 namespace Velvobex.Portal.Blazor.Modals.Administration.Security
 {
     [StringLocalizerKey("DataGroups")]
-    [AdministrationModal("Data Groups", "Administration", "layer-group", ModalSize.LargeOverflow, true, new[] { "GodMode", "KingMode", "Data Group Manager", "Administrator" }, true, false, HasSaveButton = false)]
+    [AdministrationModal("Data Groups", "Administration", "layer-group", ModalSize.Large, true, new[] { "GodMode", "KingMode", "Data Group Manager", "Administrator" }, true, false, HasSaveButton = false)]
     [ModelsModal(typeof(DataGroupsModel), "/Settings/DataGroups")]
     public class DataGroupsModal : AdministrationComponent
     {
@@ -285,7 +285,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
                 // anything has been saved.
                 var model = await Modal.Show<DataGroupModal>("DataGroupsCreateUpdate", new { Id = Guid.NewGuid().ToString() }, new ModalOptions
                 {
-                    Size = ModalSize.LargeOverflow
+                    Size = ModalSize.Large
                 }).Result;
 
                 // A cancelled dialog leaves the grid as it is. Only a confirmed dialog triggers a
@@ -303,7 +303,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
             {
                 var result = await Modal.Show<DataGroupModal>("DataGroupsCreateUpdate", new { Id = model.Id }, new ModalOptions
                 {
-                    Size = ModalSize.LargeOverflow
+                    Size = ModalSize.Large
                 }).Result;
 
                 if (result.Cancelled)

@@ -9,10 +9,13 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Velvobex.Portal.Blazor.Shared.Components;
+using Velvobex.Portal.Blazor.Shared.Components.Administration;
+using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Displays;
 using Velvobex.Portal.Blazor.Shared.Components.Inputs;
 using Velvobex.Portal.Blazor.Shared.Extensions;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
+using Velvobex.Portal.ServiceModel.Attributes;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Device.Commands;
@@ -36,7 +39,7 @@ public class DeviceModal : VelvobexComponentBase
     #region Properties
     private EditContext _editContext;
 
-    [CascadingParameter] Modal.ModalInstance ModalInstance { get; set; }
+    [CascadingParameter] Shared.Components.Modal.ModalInstance ModalInstance { get; set; }
     [Parameter] public string Id { get; set; }
 
     DeviceModel _deviceModel;
@@ -254,7 +257,7 @@ public class DeviceModal : VelvobexComponentBase
 
             // The dialog only closes once the post has completed. A WebServiceException skips this
             // and leaves the dialog open.
-            await ModalInstance.ForceCloseAsync(Modal.Services.ModalResult.Ok(true));
+            await ModalInstance.ForceCloseAsync(Shared.Components.Modal.Services.ModalResult.Ok(true));
             return true;
         }
         catch (WebServiceException webServiceException)

@@ -41,7 +41,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
     [AdministrationModal("Devices",
         "Administration",
         "hdd",
-        ModalSize.XtraLarge,
+        ModalSize.ExtraLarge,
         true,
         new[] { "GodMode", "KingMode", "Device Manager", "Administrator" },
         true,

@@ -26,7 +26,7 @@ using ServiceStack;
 namespace Velvobex.Portal.Blazor.Modals.Administration.Security
 {
     [StringLocalizerKey("Role")]
-    [Modal("Role", ModalSize.Large, allowMaximize: true)]
+    [Modal("Role", ModalSize.Large)]
     public partial class RoleModal
     {
         #region Variables
