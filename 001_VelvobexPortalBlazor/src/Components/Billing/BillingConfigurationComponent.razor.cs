@@ -219,10 +219,10 @@ namespace Velvobex.Portal.Blazor.Components.Billing
 
         async Task Show(BillingConfigurationModel model)
         {
-            var dialog = await Modal.Show<BillingConfigurationModal>("Visitor Details", new
+            var dialog = Modal.Show<BillingConfigurationModal>("Visitor Details", new
             {
-                Model = model,
-                ReadOnly = false
+                model = model,
+                newBillingConfiguration = false
             });
 
             var result = await dialog.Result;

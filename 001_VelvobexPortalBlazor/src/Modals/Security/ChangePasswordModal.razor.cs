@@ -181,7 +181,7 @@ public class ChangePasswordModal: VelvobexComponentBase
                 var authenticationState = (HostAuthenticationStateProvider)AuthenticationStateProvider;
                 // The state must be reset before it is queried again; otherwise
                 // GetAuthenticationStateAsync could return the state held from before the change.
-                await authenticationState.Reset(reset: false);
+                await authenticationState.Reset(render: false);
                 await authenticationState.GetAuthenticationStateAsync();
             }
 

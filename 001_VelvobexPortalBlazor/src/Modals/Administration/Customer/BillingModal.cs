@@ -316,7 +316,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
                         await Client.PostAsync(new Authenticate { provider = "logout" });
                         // The cast throws InvalidCastException if the registered provider is of
                         // another type.
-                        await ((HostAuthenticationStateProvider)AuthenticationStateProvider).Reset();
+                        await ((HostAuthenticationStateProvider)AuthenticationStateProvider).Reset(render: false);
                     }
 
                     // forceLoad reloads the whole app from the base URI, so no in-memory state

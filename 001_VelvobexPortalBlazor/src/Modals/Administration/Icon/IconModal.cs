@@ -151,7 +151,7 @@ public class IconModal : VelvobexComponentBase
         // picker but makes OpenReadStream throw here.
         await upload.First().OpenReadStream(maxAllowedSize: 512000).CopyToAsync(stream);
 
-        iconModel.Picture = stream.ToArray();
+        iconModel.Picture = Convert.ToBase64String(stream.ToArray());
 
         // The picture is set outside the render cycle, so a re-render is requested to show the new
         // preview.
@@ -285,7 +285,7 @@ public class IconModal : VelvobexComponentBase
                             tab.CloseElement();
 
                             // The preview is shown only for a non-empty picture, so a null or
-                            // zero-length array renders no img tag.
+                            // empty picture renders no img tag.
                             if (iconModel.Picture != null && iconModel.Picture.Length != 0)
                             {
                                 tab.OpenElement(81, "div");
@@ -297,7 +297,7 @@ public class IconModal : VelvobexComponentBase
                                 // The uploads accepted are PNG, yet the data URI is labelled
                                 // image/jpeg; the preview depends on the browser sniffing the real
                                 // format.
-                                tab.AddAttribute(87, "src", "data:image/jpeg;base64," + Convert.ToBase64String(iconModel.Picture));
+                                tab.AddAttribute(87, "src", "data:image/jpeg;base64," + iconModel.Picture);
                                 tab.AddAttribute(88, "style", "width:200px;height:200px;");
                                 tab.CloseElement();
                                 tab.CloseElement();

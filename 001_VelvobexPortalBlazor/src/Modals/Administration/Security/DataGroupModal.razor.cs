@@ -111,7 +111,7 @@ public partial class DataGroupModal : VelvobexComponentBase
                     // unassigned list; this seeding makes the later null checks skip the server's
                     // unassigned result.
                     _unassignedUsers = (await Client.GetAsync(new GetUsers())).Results;
-                    _unassignedChildDataGroups = (await Client.GetAsync(new GetDataGroups())).Results;
+                    _unassignedChildDataGroups = (await Client.GetAsync(new GetDataGroups())).Results.ToList<DataGroupModel>();
 
                     _dataGroupModel = new DataGroupModel
                     {

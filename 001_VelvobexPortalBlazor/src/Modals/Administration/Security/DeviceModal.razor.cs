@@ -58,7 +58,7 @@ public class DeviceModal : VelvobexComponentBase
     /// </summary>
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        builder.OpenComponent<Modal.ModalComponent>(0);
+        builder.OpenComponent<ModalComponent>(0);
         builder.AddAttribute(1, "Header", (RenderFragment)(header =>
         {
             header.OpenElement(2, "h5");

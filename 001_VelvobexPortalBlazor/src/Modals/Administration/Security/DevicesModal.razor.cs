@@ -933,13 +933,13 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
             {
                 builder.AddMarkupContent(2, $"<span class=\"mr-1 text-muted\">{label}</span>");
             }
-            if ((device.Flags & DeviceFlags.ForceFrameworkSync) == DeviceFlags.ForceFrameworkSync)
+            if ((device.Flags & DeviceFlags.ForceSystemSync) == DeviceFlags.ForceSystemSync)
             {
-                AddIcon(builder, 10, "text-danger", (string)T["ForceSystemSyncTooltip|" + DeviceFlags.ForceFrameworkSync.ToDescription()], "far fa-sync");
+                AddIcon(builder, 10, "text-danger", (string)T["ForceSystemSyncTooltip|" + DeviceFlags.ForceSystemSync.ToDescription()], "far fa-sync");
             }
-            if ((device.Flags & DeviceFlags.ForceDatabaseSync) == DeviceFlags.ForceDatabaseSync)
+            if ((device.Flags & DeviceFlags.ForceCustomerSync) == DeviceFlags.ForceCustomerSync)
             {
-                AddIcon(builder, 20, "text-success", (string)T["ForceCustomerSyncTooltip|" + DeviceFlags.ForceDatabaseSync.ToDescription()], "far fa-sync");
+                AddIcon(builder, 20, "text-success", (string)T["ForceCustomerSyncTooltip|" + DeviceFlags.ForceCustomerSync.ToDescription()], "far fa-sync");
             }
             if ((device.Flags & DeviceFlags.TransferDatabase) == DeviceFlags.TransferDatabase)
             {

@@ -107,7 +107,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
                     removeProfilePicture = false;
 
                     //We always need to get the user
-                    var response = await Client.GetAsync(new GetUserById { UserId = Id, IncludeProfilePicture = false });
+                    var response = await Client.GetAsync<QuerySingleton<UserModel>>(new GetUserById { UserId = Id, IncludeProfilePicture = false });
                     this.userModel = response.Item;
 
                     // No user for this Id means create mode. The new Guid becomes the Id sent in

@@ -95,7 +95,7 @@ public class UsersModal : AdministrationComponent
             __builder.AddAttribute(8, "DefaultAction", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<UserModel>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, (UserModel i) => OnEditUser(i))));
             __builder.AddAttribute(9, "DefaultGridView", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(true));
             // A filter reset calls SetGridFilters, which puts the Enabled filter back.
-            __builder.AddAttribute(10, "ResetFilters", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<QueryGrid<UserModel>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => SetGridFilters())));
+            __builder.AddAttribute(10, "ResetFilters", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<QueryGrid<UserModel>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<QueryGrid<UserModel>>(this, _ => SetGridFilters())));
             __builder.AddAttribute(11, "Columns", (RenderFragment)(__builder2 =>
             {
                 __builder2.OpenComponent<MenuColumn<UserModel>>(12);

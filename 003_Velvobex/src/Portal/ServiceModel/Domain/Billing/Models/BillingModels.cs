@@ -34,6 +34,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Billing.Models
         public bool HasOutstandingInvoices { get; set; }
         public string BillingEmail { get; set; }
         public string BillingName { get; set; }
+        public BillingProfile BillingProfile { get; set; }
 
         public string GetBillingPeriodDetails() =>
             $"{(CurrentBillingAnnual ? "Annual" : "Monthly")} billing period {CurrentBillingPeriodStart:dd MMMM yyyy} to {CurrentBillingPeriodEnd:dd MMMM yyyy}";
@@ -51,6 +52,14 @@ namespace Velvobex.Portal.ServiceModel.Domain.Billing.Models
         public string ProjectId { get; set; }
         public FreeAgentContactModel Contact { get; set; }
         public FreeAgentProjectModel Project { get; set; }
+        public DateTimeOffset? Deleted { get; set; }
+        public string IndustryClassification { get; set; }
+        public string PaymentMethod { get; set; }
+        public string BillingType1 { get; set; }
+        public string BillingType2 { get; set; }
+        public string BillingType3 { get; set; }
+        public string BillingType4 { get; set; }
+        public string BillingType5 { get; set; }
     }
 
     public class FreeAgentContactModel
