@@ -258,14 +258,13 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.CustomIcon
             // Blocks until the confirm dialog returns. Its Data carries the user's choice.
             var confirmDelete = await Modal.Show<ConfirmModal>("Confirm Cancellation", new
             {
-                Name = T["DeleteCustomIconWarning|Are you sure you want to do this?"].Value,
+                Title = T["DeleteCustomIconWarning|Are you sure you want to do this?"].Value,
                 Message = T["DeleteCustomIconWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
-                ButtonCancel = true
+                UseStandardModal = true
             }).Result;
 
-            // Data is cast directly to bool. A null or non-bool result would throw here instead of
-            // being treated as a refusal.
-            if ((bool)confirmDelete.Data)
+            // Only Yes (Data true) deletes; No or closing the dialog gives no data.
+            if (confirmDelete.Data is true)
             {
                 // Cleared before posting so the summary shows only errors from this delete
                 // attempt.

@@ -150,9 +150,8 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
         private async Task ResetEmailTemplate(string key)
         {
             var response = await ShowModal<ConfirmModal>(new { UseStandardModal = true, Title = "Reset Email Template", Message = "This will reset the template subject and bodo to default values. Continue?" });
-            // Data is cast to bool, so the confirmation dialog must return a bool. A null or
-            // non-bool value throws.
-            if (!(bool)response.Data)
+            // Only Yes (Data true) goes on; No or closing the dialog gives no data.
+            if (response.Data is not true)
             {
                 return;
             }
@@ -201,7 +200,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
                 : "This will cancel all outstanding invoices, remove all restrictions and delete billing profile. Continue?";
             
             var response = await ShowModal<ConfirmModal>(new { UseStandardModal = true, Title = "Turn off Billing", Message = warning });
-            if (!(bool)response.Data)
+            if (response.Data is not true)
             {
                 return;
             }
@@ -225,7 +224,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
         private async Task GenerateInvoices()
         {
             var response = await ShowModal<ConfirmModal>(new { UseStandardModal = true, Title = "Generate Invoices", Message = "This will generate invoices for the current customer. Continue?" });
-            if (!(bool)response.Data)
+            if (response.Data is not true)
             {
                 return;
             }
@@ -259,7 +258,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
         private async Task Charge()
         {
             var response = await ShowModal<ConfirmModal>(new { UseStandardModal = true, Title = "Charge Outstanding Invoices", Message = "This will charge all outstanding invoices for the current customer. Continue?" });
-            if (!(bool)response.Data)
+            if (response.Data is not true)
             {
                 return;
             }
@@ -283,7 +282,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
         private async Task CancelAccount()
         {
             var response = await ShowModal<ConfirmModal>(new { UseStandardModal = true, Title = "Cancel Account", Message = "This will cancel the account and delete all customer data. Continue?" });
-            if (!(bool)response.Data)
+            if (response.Data is not true)
             {
                 return;
             }
@@ -335,7 +334,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
             var response =
                 await ShowModal<ConfirmModal>(new { UseStandardModal = true, Title = "Convert to Full Subscription",
                     Message = "This will end trial and start full subscription. Continue?" });
-            if (!(bool)response.Data)
+            if (response.Data is not true)
             {
                 return;
             }
@@ -399,7 +398,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
             var response =
                 await ShowModal<ConfirmModal>(new { UseStandardModal = true, Title = "Cancel Invoice",
                     Message = "This this will cancel the invoice, operation is not reversible. Continue?" });
-            if (!(bool)response.Data)
+            if (response.Data is not true)
             {
                 return;
             }
@@ -441,7 +440,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
             var response =
                 await ShowModal<ConfirmModal>(new { UseStandardModal = true, Title = "Refund Invoice",
                     Message = "This this will refund the invoice in full. Continue?" });
-            if (!(bool)response.Data)
+            if (response.Data is not true)
             {
                 return;
             }
@@ -542,14 +541,12 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
                         Title = T["UpdateUserLicencesTitle|Update User Licences"].Value, 
                         Message = message,
                         UseStandardModal = true,
-                        UseInBuiltIcon = false,
-                        AffirmativeLabel = T["AgreeButtonLabel|Agree"].Value,
-                        DeclineLabel = T["CancelLabel|Cancel"].Value
+                        UseInBuiltIcon = false
                     }).Result;
 
                 // A declined dialog returns before the reload, so the number input keeps the count
                 // the user typed.
-                if (!(bool)response.Data)
+                if (response.Data is not true)
                 {
                     return;
                 }

@@ -274,10 +274,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Database
             var result = await Modal.Show<ConfirmModal>("Confirm Cancellation",
                 new
                 {
-                    Question = T["DeleteContentWarning|Are you sure you want to do this?"].Value,
-                    DeleteMessage = T["DeleteContentWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
-                    ConfirmDelete = true,
-                    Check = false
+                    Title = T["DeleteContentWarning|Are you sure you want to do this?"].Value,
+                    Message = T["DeleteContentWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
+                    UseStandardModal = true
                 }).Result;
 
             // Only an explicit confirmation deletes. A closed or cancelled dialog skips the

@@ -328,9 +328,8 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Import
 				new
 				{
 					Title = (string)T["DeleteImportConfigWarning|Are you sure you want to do this?"],
-					Content = (string)T["DeleteImportConfigWarningMessage|This will be permanently deleted and cannot be recovered"],
-					DestructiveQuestion = true,
-					MiniVersion = false,
+					Message = (string)T["DeleteImportConfigWarningMessage|This will be permanently deleted and cannot be recovered"],
+					UseStandardModal = true,
 				}).Result;
 
 			// The delete goes ahead only when the dialog was not cancelled and returned exactly

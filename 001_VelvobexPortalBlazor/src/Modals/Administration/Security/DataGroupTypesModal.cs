@@ -290,9 +290,10 @@ public class DataGroupTypesModal : AdministrationComponent
         var result = await Modal.Show<ConfirmModal>(T["ConfirmDeletion|Confirm Deletion"],
             new
             {
-                ConfirmationMessage = (string)T["DeleteDataGroupTypeWarning|Are you sure you want do this?"],
-                WarningMessage = (string)T["DeleteDataGroupTypeWarningMessage|This will be permanently deleted and cannot be recovered."],
-                ShowIcon = true
+                Title = (string)T["DeleteDataGroupTypeWarning|Are you sure you want do this?"],
+                Message = (string)T["DeleteDataGroupTypeWarningMessage|This will be permanently deleted and cannot be recovered."],
+                UseInBuiltIcon = true,
+                UseStandardModal = true
             }).Result;
         // Data is cast to bool only after Cancelled is checked; a confirm modal that closes
         // without cancelling must still return a boolean, or this cast throws.

@@ -317,15 +317,13 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
         {
             var response = await Modal.Show<ConfirmModal>("Confirm Deletion", new
             {
-                ConfirmMessage = T["DeleteDataGroupWarning|Are you sure you want do this?"].ToString(),
-                WarningMessage = T["DeleteDataGroupWarningMessage|This will be permanently deleted and cannot be recovered"].ToString(),
-                CanCancel = true,
-                FormConfirm = false
+                Title = T["DeleteDataGroupWarning|Are you sure you want do this?"].ToString(),
+                Message = T["DeleteDataGroupWarningMessage|This will be permanently deleted and cannot be recovered"].ToString(),
+                UseStandardModal = true
             }).Result;
 
-            // Data is cast straight to bool. This assumes ConfirmModal always returns a bool,
-            // including when the user cancels.
-            if ((bool)response.Data)
+            // Only Yes (Data true) deletes; No or closing the dialog gives no data.
+            if (response.Data is true)
             {
                 try
                 {

@@ -180,7 +180,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
 
         private async Task OnEditDevice(DeviceModel device)
         {
-            var result = await ShowModal<DeviceModal>(new { DeviceId = device.Id });
+            var result = await ShowModal<DeviceModal>(new { Id = device.Id });
 
             if (!result.Cancelled)
             {
@@ -192,10 +192,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
         {
             var response = await Modal.Show<ConfirmModal>("Confirm Device Deletion", new
             {
-                Message = (string)T["DeleteDeviceWarning|Are you sure you want delete this device?"],
-                Warning = (string)T["DeleteDeviceWarningMessage|This will be permanently deleted and cannot be recovered"],
-                TransformMessage = true,
-                TransformWarning = false
+                Title = (string)T["DeleteDeviceWarning|Are you sure you want delete this device?"],
+                Message = (string)T["DeleteDeviceWarningMessage|This will be permanently deleted and cannot be recovered"],
+                UseStandardModal = true
             }).Result;
 
             if (response.Cancelled == false && (bool)response.Data == true)

@@ -355,10 +355,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
         {
             var result = await Modal.Show<ConfirmModal>("Confirm Cancellation", new
                 {
-                    ConfirmButtonText = T["DeleteRoleWarning|Are you sure you want to do this?"].Value,
-                    ConfirmMessage = T["DeleteRoleWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
-                    CloseButtonText = true,
-                    UsePrimaryButtons = false
+                    Title = T["DeleteRoleWarning|Are you sure you want to do this?"].Value,
+                    Message = T["DeleteRoleWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
+                    UseStandardModal = true
                 })
                 .Result;
             // The cast assumes the confirm dialog puts a bool in Data whenever it is not

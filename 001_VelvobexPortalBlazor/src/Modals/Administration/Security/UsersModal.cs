@@ -617,7 +617,7 @@ public class UsersModal : AdministrationComponent
     {
         var result = await Modal.Show<UserModal>(
             "UserCreateUpdate",
-            new { UserId =  Guid.NewGuid().ToString()},
+            new { Id =  Guid.NewGuid().ToString()},
             new ModalOptions
             {
                 Size = ModalSize.Large
@@ -636,7 +636,7 @@ public class UsersModal : AdministrationComponent
     {
         var result = await Modal.Show<UserModal>(
             "UsersCreateUpdate",
-            new { UserId = userModel.Id, _enable2FA},
+            new { Id = userModel.Id, Enable2FA = _enable2FA},
             new ModalOptions
             {
                 Size = ModalSize.Large
@@ -657,9 +657,9 @@ public class UsersModal : AdministrationComponent
             "Confirm Cancellation",
             new
             {
-                ConfirmationMessage = T["DeleteUserWarning|Are you sure you want to do this?"].Value,
-                ConfirmationDetailMessage = T["DeleteUserWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
-                Destructive = true
+                Title = T["DeleteUserWarning|Are you sure you want to do this?"].Value,
+                Message = T["DeleteUserWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
+                UseStandardModal = true
             }
         ).Result;
 
@@ -728,10 +728,9 @@ public class UsersModal : AdministrationComponent
 
     private async Task OnSetTwoFactor(UserModel userModel)
     {
-        // Data is cast to bool whether or not the modal was cancelled; only true triggers a
-        // refresh.
+        // Only true triggers a refresh, whether or not the modal was cancelled.
         var result = await Modal.Show<RegisterTwoFactorModal>(T["Register2FA|Register Two Factor Modal"].Value, new {UserId = userModel.Id}).Result;
-        if ((bool)result.Data)
+        if (result.Data is true)
         {
             await _queryGrid.Refresh();
         }
