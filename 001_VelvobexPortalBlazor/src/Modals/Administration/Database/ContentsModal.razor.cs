@@ -33,7 +33,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Database
     /// role list and shown without a save button, since edits and deletes run through their own
     /// dialogs.
     /// </summary>
-    [AdministrationModal("Contents", "Database", "brackets-curly", ModalSize.XL, true, new[] { "GodMode" }, true, false, HasSaveButton = false)]
+    [AdministrationModal("Contents", "Database", "brackets-curly", ModalSize.ExtraLarge, true, new[] { "GodMode" }, true, false, HasSaveButton = false)]
     [StringLocalizerKey("Contents")]
     [ModelsModal(typeof(ContentModel), "/Settings/Contents")]
     public class ContentsModal : AdministrationComponent
@@ -259,7 +259,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Database
                 var modalResult = await Modal.Show<ContentModal>("ContentCreateUpdate", new
                 {
                     Id = content.Id.ToString()
-                }, new ModalOptions() {Size = ModalSize.LG}).Result;
+                }, new ModalOptions() {Size = ModalSize.Large}).Result;
 
                 // The list is reloaded only when the edit dialog returns without cancelling, which
                 // avoids a server query after a plain close.
@@ -274,10 +274,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Database
             var result = await Modal.Show<ConfirmModal>("Confirm Cancellation",
                 new
                 {
-                    Question = T["DeleteContentWarning|Are you sure you want to do this?"].Value,
-                    DeleteMessage = T["DeleteContentWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
-                    ConfirmDelete = true,
-                    Check = false
+                    Title = T["DeleteContentWarning|Are you sure you want to do this?"].Value,
+                    Message = T["DeleteContentWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
+                    UseStandardModal = true
                 }).Result;
 
             // Only an explicit confirmation deletes. A closed or cancelled dialog skips the

@@ -41,7 +41,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
     [AdministrationModal("Devices",
         "Administration",
         "hdd",
-        ModalSize.XtraLarge,
+        ModalSize.ExtraLarge,
         true,
         new[] { "GodMode", "KingMode", "Device Manager", "Administrator" },
         true,
@@ -180,7 +180,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
 
         private async Task OnEditDevice(DeviceModel device)
         {
-            var result = await ShowModal<DeviceModal>(new { DeviceId = device.Id });
+            var result = await ShowModal<DeviceModal>(new { Id = device.Id });
 
             if (!result.Cancelled)
             {
@@ -192,10 +192,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
         {
             var response = await Modal.Show<ConfirmModal>("Confirm Device Deletion", new
             {
-                Message = (string)T["DeleteDeviceWarning|Are you sure you want delete this device?"],
-                Warning = (string)T["DeleteDeviceWarningMessage|This will be permanently deleted and cannot be recovered"],
-                TransformMessage = true,
-                TransformWarning = false
+                Title = (string)T["DeleteDeviceWarning|Are you sure you want delete this device?"],
+                Message = (string)T["DeleteDeviceWarningMessage|This will be permanently deleted and cannot be recovered"],
+                UseStandardModal = true
             }).Result;
 
             if (response.Cancelled == false && (bool)response.Data == true)
@@ -933,13 +932,13 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
             {
                 builder.AddMarkupContent(2, $"<span class=\"mr-1 text-muted\">{label}</span>");
             }
-            if ((device.Flags & DeviceFlags.ForceFrameworkSync) == DeviceFlags.ForceFrameworkSync)
+            if ((device.Flags & DeviceFlags.ForceSystemSync) == DeviceFlags.ForceSystemSync)
             {
-                AddIcon(builder, 10, "text-danger", (string)T["ForceSystemSyncTooltip|" + DeviceFlags.ForceFrameworkSync.ToDescription()], "far fa-sync");
+                AddIcon(builder, 10, "text-danger", (string)T["ForceSystemSyncTooltip|" + DeviceFlags.ForceSystemSync.ToDescription()], "far fa-sync");
             }
-            if ((device.Flags & DeviceFlags.ForceDatabaseSync) == DeviceFlags.ForceDatabaseSync)
+            if ((device.Flags & DeviceFlags.ForceCustomerSync) == DeviceFlags.ForceCustomerSync)
             {
-                AddIcon(builder, 20, "text-success", (string)T["ForceCustomerSyncTooltip|" + DeviceFlags.ForceDatabaseSync.ToDescription()], "far fa-sync");
+                AddIcon(builder, 20, "text-success", (string)T["ForceCustomerSyncTooltip|" + DeviceFlags.ForceCustomerSync.ToDescription()], "far fa-sync");
             }
             if ((device.Flags & DeviceFlags.TransferDatabase) == DeviceFlags.TransferDatabase)
             {
