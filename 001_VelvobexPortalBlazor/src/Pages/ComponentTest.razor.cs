@@ -3,6 +3,7 @@ using Serilog;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components.Authorization;
 using ServiceStack;
+using RouteAttribute = Microsoft.AspNetCore.Components.RouteAttribute;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.Blazor.Shared.Components.Modals;
 using Microsoft.AspNetCore.Components;

@@ -8,6 +8,7 @@ using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.ServiceModel.Domain.Resources.Models;
 using Velvobex.Portal.ServiceModel.Objects;
 using ServiceStack;
+using RouteAttribute = Microsoft.AspNetCore.Components.RouteAttribute;
 using System.Threading.Tasks;
 
 namespace Velvobex.Portal.Blazor.Pages.Pinning

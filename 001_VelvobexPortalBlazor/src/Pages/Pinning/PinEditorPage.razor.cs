@@ -6,6 +6,7 @@ using Velvobex.Portal.Blazor.Shared.Components.ImageViewer;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.ServiceModel.Objects;
 using ServiceStack;
+using RouteAttribute = Microsoft.AspNetCore.Components.RouteAttribute;
 
 namespace Velvobex.Portal.Blazor.Pages.Pinning
 {

@@ -9,6 +9,7 @@ using Velvobex.Portal.ServiceModel.Domain.Resources.Models;
 using Velvobex.Portal.ServiceModel.Domain.Resources.Queries;
 using Velvobex.Portal.ServiceModel.Objects;
 using ServiceStack;
+using RouteAttribute = Microsoft.AspNetCore.Components.RouteAttribute;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

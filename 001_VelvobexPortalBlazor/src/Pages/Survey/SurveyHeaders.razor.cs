@@ -26,6 +26,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using ModalSize = Velvobex.Portal.Blazor.Shared.Components.Modal.ModalSize;
 using ModalOptions = Velvobex.Portal.Blazor.Shared.Components.Modal.ModalOptions;
 using GetSurveyTemplates = Velvobex.Portal.ServiceModel.Domain.Survey.Queries.GetSurveyTemplates;
+using LookUpModel = Velvobex.Portal.ServiceModel.Domain.LookUps.Models.LookUpModel;
 
 namespace Velvobex.Portal.Blazor.Pages.Survey;
 

@@ -10,6 +10,7 @@ using Velvobex.Portal.ServiceModel.Domain.Report.Queries;
 using Velvobex.Portal.ServiceModel.Domain.ExternalDocument.Models;
 using Velvobex.Portal.ServiceModel.Objects;
 using ServiceStack;
+using RouteAttribute = Microsoft.AspNetCore.Components.RouteAttribute;
 using System.Linq.Expressions;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 
