@@ -34,7 +34,7 @@ namespace Velvobex.Portal.Blazor.Pages
                 if (activationLink == null)
                 {
                     string label = T["ActivationErrorLabel|Activation Error"];
-                    Modal.Show<ConfirmModal>(label, new { Header = label, Message = T["InvalidActivationLinkMessage|Activation Link is not valid. It may be already used or expired."].Value, ShowConfirm = true });
+                    Modal.Show<ConfirmModal>(label, new { Title = label, Message = T["InvalidActivationLinkMessage|Activation Link is not valid. It may be already used or expired."].Value });
                     return;
                 }
                 // A plain activation, or a reset that skips the password step, activates right
@@ -50,7 +50,7 @@ namespace Velvobex.Portal.Blazor.Pages
                         });
                         string label = T["ActivationSuccessLabel|Account Activated"];
                         // Waits until the user closes the confirmation before leaving the page.
-                        await Modal.Show<ConfirmModal>(label, new { Header = label, Message = T["ActivationSuccessMessage|You account has been activated."].Value, ShowConfirm = true }).Result;
+                        await Modal.Show<ConfirmModal>(label, new { Title = label, Message = T["ActivationSuccessMessage|You account has been activated."].Value }).Result;
                         // A forced load of the base address restarts the app, so it comes up with
                         // the activated account.
                         Navigation.NavigateTo(string.Empty, true);
@@ -58,7 +58,7 @@ namespace Velvobex.Portal.Blazor.Pages
                 }
                 else
                 {
-                    await ShowModal<ChangePasswordModal>(new { Token = ActivationId });
+                    await ShowModal<ChangePasswordModal>(new { ActivationId = ActivationId });
                     Navigation.NavigateTo(string.Empty, true);
                 }
             }

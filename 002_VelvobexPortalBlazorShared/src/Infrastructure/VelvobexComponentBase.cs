@@ -24,7 +24,7 @@ namespace Velvobex.Portal.Blazor.Shared.Infrastructure
     /// signed-in user, with helpers to open modals, show the spinner while work runs and check
     /// the user's roles.
     /// </summary>
-    public abstract class VelvobexComponentBase : ComponentBase
+    public abstract partial class VelvobexComponentBase : ComponentBase
     {
         private IStringLocalizer _localizer;
         private bool _parametersSetBefore;

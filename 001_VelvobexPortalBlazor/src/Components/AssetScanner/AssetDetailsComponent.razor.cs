@@ -80,8 +80,8 @@ namespace Velvobex.Portal.Blazor.Components.AssetScanner
                     if (property == null) continue;
 
                     var renderAttribute = PropertyRenderAttribute.GetAttribute(property);
-                    // A property marked Hidden is left out even when it is named in ShowFields.
-                    if (renderAttribute != null && renderAttribute.RenderType == RenderType.Hidden) continue;
+                    // A property marked Ignore is left out even when it is named in ShowFields.
+                    if (renderAttribute != null && renderAttribute.RenderType == RenderType.Ignore) continue;
 
                     var value = property.GetValue(Asset);
                     var label = property.Name.Humanize(LetterCasing.Title);
@@ -142,7 +142,7 @@ namespace Velvobex.Portal.Blazor.Components.AssetScanner
                         builder.AddAttribute(44, "alt");
                         builder.CloseElement();
                     }
-                    else if (renderAttribute.RenderType == RenderType.Boolean)
+                    else if (renderAttribute.RenderType == RenderType.Bool)
                     {
                         builder.OpenElement(45, "div");
                         builder.AddAttribute(46, "class", "ms-auto");

@@ -430,7 +430,7 @@ namespace Velvobex.Portal.Blazor.Components.AssetScanner
 
 		private async Task WorkOrderDrilldown(string workOrderId)
 		{
-			var result = await Modal.Show<WorkOrderModal>("Task Details", new { WorkOrderId = workOrderId }, new ModalOptions { Size = ModalSize.ExtraLarge }).Result;
+			var result = await Modal.Show<WorkOrderModal>("Task Details", new { Id = workOrderId }, new ModalOptions { Size = ModalSize.ExtraLarge }).Result;
 		}
 
 		private async Task TaskCreated(string value)

@@ -94,10 +94,10 @@ public class DevicesComponent : VelvobexComponentBase
     }
     protected void OnConfigurationClicked(DeviceModel device)
     {
-        // Bitwise test because ClientType can combine flags; a device that is a hub plus other
-        // types still gets the dialog, others get nothing.
-        if((device.ClientType & ClientType.Hub) == ClientType.Hub)
-            Modal.Show<ConfigurationBookingPanelModal>("Configuration", new { Device = device });
+        // Bitwise test because ClientType can combine flags; a device that is a booking panel plus
+        // other types still gets the dialog, others get nothing.
+        if((device.ClientType & DeviceClientType.BookingPanel) == DeviceClientType.BookingPanel)
+            Modal.Show<ConfigurationBookingPanelModal>("Configuration", new { model = device });
     }
 
     protected async Task OnAuthorisedChanged(DeviceModel device, bool authorised)

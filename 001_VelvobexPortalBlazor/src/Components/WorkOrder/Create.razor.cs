@@ -601,7 +601,7 @@ namespace Velvobex.Portal.Blazor.Components.WorkOrder
 
             var result = await Modal.Show<AddPhotoModal<AddPhotoToWorkOrder>>(
                     "Add Photo",
-                    new { Data = new AddPhotoToWorkOrder { Id = Guid.NewGuid().ToString() }, CaptureOnly = true },
+                    new { Request = new AddPhotoToWorkOrder { Id = Guid.NewGuid().ToString() }, ReturnRequest = true },
                     new ModalOptions { Size = Shared.Components.Modal.ModalSize.Small }
                 ).Result;
 
@@ -997,7 +997,7 @@ namespace Velvobex.Portal.Blazor.Components.WorkOrder
         {
             takePhoto = false;
             cameraErrorMessage = error;
-            Modal.Show<CameraErrorModal>("Camera Request Error", new { ErrorMessage = cameraErrorMessage });
+            Modal.Show<CameraErrorModal>("Camera Request Error", new { Error = cameraErrorMessage });
         }
 
         /// <summary>

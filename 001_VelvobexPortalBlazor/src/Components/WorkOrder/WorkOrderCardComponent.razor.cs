@@ -254,7 +254,7 @@ public class WorkOrderCardComponent : VelvobexComponentBase
 
         await ShowModal<AddPhotoModal<AddPhotoToWorkOrder>>
             (
-                new { Model = addPhotoToWorkOrder, IsRequired = false },
+                new { Request = addPhotoToWorkOrder },
                 false,
                 options: null
             );
@@ -274,7 +274,7 @@ public class WorkOrderCardComponent : VelvobexComponentBase
         };
 
         await ShowModal<AddEventModal>(
-            new { Model = addEventToWorkOrder, EventTypes = workOrderEventTypes.ToList() },
+            new { Request = addEventToWorkOrder, EventsList = workOrderEventTypes.ToList() },
             false,
             options: null
         );

@@ -148,7 +148,7 @@ namespace Velvobex.Portal.Blazor.Components.WorkOrder
         async Task AddEvent(WorkOrderModel Model)
         {
             IEnumerable<IPickListEvent> pickList = await GetWorkOrderEventTypes();
-            var result = await ShowModal<AddEventModal>((new AddEventToWorkOrder { ObjectId = Model.Id }, pickList.ToList()));
+            var result = await ShowModal<AddEventModal>((pickList.ToList(), new AddEventToWorkOrder { ObjectId = Model.Id }));
         }
 
         private async Task<IEnumerable<IPickListEvent>> GetWorkOrderEventTypes()

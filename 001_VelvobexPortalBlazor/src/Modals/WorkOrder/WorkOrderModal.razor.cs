@@ -180,7 +180,7 @@ namespace Velvobex.Portal.Blazor.Modals.WorkOrder
         private async Task AddPhoto()
         {
             var result = await Modal.Show<AddPhotoModal<AddPhotoToWorkOrder>>("Add Photo",
-                new { Model = new AddPhotoToWorkOrder() { Id = Model.Id }, Preview = false },
+                new { Request = new AddPhotoToWorkOrder() { Id = Model.Id } },
                 new ModalOptions() { Size = ModalSize.Small }).Result;
             // The work order is reloaded only when the photo modal was not cancelled. The reload
             // refreshes workOrderPhotos, which decides whether the Photos tab is shown.
@@ -195,7 +195,7 @@ namespace Velvobex.Portal.Blazor.Modals.WorkOrder
 
             await ShowModal<AddEventModal>(new
             {
-                Model = new AddEventToWorkOrder() { ObjectId = Model.Id }, Options = types.ToList(),
+                Request = new AddEventToWorkOrder() { ObjectId = Model.Id }, EventsList = types.ToList(),
             });
             // The grid is refreshed once the modal closes, whether it was cancelled or not.
             await eventsGrid.Refresh();

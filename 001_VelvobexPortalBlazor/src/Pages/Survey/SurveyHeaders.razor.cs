@@ -395,7 +395,7 @@ public class SurveyHeaders : VelvobexComponentBase
     {
         await ShowModal<ReportViewerModal>(new
         {
-            ResourceId = report.ResourceId,
+            ReportId = report.ResourceId,
             Parameters = $"SelectedSurveyHeaderId={model.Id}"
         });
     }
@@ -425,7 +425,7 @@ public class SurveyHeaders : VelvobexComponentBase
         // modal.
         return Modal.Show<SurveyAuthorisationTrailModal>("SurveyApprovals", new
         {
-            SurveyHeaderId = model.Id
+            Id = model.Id
         }, new ModalOptions
         {
             Size = ModalSize.Large
@@ -439,13 +439,13 @@ public class SurveyHeaders : VelvobexComponentBase
 
     private async Task OnReassignSurvey(SurveyHeadersModel model)
     {
-        // HasArrival is derived from whether the survey has a Completed time. UserId is passed
-        // under its own name.
+        // IsComplete is derived from whether the survey has a Completed time. The survey's user is
+        // passed as its owner.
         var result = await ShowModal<SurveyHeaderAssignModal>(new
         {
-            SurveyHeaderId = model.Id,
-            model.UserId,
-            HasArrival = model.Completed.HasValue,
+            Id = model.Id,
+            SurveyOwnerId = model.UserId,
+            IsComplete = model.Completed.HasValue,
         });
 
         // Only a confirmed reassignment reloads the grid. Cancelling leaves the current page

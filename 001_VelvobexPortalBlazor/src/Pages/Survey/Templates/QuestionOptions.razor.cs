@@ -304,8 +304,7 @@ public partial class QuestionOptions
 	{
 		var modal = await ShowModal<IconSelectorModal>(new
 		{
-			IconSource = IconSource.FontAwesome123,
-			AutoClose = true
+			Source = IconSource.FontAwesome
 		});
 
 		// A closed or cancelled modal yields no IconModel, and in that case the option text is
