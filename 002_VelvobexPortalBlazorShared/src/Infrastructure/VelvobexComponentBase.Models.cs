@@ -1,6 +1,7 @@
 using System.Reflection;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
+using Velvobex.Portal.Blazor.Shared.Components.Administration;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.ServiceModel.Attributes;
 

@@ -67,15 +67,15 @@ namespace Velvobex.Portal.Blazor.Components.WorkOrder
             currentMonth = currentMonth.AddDays(1);
             // The end is the first day of next month, so this range covers the whole current
             // month.
-            queryDateRangePickerOptions.Ranges.Add(new DateRange("This Month", Start: currentMonth, End: currentMonth.AddMonths(1)));
+            queryDateRangePickerOptions.Ranges.Add(new DateRange("This Month", startDate: currentMonth, endDate: currentMonth.AddMonths(1)));
 
             // Subtracting DayOfYear from the first of the month lands on 31 December of the
             // previous year, and adding one day gives 1 January. For example, 1 March in a
             // non-leap year has DayOfYear 60, which goes back to 31 December. The end is 1 January
             // of next year.
             queryDateRangePickerOptions.Ranges.Add(new DateRange("This Year",
-                Start: currentMonth.AddDays(currentMonth.DayOfYear * -1).AddDays(1),
-                End: currentMonth.AddDays(currentMonth.DayOfYear * -1).AddDays(1).AddMonths(12)));
+                startDate: currentMonth.AddDays(currentMonth.DayOfYear * -1).AddDays(1),
+                endDate: currentMonth.AddDays(currentMonth.DayOfYear * -1).AddDays(1).AddMonths(12)));
         }
 
 
@@ -112,7 +112,7 @@ namespace Velvobex.Portal.Blazor.Components.WorkOrder
         private async Task SetGridFilters(QueryGrid<WorkOrderModel> grid)
         {
             // The grid calls this whenever it resets its filters.
-            await grid.FilterContext["StatusIn"].ToggleFilter(WorkOrderStatus.Closed.ToString(), false);
+            await grid.FilterContext["StatusIn"].ToggleFilter(WorkOrderStatus.Completed.ToString(), false);
         }
 
         async Task AddNote(WorkOrderModel Model)

@@ -37,6 +37,9 @@ public partial class QuestionBehaviour: VelvobexComponentBase
 	private static bool _collapsed = true;
 	
 	public SurveyQuestionConfiguration Configuration => Question.Configuration;
+
+	/// <summary>Every question of the survey being designed, nested ones included.</summary>
+	public IEnumerable<SurveyQuestionModel> GlobalQuestions => Designer._questions.AllQuestions;
 	public void OnQuestionSelected(string name)
 	{
 		Question.Configuration.DependencyOf = name;
