@@ -26,6 +26,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using ModalSize = Velvobex.Portal.Blazor.Shared.Components.Modal.ModalSize;
 using ModalOptions = Velvobex.Portal.Blazor.Shared.Components.Modal.ModalOptions;
 using GetSurveyTemplates = Velvobex.Portal.ServiceModel.Domain.Survey.Queries.GetSurveyTemplates;
+using LookUpModel = Velvobex.Portal.ServiceModel.Domain.LookUps.Models.LookUpModel;
 
 namespace Velvobex.Portal.Blazor.Pages.Survey;
 
@@ -394,7 +395,7 @@ public class SurveyHeaders : VelvobexComponentBase
     {
         await ShowModal<ReportViewerModal>(new
         {
-            ResourceId = report.ResourceId,
+            ReportId = report.ResourceId,
             Parameters = $"SelectedSurveyHeaderId={model.Id}"
         });
     }
@@ -424,7 +425,7 @@ public class SurveyHeaders : VelvobexComponentBase
         // modal.
         return Modal.Show<SurveyAuthorisationTrailModal>("SurveyApprovals", new
         {
-            SurveyHeaderId = model.Id
+            Id = model.Id
         }, new ModalOptions
         {
             Size = ModalSize.Large
@@ -438,13 +439,13 @@ public class SurveyHeaders : VelvobexComponentBase
 
     private async Task OnReassignSurvey(SurveyHeadersModel model)
     {
-        // HasArrival is derived from whether the survey has a Completed time. UserId is passed
-        // under its own name.
+        // IsComplete is derived from whether the survey has a Completed time. The survey's user is
+        // passed as its owner.
         var result = await ShowModal<SurveyHeaderAssignModal>(new
         {
-            SurveyHeaderId = model.Id,
-            model.UserId,
-            HasArrival = model.Completed.HasValue,
+            Id = model.Id,
+            SurveyOwnerId = model.UserId,
+            IsComplete = model.Completed.HasValue,
         });
 
         // Only a confirmed reassignment reloads the grid. Cancelling leaves the current page
