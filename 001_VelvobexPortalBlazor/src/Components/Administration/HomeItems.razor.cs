@@ -28,8 +28,8 @@ namespace Velvobex.Portal.Blazor.Components.Administration
     /// set of access roles.
     /// </summary>
     [Authorize(Roles = "GodMode")]
-    [AdministrationModal("Home Items", "Surveys", "home-lg", ModalSize.MediumWide,
-        isOpen: true, accessRoles: new[] { "Administrator", "Portal Designer", "GodMode", "KingMode" }, true, false,
+    [AdministrationModal("Home Items", "Surveys", "home-lg", ModalSize.Large,
+        hasSaveButton: true, roles: new[] { "Administrator", "Portal Designer", "GodMode", "KingMode" }, true, false,
         HasSaveButton = false, Size = ModalSize.ExtraLarge)]
     [ModelsModal(typeof(HomeItemsModel), "/Administration/HomeItems")]
     public class HomeItems : AdministrationComponent
@@ -306,7 +306,7 @@ namespace Velvobex.Portal.Blazor.Components.Administration
                 new { Id = Guid.NewGuid().ToString() },
                 new ModalOptions
                 {
-                    Size = ModalSize.MediumWide
+                    Size = ModalSize.Large
                 }).Result;
 
             // A cancelled dialog leaves the list as it is; only a completed dialog triggers a
@@ -325,7 +325,7 @@ namespace Velvobex.Portal.Blazor.Components.Administration
                     new { model.Id },
                     new ModalOptions
                     {
-                        Size = ModalSize.MediumWide
+                        Size = ModalSize.Large
                     }).Result;
 
                 if (modalResult.Cancelled) return;

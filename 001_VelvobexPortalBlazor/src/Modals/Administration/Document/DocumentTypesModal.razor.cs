@@ -14,10 +14,10 @@ using Velvobex.Portal.Blazor.Shared.Extensions;
 using Velvobex.Portal.ServiceModel.Attributes;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Models;
 using ServiceStack;
-using Components = Velvobex.Portal.Blazor.Shared.Components;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Document
 {
+    using Components = Velvobex.Portal.Blazor.Shared.Components;
     /// <summary>
     /// Only the listed roles may open this modal; it has no save button of its own because every
     /// change goes through the row menu or the add button.

@@ -39,7 +39,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Document
     #region DocumentsModal
 #nullable disable
 
-    [AdministrationModal("Documents", "Content", "file", ModalSize.FullAuto, true, new[] { "GodMode", "Administrator", "Data Administrator", "KingMode" }, true, false, HasSaveButton = false)]
+    [AdministrationModal("Documents", "Content", "file", ModalSize.FullSize, true, new[] { "GodMode", "Administrator", "Data Administrator", "KingMode" }, true, false, HasSaveButton = false)]
     [StringLocalizerKey("Documents")]
     [ModelsModal(typeof(DocumentsModel), "/Settings/Documents")]
     public class DocumentsModal : AdministrationComponent

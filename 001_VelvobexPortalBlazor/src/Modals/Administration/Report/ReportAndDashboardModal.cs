@@ -29,7 +29,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Report
     /// create, any other value loads the existing resource.
     /// </summary>
     [StringLocalizerKey("ReportAndDashBoard")]
-    [Modal("ReportAndDashboard", ModalSize.ExtraExtraLarge, null, true, false)]
+    [Modal("ReportAndDashboard", ModalSize.FullSize, null, true, false)]
     public class ReportAndDashboardModal : VelvobexComponentBase
     {
         [CascadingParameter]

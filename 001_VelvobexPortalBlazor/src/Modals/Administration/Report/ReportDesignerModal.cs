@@ -9,6 +9,6 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Report
     /// This is the Report Designer administration entry, available only to the listed roles. All of
     /// its behaviour comes from AdministrationComponent.
     /// </summary>
-    [AdministrationModal("Report Designer", "Reports & Dashboards", "pencil-ruler", ModalSize.ExtraExtraLarge, true, new[] { "GodMode", "KingMode", "Report Designer", }, true, true)]
+    [AdministrationModal("Report Designer", "Reports & Dashboards", "pencil-ruler", ModalSize.FullSize, true, new[] { "GodMode", "KingMode", "Report Designer", }, true, true)]
     public class ReportDesignerModal : AdministrationComponent { }
 }

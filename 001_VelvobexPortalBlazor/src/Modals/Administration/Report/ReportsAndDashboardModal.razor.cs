@@ -20,7 +20,7 @@ using ServiceStack;
 namespace Velvobex.Portal.Blazor.Modals.Administration.Report
 {
     [ModelsModal(typeof(ResourcesModel), "/Settings/ReportsAndDashboards")]
-    [AdministrationModal("Reports and Dashboards", "Reports & Dashboards", "analytics", ModalSize.xlarge, roles: new[] { "GodMode", "KingMode", "Report Designer" }, HasSaveButton = false)]
+    [AdministrationModal("Reports and Dashboards", "Reports & Dashboards", "analytics", ModalSize.ExtraLarge, roles: new[] { "GodMode", "KingMode", "Report Designer" }, HasSaveButton = false)]
     public partial class ReportsAndDashboardsModal : AdministrationComponent
     {
         public ResourcesModel SelectedResource { get; set; }

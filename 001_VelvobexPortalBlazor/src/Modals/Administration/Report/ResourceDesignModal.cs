@@ -17,7 +17,7 @@ using Velvobex.Portal.Blazor.Shared.Infrastructure;
 namespace Velvobex.Portal.Blazor.Modals.Administration.Report
 {
     [StringLocalizerKey("ResourceDesign")]
-    [Modal("Resource Designer", ModalSize.XLarge, null, true, false)]
+    [Modal("Resource Designer", ModalSize.ExtraLarge, null, true, false)]
     public class ResourceDesignModal : VelvobexComponentBase
     {
         [Parameter] public string Id { get; set; }

@@ -30,7 +30,7 @@ using ServiceStack;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Scheduling;
 
-[AdministrationModal("Scheduling", "Scheduling", "calendar-alt", ModalSize.Huge, true, new string[] {"GodMode","Scheduling"}, true, false, HasSaveButton = false, Size = ModalSize.XXLarge)]
+[AdministrationModal("Scheduling", "Scheduling", "calendar-alt", ModalSize.FullSize, true, new string[] {"GodMode","Scheduling"}, true, false, HasSaveButton = false, Size = ModalSize.FullSize)]
 [StringLocalizerKey("Schedules")]
 [ModelsModal(typeof(SchedulesModel), "/Settings/Schedules")]
 public class SchedulesModal : AdministrationComponent

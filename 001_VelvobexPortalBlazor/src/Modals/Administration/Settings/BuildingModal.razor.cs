@@ -41,7 +41,7 @@ using Velvobex.Portal.ServiceModel.Types;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Settings;
 [ModelModal(typeof(BuildingModel))]
-[ModalAttribute("Building", Velvobex.Portal.Blazor.Shared.Components.Modal.ModalSize.SizeMediumAttribute)]
+[ModalAttribute("Building", Velvobex.Portal.Blazor.Shared.Components.Modal.ModalSize.Default)]
 public class BuildingModal : VelvobexComponentBase
 {
     private EditContext _editContext;

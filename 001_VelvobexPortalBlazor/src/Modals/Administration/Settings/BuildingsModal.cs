@@ -29,13 +29,13 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings;
 [AdministrationModal("Buildings",
                      "Configuration",
                      "building",
-                     ModalSize.xl,
+                     ModalSize.ExtraLarge,
                      true,
                      new[] { "Administrator", "Data Administrator", "GodMode", "Location Editor" },
                      true,
                      false,
                      HasSaveButton = false,
-                     Size = ModalSize.full
+                     Size = ModalSize.FullSize
                     )]
 [ModelsModal(typeof(BuildingsModel), "/Settings/Buildings")]
 [StringLocalizerKey("Buildings")]
@@ -423,7 +423,7 @@ public class BuildingsModal : AdministrationComponent
         // extra-large size.
         var dialog = Modal.Show<BuildingModal>("BuildingsCreateUpdate", new { Id = model.Id }, new ModalOptions
         {
-            Size = ModalSize.xl
+            Size = ModalSize.ExtraLarge
         });
 
         // The grid is only reloaded when the edit dialog returns without cancelling. By contrast,

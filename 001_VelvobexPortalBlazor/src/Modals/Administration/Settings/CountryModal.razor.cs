@@ -28,7 +28,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings {
     using Velvobex.Portal.Blazor.Shared.Components.Inputs;
     using Velvobex.Portal.ServiceModel.Attributes;
     
-    [Modal("Country", Velvobex.Portal.Blazor.Shared.Components.Modal.ModalSize.Medium)]
+    [Modal("Country", Velvobex.Portal.Blazor.Shared.Components.Modal.ModalSize.Default)]
     [StringLocalizerKey("Country")]
     public class CountryModal : VelvobexComponentBase
     {

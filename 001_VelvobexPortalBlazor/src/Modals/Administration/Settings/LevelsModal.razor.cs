@@ -26,7 +26,7 @@ using Velvobex.Portal.ServiceModel.Domain.Location.Queries;
 using Velvobex.Portal.ServiceModel.Objects;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Settings;
-[AdministrationModal("Levels", "Configuration", "sort-circle", ModalSize.large, true, new string[] { "Administrator", "Data Administrator", "GodMode", "Location Editor" }, true, false, HasSaveButton = false, Size = ModalSize.extralarge)]
+[AdministrationModal("Levels", "Configuration", "sort-circle", ModalSize.Large, true, new string[] { "Administrator", "Data Administrator", "GodMode", "Location Editor" }, true, false, HasSaveButton = false, Size = ModalSize.ExtraLarge)]
 [ModelsModal(typeof(LevelsModel), "/Settings/Levels")]
 [StringLocalizerKey("Levels")]
 public class LevelsModal : AdministrationComponent
@@ -308,7 +308,7 @@ public class LevelsModal : AdministrationComponent
             Create = true
         }, new ModalOptions
         {
-            Size = ModalSize.large
+            Size = ModalSize.Large
         }).Result;
 
         // The grid is only reloaded when the dialog was not cancelled.
@@ -326,7 +326,7 @@ public class LevelsModal : AdministrationComponent
             Create = false
         }, new ModalOptions
         {
-            Size = ModalSize.large
+            Size = ModalSize.Large
         }).Result;
 
         if (!modalResult.Cancelled)

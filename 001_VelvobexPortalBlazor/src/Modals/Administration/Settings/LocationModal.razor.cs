@@ -27,7 +27,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 {
 	[StringLocalizerKey("Location")]
 
-	[Modal("Location", ModalSize.Medium)]
+	[Modal("Location", ModalSize.Default)]
 
 	[ModelModal(typeof(LocationModel))]
 	public partial class LocationModal : VelvobexComponentBase

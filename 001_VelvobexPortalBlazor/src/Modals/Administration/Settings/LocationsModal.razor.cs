@@ -31,9 +31,9 @@ using ServiceStack;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Settings;
 
-[AdministrationModal("Locations", "Configuration", "location-arrow", ModalSize.XL, true,
+[AdministrationModal("Locations", "Configuration", "location-arrow", ModalSize.ExtraLarge, true,
     new[] { "Administrator",
-    "Data Administrator", "GodMode", "Location Editor" }, true, false, HasSaveButton = false, Size = ModalSize.LG)]
+    "Data Administrator", "GodMode", "Location Editor" }, true, false, HasSaveButton = false, Size = ModalSize.Large)]
 [StringLocalizerKey("Locations")]
 [ModelsModal(typeof(LocationsModel), "/Settings/Locations")]
 public class LocationsModal : AdministrationComponent
@@ -493,7 +493,7 @@ public class LocationsModal : AdministrationComponent
             Id = Guid.NewGuid().ToString()
         }, new ModalOptions
         {
-            Size = ModalSize.XL
+            Size = ModalSize.ExtraLarge
         }).Result;
 
         // The grid is reloaded only when the modal was not cancelled. Closing without saving
@@ -511,7 +511,7 @@ public class LocationsModal : AdministrationComponent
             Id = model.Id
         }, new ModalOptions
         {
-            Size = ModalSize.XL
+            Size = ModalSize.ExtraLarge
         }).Result;
 
         // As with create, a cancelled edit skips the reload.

@@ -10,7 +10,7 @@ using ServiceStack;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys;
 
-[AdministrationModal("Survey Approval Templates", "Surveys", "envelope", Roles: new[] { "GodMode", "KingMode", "Administrator", "Survey Designer" }, HasSaveButton = true)]
+[AdministrationModal("Survey Approval Templates", "Surveys", "envelope", roles: new[] { "GodMode", "KingMode", "Administrator", "Survey Designer" }, HasSaveButton = true)]
 public partial class SurveyApprovalTemplatesModal : AdministrationComponent
 {
     public SurveyApprovalTemplatesModel ApprovalTemplates { get; set; }

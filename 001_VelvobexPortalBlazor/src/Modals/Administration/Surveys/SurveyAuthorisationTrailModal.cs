@@ -30,7 +30,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
     /// Registers the dialog under the name "SurveyAuthorisationTrails" with the extra-large size;
     /// callers open it by that name and pass Id.
     /// </summary>
-    [Modal("SurveyAuthorisationTrails", ModalSize.xl)]
+    [Modal("SurveyAuthorisationTrails", ModalSize.ExtraLarge)]
     public class SurveyAuthorisationTrailModal : VelvobexComponentBase
     {
         [CascadingParameter]

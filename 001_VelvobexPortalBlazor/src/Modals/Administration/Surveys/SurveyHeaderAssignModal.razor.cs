@@ -27,7 +27,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
 {
 
     [Authorize]
-    [Modal(id: "UserSelector",  size: ModalSize.Large, RequireAuthentication = true)]
+    [Modal(name: "UserSelector",  size: ModalSize.Large, RequireAuthentication = true)]
     [ModelModal(typeof (UserModel))]
     public class SurveyHeaderAssignModal : VelvobexComponentBase
     {

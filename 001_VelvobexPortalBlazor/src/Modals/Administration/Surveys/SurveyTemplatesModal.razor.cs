@@ -45,13 +45,13 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
     /// </summary>
     [AdministrationModal(
         name: "Survey Templates",
-        menu: "Surveys",
+        category: "Surveys",
         icon: "poll-h",
-        size: ModalSize.Full,
-        modal: true,
-        roleNames: new [] { "GodMode", "KingMode", "Administrator", "Survey Designer" },
-        opened: true,
-        staged: false,
+        size: ModalSize.FullSize,
+        hasSaveButton: true,
+        roles: new [] { "GodMode", "KingMode", "Administrator", "Survey Designer" },
+        requireAuthentication: true,
+        hide: false,
         HasSaveButton = false
     )]
     [StringLocalizerKey("SurveyTemplates")]
@@ -606,7 +606,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
         private async Task OnCreateSurveyTemplate() {
 	        // A new template gets a GUID made here as its id. The editor also receives
 	        // productList, so it offers only the products enabled for this customer.
-	        var modalResult = await Modal.Show<SurveyTemplateModal>("SurveyTemplateCreateUpdate", new ModalParams<string, List<string>>(Guid.NewGuid().ToString(), productList), new ModalOptions { Size = ModalSize.Full }).Result;
+	        var modalResult = await Modal.Show<SurveyTemplateModal>("SurveyTemplateCreateUpdate", new ModalParams<string, List<string>>(Guid.NewGuid().ToString(), productList), new ModalOptions { Size = ModalSize.FullSize }).Result;
 	        if (!modalResult.Cancelled) {
 		        // The grid is refreshed only when the dialog was not cancelled.
 		        await _queryGrid.Refresh();
@@ -615,7 +615,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
 
         private async Task OnEditSurveyTemplate(SurveyTemplatesModel model) {
 	        // Opens the same dialog as create, with the existing id in place of a new GUID.
-	        var modalResult = await Modal.Show<SurveyTemplateModal>("SurveyTemplateCreateUpdate", new ModalParams<string, List<string>>(model.Id, productList), new ModalOptions { Size = ModalSize.Full }).Result;
+	        var modalResult = await Modal.Show<SurveyTemplateModal>("SurveyTemplateCreateUpdate", new ModalParams<string, List<string>>(model.Id, productList), new ModalOptions { Size = ModalSize.FullSize }).Result;
 	        if (!modalResult.Cancelled) {
 		        await _queryGrid.Refresh();
 	        }

@@ -21,11 +21,11 @@ using ServiceStack;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.VatRegister;
 
-[AdministrationModal("VAT Register", "Configuration", fontAwesomeIcon: "money-check-edit-alt",
-    modalSize: ModalSize.Large, requireAuth: true, roles: new [] {
+[AdministrationModal("VAT Register", "Configuration", icon: "money-check-edit-alt",
+    size: ModalSize.Large, requireAuthentication: true, roles: new [] {
         "GodMode", "KingMode", "Administrator", "Data Administrator",
-    }, hasSaveButton: false, isSmallView: true, Size = ModalSize.FullScreen, HasSaveButton = false)]
-[ModelsModal(typeof(VatRegistersModel), route: "/Settings/VatRegister")]
+    }, hasSaveButton: false, Size = ModalSize.FullSize, HasSaveButton = false)]
+[ModelsModal(typeof(VatRegistersModel), url: "/Settings/VatRegister")]
 [StringLocalizerKey("VatRegisters")]
 public partial class VatRegistersModal : AdministrationComponent
 {
