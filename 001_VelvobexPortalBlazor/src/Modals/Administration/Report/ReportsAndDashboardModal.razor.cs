@@ -100,7 +100,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Report
 
         private async void OnChangeIcon(ResourcesModel model)
         {
-            var result = await ShowModal<IconSelectorModal>(new { Source = IconSource.All });
+            var result = await ShowModal<IconSelectorModal>(new { Source = (IconSource?)null });
             // Closing the selector without picking an icon leaves Data null, so nothing is posted.
             if (result?.Data != null)
             {

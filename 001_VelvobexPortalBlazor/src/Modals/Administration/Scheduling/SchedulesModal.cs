@@ -263,8 +263,8 @@ public class SchedulesModal : AdministrationComponent
         builder.AddAttribute(38, "ChildContent", (RenderFragment)(menu =>
         {
             menu.OpenComponent<FilterButtonDropdownItems<ScheduleItemTypes>>(0);
-            // Other is never offered as a schedule type filter.
-            menu.AddAttribute(1, "Items", Enum.GetValues(typeof(ScheduleItemTypes)).Cast<ScheduleItemTypes>().Where(si => si != ScheduleItemTypes.Other).ToList());
+            // No Association is never offered as a schedule type filter.
+            menu.AddAttribute(1, "Items", Enum.GetValues(typeof(ScheduleItemTypes)).Cast<ScheduleItemTypes>().Where(si => si != ScheduleItemTypes.NoAssociation).ToList());
             menu.AddAttribute(2, "CustomStyle", "min-width: 150px;");
             menu.AddAttribute(3, "Item", (RenderFragment<ScheduleItemTypes>)(p => item =>
                 AddFilterButton(item,

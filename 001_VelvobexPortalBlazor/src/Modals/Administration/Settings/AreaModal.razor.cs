@@ -413,7 +413,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 
         private async Task LoadProjects()
         {
-            projectList = await Client.GetAsync(new GetProjects());
+            projectList = await Client.GetAsync<QueryList<ProjectModel>>(new GetProjects());
 
             // The placeholder has no Id, and on save a null Id becomes a null ProjectId, so
             // choosing it clears the project instead of failing. Code that reads Results[0]

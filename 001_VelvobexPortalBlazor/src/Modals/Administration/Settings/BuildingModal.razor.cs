@@ -38,6 +38,8 @@ using Velvobex.Portal.ServiceModel.Domain.Projects.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Location.Queries;
 using Velvobex.Portal.ServiceModel.Domain.WorkOrder.Queries;
 using Velvobex.Portal.ServiceModel.Types;
+using GetProjectById = Velvobex.Portal.ServiceModel.Domain.Projects.Queries.GetProjectById;
+using GetProjects = Velvobex.Portal.ServiceModel.Domain.Projects.Queries.GetProjects;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Settings;
 [ModelModal(typeof(BuildingModel))]
@@ -279,7 +281,7 @@ public class BuildingModal : VelvobexComponentBase
 
 	private async Task LoadAreas()
     {
-        _areaList = await Client.GetAsync(new GetAreas());
+        _areaList = await Client.GetAsync<QueryList<AreaModel>>(new GetAreas());
         // The placeholder goes in at index 0 with no Id. Several fallbacks and the null-Id checks
         // on save rely on it being first.
         _areaList.Results.Insert(0, new AreaModel { Name = T["SelectArea|Select Area..."] });
@@ -293,7 +295,7 @@ public class BuildingModal : VelvobexComponentBase
 
     private async Task LoadProjects()
     {
-        _projectList = await Client.GetAsync(new GetProjects());
+        _projectList = await Client.GetAsync<QueryList<ProjectModel>>(new GetProjects());
         // Same rule as areas: the placeholder project has a null Id and always sits at index 0.
         _projectList.Results.Insert(0, new ProjectModel { Name = T["SelectProject|Select Project..."] });
     }
@@ -307,7 +309,7 @@ public class BuildingModal : VelvobexComponentBase
     {
         // NONE is left out of the choices, so the user cannot pick it. An existing NONE value
         // simply shows no matching option.
-        _buildingStatusList = Enum.GetNames(typeof(BuildingStatus)).Where(bs => bs != BuildingStatus.NONE.ToString()).ToList();
+        _buildingStatusList = Enum.GetNames(typeof(BuildingStatus)).Where(bs => bs != BuildingStatus.None.ToString()).ToList();
     }
 
     private void OnSelectBuildingStatus(string buildingStatus)
@@ -718,7 +720,7 @@ public class BuildingModal : VelvobexComponentBase
         builder.OpenComponent<QueryGrid<LevelBuildingsModel>>(1);
         // This must not be null. The new-building path sets an empty QueryList for this reason.
         builder.AddAttribute(2, "DataSource", _levelBuildingsQuery.Results);
-        builder.AddAttribute(3, "PagerStyle", PagerStyle.Simple);
+        builder.AddAttribute(3, "PagerStyle", PagerStyle.Small);
         builder.AddAttribute(4, "CssStyle", "height: 400px;");
         builder.AddAttribute(5, "DefaultPageSize", 25);
         builder.AddAttribute(6, "DefaultGridView", true);

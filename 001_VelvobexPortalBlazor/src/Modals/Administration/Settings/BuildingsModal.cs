@@ -401,11 +401,11 @@ public class BuildingsModal : AdministrationComponent
     // Filter grid by status _BuildingStatusFilter
     private async Task SetGridFilters(QueryGrid<BuildingsModel> queryGrid)
     {
-        //Default filter to only show Safe and Alert BuildingModels
-        await queryGrid.FilterContext["BuildingStatusFilter"].ToggleFilter(BuildingStatus.Safe.ToString());
+        //Default filter to only show Active and Maintenance BuildingModels
+        await queryGrid.FilterContext["BuildingStatusFilter"].ToggleFilter(BuildingStatus.Active.ToString());
         // Both values are toggled on one after the other, so together they make the default status
         // selection.
-        await queryGrid.FilterContext["BuildingStatusFilter"].ToggleFilter(BuildingStatus.Alert.ToString());
+        await queryGrid.FilterContext["BuildingStatusFilter"].ToggleFilter(BuildingStatus.Maintenance.ToString());
     }
 
     private async Task OnCreateBuilding()

@@ -316,7 +316,7 @@ public partial class HomeItemModal : VelvobexComponentBase
 
     private async void PickIcon()
     {
-        var result = await ShowModal<IconSelectorModal>(new { IconSource = IconSource.IcoMoon });
+        var result = await ShowModal<IconSelectorModal>(new { Source = IconSource.Icomoon });
         if (result?.Data is IconModel icon)
         {
             // Only the first element of Attributes.Unicode is kept, converted to the 16-bit code

@@ -281,7 +281,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 		}
 		private async Task LoadAreas()
 		{
-			_areaList = await Client.GetAsync(
+			_areaList = await Client.GetAsync<QueryList<AreaModel>>(
 			 new GetAreas()
 			);
 			// Index 0 is a placeholder with a null Id. This is why the markup needs more than one
@@ -346,7 +346,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 		private async Task LoadBuildings(string areaId)
 		{
 			// With no area, every building is listed.
-			_buildingList = areaId != null ? await Client.GetAsync(new GetBuildings() { AreaId = areaId }) : await Client.GetAsync(new GetBuildings());
+			_buildingList = areaId != null ? await Client.GetAsync<QueryList<BuildingModel>>(new GetBuildings() { AreaId = areaId }) : await Client.GetAsync<QueryList<BuildingModel>>(new GetBuildings());
 			// A level belongs to a building, so any building reload drops the selected level.
 			_levelModel = null;
 		}

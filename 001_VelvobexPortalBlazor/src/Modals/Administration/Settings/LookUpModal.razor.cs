@@ -533,7 +533,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 
         private async Task LoadProjects()
         {
-            _projectList = await Client.GetAsync(new GetProjects());
+            _projectList = await Client.GetAsync<QueryList<ProjectModel>>(new GetProjects());
             // Index 0 always holds a placeholder with no Id after each load. Everything that falls
             // back to Results[0] picks this placeholder, and on save its null Id is sent as a null
             // ProjectId.
@@ -550,7 +550,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 
         private async Task LoadDataGroups()
         {
-            _dataGroupList = await Client.GetAsync(new GetDataGroups());
+            _dataGroupList = await Client.GetAsync<QueryList<DataGroupModel>>(new GetDataGroups());
             // Same placeholder rule as projects: index 0 has no Id, and it is the default data
             // group when none is stored.
             _dataGroupList.Results.Insert(0, new DataGroupModel { Name = T["SelectDataGroup|Select DataGroup..."] });

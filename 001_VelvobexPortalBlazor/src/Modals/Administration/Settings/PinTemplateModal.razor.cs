@@ -39,7 +39,7 @@ public class PinTemplateModal : VelvobexComponentBase
     /// Derived from the current Type, so it follows the pin type dropdown on every render. It
     /// requires _pinTemplateModel to be loaded.
     /// </summary>
-    private bool _enableSurveyTemplates => _pinTemplateModel!.Type == PinType.SurveyOnly || _pinTemplateModel.Type == PinType.Both;
+    private bool _enableSurveyTemplates => _pinTemplateModel!.Type == PinType.Insight;
     private QueryList<SurveyTemplateModel> _surveyTemplateList { get; set; } = default!;
     private SurveyTemplateModel? _surveyTemplate { get; set; }
 
@@ -305,11 +305,11 @@ public class PinTemplateModal : VelvobexComponentBase
                     }
                 }
 
-                // NotSpecified is left out so the user cannot pick it. It remains the value a
+                // None is left out so the user cannot pick it. It remains the value a
                 // model can hold before a type is chosen.
                 _pinTypes = Enum.GetValues(typeof(PinType))
                     .Cast<PinType>()
-                    .Where(pt => pt != PinType.NotSpecified)
+                    .Where(pt => pt != PinType.None)
                     .ToList();
 
                 // The context is rebuilt around the loaded model so validation messages bind to it
@@ -371,7 +371,7 @@ public class PinTemplateModal : VelvobexComponentBase
 
         // Templates are loaded only for survey types. A switch away keeps the old list, and the
         // render and save logic ignore it.
-        if (type == PinType.SurveyOnly || type == PinType.Both)
+        if (type == PinType.Insight)
         {
             await LoadSurveyTemplates();
         }
@@ -399,7 +399,7 @@ public class PinTemplateModal : VelvobexComponentBase
     /// </summary>
     private async void OnChangeIcon()
     {
-        var modalResult = await ShowModal<IconSelectorModal>(new { Source = Qualified, Icon = _pinTemplateModel!.Icon, HideAddButton = true });
+        var modalResult = await ShowModal<IconSelectorModal>(new { Source = Custom, Icon = _pinTemplateModel!.Icon });
         if (modalResult?.Data != null)
         {
             var data = (IconModel)modalResult.Data;
