@@ -358,7 +358,7 @@ namespace Velvobex.Portal.Blazor.Components.Administration
             {
                 Title = T["DeleteHomeItemWarning|Delete Home Item"].Value,
                 Message = T["DeleteHomeWarningMessage|Home item will be permanently deleted and cannot be recovered"].Value,
-                CancelButton = true
+                UseStandardModal = true
             }).Result;
 
             // The confirm dialog's Data is cast straight to bool; any result other than true stops

@@ -226,9 +226,8 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Asset
             var prompt = await Modal.Show<ConfirmModal>("Confirm Cancellation",
               new
               {
-                  Body = T["DeleteAssetHierarchyWarning|Are you sure you want to delete this hierarchy?"].Value,
-                  CancelOnly = true,
-                  IsMarkup = false
+                  Message = T["DeleteAssetHierarchyWarning|Are you sure you want to delete this hierarchy?"].Value,
+                  UseStandardModal = true
               }).Result;
 
             // The dialog result is cast straight to bool. The delete only runs when the user

@@ -240,10 +240,11 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Document
         {
             // The confirmation dialog is titled "Confirm Cancellation" even though it confirms a
             // deletion.
-            var confirmation = await Modal.Show<Components.Modals.ConfirmModal>("Confirm Cancellation", new
+            var confirmation = Modal.Show<Components.Modals.ConfirmModal>("Confirm Cancellation", new
             {
-                WarningMessage = T["DeleteDocumentTypeWarning|Are you sure you want to do this?"],
-                WarningMessageBody = T["DeleteDocumentTypeWarningMessage|This will be permanently deleted and cannot be recovered"]
+                Title = T["DeleteDocumentTypeWarning|Are you sure you want to do this?"].Value,
+                Message = T["DeleteDocumentTypeWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
+                UseStandardModal = true
             });
             var result = await confirmation.Result;
 

@@ -539,9 +539,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Document
         
         private async Task OnDeleteDocument(DocumentsModel document)
         {
-            // The tuple holds the message and two flags that are passed through to ConfirmModal.
+            // ConfirmModal asks the question with Yes and No.
             // The result's Data is then read as a bool, so the modal must return one.
-            var modal = Modal.Show<ConfirmModal>("Confirm Cancellation", arguments: (T["DeleteDocumentWarning|Are you sure you want to delete this document?"].Value, true, false));
+            var modal = Modal.Show<ConfirmModal>("Confirm Cancellation", new { Message = T["DeleteDocumentWarning|Are you sure you want to delete this document?"].Value, UseStandardModal = true });
 
             if ((bool)(await modal.Result).Data)
             {

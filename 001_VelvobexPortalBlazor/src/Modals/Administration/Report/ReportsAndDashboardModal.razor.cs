@@ -70,8 +70,8 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Report
         {
             var result = await Modal.Show<ConfirmModal>("Confirm Cancellation" ,new
             {
-                Message = T["DeleteResourceWarning|Are you sure you want to delete this resource?"],
-                WarningMessage = T["DeleteReportWarningMessage|This will be permanently deleted and cannot be recovered"], ShowCancelButton = true, ShowConfirmButton = false,
+                Title = T["DeleteResourceWarning|Are you sure you want to delete this resource?"].Value,
+                Message = T["DeleteReportWarningMessage|This will be permanently deleted and cannot be recovered"].Value, UseStandardModal = true,
             }).Result;
             // Deletion goes ahead only when the dialog was not cancelled and returned true; the
             // cast assumes Data holds a bool.

@@ -408,14 +408,13 @@ public class SchedulesModal : AdministrationComponent
 
     private async Task OnDeleteSchedule(string id)
     {
-        // The dialog result is read as a bool. With YesNo set and Cancel off, the only answers are
+        // The dialog result is read as a bool. With UseStandardModal set, the only answers are
         // yes and no.
         var result = await Modal.Show<ConfirmModal>("Confirm Cancellation", new
         {
             Title = (string)T["DeleteScheduleWarning|Are you sure you want to do this?"],
             Message = (string)T["DeleteScheduleWarningMessage|This will be permanently deleted and cannot be recovered"],
-            YesNo = true,
-            Cancel = false
+            UseStandardModal = true
         }).Result;
         if (!(bool)result.Data) return;
         // Errors from an earlier delete are cleared first, so the summary only shows the outcome

@@ -320,10 +320,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
         {
             var result = await Modal.Show<ConfirmModal>("Confirm Cancellation", new
             {
-                ModalMessage = (string)T["DeleteAreaWarning|Are you sure you want to do this?"],
+                Title = (string)T["DeleteAreaWarning|Are you sure you want to do this?"],
                 Message = (string)T["DeleteAreaWarningMessage|This will be permanently deleted and cannot be recovered"],
-                ConfirmOnly = true,
-                Cancellable = false
+                UseStandardModal = true
             }).Result;
 
             if (!result.Cancelled && (bool)result.Data)

@@ -440,8 +440,8 @@ public class BuildingsModal : AdministrationComponent
         {
             Title = T["DeleteBuildingWarning|Are you sure you want to do this?"].Value,
             Message = T["DeleteBuildingWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
-            IsDestructive = true,
-            IsHtml = false
+            UseInBuiltIcon = true,
+            UseStandardModal = true
         }).Result;
 
         // Data is only cast when the dialog was not cancelled. The confirm modal is expected to

@@ -82,10 +82,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
             var confirmResult = await Modal
                .Show<ConfirmModal>(T["DeleteConfirmationModalHeader|Confirm Deletion"], new
                {
-                   Text = (string)T["DeleteCountryWarning|Are you sure you want to delete this country?"],
-                   Subtext = (string)T["DeleteAreaWarningMessage|This will be permanently deleted and cannot be recovered"],
-                   SubtextItalic = true,
-                   TextItalic = false
+                   Title = (string)T["DeleteCountryWarning|Are you sure you want to delete this country?"],
+                   Message = (string)T["DeleteAreaWarningMessage|This will be permanently deleted and cannot be recovered"],
+                   UseStandardModal = true
                })
                .Result;
 

@@ -342,8 +342,7 @@ public class LevelsModal : AdministrationComponent
         {
             Title = T["DeleteLevelWarning|Are you sure you want to do this?"].Value,
             Message = T["DeleteLevelWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
-            ShowCancel = true,
-            IsDanger = false
+            UseStandardModal = true
         }).Result;
 
         // Data is cast straight to bool, so this relies on ConfirmModal always returning a bool

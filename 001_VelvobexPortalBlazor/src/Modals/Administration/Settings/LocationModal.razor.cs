@@ -141,7 +141,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 						}
 						if (_locationModel.RiskId != null)
 						{
-							var resultRisk = await Client.GetAsync(
+							var resultRisk = await Client.GetAsync<QuerySingleton<LookUpModel>>(
 								new GetLookUpById() { Id = _locationModel.RiskId}
 							);
 
@@ -149,7 +149,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 						}
 						if (_locationModel.DepartmentId != null)
 						{
-							var resultDepartment = await Client.GetAsync(
+							var resultDepartment = await Client.GetAsync<QuerySingleton<LookUpModel>>(
 								new GetLookUpById() { Id = _locationModel.DepartmentId }
 							);
 

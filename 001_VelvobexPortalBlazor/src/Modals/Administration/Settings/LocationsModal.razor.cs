@@ -529,8 +529,7 @@ public class LocationsModal : AdministrationComponent
         {
             Title = (string)T["DeleteLocationWarning|Are you sure you want to do this?"],
             Message = (string)T["DeleteLocationWarningMessage|This will be permanently deleted and cannot be recovered"],
-            Title1 = true,
-            Title2 = false
+            UseStandardModal = true
         }).Result;
 
         // result.Data is cast straight to bool. This relies on ConfirmModal always returning a

@@ -28,6 +28,7 @@ using Velvobex.Portal.ServiceModel.Domain.DataGroup.Queries;
 using Velvobex.Portal.ServiceModel.Domain.DataGroup.Models;
 using Velvobex.Portal.ServiceModel.Domain.Asset.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Asset.Models;
+using GetLookUpById = Velvobex.Portal.ServiceModel.Domain.Location.Queries.GetLookUpById;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 {
@@ -392,7 +393,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
                 if (isFirstRender)
                 {
                     // Grab lookup through the API via the Id. 
-                    var result = await Client.GetAsync(new GetLookUpById { Id = Id });
+                    var result = await Client.GetAsync<QuerySingleton<LookUpModel>>(new GetLookUpById { Id = Id });
                     _lookUpModel = result.Item;
 
                     // The three lists must be loaded before the branches below, because each

@@ -68,11 +68,12 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 
         private async Task OnDeleteLookUp(LookUpsModel lookUp)
         {
-            var modal = await Modal.Show<ConfirmModal>("Confirm Cancellation", new
+            var modal = Modal.Show<ConfirmModal>("Confirm Cancellation", new
                 {
-                    Message = T["DeleteLookUpWarning|Are you sure you want to do this?"].Value,
-                    SubMessage = T["DeleteLookUpWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
-                    IsWarning = true
+                    Title = T["DeleteLookUpWarning|Are you sure you want to do this?"].Value,
+                    Message = T["DeleteLookUpWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
+                    UseInBuiltIcon = true,
+                    UseStandardModal = true
                 });
 
             var result = await modal.Result;

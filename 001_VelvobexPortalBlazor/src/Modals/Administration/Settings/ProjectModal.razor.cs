@@ -528,10 +528,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
             {
                 var result = await Modal.Show<ConfirmModal>("Confirm Update", new
                 {
-                    Message = T["UpdateProjectWarning|Are you sure you want to do this?"].Value,
-                    MessageText = T["UpdateProjectWarningMessage|This will delete all data associated with pinning on this project."].Value,
-                    WithDoNotAskAgain = true,
-                    DoNotAskAgain = false
+                    Title = T["UpdateProjectWarning|Are you sure you want to do this?"].Value,
+                    Message = T["UpdateProjectWarningMessage|This will delete all data associated with pinning on this project."].Value,
+                    UseStandardModal = true
                 }).Result;
 
                 // Data is cast straight to bool, so the confirm modal must always return a boolean

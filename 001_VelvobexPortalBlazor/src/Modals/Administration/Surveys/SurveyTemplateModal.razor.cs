@@ -916,8 +916,8 @@ public class SurveyTemplateModal : VelvobexComponentBase
 
     private async Task LoadRoles()
     {
-        // Only roles matching the ClientAdmin system-role filter are offered for approval levels.
-        _nonSystemRoleList = await Client.GetAsync(new GetRoles { SystemRoleFilter = SystemRoleFlag.ClientAdmin.ToString() });
+        // Only user (non-system) roles are offered for approval levels.
+        _nonSystemRoleList = await Client.GetAsync(new GetRoles { SystemRoleFilter = SystemRoleFlag.False.ToString() });
     }
 
     private void LoadSurveyProperties()

@@ -606,7 +606,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
         private async Task OnCreateSurveyTemplate() {
 	        // A new template gets a GUID made here as its id. The editor also receives
 	        // productList, so it offers only the products enabled for this customer.
-	        var modalResult = await Modal.Show<SurveyTemplateModal>("SurveyTemplateCreateUpdate", new ModalParams<string, List<string>>(Guid.NewGuid().ToString(), productList), new ModalOptions { Size = ModalSize.FullSize }).Result;
+	        var modalResult = await Modal.Show<SurveyTemplateModal>("SurveyTemplateCreateUpdate", new { Id = Guid.NewGuid().ToString(), Products = productList.ToDictionary(p => p, p => Enum.Parse<SurveyTemplateProduct>(p).ToDescription()) }, new ModalOptions { Size = ModalSize.FullSize }).Result;
 	        if (!modalResult.Cancelled) {
 		        // The grid is refreshed only when the dialog was not cancelled.
 		        await _queryGrid.Refresh();
@@ -615,7 +615,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
 
         private async Task OnEditSurveyTemplate(SurveyTemplatesModel model) {
 	        // Opens the same dialog as create, with the existing id in place of a new GUID.
-	        var modalResult = await Modal.Show<SurveyTemplateModal>("SurveyTemplateCreateUpdate", new ModalParams<string, List<string>>(model.Id, productList), new ModalOptions { Size = ModalSize.FullSize }).Result;
+	        var modalResult = await Modal.Show<SurveyTemplateModal>("SurveyTemplateCreateUpdate", new { model.Id, Products = productList.ToDictionary(p => p, p => Enum.Parse<SurveyTemplateProduct>(p).ToDescription()) }, new ModalOptions { Size = ModalSize.FullSize }).Result;
 	        if (!modalResult.Cancelled) {
 		        await _queryGrid.Refresh();
 	        }
@@ -623,11 +623,11 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
 
         private async Task OnDeleteSurveyTemplate(SurveyTemplatesModel model) {
             var modalResult = await Modal.Show<ConfirmModal>("Confirm Cancellation",
-                new ModalParams<string, string, bool, bool>(T["DeleteSurveyTemplateWarning|Are you sure you want to do this?"],
-                    T["DeleteSurveyTemplateWarningMessage|This will be permanently deleted and cannot be recovered"],
-                    true,
-                    false
-                )
+                new { Title = T["DeleteSurveyTemplateWarning|Are you sure you want to do this?"].Value,
+                    Message = T["DeleteSurveyTemplateWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
+                    UseInBuiltIcon = true,
+                    UseStandardModal = true
+                }
             ).Result;
             
             // Deletion needs both a non-cancelled result and true in Data.
@@ -653,7 +653,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
         }
 
         private async Task OnCloneSurveyTemplate(SurveyTemplatesModel model) {
-	        var result = await Modal.Show<RenameModal>("Clone Survey",new ModalParam<string>(T["CloneSurveyTemplateRename|Clone Survey"])).Result;
+	        var result = await Modal.Show<RenameModal>("Clone Survey",new { Title = T["CloneSurveyTemplateRename|Clone Survey"].Value }).Result;
 	        // A cancelled dialog or a null name skips the clone.
 	        if (!result.Cancelled && (string)result.Data != null) {
 		        await ExecuteWithSpinner(async () => {
@@ -700,11 +700,11 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
 
 
             var modalResult = await Modal.Show<ConfirmModal>("Confirm Cancellation",
-                new ModalParams<string, string, bool, bool>(T["PublishSurveyTemplateWarning|Are you sure you want to do this?"],
-                    T["PublishSurveyTemplateWarningMessage|Publishing cannot be reverted. Once the survey is published, only limited editing is allowed. Further editing is only possible by cloning a survey into a new draft."],
-                    true,
-                    false
-                )
+                new { Title = T["PublishSurveyTemplateWarning|Are you sure you want to do this?"].Value,
+                    Message = T["PublishSurveyTemplateWarningMessage|Publishing cannot be reverted. Once the survey is published, only limited editing is allowed. Further editing is only possible by cloning a survey into a new draft."].Value,
+                    UseInBuiltIcon = true,
+                    UseStandardModal = true
+                }
             ).Result;
 
             // Publishing happens only after the user confirms, because the warning says it cannot
@@ -737,7 +737,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
         }
 
 		// Builds the product names this customer may use, grouped by first letter: "I" for
-		// Insight, "A" for Asset and "S" for Workorder. Custom is always left out. With Insight
+		// Insight, "A" for Asset and "S" for Workorder. None is always left out. With Insight
 		// and Asset enabled, every "I" name comes first, then every "A" name, each in
 		// Enum.GetNames order. With no feature enabled the list is empty.
 		private async Task LoadProducts() {
@@ -746,13 +746,13 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
 			if (customer.Features.InsightEnabled) {
 				// StartsWith(string) compares using the current culture and is case-sensitive, so
 				// only names beginning with a capital letter match.
-				productList.AddRange(Enum.GetNames(typeof(SurveyTemplateProduct)).Where(filter => filter != SurveyTemplateProduct.Custom.ToString() && filter.StartsWith("I")));
+				productList.AddRange(Enum.GetNames(typeof(SurveyTemplateProduct)).Where(filter => filter != SurveyTemplateProduct.None.ToString() && filter.StartsWith("I")));
 			}
 			if (customer.Features.AssetEnabled) {
-				productList.AddRange(Enum.GetNames(typeof(SurveyTemplateProduct)).Where(filter => filter != SurveyTemplateProduct.Custom.ToString() && filter.StartsWith("A")));
+				productList.AddRange(Enum.GetNames(typeof(SurveyTemplateProduct)).Where(filter => filter != SurveyTemplateProduct.None.ToString() && filter.StartsWith("A")));
 			}
 			if (customer.Features.WorkorderEnabled) {
-				productList.AddRange(Enum.GetNames(typeof(SurveyTemplateProduct)).Where(filter => filter != SurveyTemplateProduct.Custom.ToString() && filter.StartsWith("S")));
+				productList.AddRange(Enum.GetNames(typeof(SurveyTemplateProduct)).Where(filter => filter != SurveyTemplateProduct.None.ToString() && filter.StartsWith("S")));
 			}
 		}
     }

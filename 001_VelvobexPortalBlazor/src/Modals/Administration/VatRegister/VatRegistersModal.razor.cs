@@ -83,11 +83,11 @@ public partial class VatRegistersModal : AdministrationComponent
         var confirm = await Modal.Show<ConfirmModal>("Confirm Cancellation",
             new
             {
-                Caption = (string)T["DeleteVatRegisterWarning|Are you sure you want to do this?"],
+                Title = (string)T["DeleteVatRegisterWarning|Are you sure you want to do this?"],
                 Message =
                     (string)T["DeleteVatRegisterWarningMessage|This will be permanently deleted and cannot be recovered"],
-                ConfirmAttention = true,
-                SaveButton = false
+                UseInBuiltIcon = true,
+                UseStandardModal = true
             }).Result;
 
         // Deletion runs only when the dialog was not cancelled and returned true as its data.

@@ -12,5 +12,6 @@ namespace Velvobex.Portal.ServiceModel.Domain.Asset.Commands;
 [Route("/Asset/CreateUpdateAssetHierarchy", "POST")]
 [Authenticate, RequiresAnyRole("GodMode", "KingMode", "Administrator", "Asset Hierarchy")]
 public class CreateUpdateAssetHierarchy : UserBoundPortalCommand {
+    public string Name { get; set; }
     public AssetValidationModel Model { get; set; }
 }

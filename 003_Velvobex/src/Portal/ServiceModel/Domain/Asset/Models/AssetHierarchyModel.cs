@@ -12,6 +12,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Asset.Models
     {
         public new bool IsNew { get; set; }
         public string Name { get; set; }
+        public string CompulsoryFlags { get; set; }
         public DateTimeOffset? Created { get; set; }
     }
 }
