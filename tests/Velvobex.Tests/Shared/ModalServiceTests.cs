@@ -33,6 +33,18 @@ public class ModalServiceTests : SharedLibraryContext
     }
 
     [Fact]
+    public async Task Answering_no_closes_the_modal_with_false()
+    {
+        var (host, modal) = Open();
+
+        host.FindAll("button").Single(b => b.TextContent.StartsWith("No")).Click();
+
+        var result = await modal.Result;
+        Assert.False(result.Cancelled);
+        Assert.Equal(false, result.Data);
+    }
+
+    [Fact]
     public async Task A_click_beside_the_dialog_cancels_it()
     {
         var (host, modal) = Open();

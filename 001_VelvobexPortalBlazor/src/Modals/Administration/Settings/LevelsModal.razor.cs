@@ -300,12 +300,12 @@ public class LevelsModal : AdministrationComponent
 
     private async Task OnCreateLevel()
     {
-        // An empty Guid string together with Create true tells LevelModal to make a new level.
-        // Edit passes the model's Id with Create false to the same dialog.
+        // An empty Guid string together with IsNew true tells LevelModal to make a new level.
+        // Edit passes the model's Id with IsNew false to the same dialog.
         var modalResult = await Modal.Show<LevelModal>("LevelsCreateUpdate", new
         {
-            LevelId = Guid.Empty.ToString(),
-            Create = true
+            Id = Guid.Empty.ToString(),
+            IsNew = true
         }, new ModalOptions
         {
             Size = ModalSize.Large
@@ -322,8 +322,8 @@ public class LevelsModal : AdministrationComponent
     {
         var modalResult = await Modal.Show<LevelModal>("LevelsCreateUpdate", new
         {
-            LevelId = model.Id,
-            Create = false
+            Id = model.Id,
+            IsNew = false
         }, new ModalOptions
         {
             Size = ModalSize.Large

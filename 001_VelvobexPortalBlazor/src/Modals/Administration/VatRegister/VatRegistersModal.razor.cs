@@ -45,7 +45,7 @@ public partial class VatRegistersModal : AdministrationComponent
             // An empty Guid is passed as the id when creating, while the edit path passes the
             // row's Id to the same modal.
             var response = await Modal.Show<VatRegisterModal>("VatRegisterCreateUpdate",
-                new { VatRegisterId = Guid.Empty.ToString() },
+                new { Id = Guid.Empty.ToString() },
                 new ModalOptions()
                 {
                     Size = ModalSize.Large
@@ -65,7 +65,7 @@ public partial class VatRegistersModal : AdministrationComponent
         await ExecuteWithSpinner(async () =>
         {
             var response = await Modal.Show<VatRegisterModal>("VatRegisterCreateUpdate",
-                new { VatRegisterId = model.Id },
+                new { Id = model.Id },
                 new ModalOptions()
                 {
                     Size = ModalSize.Large
