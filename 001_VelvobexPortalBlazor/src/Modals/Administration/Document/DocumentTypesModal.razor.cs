@@ -14,10 +14,10 @@ using Velvobex.Portal.Blazor.Shared.Extensions;
 using Velvobex.Portal.ServiceModel.Attributes;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Models;
 using ServiceStack;
-using Components = Velvobex.Portal.Blazor.Shared.Components;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Document
 {
+    using Components = Velvobex.Portal.Blazor.Shared.Components;
     /// <summary>
     /// Only the listed roles may open this modal; it has no save button of its own because every
     /// change goes through the row menu or the add button.
@@ -240,10 +240,11 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Document
         {
             // The confirmation dialog is titled "Confirm Cancellation" even though it confirms a
             // deletion.
-            var confirmation = await Modal.Show<Components.Modals.ConfirmModal>("Confirm Cancellation", new
+            var confirmation = Modal.Show<Components.Modals.ConfirmModal>("Confirm Cancellation", new
             {
-                WarningMessage = T["DeleteDocumentTypeWarning|Are you sure you want to do this?"],
-                WarningMessageBody = T["DeleteDocumentTypeWarningMessage|This will be permanently deleted and cannot be recovered"]
+                Title = T["DeleteDocumentTypeWarning|Are you sure you want to do this?"].Value,
+                Message = T["DeleteDocumentTypeWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
+                UseStandardModal = true
             });
             var result = await confirmation.Result;
 

@@ -20,7 +20,7 @@ using ServiceStack;
 namespace Velvobex.Portal.Blazor.Modals.Administration.Report
 {
     [ModelsModal(typeof(ResourcesModel), "/Settings/ReportsAndDashboards")]
-    [AdministrationModal("Reports and Dashboards", "Reports & Dashboards", "analytics", ModalSize.xlarge, roles: new[] { "GodMode", "KingMode", "Report Designer" }, HasSaveButton = false)]
+    [AdministrationModal("Reports and Dashboards", "Reports & Dashboards", "analytics", ModalSize.ExtraLarge, roles: new[] { "GodMode", "KingMode", "Report Designer" }, HasSaveButton = false)]
     public partial class ReportsAndDashboardsModal : AdministrationComponent
     {
         public ResourcesModel SelectedResource { get; set; }
@@ -70,8 +70,8 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Report
         {
             var result = await Modal.Show<ConfirmModal>("Confirm Cancellation" ,new
             {
-                Message = T["DeleteResourceWarning|Are you sure you want to delete this resource?"],
-                WarningMessage = T["DeleteReportWarningMessage|This will be permanently deleted and cannot be recovered"], ShowCancelButton = true, ShowConfirmButton = false,
+                Title = T["DeleteResourceWarning|Are you sure you want to delete this resource?"].Value,
+                Message = T["DeleteReportWarningMessage|This will be permanently deleted and cannot be recovered"].Value, UseStandardModal = true,
             }).Result;
             // Deletion goes ahead only when the dialog was not cancelled and returned true; the
             // cast assumes Data holds a bool.
@@ -100,7 +100,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Report
 
         private async void OnChangeIcon(ResourcesModel model)
         {
-            var result = await ShowModal<IconSelectorModal>(new { Source = IconSource.All });
+            var result = await ShowModal<IconSelectorModal>(new { Source = (IconSource?)null });
             // Closing the selector without picking an icon leaves Data null, so nothing is posted.
             if (result?.Data != null)
             {

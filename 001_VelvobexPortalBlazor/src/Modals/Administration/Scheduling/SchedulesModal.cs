@@ -30,7 +30,7 @@ using ServiceStack;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Scheduling;
 
-[AdministrationModal("Scheduling", "Scheduling", "calendar-alt", ModalSize.Huge, true, new string[] {"GodMode","Scheduling"}, true, false, HasSaveButton = false, Size = ModalSize.XXLarge)]
+[AdministrationModal("Scheduling", "Scheduling", "calendar-alt", ModalSize.FullSize, true, new string[] {"GodMode","Scheduling"}, true, false, HasSaveButton = false, Size = ModalSize.FullSize)]
 [StringLocalizerKey("Schedules")]
 [ModelsModal(typeof(SchedulesModel), "/Settings/Schedules")]
 public class SchedulesModal : AdministrationComponent
@@ -263,8 +263,8 @@ public class SchedulesModal : AdministrationComponent
         builder.AddAttribute(38, "ChildContent", (RenderFragment)(menu =>
         {
             menu.OpenComponent<FilterButtonDropdownItems<ScheduleItemTypes>>(0);
-            // Other is never offered as a schedule type filter.
-            menu.AddAttribute(1, "Items", Enum.GetValues(typeof(ScheduleItemTypes)).Cast<ScheduleItemTypes>().Where(si => si != ScheduleItemTypes.Other).ToList());
+            // No Association is never offered as a schedule type filter.
+            menu.AddAttribute(1, "Items", Enum.GetValues(typeof(ScheduleItemTypes)).Cast<ScheduleItemTypes>().Where(si => si != ScheduleItemTypes.NoAssociation).ToList());
             menu.AddAttribute(2, "CustomStyle", "min-width: 150px;");
             menu.AddAttribute(3, "Item", (RenderFragment<ScheduleItemTypes>)(p => item =>
                 AddFilterButton(item,
@@ -408,14 +408,13 @@ public class SchedulesModal : AdministrationComponent
 
     private async Task OnDeleteSchedule(string id)
     {
-        // The dialog result is read as a bool. With YesNo set and Cancel off, the only answers are
+        // The dialog result is read as a bool. With UseStandardModal set, the only answers are
         // yes and no.
         var result = await Modal.Show<ConfirmModal>("Confirm Cancellation", new
         {
             Title = (string)T["DeleteScheduleWarning|Are you sure you want to do this?"],
             Message = (string)T["DeleteScheduleWarningMessage|This will be permanently deleted and cannot be recovered"],
-            YesNo = true,
-            Cancel = false
+            UseStandardModal = true
         }).Result;
         if (!(bool)result.Data) return;
         // Errors from an earlier delete are cleared first, so the summary only shows the outcome

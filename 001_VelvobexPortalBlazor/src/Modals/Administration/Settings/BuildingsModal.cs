@@ -29,13 +29,13 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings;
 [AdministrationModal("Buildings",
                      "Configuration",
                      "building",
-                     ModalSize.xl,
+                     ModalSize.ExtraLarge,
                      true,
                      new[] { "Administrator", "Data Administrator", "GodMode", "Location Editor" },
                      true,
                      false,
                      HasSaveButton = false,
-                     Size = ModalSize.full
+                     Size = ModalSize.FullSize
                     )]
 [ModelsModal(typeof(BuildingsModel), "/Settings/Buildings")]
 [StringLocalizerKey("Buildings")]
@@ -401,11 +401,11 @@ public class BuildingsModal : AdministrationComponent
     // Filter grid by status _BuildingStatusFilter
     private async Task SetGridFilters(QueryGrid<BuildingsModel> queryGrid)
     {
-        //Default filter to only show Safe and Alert BuildingModels
-        await queryGrid.FilterContext["BuildingStatusFilter"].ToggleFilter(BuildingStatus.Safe.ToString());
+        //Default filter to only show Active and Maintenance BuildingModels
+        await queryGrid.FilterContext["BuildingStatusFilter"].ToggleFilter(BuildingStatus.Active.ToString());
         // Both values are toggled on one after the other, so together they make the default status
         // selection.
-        await queryGrid.FilterContext["BuildingStatusFilter"].ToggleFilter(BuildingStatus.Alert.ToString());
+        await queryGrid.FilterContext["BuildingStatusFilter"].ToggleFilter(BuildingStatus.Maintenance.ToString());
     }
 
     private async Task OnCreateBuilding()
@@ -423,7 +423,7 @@ public class BuildingsModal : AdministrationComponent
         // extra-large size.
         var dialog = Modal.Show<BuildingModal>("BuildingsCreateUpdate", new { Id = model.Id }, new ModalOptions
         {
-            Size = ModalSize.xl
+            Size = ModalSize.ExtraLarge
         });
 
         // The grid is only reloaded when the edit dialog returns without cancelling. By contrast,
@@ -440,8 +440,8 @@ public class BuildingsModal : AdministrationComponent
         {
             Title = T["DeleteBuildingWarning|Are you sure you want to do this?"].Value,
             Message = T["DeleteBuildingWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
-            IsDestructive = true,
-            IsHtml = false
+            UseInBuiltIcon = true,
+            UseStandardModal = true
         }).Result;
 
         // Data is only cast when the dialog was not cancelled. The confirm modal is expected to

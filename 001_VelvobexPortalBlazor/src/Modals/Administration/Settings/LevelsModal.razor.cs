@@ -26,7 +26,7 @@ using Velvobex.Portal.ServiceModel.Domain.Location.Queries;
 using Velvobex.Portal.ServiceModel.Objects;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Settings;
-[AdministrationModal("Levels", "Configuration", "sort-circle", ModalSize.large, true, new string[] { "Administrator", "Data Administrator", "GodMode", "Location Editor" }, true, false, HasSaveButton = false, Size = ModalSize.extralarge)]
+[AdministrationModal("Levels", "Configuration", "sort-circle", ModalSize.Large, true, new string[] { "Administrator", "Data Administrator", "GodMode", "Location Editor" }, true, false, HasSaveButton = false, Size = ModalSize.ExtraLarge)]
 [ModelsModal(typeof(LevelsModel), "/Settings/Levels")]
 [StringLocalizerKey("Levels")]
 public class LevelsModal : AdministrationComponent
@@ -300,15 +300,15 @@ public class LevelsModal : AdministrationComponent
 
     private async Task OnCreateLevel()
     {
-        // An empty Guid string together with Create true tells LevelModal to make a new level.
-        // Edit passes the model's Id with Create false to the same dialog.
+        // An empty Guid string together with IsNew true tells LevelModal to make a new level.
+        // Edit passes the model's Id with IsNew false to the same dialog.
         var modalResult = await Modal.Show<LevelModal>("LevelsCreateUpdate", new
         {
-            LevelId = Guid.Empty.ToString(),
-            Create = true
+            Id = Guid.Empty.ToString(),
+            IsNew = true
         }, new ModalOptions
         {
-            Size = ModalSize.large
+            Size = ModalSize.Large
         }).Result;
 
         // The grid is only reloaded when the dialog was not cancelled.
@@ -322,11 +322,11 @@ public class LevelsModal : AdministrationComponent
     {
         var modalResult = await Modal.Show<LevelModal>("LevelsCreateUpdate", new
         {
-            LevelId = model.Id,
-            Create = false
+            Id = model.Id,
+            IsNew = false
         }, new ModalOptions
         {
-            Size = ModalSize.large
+            Size = ModalSize.Large
         }).Result;
 
         if (!modalResult.Cancelled)
@@ -342,8 +342,7 @@ public class LevelsModal : AdministrationComponent
         {
             Title = T["DeleteLevelWarning|Are you sure you want to do this?"].Value,
             Message = T["DeleteLevelWarningMessage|This will be permanently deleted and cannot be recovered"].Value,
-            ShowCancel = true,
-            IsDanger = false
+            UseStandardModal = true
         }).Result;
 
         // Data is cast straight to bool, so this relies on ConfirmModal always returning a bool

@@ -28,6 +28,7 @@ using Velvobex.Portal.ServiceModel.Domain.DataGroup.Queries;
 using Velvobex.Portal.ServiceModel.Domain.DataGroup.Models;
 using Velvobex.Portal.ServiceModel.Domain.Asset.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Asset.Models;
+using GetLookUpById = Velvobex.Portal.ServiceModel.Domain.Location.Queries.GetLookUpById;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 {
@@ -392,7 +393,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
                 if (isFirstRender)
                 {
                     // Grab lookup through the API via the Id. 
-                    var result = await Client.GetAsync(new GetLookUpById { Id = Id });
+                    var result = await Client.GetAsync<QuerySingleton<LookUpModel>>(new GetLookUpById { Id = Id });
                     _lookUpModel = result.Item;
 
                     // The three lists must be loaded before the branches below, because each
@@ -533,7 +534,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 
         private async Task LoadProjects()
         {
-            _projectList = await Client.GetAsync(new GetProjects());
+            _projectList = await Client.GetAsync<QueryList<ProjectModel>>(new GetProjects());
             // Index 0 always holds a placeholder with no Id after each load. Everything that falls
             // back to Results[0] picks this placeholder, and on save its null Id is sent as a null
             // ProjectId.
@@ -550,7 +551,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 
         private async Task LoadDataGroups()
         {
-            _dataGroupList = await Client.GetAsync(new GetDataGroups());
+            _dataGroupList = await Client.GetAsync<QueryList<DataGroupModel>>(new GetDataGroups());
             // Same placeholder rule as projects: index 0 has no Id, and it is the default data
             // group when none is stored.
             _dataGroupList.Results.Insert(0, new DataGroupModel { Name = T["SelectDataGroup|Select DataGroup..."] });

@@ -21,11 +21,11 @@ using ServiceStack;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.VatRegister;
 
-[AdministrationModal("VAT Register", "Configuration", fontAwesomeIcon: "money-check-edit-alt",
-    modalSize: ModalSize.Large, requireAuth: true, roles: new [] {
+[AdministrationModal("VAT Register", "Configuration", icon: "money-check-edit-alt",
+    size: ModalSize.Large, requireAuthentication: true, roles: new [] {
         "GodMode", "KingMode", "Administrator", "Data Administrator",
-    }, hasSaveButton: false, isSmallView: true, Size = ModalSize.FullScreen, HasSaveButton = false)]
-[ModelsModal(typeof(VatRegistersModel), route: "/Settings/VatRegister")]
+    }, hasSaveButton: false, Size = ModalSize.FullSize, HasSaveButton = false)]
+[ModelsModal(typeof(VatRegistersModel), url: "/Settings/VatRegister")]
 [StringLocalizerKey("VatRegisters")]
 public partial class VatRegistersModal : AdministrationComponent
 {
@@ -45,7 +45,7 @@ public partial class VatRegistersModal : AdministrationComponent
             // An empty Guid is passed as the id when creating, while the edit path passes the
             // row's Id to the same modal.
             var response = await Modal.Show<VatRegisterModal>("VatRegisterCreateUpdate",
-                new { VatRegisterId = Guid.Empty.ToString() },
+                new { Id = Guid.Empty.ToString() },
                 new ModalOptions()
                 {
                     Size = ModalSize.Large
@@ -65,7 +65,7 @@ public partial class VatRegistersModal : AdministrationComponent
         await ExecuteWithSpinner(async () =>
         {
             var response = await Modal.Show<VatRegisterModal>("VatRegisterCreateUpdate",
-                new { VatRegisterId = model.Id },
+                new { Id = model.Id },
                 new ModalOptions()
                 {
                     Size = ModalSize.Large
@@ -83,11 +83,11 @@ public partial class VatRegistersModal : AdministrationComponent
         var confirm = await Modal.Show<ConfirmModal>("Confirm Cancellation",
             new
             {
-                Caption = (string)T["DeleteVatRegisterWarning|Are you sure you want to do this?"],
+                Title = (string)T["DeleteVatRegisterWarning|Are you sure you want to do this?"],
                 Message =
                     (string)T["DeleteVatRegisterWarningMessage|This will be permanently deleted and cannot be recovered"],
-                ConfirmAttention = true,
-                SaveButton = false
+                UseInBuiltIcon = true,
+                UseStandardModal = true
             }).Result;
 
         // Deletion runs only when the dialog was not cancelled and returned true as its data.
