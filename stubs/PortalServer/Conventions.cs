@@ -10,6 +10,7 @@ using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Navigation.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Models;
 using Velvobex.Portal.ServiceModel.Domain.Portal.Models;
@@ -48,7 +49,16 @@ public class Conventions(Store store)
                 return null;
             case GetUserNavigation navigation:
                 return Navigation(navigation.CustomerId ?? user?.CustomerId);
+            case GetTranslationPages:
+                // A translation key is "{page}_{name}": the pages are the keys' first parts.
+                return store.All(typeof(TranslationModel)).Cast<TranslationModel>()
+                    .Select(t => t.Key.Split('_')[0]).Distinct().OrderBy(p => p).ToList();
         }
+
+        // GetXCount answering a number: how many X the store holds.
+        var counted = System.Text.RegularExpressions.Regex.Match(type.Name, "^Get(.+)Count$");
+        if (counted.Success && response == typeof(ScalarResponse<int>) && ModelFor(counted.Groups[1].Value, type) is { } countedModel)
+            return new ScalarResponse<int> { Value = store.All(countedModel).Count() };
 
         var name = System.Text.RegularExpressions.Regex.Replace(type.Name, "(Command|Request)$", "");
         foreach (var prefix in new[] { "CreateUpdate", "Create", "Update" })

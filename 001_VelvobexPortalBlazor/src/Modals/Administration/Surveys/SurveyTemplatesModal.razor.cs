@@ -75,9 +75,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
         private string StatusFilters { get; set; } = "Draft,Published,Archived";
         private List<SurveyTemplateStatus> _statusFilters = new List<SurveyTemplateStatus>();
         private List<string> _productFilters = new List<string>();
-        // Stays null until LoadProducts has run. It is rebuilt as a new list on every parameter
-        // set.
-        private List<string> productList;
+        // Stays empty until LoadProducts has run, since the filter renders before the customer
+        // arrives. It is rebuilt as a new list on every parameter set.
+        private List<string> productList = new List<string>();
 
         protected override void BuildRenderTree(RenderTreeBuilder builder) {
             // A single search box drives the filter keyed by this whole comma-separated list, so
