@@ -158,6 +158,17 @@ public class Conventions(Store store)
     {
         var generic = response.IsGenericType ? response.GetGenericTypeDefinition() : null;
         var m = generic != null ? response.GetGenericArguments()[0] : response;
+
+        // A collection class of a model (e.g. SurveyQuestionModelCollection): all that match.
+        var element = generic == null ? response.GetInterfaces()
+            .FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ICollection<>))?.GetGenericArguments()[0] : null;
+        if (element != null && element.IsClass && element.Assembly == Store.Model && typeof(IList).IsAssignableFrom(response))
+        {
+            var collection = (IList)Activator.CreateInstance(response);
+            foreach (var row in Select(element, request, query))
+                collection.Add(row);
+            return collection;
+        }
         if (!IsModel(m))
             throw ApiError.NotImplemented(request.GetType(), $"its answer {Name(response)} holds no model");
 

@@ -35,7 +35,7 @@ app.UseAuthentication();
 
 app.MapAuth();
 app.Services.GetRequiredService<Api>().Map(app);
-app.MapGet("/legacy/{**path}", (string path) => Results.Content(
+app.MapGet("/v1/{**path}", (string path) => Results.Content(
     $"<!DOCTYPE html><html><head><title>Older site</title></head><body><h1>Older site</h1>" +
     $"<p>This page stands in for the older site at <code>/{System.Net.WebUtility.HtmlEncode(path)}</code>.</p></body></html>",
     "text/html"));

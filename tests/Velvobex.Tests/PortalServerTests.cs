@@ -159,7 +159,7 @@ public class PortalServerTests : IDisposable
     [Fact]
     public async Task The_legacy_site_page_names_the_path_asked_for()
     {
-        var page = await _factory.CreateClient().GetStringAsync("/legacy/reports/list");
+        var page = await _factory.CreateClient().GetStringAsync("/v1/reports/list");
 
         Assert.Contains("/reports/list", page);
     }

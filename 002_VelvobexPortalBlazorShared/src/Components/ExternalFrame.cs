@@ -84,7 +84,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components
             // SetLocation is looked up by name at runtime and called with the new absolute address,
             // no history state and true. If no method of that name is found, the null-forgiving
             // access throws.
-            NavManager!.GetType().GetMethod("SetLocation")!.Invoke(NavManager, new object[] {NavManager.BaseUri + Prefix + url, null, true});
+            NavManager!.GetType().GetMethod("SetLocation")!.Invoke(NavManager, new object[] {(NavManager.BaseUri + Prefix).TrimEnd('/') + url, null, true});
         }
 
         #region IAsyncDisposable
