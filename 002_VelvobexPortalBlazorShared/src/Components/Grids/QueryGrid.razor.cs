@@ -357,7 +357,7 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
         // System.Timers.Timer repeats by default, so stopping it here makes each countdown fire
         // only once.
         _timer?.Stop();
-        Reload();
+        _ = InvokeAsync(Reload);
     }
 
     public async Task UpdateFilter()

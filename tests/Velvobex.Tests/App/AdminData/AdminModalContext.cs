@@ -1,0 +1,74 @@
+using System.Reflection;
+using Bunit;
+using FluentValidation;
+using Microsoft.Extensions.DependencyInjection;
+using Velvobex.Portal.Blazor.Shared.Components.Draggable.Services;
+using Velvobex.Portal.Blazor.Shared.Infrastructure;
+using Velvobex.Portal.ServiceModel.Infrastructure;
+using Velvobex.Portal.Blazor.Shared.Components.Modal;
+using Velvobex.Portal.Blazor.Shared.Components.Modal.Command;
+using Velvobex.Portal.Blazor.Shared.Components.Modal.Services;
+using Velvobex.Portal.Blazor.Shared.Components.Administration;
+
+namespace Velvobex.Tests.App.AdminData;
+
+/// <summary>Opens an admin entry as the hub does (an AdministrationModal hosting it), signed in as the administrator.</summary>
+public abstract class AdminModalContext : AppContext
+{
+    protected static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    /// <summary>What Program.Main registers besides AppContext's: the grids' drag-and-drop, the validators, the clipboard.</summary>
+    protected AdminModalContext()
+    {
+        Services.AddScoped(typeof(DragDropService<>));
+        Services.AddScoped<IClipboardService, ClipboardService>();
+        foreach (var validator in typeof(JsonHttpClient).Assembly.GetTypes().Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition))
+            if (validator.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IValidator<>)) is { } contract)
+                Services.AddScoped(contract, validator);
+    }
+
+    protected IRenderedComponent<Modal> Host { get; private set; }
+
+    protected async Task<IRenderedComponent<T>> Open<T>() where T : AdministrationComponent
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        Host = Render<Modal>();
+        var attribute = typeof(T).GetCustomAttribute<AdministrationModalAttribute>();
+        var parameters = new ModalParameters();
+        parameters.Add(nameof(AdministrationModal.ComponentType), typeof(T));
+        parameters.Add(nameof(AdministrationModal.HasSaveButton), attribute.HasSaveButton);
+        parameters.Add(nameof(AdministrationModal.FormStyle), attribute.FormStyle);
+        await Host.InvokeAsync(() => Services.GetRequiredService<IModalService>().Show<AdministrationModal>(attribute.Name, parameters, new ModalOptions { Size = attribute.Size }));
+        Host.WaitForAssertion(() => Assert.NotEmpty(Host.FindComponents<T>()), Wait);
+        return Host.FindComponent<T>();
+    }
+
+    /// <summary>Clicks the button (or dropdown item) whose text starts with the given words.</summary>
+    protected void Click(string text) =>
+        Host.WaitForAssertion(() => Host.FindAll("button, a, .dropdown-item").Last(b => b.TextContent.Trim().StartsWith(text)).Click(), Wait);
+
+    /// <summary>The dialog of type T opened over the entry, once its form shows.</summary>
+    protected IRenderedComponent<T> Dialog<T>() where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        Host.WaitForAssertion(() => Assert.NotEmpty(Host.FindComponent<T>().FindAll("input")), Wait);
+        return Host.FindComponent<T>();
+    }
+
+    /// <summary>Types the values into the matching inputs in order, each once the screen shows the one before.</summary>
+    protected void Fill(IRenderedComponent<Microsoft.AspNetCore.Components.IComponent> form, string selector, params string[] values)
+    {
+        for (var i = 0; i < values.Length; i++)
+        {
+            if (values[i] == null)
+                continue;
+            var at = i;
+            form.InvokeAsync(() => form.FindAll(selector)[at].Change(values[at])).GetAwaiter().GetResult();
+            form.WaitForAssertion(() => Assert.Equal(values[at], form.FindAll(selector)[at].GetAttribute("value")), Wait);
+        }
+    }
+
+    protected void Closed<T>() where T : Microsoft.AspNetCore.Components.IComponent =>
+        Host.WaitForAssertion(() => Assert.Empty(Host.FindComponents<T>()), Wait);
+
+    protected void See(string text) => Host.WaitForAssertion(() => Assert.Contains(text, Host.Markup), Wait);
+}
