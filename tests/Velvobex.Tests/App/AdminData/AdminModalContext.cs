@@ -68,7 +68,8 @@ public abstract class AdminModalContext : AppContext
     }
 
     protected void Closed<T>() where T : Microsoft.AspNetCore.Components.IComponent =>
-        Host.WaitForAssertion(() => Assert.Empty(Host.FindComponents<T>()), Wait);
+        Host.WaitForAssertion(() => Assert.False(Host.FindComponents<T>().Any(),
+            string.Join(" / ", Host.FindAll(".validation-message").Select(e => e.TextContent))), Wait);
 
     protected void See(string text) => Host.WaitForAssertion(() => Assert.Contains(text, Host.Markup), Wait);
 }

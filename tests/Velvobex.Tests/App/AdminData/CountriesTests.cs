@@ -1,5 +1,6 @@
 using Bunit;
 using Velvobex.Portal.Blazor.Modals.Administration.Settings;
+using Velvobex.Portal.ServiceModel.Domain.Country.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Country.Queries;
 
 namespace Velvobex.Tests.App.AdminData;
@@ -20,5 +21,34 @@ public class CountriesTests : AdminModalContext
         var countries = await Client.GetAsync(new GetCountries());
         Assert.Equal("NOR", Assert.Single(countries.Results).ISOAlpha3Code);
         See("Norway");
+    }
+
+    [Fact]
+    public async Task A_country_without_names_or_currency_is_refused_in_its_dialog()
+    {
+        await Open<CountriesModal>();
+        Click("Add Country");
+        var dialog = Dialog<CountryModal>();
+
+        dialog.FindAll("button").Single(b => b.TextContent == "Save").Click();
+
+        See("'English Name' must not be empty.");
+        Assert.NotEmpty(Host.FindComponents<CountryModal>());
+        Assert.Empty((await Client.GetAsync(new GetCountries())).Results);
+    }
+
+    [Fact]
+    public async Task The_administrator_deletes_a_country_after_confirming()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        await Client.PostAsync(new CreateUpdateCountry { Id = Guid.NewGuid().ToString(), EnglishName = "Norway", NativeName = "Norge", Currency = "Krone", CurrencyCode = "NOK" });
+        await Open<CountriesModal>();
+        See("Norway");
+
+        Click("Delete");
+        Click("Yes");
+
+        Host.WaitForAssertion(() => Assert.DoesNotContain("Norway", Host.Markup), Wait);
+        Assert.Empty((await Client.GetAsync(new GetCountries())).Results);
     }
 }

@@ -48,9 +48,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.VatRegister
         {
             await base.OnInitializedAsync();
 
-            // Placeholder context so the EditForm has something to render before the load
-            // finishes.
-            this.editContext = new EditContext(new VatRegisterModel());
+            // Placeholder model and context so the EditForm has something to render before the
+            // load finishes.
+            this.editContext = new EditContext(this.vatRegisterModel = new VatRegisterModel());
         }
 
         protected override async Task OnParametersSetAsync()
