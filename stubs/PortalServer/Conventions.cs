@@ -27,9 +27,13 @@ public class Conventions(Store store)
     private static readonly HashSet<string> Paging = new(StringComparer.OrdinalIgnoreCase)
         { "skip", "take", "orderBy", "orderByDesc", "include", "fields", "format", "jsconfig" };
 
+    private readonly NavigationEditing _navigation = new(store);
+
     /// <summary>The answer to the request, or null for an empty 204; throws ApiError where there is none.</summary>
     public object Answer(object request, SeedUser user, IQueryCollection query)
     {
+        if (_navigation.TryAnswer(request, () => Navigation(user?.CustomerId).NavigationItems, out var edited))
+            return edited;
         var type = request.GetType();
         var response = type.GetInterfaces()
             .FirstOrDefault(i => i.IsGenericType && (i.GetGenericTypeDefinition() == typeof(IQuery<>) || i.GetGenericTypeDefinition() == typeof(IReturn<>)))

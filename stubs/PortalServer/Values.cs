@@ -83,11 +83,12 @@ public static class Values
 
     /// <summary>
     /// The properties a request carries: public, readable, not [IgnoreDataMember] and not declared
-    /// by the framework's answer types (QueryList, QuerySingleton) that some requests derive from.
+    /// by the framework's answer types (QueryList, QuerySingleton) that some requests derive from;
+    /// the Id of IdSource (same namespace) is carried.
     /// </summary>
     public static IEnumerable<PropertyInfo> Carried(Type type) => type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
         .Where(p => p.CanRead && p.GetIndexParameters().Length == 0 && p.GetCustomAttribute<IgnoreDataMemberAttribute>() == null
-            && p.Name != "Context" && p.DeclaringType?.Namespace != typeof(Velvobex.Portal.ServiceModel.Objects.QueryList<>).Namespace)
+            && p.Name != "Context" && (p.DeclaringType?.Namespace != typeof(Velvobex.Portal.ServiceModel.Objects.QueryList<>).Namespace || p.Name == "Id"))
         .GroupBy(p => p.Name, StringComparer.OrdinalIgnoreCase).Select(g => g.First());
 
     /// <summary>Sets the target's properties from the source's properties of the same name.</summary>

@@ -1,0 +1,91 @@
+// Part of the stand-in for the portal's API server: the navigation editor's tree requests
+// (roots, children, full tree, add, rename, move, content options), which no convention answers.
+using Velvobex.Portal.ServiceModel.Domain.Content.Models;
+using Velvobex.Portal.ServiceModel.Domain.Navigation.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Navigation.Models;
+using Velvobex.Portal.ServiceModel.Domain.Navigation.Queries;
+using Velvobex.Portal.ServiceModel.Objects;
+
+namespace Velvobex.PortalServer;
+
+public class NavigationEditing(Store store)
+{
+    /// <summary>The answer to a navigation editor request; false when the request is another.</summary>
+    public bool TryAnswer(object request, Func<List<NavigationModel>> tree, out object answer)
+    {
+        answer = null;
+        switch (request)
+        {
+            case GetNavigationFull or GetNavigationRoots:
+                answer = List(tree());
+                return true;
+            case GetNavigationChildren children:
+                answer = List(Flatten(tree()).FirstOrDefault(n => n.Id == children.Id)?.Children ?? new());
+                return true;
+            case GetAddContentOptions:
+                answer = new QueryList<ContentModel> { Results = store.All(typeof(ContentModel)).Cast<ContentModel>().ToList() };
+                return true;
+            case CreateContentNavigationCommand content:
+                Add(content.Id, content.Name, content.ContentId);
+                return true;
+            case CreateSubmenuNavigationCommand submenu:
+                Add(submenu.Id, submenu.Name, null);
+                return true;
+            case UpdateContentNavigationCommand content:
+                Entry(content.Id).Name = content.Name;
+                Entry(content.Id).ContentId = content.ContentId;
+                return true;
+            case UpdateSubmenuNavigationCommand submenu:
+                Entry(submenu.Id).Name = submenu.Name;
+                return true;
+            case MoveNavigationUpCommand up:
+                Move(up.Id, -1);
+                answer = new object();
+                return true;
+            case MoveNavigationDownCommand down:
+                Move(down.Id, 1);
+                answer = new object();
+                return true;
+        }
+        return false;
+    }
+
+    private static QueryList<NavigationModel> List(List<NavigationModel> items) => new() { Results = items, Total = items.Count };
+
+    private static IEnumerable<NavigationModel> Flatten(IEnumerable<NavigationModel> items) =>
+        items.SelectMany(n => new[] { n }.Concat(Flatten(n.Children ?? new())));
+
+    private List<NavigationModel> Stored() => store.Stored(typeof(NavigationModel)).Cast<NavigationModel>().ToList();
+
+    private NavigationModel Entry(string id) => Stored().FirstOrDefault(n => n.Id == id)
+        ?? throw new ApiError(404, "NotFound", $"No navigation entry has the id {id}.");
+
+    private List<NavigationModel> Siblings(string parentId) => Stored()
+        .Where(n => string.IsNullOrEmpty(n.ParentNavigationId) ? string.IsNullOrEmpty(parentId) : n.ParentNavigationId == parentId)
+        .OrderBy(n => n.Order).ToList();
+
+    /// <summary>A new entry at the end of its parent's entries (a root entry where there is no parent).</summary>
+    private void Add(string parentId, string name, string contentId)
+    {
+        if (!string.IsNullOrEmpty(parentId))
+            Entry(parentId);
+        store.Add(new NavigationModel
+        {
+            Id = Guid.NewGuid().ToString(), Name = name, ContentId = contentId, ParentNavigationId = parentId,
+            IsRoot = string.IsNullOrEmpty(parentId), IsSubMenu = contentId == null,
+            Order = Siblings(parentId).Select(n => n.Order + 1).DefaultIfEmpty(0).Max(),
+        });
+    }
+
+    /// <summary>Swaps the entry with its neighbour above (-1) or below (+1); at either end nothing moves.</summary>
+    private void Move(string id, int step)
+    {
+        var siblings = Siblings(Entry(id).ParentNavigationId);
+        var at = siblings.FindIndex(n => n.Id == id);
+        if (at + step < 0 || at + step >= siblings.Count)
+            return;
+        for (var i = 0; i < siblings.Count; i++)
+            siblings[i].Order = i;
+        (siblings[at].Order, siblings[at + step].Order) = (siblings[at + step].Order, siblings[at].Order);
+    }
+}

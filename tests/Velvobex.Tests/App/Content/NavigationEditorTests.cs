@@ -1,0 +1,77 @@
+using Bunit;
+using Velvobex.Portal.Blazor.Pages.Navigation;
+using Velvobex.Portal.ServiceModel.Domain.Navigation.Models;
+using Velvobex.Portal.ServiceModel.Domain.Navigation.Queries;
+
+namespace Velvobex.Tests.App.Content;
+
+/// <summary>Editing the side menu's tree on /Portal/Navigation against the stand-in server.</summary>
+public class NavigationEditorTests : AppContext
+{
+    private async Task<IRenderedComponent<Navigation>> Editor()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        var page = Render<Navigation>();
+        page.WaitForAssertion(() => Assert.Contains("Older site", page.Markup), TimeSpan.FromSeconds(10));
+        Settle(page);
+        return page;
+    }
+
+    /// <summary>Each tree level reloads its children in the background after every change: waits until no render follows.</summary>
+    private static void Settle(IRenderedComponent<Navigation> page)
+    {
+        for (var markup = ""; markup != page.Markup; Thread.Sleep(150))
+            markup = page.Markup;
+    }
+
+    private static void Click(IRenderedComponent<Navigation> page, string text)
+    {
+        Settle(page);
+        page.FindAll("a").First(a => a.TextContent.Trim() == text).Click();
+        Settle(page);
+    }
+
+    private async Task<List<NavigationModel>> Roots() => (await Client.GetAsync(new GetNavigationFull())).Results;
+
+    [Fact]
+    public async Task Content_added_under_a_submenu_shows_below_it()
+    {
+        var page = await Editor();
+
+        Click(page, "Add Content");
+        page.Find("div.navigationeditor-level-1 input[type=text]").Change("Reports");
+        page.Find("input[value='Add Content']").Click();
+        Settle(page);
+
+        Assert.Contains("Reports", page.FindAll(".navigationeditor-level-1").Select(e => e.FirstChild.TextContent.Trim()));
+        var sites = (await Roots()).Single(n => n.Name == "Sites");
+        Assert.Equal(new[] { "Older site", "Reports" }, sites.Children.Select(c => c.Name));
+        Assert.Equal("c0000000-0000-4000-8000-000000000001", sites.Children[1].ContentId);
+    }
+
+    [Fact]
+    public async Task A_root_submenu_is_added_moved_up_and_deleted()
+    {
+        var page = await Editor();
+
+        Click(page, "Add Root Submenu");
+        page.Find("input[type=text]").Change("Tools");
+        page.Find("input[value='Save Changes']").Click();
+        Settle(page);
+        Assert.Equal("Tools", (await Roots()).Last().Name);
+
+        Settle(page);
+        page.FindAll(".navigationeditor-level-0").Last().QuerySelector("i.fa-caret-up").ParentElement.Click();
+        Settle(page);
+        Assert.Equal(new[] { "Home", "Sites", "Tools", "Administration" }, (await Roots()).Select(n => n.Name));
+        Assert.Equal(new[] { "Home", "Sites", "Tools", "Administration" }, page.FindAll(".navigationeditor-level-0").Select(e => e.FirstChild.TextContent.Trim()));
+
+        var tools = page.FindAll(".navigationeditor-level-0").Single(e => e.TextContent.Contains("Tools"));
+        tools.QuerySelector("i.fa-trash").ParentElement.Click();
+        Settle(page);
+        page.FindAll("a").Single(a => a.TextContent.Trim() == "Confirm?").Click();
+        Settle(page);
+        Assert.DoesNotContain("Tools", page.Markup);
+        Assert.DoesNotContain("Tools", (await Roots()).Select(n => n.Name));
+    }
+}
