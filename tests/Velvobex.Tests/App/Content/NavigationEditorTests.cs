@@ -13,22 +13,15 @@ public class NavigationEditorTests : AppContext
         await SignIn("admin@velvobex.test", "admin");
         var page = Render<Navigation>();
         page.WaitForAssertion(() => Assert.Contains("Older site", page.Markup), TimeSpan.FromSeconds(10));
-        Settle(page);
+        page.Settle();
         return page;
-    }
-
-    /// <summary>Each tree level reloads its children in the background after every change: waits until no render follows.</summary>
-    private static void Settle(IRenderedComponent<Navigation> page)
-    {
-        for (var markup = ""; markup != page.Markup; Thread.Sleep(150))
-            markup = page.Markup;
     }
 
     private static void Click(IRenderedComponent<Navigation> page, string text)
     {
-        Settle(page);
+        page.Settle();
         page.FindAll("a").First(a => a.TextContent.Trim() == text).Click();
-        Settle(page);
+        page.Settle();
     }
 
     private async Task<List<NavigationModel>> Roots() => (await Client.GetAsync(new GetNavigationFull())).Results;
@@ -41,7 +34,7 @@ public class NavigationEditorTests : AppContext
         Click(page, "Add Content");
         page.Find("div.navigationeditor-level-1 input[type=text]").Change("Reports");
         page.Find("input[value='Add Content']").Click();
-        Settle(page);
+        page.Settle();
 
         Assert.Contains("Reports", page.FindAll(".navigationeditor-level-1").Select(e => e.FirstChild.TextContent.Trim()));
         var sites = (await Roots()).Single(n => n.Name == "Sites");
@@ -57,20 +50,20 @@ public class NavigationEditorTests : AppContext
         Click(page, "Add Root Submenu");
         page.Find("input[type=text]").Change("Tools");
         page.Find("input[value='Save Changes']").Click();
-        Settle(page);
+        page.Settle();
         Assert.Equal("Tools", (await Roots()).Last().Name);
 
-        Settle(page);
+        page.Settle();
         page.FindAll(".navigationeditor-level-0").Last().QuerySelector("i.fa-caret-up").ParentElement.Click();
-        Settle(page);
+        page.Settle();
         Assert.Equal(new[] { "Home", "Sites", "Tools", "Administration" }, (await Roots()).Select(n => n.Name));
         Assert.Equal(new[] { "Home", "Sites", "Tools", "Administration" }, page.FindAll(".navigationeditor-level-0").Select(e => e.FirstChild.TextContent.Trim()));
 
         var tools = page.FindAll(".navigationeditor-level-0").Single(e => e.TextContent.Contains("Tools"));
         tools.QuerySelector("i.fa-trash").ParentElement.Click();
-        Settle(page);
+        page.Settle();
         page.FindAll("a").Single(a => a.TextContent.Trim() == "Confirm?").Click();
-        Settle(page);
+        page.Settle();
         Assert.DoesNotContain("Tools", page.Markup);
         Assert.DoesNotContain("Tools", (await Roots()).Select(n => n.Name));
     }
