@@ -6,6 +6,7 @@ using ServiceStack;
 using ServiceStack.Text;
 using Velvobex.Portal.FrameworkModel.Commands;
 using Velvobex.Portal.FrameworkModel.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Authentication.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
@@ -53,6 +54,14 @@ public class Conventions(Store store)
                 return null;
             case GetUserNavigation navigation:
                 return Navigation(navigation.CustomerId ?? user?.CustomerId);
+            case GetActivationLink link:
+                // An unknown or used link answers nothing (204).
+                return store.Find(typeof(ActivationLinkModel), link.ActivationId);
+            case ActivateUser activate:
+                // A link activates once: it is used up.
+                store.Remove(store.Find(typeof(ActivationLinkModel), activate.Id)
+                    ?? throw new ApiError(404, "NotFound", "The activation link is not valid."));
+                return null;
             case GetTranslationPages:
                 // A translation key is "{page}_{name}": the pages are the keys' first parts.
                 return store.All(typeof(TranslationModel)).Cast<TranslationModel>()
