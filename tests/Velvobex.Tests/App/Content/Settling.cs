@@ -8,7 +8,7 @@ internal static class Settling
     /// <summary>Waits until the screen stops changing: pages that reload in the background render again after each action.</summary>
     public static void Settle<T>(this IRenderedComponent<T> page) where T : IComponent
     {
-        for (var markup = ""; markup != page.Markup; Thread.Sleep(150))
-            markup = page.Markup;
+        for (var (markup, still) = ("", 0); still < 3; Thread.Sleep(150))
+            (markup, still) = markup == page.Markup ? (markup, still + 1) : (page.Markup, 0);
     }
 }

@@ -13,18 +13,22 @@ public class ReportsTests : AppContext
         await SignIn("admin@velvobex.test", "admin");
         var page = Render<Velvobex.Portal.Blazor.Pages.Reports.Reports>();
         page.WaitForAssertion(() => Assert.Contains("Showing 3 reports.", page.Markup), TimeSpan.FromSeconds(10));
+        page.Settle();
         return page;
     }
 
-    private static void Toggle(IRenderedComponent<Velvobex.Portal.Blazor.Pages.Reports.Reports> page, string type)
+    private static void Toggle(IRenderedComponent<Velvobex.Portal.Blazor.Pages.Reports.Reports> page, string type, int shown)
     {
-        page.Settle();
-        page.FindAll("button").First(b => b.TextContent.Trim() == type).Click();
+        page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Trim() == type).Click());
+        page.WaitForAssertion(() => Assert.Equal(shown, Shown(page).Count));
         page.Settle();
     }
 
-    private static void Open(IRenderedComponent<Velvobex.Portal.Blazor.Pages.Reports.Reports> page, string name) =>
-        page.FindAll("h6").Single(h => h.TextContent == name).ParentElement.Click();
+    private static void Open(IRenderedComponent<Velvobex.Portal.Blazor.Pages.Reports.Reports> page, string name)
+    {
+        page.Settle();
+        page.InvokeAsync(() => page.FindAll("h6").Single(h => h.TextContent == name).ParentElement.Click());
+    }
 
     private static List<string> Shown(IRenderedComponent<Velvobex.Portal.Blazor.Pages.Reports.Reports> page) =>
         page.FindAll("h6").Select(h => h.TextContent).ToList();
@@ -34,8 +38,8 @@ public class ReportsTests : AppContext
     {
         var page = await Page();
 
-        page.Find("input.form-control-lg").Change("door");
-        page.Find("form").Submit();
+        page.InvokeAsync(() => page.Find("input.form-control-lg").Change("door"));
+        page.InvokeAsync(() => page.Find("form").Submit());
         page.WaitForAssertion(() => Assert.Equal(new[] { "Fire door inspections" }, Shown(page)));
 
         Open(page, "Fire door inspections");
@@ -48,15 +52,13 @@ public class ReportsTests : AppContext
     {
         var page = await Page();
 
-        Toggle(page, "Dashboard");
+        Toggle(page, "Dashboard", 1);
         Assert.Equal(new[] { "Estate overview" }, Shown(page));
-        Toggle(page, "Report");
-        Assert.Equal(3, Shown(page).Count);
-        Toggle(page, "Dashboard");
-        Assert.Equal(2, Shown(page).Count);
+        Toggle(page, "Report", 3);
+        Toggle(page, "Dashboard", 2);
+        Assert.DoesNotContain("Estate overview", Shown(page));
 
-        Toggle(page, "Report");
-        Assert.Equal(3, Shown(page).Count);
+        Toggle(page, "Report", 3);
         Open(page, "Estate overview");
         Assert.EndsWith("/Dashboards/e0000000-0000-4000-8000-000000000003", Services.GetRequiredService<NavigationManager>().Uri);
     }
@@ -66,8 +68,8 @@ public class ReportsTests : AppContext
     {
         var page = await Page();
 
-        page.Find("input.form-control-lg").Change("boiler");
-        page.Find("form").Submit();
+        page.InvokeAsync(() => page.Find("input.form-control-lg").Change("boiler"));
+        page.InvokeAsync(() => page.Find("form").Submit());
 
         page.WaitForAssertion(() => Assert.Contains("No Reports", page.Markup));
         Assert.Empty(Shown(page));
