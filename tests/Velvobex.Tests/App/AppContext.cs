@@ -1,4 +1,5 @@
 using Bunit;
+using FluentValidation;
 using FisSst.BlazorMaps.DependencyInjection;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -9,6 +10,7 @@ using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
 using ServiceStack;
 using Velvobex.Portal.Blazor.Shared.Components;
+using Velvobex.Portal.Blazor.Shared.Components.Draggable.Services;
 using Velvobex.Portal.Blazor.Shared.Components.History;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Notification.Interfaces;
@@ -38,6 +40,8 @@ public abstract class AppContext : BunitContext
     protected AppContext()
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
+        // Renders wait on the in-process server: give each wait room on a slow machine.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         _cookies = new CookieContainerHandler { InnerHandler = _server.Server.CreateHandler() };
         Client = new JsonHttpClient("http://localhost/", "api", _cookies, null);
         var translations = Client.GetAsync(new GetTranslations()).GetAwaiter().GetResult();
@@ -59,8 +63,14 @@ public abstract class AppContext : BunitContext
         Services.AddBlazorHistory();
         Services.AddRootComponent();
         Services.AddBlazorLeafletMaps();
+        Services.AddScoped(typeof(DragDropService<>));
+        Services.AddScoped<LocationService>();
         Services.AddScoped<AuthenticationStateProvider, HostAuthenticationStateProvider>();
         Services.AddSingleton<ApplicationStateContainer>();
+        foreach (var validator in typeof(JsonHttpClient).Assembly.GetTypes().Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition))
+            if (validator.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IValidator<>)) is { } contract)
+                Services.AddScoped(contract, validator);
+        Services.AddScoped<IClipboardService, ClipboardService>();
     }
 
     /// <summary>The app's client: what it signs in with, the tests' requests share.</summary>

@@ -17,16 +17,6 @@ public abstract class AdminModalContext : AppContext
 {
     protected static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
-    /// <summary>What Program.Main registers besides AppContext's: the grids' drag-and-drop, the validators, the clipboard.</summary>
-    protected AdminModalContext()
-    {
-        Services.AddScoped(typeof(DragDropService<>));
-        Services.AddScoped<IClipboardService, ClipboardService>();
-        foreach (var validator in typeof(JsonHttpClient).Assembly.GetTypes().Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition))
-            if (validator.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IValidator<>)) is { } contract)
-                Services.AddScoped(contract, validator);
-    }
-
     protected IRenderedComponent<Modal> Host { get; private set; }
 
     protected async Task<IRenderedComponent<T>> Open<T>() where T : AdministrationComponent
@@ -54,17 +44,25 @@ public abstract class AdminModalContext : AppContext
         return Host.FindComponent<T>();
     }
 
-    /// <summary>Types the values into the matching inputs in order, each once the screen shows the one before.</summary>
+    /// <summary>
+    /// Types the values into the matching inputs in order, each once the screen shows the one before;
+    /// a value the dialog's own load overwrites is typed again, as a person would.
+    /// </summary>
     protected void Fill(IRenderedComponent<Microsoft.AspNetCore.Components.IComponent> form, string selector, params string[] values)
     {
-        for (var i = 0; i < values.Length; i++)
+        form.WaitForAssertion(() =>
         {
-            if (values[i] == null)
-                continue;
-            var at = i;
-            form.InvokeAsync(() => form.FindAll(selector)[at].Change(values[at])).GetAwaiter().GetResult();
-            form.WaitForAssertion(() => Assert.Equal(values[at], form.FindAll(selector)[at].GetAttribute("value")), Wait);
-        }
+            for (var at = 0; at < values.Length; at++)
+            {
+                if (values[at] == null || form.FindAll(selector)[at].GetAttribute("value") == values[at])
+                    continue;
+                var i = at;
+                form.InvokeAsync(() => form.FindAll(selector)[i].Change(values[i])).GetAwaiter().GetResult();
+            }
+            for (var at = 0; at < values.Length; at++)
+                if (values[at] != null)
+                    Assert.Equal(values[at], form.FindAll(selector)[at].GetAttribute("value"));
+        }, Wait);
     }
 
     protected void Closed<T>() where T : Microsoft.AspNetCore.Components.IComponent =>

@@ -1,6 +1,5 @@
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
-using Velvobex.Portal.Blazor.Shared.Components.Draggable.Services;
 using Velvobex.Portal.Blazor.Pages.Survey;
 
 namespace Velvobex.Tests.App.Survey;
@@ -8,9 +7,6 @@ namespace Velvobex.Tests.App.Survey;
 /// <summary>The surveys list (/Survey/Headers) against the stand-in server.</summary>
 public class SurveyHeadersTests : AppContext
 {
-    // Program registers it; the grid's column chooser needs it.
-    public SurveyHeadersTests() => Services.AddScoped(typeof(DragDropService<>));
-
     [Fact]
     public async Task The_list_shows_the_surveys_newest_first()
     {

@@ -46,11 +46,11 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.VatRegister
 
         protected override async Task OnInitializedAsync()
         {
-            await base.OnInitializedAsync();
-
             // Placeholder model and context so the EditForm has something to render before the
-            // load finishes.
+            // load finishes (the base class awaits before the first render).
             this.editContext = new EditContext(this.vatRegisterModel = new VatRegisterModel());
+
+            await base.OnInitializedAsync();
         }
 
         protected override async Task OnParametersSetAsync()
