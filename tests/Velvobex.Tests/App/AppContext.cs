@@ -61,6 +61,15 @@ public abstract class AppContext : BunitContext
         Services.AddBlazorLeafletMaps();
         Services.AddScoped<AuthenticationStateProvider, HostAuthenticationStateProvider>();
         Services.AddSingleton<ApplicationStateContainer>();
+        Services.AddScoped(typeof(Velvobex.Portal.Blazor.Shared.Components.Draggable.Services.DragDropService<>));
+        Services.AddScoped<LocationService>();
+        Services.AddScoped<IClipboardService, ClipboardService>();
+        foreach (var validator in typeof(JsonHttpClient).Assembly.GetTypes().Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition))
+        {
+            var contract = validator.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(FluentValidation.IValidator<>));
+            if (contract != null)
+                Services.AddScoped(contract, validator);
+        }
     }
 
     /// <summary>The app's client: what it signs in with, the tests' requests share.</summary>

@@ -357,7 +357,8 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
         // System.Timers.Timer repeats by default, so stopping it here makes each countdown fire
         // only once.
         _timer?.Stop();
-        Reload();
+        // The timer fires off the renderer's thread; the reload renders, so it runs through it.
+        InvokeAsync(Reload);
     }
 
     public async Task UpdateFilter()

@@ -20,7 +20,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Authentication.Queries
         Role.RoleNames.RoleManager,
         Role.RoleNames.DataGroupManager,
         Role.RoleNames.DeviceManager)]
-    public class GetUserById : QuerySingleton<UserModel>
+    public class GetUserById : Velvobex.Portal.FrameworkModel.Queries.IQuery<QuerySingleton<UserModel>>
     {
         #region Declarations
         public string UserId { get; set; }

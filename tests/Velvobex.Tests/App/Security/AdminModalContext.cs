@@ -1,0 +1,51 @@
+using System.Reflection;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Extensions.DependencyInjection;
+using Velvobex.Portal.Blazor.Shared.Components.Administration;
+using Velvobex.Portal.Blazor.Shared.Components.Modal;
+using Velvobex.Portal.Blazor.Shared.Components.Modal.Command;
+using Velvobex.Portal.Blazor.Shared.Components.Modal.Services;
+using Velvobex.Portal.Blazor.Shared.Infrastructure;
+
+namespace Velvobex.Tests.App.Security;
+
+/// <summary>
+/// Opens an admin entry as the hub does: signed in, a Modal host under the cascading assemblies
+/// and authentication state the App gives, and the entry's AdministrationModal shown in it.
+/// </summary>
+public abstract class AdminModalContext : AppContext
+{
+    protected IRenderedComponent<Modal> Host { get; private set; }
+
+    protected IModalService Modals => Services.GetRequiredService<IModalService>();
+
+    protected async Task<IRenderedComponent<TEntry>> Open<TEntry>(string userName = "admin@velvobex.test", string password = "admin")
+        where TEntry : AdministrationComponent
+    {
+        await SignIn(userName, password);
+        var state = await Services.GetRequiredService<AuthenticationStateProvider>().GetAuthenticationStateAsync();
+        var assemblies = new[] { typeof(Velvobex.Portal.Blazor.Program).Assembly, typeof(VelvobexComponentBase).Assembly };
+        var root = Render<CascadingValue<Assembly[]>>(p => p
+            .Add(c => c.Value, assemblies)
+            .AddChildContent<CascadingValue<Task<AuthenticationState>>>(auth => auth
+                .Add(c => c.Value, Task.FromResult(state))
+                .AddChildContent<Modal>()));
+        Host = root.FindComponent<Modal>();
+        var attribute = typeof(TEntry).GetCustomAttribute<AdministrationModalAttribute>();
+        var parameters = new ModalParameters();
+        parameters.Add(nameof(AdministrationModal.ComponentType), typeof(TEntry));
+        parameters.Add(nameof(AdministrationModal.HasSaveButton), attribute.HasSaveButton);
+        await Host.InvokeAsync(() => Modals.Show<AdministrationModal>(attribute.Name, parameters, new ModalOptions { Size = attribute.Size }));
+        Host.WaitForState(() => Host.FindComponents<TEntry>().Count > 0, TimeSpan.FromSeconds(10));
+        return Host.FindComponent<TEntry>();
+    }
+
+    /// <summary>Waits until the host shows the text.</summary>
+    protected void Shows(string text) => Host.WaitForAssertion(() => Assert.Contains(text, Host.Markup), TimeSpan.FromSeconds(10));
+
+    /// <summary>Clicks the first button of the host whose text starts with the label.</summary>
+    protected void Click(string label, string selector = "button") =>
+        Host.FindAll(selector).First(b => b.TextContent.Trim().StartsWith(label)).Click();
+}
