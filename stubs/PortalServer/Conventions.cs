@@ -49,6 +49,12 @@ public class Conventions(Store store)
                 return null;
             case GetUserNavigation navigation:
                 return Navigation(navigation.CustomerId ?? user?.CustomerId);
+            case Velvobex.Portal.ServiceModel.Domain.Authentication.Commands.DisableEnableUser account:
+                // A user's Disabled holds when the account was disabled; null means enabled.
+                var disabled = (Velvobex.Portal.ServiceModel.Domain.Authentication.Models.UserModel)store.Find(typeof(Velvobex.Portal.ServiceModel.Domain.Authentication.Models.UserModel), account.SelectedUserId)
+                    ?? throw new ApiError(404, "NotFound", $"No user has the id {account.SelectedUserId}.");
+                disabled.Disabled = account.Disable ? DateTimeOffset.UtcNow : null;
+                return null;
             case GetTranslationPages:
                 // A translation key is "{page}_{name}": the pages are the keys' first parts.
                 return store.All(typeof(TranslationModel)).Cast<TranslationModel>()

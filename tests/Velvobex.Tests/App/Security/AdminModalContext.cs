@@ -45,7 +45,36 @@ public abstract class AdminModalContext : AppContext
     /// <summary>Waits until the host shows the text.</summary>
     protected void Shows(string text) => Host.WaitForAssertion(() => Assert.Contains(text, Host.Markup), TimeSpan.FromSeconds(10));
 
-    /// <summary>Clicks the first button of the host whose text starts with the label.</summary>
-    protected void Click(string label, string selector = "button") =>
-        Host.FindAll(selector).First(b => b.TextContent.Trim().StartsWith(label)).Click();
+    /// <summary>Clicks the first element of the host (a button by default) whose text starts with the label.</summary>
+    protected Task Click(string label, string selector = "button") =>
+        Act(() => Host.FindAll(selector).First(b => b.TextContent.Trim().StartsWith(label)).ClickAsync(new()));
+
+    /// <summary>Types the value into the input with the placeholder.</summary>
+    protected Task Fill(string placeholder, string value) =>
+        Act(() => Host.Find($"input[placeholder='{placeholder}']").ChangeAsync(new() { Value = value }));
+
+    /// <summary>
+    /// Fires an event on an element found afresh, again when a grid's reload rendered between
+    /// finding the element and firing; does not wait for handlers that wait on a dialog.
+    /// </summary>
+    protected static async Task Act(Func<Task> act)
+    {
+        for (var attempt = 0; ; attempt++)
+        {
+            Task fired;
+            try
+            {
+                fired = act();
+            }
+            catch (Bunit.Rendering.UnknownEventHandlerIdException) when (attempt < 20)
+            {
+                await Task.Delay(50);
+                continue;
+            }
+            await Task.WhenAny(fired, Task.Delay(200));
+            if (fired.IsFaulted)
+                await fired;
+            return;
+        }
+    }
 }

@@ -8,10 +8,10 @@ namespace Velvobex.Tests.App.Security;
 /// <summary>Administration / Users: the list, creating, editing and disabling a user.</summary>
 public class UsersTests : AdminModalContext
 {
-    private void Fill(string placeholder, string value) => Host.Find($"input[placeholder='{placeholder}']").Change(value);
-
     private async Task<UserModel> Stored(string email) =>
         (await Client.GetAsync(new GetUsers())).Results.SingleOrDefault(u => u.EmailAddress == email);
+
+    private AngleSharp.Dom.IElement Row(string text) => Host.FindAll("tr").First(r => r.TextContent.Contains(text));
 
     [Fact]
     public async Task The_list_shows_the_customer_s_users()
@@ -26,14 +26,14 @@ public class UsersTests : AdminModalContext
     public async Task A_new_user_is_saved_and_listed()
     {
         await Open<UsersModal>();
-        Click("Add User");
+        await Click("Add User");
         Shows("Confirm Password");
 
-        Fill("Email Address", "new@velvobex.test");
-        Fill("Full Name", "Nia New");
-        Fill("Password", "Secret12!");
-        Fill("Confirm Password", "Secret12!");
-        Click("Save", "button.btn-success");
+        await Fill("Email Address", "new@velvobex.test");
+        await Fill("Full Name", "Nia New");
+        await Fill("Password", "Secret12!");
+        await Fill("Confirm Password", "Secret12!");
+        await Click("Save", "button.btn-success");
 
         Host.WaitForAssertion(() => Assert.DoesNotContain("Confirm Password", Host.Markup), TimeSpan.FromSeconds(10));
         Shows("Nia New");
@@ -44,14 +44,42 @@ public class UsersTests : AdminModalContext
     public async Task A_new_user_without_a_password_is_refused_in_the_form()
     {
         await Open<UsersModal>();
-        Click("Add User");
+        await Click("Add User");
         Shows("Confirm Password");
 
-        Fill("Email Address", "nopass@velvobex.test");
-        Fill("Full Name", "No Pass");
-        Click("Save", "button.btn-success");
+        await Fill("Email Address", "nopass@velvobex.test");
+        await Fill("Full Name", "No Pass");
+        await Click("Save", "button.btn-success");
 
         Shows("'Password' must not be empty.");
         Assert.Null(await Stored("nopass@velvobex.test"));
+    }
+
+    [Fact]
+    public async Task An_edited_name_is_saved()
+    {
+        await Open<UsersModal>();
+        Shows("Wes Client");
+
+        await Act(() => Row("Wes Client").DoubleClickAsync(new()));
+        Shows("Confirm Password");
+        await Fill("Full Name", "Wes Renamed");
+        await Click("Save", "button.btn-success");
+
+        Host.WaitForAssertion(() => Assert.DoesNotContain("Confirm Password", Host.Markup), TimeSpan.FromSeconds(10));
+        Shows("Wes Renamed");
+        Assert.NotNull(await Stored("webclient@velvobex.test") is { FullName: "Wes Renamed" } user ? user : null);
+    }
+
+    [Fact]
+    public async Task A_disabled_user_is_marked_disabled()
+    {
+        await Open<UsersModal>();
+        Shows("Wes Client");
+
+        await Act(() => Row("Wes Client").QuerySelectorAll("span").First(a => a.TextContent.Trim() == "Disable").ClickAsync(new()));
+
+        Host.WaitForAssertion(() => Assert.Contains("Disabled", Row("Wes Client").TextContent), TimeSpan.FromSeconds(10));
+        Assert.NotNull((await Stored("webclient@velvobex.test")).Disabled);
     }
 }
