@@ -43,7 +43,10 @@ public abstract class AdminModalContext : AppContext
     }
 
     /// <summary>Waits until the host shows the text.</summary>
-    protected void Shows(string text) => Host.WaitForAssertion(() => Assert.Contains(text, Host.Markup), TimeSpan.FromSeconds(10));
+    protected Task Shows(string text) => Host.WaitForAssertionAsync(() => Assert.Contains(text, Host.Markup), TimeSpan.FromSeconds(10));
+
+    /// <summary>Waits until the host no longer shows the text (a dialog closed, a row went).</summary>
+    protected Task Hides(string text) => Host.WaitForAssertionAsync(() => Assert.DoesNotContain(text, Host.Markup), TimeSpan.FromSeconds(10));
 
     /// <summary>Clicks the first element of the host (a button by default) whose text starts with the label.</summary>
     protected Task Click(string label, string selector = "button") =>

@@ -18,8 +18,8 @@ public class UsersTests : AdminModalContext
     {
         await Open<UsersModal>();
 
-        Shows("Wes Client");
-        Shows("Ada Admin");
+        await Shows("Wes Client");
+        await Shows("Ada Admin");
     }
 
     [Fact]
@@ -27,7 +27,7 @@ public class UsersTests : AdminModalContext
     {
         await Open<UsersModal>();
         await Click("Add User");
-        Shows("Confirm Password");
+        await Shows("Confirm Password");
 
         await Fill("Email Address", "new@velvobex.test");
         await Fill("Full Name", "Nia New");
@@ -35,8 +35,8 @@ public class UsersTests : AdminModalContext
         await Fill("Confirm Password", "Secret12!");
         await Click("Save", "button.btn-success");
 
-        Host.WaitForAssertion(() => Assert.DoesNotContain("Confirm Password", Host.Markup), TimeSpan.FromSeconds(10));
-        Shows("Nia New");
+        await Hides("Confirm Password");
+        await Shows("Nia New");
         Assert.Equal("Nia New", (await Stored("new@velvobex.test"))?.FullName);
     }
 
@@ -45,13 +45,13 @@ public class UsersTests : AdminModalContext
     {
         await Open<UsersModal>();
         await Click("Add User");
-        Shows("Confirm Password");
+        await Shows("Confirm Password");
 
         await Fill("Email Address", "nopass@velvobex.test");
         await Fill("Full Name", "No Pass");
         await Click("Save", "button.btn-success");
 
-        Shows("'Password' must not be empty.");
+        await Shows("'Password' must not be empty.");
         Assert.Null(await Stored("nopass@velvobex.test"));
     }
 
@@ -59,15 +59,15 @@ public class UsersTests : AdminModalContext
     public async Task An_edited_name_is_saved()
     {
         await Open<UsersModal>();
-        Shows("Wes Client");
+        await Shows("Wes Client");
 
         await Act(() => Row("Wes Client").DoubleClickAsync(new()));
-        Shows("Confirm Password");
+        await Shows("Confirm Password");
         await Fill("Full Name", "Wes Renamed");
         await Click("Save", "button.btn-success");
 
-        Host.WaitForAssertion(() => Assert.DoesNotContain("Confirm Password", Host.Markup), TimeSpan.FromSeconds(10));
-        Shows("Wes Renamed");
+        await Hides("Confirm Password");
+        await Shows("Wes Renamed");
         Assert.NotNull(await Stored("webclient@velvobex.test") is { FullName: "Wes Renamed" } user ? user : null);
     }
 
@@ -75,11 +75,11 @@ public class UsersTests : AdminModalContext
     public async Task A_disabled_user_is_marked_disabled()
     {
         await Open<UsersModal>();
-        Shows("Wes Client");
+        await Shows("Wes Client");
 
         await Act(() => Row("Wes Client").QuerySelectorAll("span").First(a => a.TextContent.Trim() == "Disable").ClickAsync(new()));
 
-        Host.WaitForAssertion(() => Assert.Contains("Disabled", Row("Wes Client").TextContent), TimeSpan.FromSeconds(10));
+        await Host.WaitForAssertionAsync(() => Assert.Contains("Disabled", Row("Wes Client").TextContent), TimeSpan.FromSeconds(10));
         Assert.NotNull((await Stored("webclient@velvobex.test")).Disabled);
     }
 }
