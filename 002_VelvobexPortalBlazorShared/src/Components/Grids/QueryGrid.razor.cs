@@ -357,6 +357,7 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
         // System.Timers.Timer repeats by default, so stopping it here makes each countdown fire
         // only once.
         _timer?.Stop();
+        // The timer fires off the renderer's thread; the reload renders, so it runs through it.
         _ = InvokeAsync(Reload);
     }
 

@@ -37,11 +37,14 @@ public abstract class AdminModalContext : AppContext
     protected void Click(string text) =>
         Host.WaitForAssertion(() => Host.FindAll("button, a, .dropdown-item").Last(b => b.TextContent.Trim().StartsWith(text)).Click(), Wait);
 
-    /// <summary>The dialog of type T opened over the entry, once its form shows.</summary>
+    /// <summary>The dialog of type T opened over the entry, once its form shows and its load has rendered.</summary>
     protected IRenderedComponent<T> Dialog<T>() where T : Microsoft.AspNetCore.Components.IComponent
     {
         Host.WaitForAssertion(() => Assert.NotEmpty(Host.FindComponent<T>().FindAll("input")), Wait);
-        return Host.FindComponent<T>();
+        var dialog = Host.FindComponent<T>();
+        for (var (renders, still) = (-1, 0); still < 4; Thread.Sleep(150))
+            (renders, still) = renders == dialog.RenderCount ? (renders, still + 1) : (dialog.RenderCount, 0);
+        return dialog;
     }
 
     /// <summary>
