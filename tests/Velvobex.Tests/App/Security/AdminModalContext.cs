@@ -83,6 +83,8 @@ public abstract class AdminModalContext : AppContext
                 continue;
             }
             await Task.WhenAny(fired, Task.Delay(200));
+            if (fired.IsFaulted && fired.Exception.InnerException is Bunit.Rendering.UnknownEventHandlerIdException && attempt < 20)
+                continue;
             if (fired.IsFaulted)
                 await fired;
             return;
