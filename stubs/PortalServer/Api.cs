@@ -74,6 +74,8 @@ public class Api(Store store, ILogger<Api> log)
             }
         }
 
+        app.MapGet("/api/event-stream", ctx => store.Events.Listen(ctx));
+
         var byName = Requests.GroupBy(t => t.Name, StringComparer.OrdinalIgnoreCase)
             .ToDictionary(g => g.Key, g => g.First(), StringComparer.OrdinalIgnoreCase);
         app.Map("/api/json/reply/{typeName}", (HttpContext ctx, string typeName) => byName.TryGetValue(typeName, out var type)
@@ -103,6 +105,13 @@ public class Api(Store store, ILogger<Api> log)
             var answer = _conventions.Answer(request, user, ctx.Request.Query);
             if (answer == null)
                 ctx.Response.StatusCode = 204;
+            else if (answer is FileAnswer file)
+            {
+                if (file.FileName != null)
+                    ctx.Response.Headers.ContentDisposition = $"inline; filename=\"{file.FileName}\"";
+                ctx.Response.ContentType = file.ContentType;
+                await ctx.Response.Body.WriteAsync(file.Bytes);
+            }
             else
                 await ApiError.WriteJson(ctx, answer);
         }

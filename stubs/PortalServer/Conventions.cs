@@ -12,8 +12,6 @@ using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Queries;
-using Velvobex.Portal.ServiceModel.Domain.Content.Models;
-using Velvobex.Portal.ServiceModel.Domain.Navigation.Models;
 using Velvobex.Portal.ServiceModel.Domain.Portal.Models;
 using Velvobex.Portal.ServiceModel.Domain.Portal.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Translation.Commands;
@@ -28,13 +26,17 @@ public class Conventions(Store store)
     private static readonly HashSet<string> Paging = new(StringComparer.OrdinalIgnoreCase)
         { "skip", "take", "orderBy", "orderByDesc", "include", "fields", "format", "jsconfig" };
 
-    private readonly NavigationEditing _navigation = new(store);
+    /// <summary>The server's handlers (every IHandler class, made with the store), asked before the conventions.</summary>
+    private readonly List<IHandler> _handlers = typeof(Conventions).Assembly.GetTypes()
+        .Where(t => typeof(IHandler).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract)
+        .Select(t => (IHandler)Activator.CreateInstance(t, store)).ToList();
 
     /// <summary>The answer to the request, or null for an empty 204; throws ApiError where there is none.</summary>
     public object Answer(object request, SeedUser user, IQueryCollection query)
     {
-        if (_navigation.TryAnswer(request, () => Navigation(user?.CustomerId).NavigationItems, out var edited))
-            return edited;
+        foreach (var handler in _handlers)
+            if (handler.TryAnswer(request, user, out var handled))
+                return handled;
         var type = request.GetType();
         var response = type.GetInterfaces()
             .FirstOrDefault(i => i.IsGenericType && (i.GetGenericTypeDefinition() == typeof(IQuery<>) || i.GetGenericTypeDefinition() == typeof(IReturn<>)))
@@ -52,8 +54,6 @@ public class Conventions(Store store)
                 if (!store.All(typeof(TranslationModel)).Cast<TranslationModel>().Any(t => t.Key == add.Key))
                     store.Add(new TranslationModel { Id = Guid.NewGuid(), Key = add.Key, Value = add.Value });
                 return null;
-            case GetUserNavigation navigation:
-                return Navigation(navigation.CustomerId ?? user?.CustomerId);
             case GetActivationLink link:
                 // An unknown or used link answers nothing (204).
                 return store.Find(typeof(ActivationLinkModel), link.ActivationId);
@@ -103,20 +103,6 @@ public class Conventions(Store store)
         model.AuthProvider = "credentials";
         model.UserAuthName ??= user.UserName;
         return model;
-    }
-
-    /// <summary>The side menu: the top entries with their children below them, and the pages they lead to.</summary>
-    private UserNavigationModel Navigation(string customerId)
-    {
-        var entries = JsonSerializer.DeserializeFromString<List<NavigationModel>>(JsonSerializer.SerializeToString(
-            store.All(typeof(NavigationModel)).Cast<NavigationModel>().Where(n => n.CustomerId == null || n.CustomerId == customerId).ToList()));
-        foreach (var entry in entries)
-            entry.Children = entries.Where(c => c.ParentNavigationId != null && c.ParentNavigationId == entry.Id).OrderBy(c => c.Order).ToList();
-        return new UserNavigationModel
-        {
-            NavigationItems = entries.Where(n => string.IsNullOrEmpty(n.ParentNavigationId)).OrderBy(n => n.Order).ToList(),
-            ContentItems = store.All(typeof(ContentModel)).Cast<ContentModel>().ToList(),
-        };
     }
 
     /// <summary>CreateUpdateX, CreateX, UpdateX: the model named after X, found by its key or added.</summary>

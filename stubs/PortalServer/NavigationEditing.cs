@@ -1,21 +1,27 @@
-// Part of the stand-in for the portal's API server: the navigation editor's tree requests
-// (roots, children, full tree, add, rename, move, content options), which no convention answers.
+// Part of the stand-in for the portal's API server: the side menu and the navigation editor's tree
+// requests (roots, children, full tree, add, rename, move, content options), which no convention answers.
+using ServiceStack.Text;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Models;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Portal.Models;
+using Velvobex.Portal.ServiceModel.Domain.Portal.Queries;
 using Velvobex.Portal.ServiceModel.Objects;
 
 namespace Velvobex.PortalServer;
 
-public class NavigationEditing(Store store)
+public class NavigationEditing(Store store) : IHandler
 {
-    /// <summary>The answer to a navigation editor request; false when the request is another.</summary>
-    public bool TryAnswer(object request, Func<List<NavigationModel>> tree, out object answer)
+    public bool TryAnswer(object request, SeedUser user, out object answer)
     {
         answer = null;
+        List<NavigationModel> tree() => Navigation(user?.CustomerId).NavigationItems;
         switch (request)
         {
+            case GetUserNavigation navigation:
+                answer = Navigation(navigation.CustomerId ?? user?.CustomerId);
+                return true;
             case GetNavigationFull or GetNavigationRoots:
                 answer = List(tree());
                 return true;
@@ -48,6 +54,20 @@ public class NavigationEditing(Store store)
                 return true;
         }
         return false;
+    }
+
+    /// <summary>The side menu: the top entries with their children below them, and the pages they lead to.</summary>
+    private UserNavigationModel Navigation(string customerId)
+    {
+        var entries = JsonSerializer.DeserializeFromString<List<NavigationModel>>(JsonSerializer.SerializeToString(
+            store.All(typeof(NavigationModel)).Cast<NavigationModel>().Where(n => n.CustomerId == null || n.CustomerId == customerId).ToList()));
+        foreach (var entry in entries)
+            entry.Children = entries.Where(c => c.ParentNavigationId != null && c.ParentNavigationId == entry.Id).OrderBy(c => c.Order).ToList();
+        return new UserNavigationModel
+        {
+            NavigationItems = entries.Where(n => string.IsNullOrEmpty(n.ParentNavigationId)).OrderBy(n => n.Order).ToList(),
+            ContentItems = store.All(typeof(ContentModel)).Cast<ContentModel>().ToList(),
+        };
     }
 
     private static QueryList<NavigationModel> List(List<NavigationModel> items) => new() { Results = items, Total = items.Count };

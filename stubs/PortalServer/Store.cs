@@ -23,6 +23,9 @@ public class Store
 
     public List<SeedUser> Users { get; } = new();
 
+    /// <summary>The server-sent event stream that handlers publish to.</summary>
+    public EventStream Events { get; } = new();
+
     /// <summary>
     /// Reads {"Users":[...], "Models":{"TypeName":[...]}}; a type is named by its simple name, or
     /// by its full name where the simple name is not unique.
