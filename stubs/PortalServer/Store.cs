@@ -9,7 +9,7 @@ using Velvobex.Portal.ServiceModel.Objects;
 namespace Velvobex.PortalServer;
 
 /// <summary>A seeded user: the current-user model plus the password that signs it in.</summary>
-public class SeedUser : AuthenticatedUserModel
+public partial class SeedUser : AuthenticatedUserModel
 {
     public string Password { get; set; }
 }
