@@ -42,7 +42,8 @@ public partial class SurveyEditor : VelvobexComponentBase
     {
         await base.OnParametersSetAsync();
         System.Console.WriteLine(EditorSurveyFactory.GetHashCode());
-        errorSummary.ClearErrors();
+        // Null on the first load: the summary is captured when the component first renders.
+        errorSummary?.ClearErrors();
         try
         {
             var response = await Client.GetAsync<QuerySingleton<SurveyHeaderModel>>(new GetSurveyHeader {Id = SurveyHeaderId});

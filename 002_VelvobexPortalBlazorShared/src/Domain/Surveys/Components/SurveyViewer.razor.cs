@@ -84,7 +84,8 @@ namespace Velvobex.Portal.Blazor.Shared.Domain.Surveys.Components
 
         private async Task LoadHeader()
         {
-            _errorSummary.ClearErrors();
+            // Null on the first load: the summary is captured when the component first renders.
+            _errorSummary?.ClearErrors();
             try
             {
                 QuerySingleton<SurveyHeaderModel> headerResponse = await Client.GetAsync(new GetSurveyHeader() { Id = SurveyHeaderId });
