@@ -50,7 +50,7 @@ public class Surveys(Store store) : IHandler
                     ?? throw new ApiError(404, "NotFound", $"No user has the id {assign.UserId}.");
                 (assigned.UserId, assigned.OwnedByName) = (assign.UserId, owner.FullName);
                 if (assign.SetIncomplete)
-                    (assigned.Status, assigned.Completed) = ((assign.SendToDevice ? SurveyStatus.StartedOnDevice : SurveyStatus.StartedOnWeb).ToString(), null);
+                    (assigned.Status, assigned.Completed) = (assign.SendToDevice ? nameof(SurveyStatus.StartedOnDevice) : nameof(SurveyStatus.StartedOnWeb), null);
                 return true;
             case GetUsersWithRoles withRoles:
                 var users = store.All(typeof(UserModel)).Cast<UserModel>()
