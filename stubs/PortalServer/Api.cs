@@ -106,11 +106,12 @@ public class Api(Store store, ILogger<Api> log)
             if (answer == null)
                 ctx.Response.StatusCode = 204;
             else if (answer is FileAnswer file)
+                await WriteFile(ctx, file);
+            else if (answer is byte[] || (answer is string && type.GetCustomAttribute<AddHeaderAttribute>()?.ContentType != null))
             {
-                if (file.FileName != null)
-                    ctx.Response.Headers.ContentDisposition = $"inline; filename=\"{file.FileName}\"";
-                ctx.Response.ContentType = file.ContentType;
-                await ctx.Response.Body.WriteAsync(file.Bytes);
+                // Bytes (and a string the DTO declares another content type for) are sent as they are.
+                var bytes = answer as byte[] ?? System.Text.Encoding.UTF8.GetBytes((string)answer);
+                await WriteFile(ctx, new FileAnswer(bytes, type.GetCustomAttribute<AddHeaderAttribute>()?.ContentType ?? ContentType(bytes)));
             }
             else
                 await ApiError.WriteJson(ctx, answer);
@@ -124,6 +125,30 @@ public class Api(Store store, ILogger<Api> log)
             log.LogError(e, "{Type} failed", type.Name);
             await ApiError.Write(ctx, 500, new ResponseStatus(e.GetType().Name, e.Message));
         }
+    }
+
+    private static async Task WriteFile(HttpContext ctx, FileAnswer file)
+    {
+        if (file.FileName != null)
+            ctx.Response.Headers.ContentDisposition = $"inline; filename=\"{file.FileName}\"";
+        ctx.Response.ContentType = file.ContentType;
+        await ctx.Response.Body.WriteAsync(file.Bytes);
+    }
+
+    /// <summary>The content type of a file from its first bytes: the picture formats, PDF, SVG, else plain bytes.</summary>
+    public static string ContentType(byte[] bytes)
+    {
+        bool Starts(params byte[] head) => bytes.Length >= head.Length && bytes.AsSpan(0, head.Length).SequenceEqual(head);
+        if (Starts(0x89, (byte)'P', (byte)'N', (byte)'G'))
+            return "image/png";
+        if (Starts(0xFF, 0xD8, 0xFF))
+            return "image/jpeg";
+        if (Starts((byte)'G', (byte)'I', (byte)'F'))
+            return "image/gif";
+        if (Starts((byte)'%', (byte)'P', (byte)'D', (byte)'F'))
+            return "application/pdf";
+        var text = System.Text.Encoding.UTF8.GetString(bytes, 0, Math.Min(bytes.Length, 512)).TrimStart();
+        return text.StartsWith("<svg") || (text.StartsWith("<?xml") && text.Contains("<svg")) ? "image/svg+xml" : "application/octet-stream";
     }
 
     /// <summary>[NoAuthenticate] lets anyone in; [Authenticate] needs a user; [RequiresAnyRole] one of its roles.</summary>
@@ -174,6 +199,40 @@ public class Api(Store store, ILogger<Api> log)
         return request;
     }
 
+    /// <summary>The failures of the DTO's declarative checks ([ValidateNotEmpty], [ValidateMaximumLength] ...), worded as FluentValidation words them.</summary>
+    private static List<FluentValidation.Results.ValidationFailure> Declared(object request)
+    {
+        var failures = new List<FluentValidation.Results.ValidationFailure>();
+        foreach (var p in request.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+        {
+            var value = p.GetValue(request);
+            var text = value as string;
+            var label = $"'{System.Text.RegularExpressions.Regex.Replace(p.Name, "(?<=[a-z])(?=[A-Z])", " ")}'";
+            string Fails(Attribute a) => a switch
+            {
+                ValidateNotEmptyAttribute when Values.IsDefault(value) || (text != null && string.IsNullOrWhiteSpace(text))
+                    || (value is System.Collections.IEnumerable e and not string && !e.GetEnumerator().MoveNext()) => $"{label} must not be empty.",
+                ValidateMaximumLengthAttribute max when text?.Length > max.Max =>
+                    $"The length of {label} must be {max.Max} characters or fewer. You entered {text.Length} characters.",
+                ValidateMinimumLengthAttribute min when text != null && text.Length < min.Min =>
+                    $"The length of {label} must be at least {min.Min} characters. You entered {text.Length} characters.",
+                ValidateGreaterThanAttribute more when value is IConvertible n && n.GetTypeCode() is >= TypeCode.SByte and <= TypeCode.Decimal && Convert.ToDecimal(n) <= more.Value =>
+                    $"{label} must be greater than '{more.Value}'.",
+                ValidateLessThanOrEqualAttribute most when value is IConvertible n && n.GetTypeCode() is >= TypeCode.SByte and <= TypeCode.Decimal && Convert.ToDecimal(n) > most.Value =>
+                    $"{label} must be less than or equal to '{most.Value}'.",
+                ValidateEmailAttribute when !string.IsNullOrEmpty(text) && !System.Text.RegularExpressions.Regex.IsMatch(text, @"^[^@\s]+@[^@\s]+$") =>
+                    $"{label} is not a valid email address.",
+                ValidateRegularExpressionAttribute pattern when !string.IsNullOrEmpty(text) && !System.Text.RegularExpressions.Regex.IsMatch(text, pattern.Pattern) =>
+                    pattern.Message ?? $"{label} is not in the correct format.",
+                _ => null,
+            };
+            foreach (var attribute in p.GetCustomAttributes())
+                if (Fails(attribute) is { } message)
+                    failures.Add(new FluentValidation.Results.ValidationFailure(p.Name, message) { ErrorCode = attribute.GetType().Name[8..^9] });
+        }
+        return failures;
+    }
+
     /// <summary>Runs every validator of the ServiceModel that takes this DTO; 400 with its field errors.</summary>
     private async Task Validate(object request)
     {
@@ -192,7 +251,7 @@ public class Api(Store store, ILogger<Api> log)
             }
         }
 
-        var failures = new List<FluentValidation.Results.ValidationFailure>();
+        var failures = Declared(request);
         foreach (var validator in validators)
             failures.AddRange((await validator.ValidateAsync(new ValidationContext<object>(request))).Errors);
         if (failures.Count > 0)

@@ -20,6 +20,8 @@ public class Store
 
     private readonly object _lock = new();
     private readonly List<object> _entities = new();
+    private readonly Dictionary<(Type, string), object> _singles = new();
+    private readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, byte[]> _files = new();
 
     public List<SeedUser> Users { get; } = new();
 
@@ -67,9 +69,34 @@ public class Store
     /// <summary>The entities of type m (or related to it), each as an m.</summary>
     public List<object> All(Type m) => Stored(m).Select(e => As(e, m)).ToList();
 
-    /// <summary>The entity itself when it is an m, else a new m with its values.</summary>
+    /// <summary>The entity itself when it is an m (or m is abstract), else a new m with its values.</summary>
     public static object As(object entity, Type m) =>
-        entity.GetType() == m ? entity : Activator.CreateInstance(m).PopulateWith(entity);
+        entity.GetType() == m || (m.IsAbstract && m.IsInstanceOfType(entity)) ? entity : Activator.CreateInstance(m).PopulateWith(entity);
+
+    /// <summary>
+    /// The one record of a model without a key (branding, security configuration) for the customer:
+    /// the customer's own once saved, else the seeded one; with own, the customer's own (a copy of
+    /// the seeded one where it has none yet), to be changed.
+    /// </summary>
+    public object Single(Type m, string customerId, bool own = false)
+    {
+        lock (_lock)
+        {
+            if (_singles.TryGetValue((m, customerId ?? ""), out var mine))
+                return mine;
+            var seeded = _entities.FirstOrDefault(e => Related(e.GetType(), m));
+            if (!own)
+                return seeded == null ? null : As(seeded, m);
+            mine = seeded == null ? Activator.CreateInstance(m)
+                : JsonSerializer.DeserializeFromString(JsonSerializer.SerializeToString(As(seeded, m), m), m);
+            return _singles[(m, customerId ?? "")] = mine;
+        }
+    }
+
+    /// <summary>The file kept with an entity (an upload its model holds no bytes for), or null.</summary>
+    public byte[] FileOf(object entity) => _files.TryGetValue(entity, out var bytes) ? bytes : null;
+
+    public void KeepFile(object entity, byte[] bytes) => _files.AddOrUpdate(entity, bytes);
 
     /// <summary>The stored entity of type m (or related to it) whose key is id.</summary>
     public object Find(Type m, string id) =>
@@ -87,9 +114,19 @@ public class Store
     /// <summary>A model's name without "Model": ProjectModel is "Project".</summary>
     public static string Stem(Type t) => t.Name.EndsWith("Model") && t.Name.Length > 5 ? t.Name[..^5] : t.Name;
 
-    /// <summary>The key of a model: Id, else {Stem}Id (CustomerModel.CustomerId).</summary>
+    /// <summary>
+    /// The key of a model: Id, else {Stem}Id (CustomerModel.CustomerId), else its one *Id property
+    /// (CustomerSettingModel.SettingId); null for a model without one.
+    /// </summary>
     public static System.Reflection.PropertyInfo KeyProperty(Type t) =>
-        t.GetProperty("Id") ?? t.GetProperty(Stem(t) + "Id");
+        t.GetProperty("Id") ?? t.GetProperty(Stem(t) + "Id") ?? SingleId(t.GetProperties());
+
+    /// <summary>The one property of these named *Id, or null where there is none or more than one.</summary>
+    public static System.Reflection.PropertyInfo SingleId(IEnumerable<System.Reflection.PropertyInfo> properties)
+    {
+        var ids = properties.Where(p => p.Name.EndsWith("Id")).Take(2).ToList();
+        return ids.Count == 1 ? ids[0] : null;
+    }
 
     public static object KeyOf(object entity) => KeyProperty(entity.GetType())?.GetValue(entity);
 

@@ -72,6 +72,10 @@ public static class Values
         }
     }
 
+    /// <summary>What a request leaves unset: null or a value type's default.</summary>
+    public static bool IsDefault(object value) =>
+        value == null || (value.GetType().IsValueType && value.Equals(Activator.CreateInstance(value.GetType())));
+
     /// <summary>What the client leaves out: null, an empty list, or a value type's default.</summary>
     public static bool IsEmpty(object value) => value switch
     {
@@ -91,15 +95,19 @@ public static class Values
             && p.Name != "Context" && (p.DeclaringType?.Namespace != typeof(Velvobex.Portal.ServiceModel.Objects.QueryList<>).Namespace || p.Name == "Id"))
         .GroupBy(p => p.Name, StringComparer.OrdinalIgnoreCase).Select(g => g.First());
 
-    /// <summary>Sets the target's properties from the source's properties of the same name.</summary>
-    public static int Copy(object source, object target, bool skipNulls, params string[] except)
+    /// <summary>
+    /// Sets the target's properties from the source's properties of the same name, but from the
+    /// values skip names (nulls, or the defaults a request leaves unset). Bytes go only into bytes.
+    /// </summary>
+    public static int Copy(object source, object target, Predicate<object> skip, params string[] except)
     {
         var count = 0;
         foreach (var p in Carried(source.GetType()).Where(p => !except.Contains(p.Name, StringComparer.OrdinalIgnoreCase)))
         {
             var to = target.GetType().GetProperty(p.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
             var value = p.GetValue(source);
-            if (to?.CanWrite != true || (skipNulls && value == null) || !TryCoerce(value, to.PropertyType, out var converted))
+            if (to?.CanWrite != true || skip?.Invoke(value) == true || (value is byte[] && to.PropertyType != typeof(byte[]))
+                || !TryCoerce(value, to.PropertyType, out var converted))
                 continue;
             to.SetValue(target, converted);
             count++;

@@ -2,7 +2,23 @@ using System.Collections.Specialized;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.AspNetCore.Mvc.Testing.Handlers;
 using ServiceStack;
+using Velvobex.Portal.ServiceModel.Domain.Authentication.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Billing.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Billing.Models;
+using Velvobex.Portal.ServiceModel.Domain.Billing.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Customer.Commands;
+using Velvobex.Portal.ServiceModel.Domain.DataGroup.Commands;
+using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Commands;
+using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Icon.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Icon.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Navigation.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Scheduling.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Scheduling.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Survey.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Survey.Models;
+using Velvobex.Portal.ServiceModel.Domain.Survey.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Configuration.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Queries;
@@ -13,6 +29,8 @@ using Velvobex.Portal.ServiceModel.Domain.Translation.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Projects.Models;
 using Velvobex.Portal.ServiceModel.Infrastructure;
 using Velvobex.Portal.ServiceModel.Objects;
+using Velvobex.Portal.ServiceModel.Types.Scheduling;
+using Velvobex.PortalServer;
 
 namespace Velvobex.Tests;
 
@@ -154,6 +172,133 @@ public class PortalServerTests : IDisposable
         var error = await Refused(501, () => client.GetAsync(new GetBuildingsCountByProject { ProjectId = "p1" }));
 
         Assert.Contains(nameof(GetBuildingsCountByProject), error.Message);
+    }
+
+    [Fact]
+    public async Task A_declared_check_refuses_an_empty_or_too_long_value_naming_the_field()
+    {
+        var client = await SignedIn("admin");
+
+        var empty = await Refused(400, () => client.PostAsync(new CreateUpdateSchedule { Id = "s1", Description = "No code" }));
+        var tooLong = await Refused(400, () => client.PostAsync(new CreateUpdateDataGroup { Id = "g1", Name = new string('n', 257) }));
+
+        Assert.Equal(("Code", "'Code' must not be empty."), (empty.ToResponseStatus().Errors[0].FieldName, empty.Message));
+        Assert.Equal("Name", Assert.Single(tooLong.ToResponseStatus().Errors).FieldName);
+    }
+
+    [Fact]
+    public async Task A_delete_finds_the_key_the_request_names_in_its_own_way()
+    {
+        var client = await SignedIn("admin");
+        await client.PostAsync(new CreateCustomIcon { Id = "i1", Name = "Pump", Code = "pump", Picture = "<svg/>" });
+
+        await client.PostAsync(new DeleteCustomIcon { IconId = "i1" });
+
+        Assert.Empty((await client.GetAsync(new GetCustomIcons())).Results);
+    }
+
+    [Fact]
+    public async Task A_model_without_a_key_is_the_customer_s_one_record_saved_whole()
+    {
+        var client = await SignedIn("admin");
+
+        await client.PostAsync(new UpdateSecurityConfiguration { UseAdvancedSecurity = true, MinRequiredPasswordLength = 12 });
+        await client.PostAsync(new UpdateSecurityConfiguration { UseAdvancedSecurity = false, MinRequiredPasswordLength = 10 });
+
+        var saved = await client.GetAsync(new Velvobex.Portal.ServiceModel.Domain.Customer.Queries.GetSecurityConfiguration());
+        Assert.Equal((false, 10), (saved.UseAdvancedSecurity, saved.MinRequiredPasswordLength));
+    }
+
+    [Fact]
+    public async Task An_update_writes_only_what_the_request_sets_and_an_update_without_a_model_changes_its_entity()
+    {
+        var client = await SignedIn("admin");
+        var customer = await client.GetAsync(new GetCustomer());
+
+        await client.PostAsync(new CreateUpdateCustomerRequest { Id = customer.CustomerId, Name = customer.Name, Town = "York", County = "Yorkshire", PostCode = "YO1", Country = "UK" });
+        await client.PostAsync(new CreateUpdateSchedule { Id = "s1", Code = "S1", Status = ScheduleStatus.Suspended });
+        await client.PostAsync(new UpdateScheduleStatus { ScheduleId = "s1", Status = ScheduleStatus.Active });
+
+        var saved = await client.GetAsync(new GetCustomer());
+        Assert.Equal(("York", true, true), (saved.Town, saved.Enabled, saved.Features.InsightEnabled));
+        Assert.Equal(ScheduleStatus.Active, (await client.GetAsync(new GetScheduleById { Id = "s1" })).Item.Status);
+    }
+
+    [Fact]
+    public async Task A_wrapped_record_is_stored_as_it_is()
+    {
+        var client = await SignedIn("admin");
+
+        await client.PostAsync(new UpdateBillingConfiguration { model = new BillingConfigurationModel { Id = "b1", Name = "Annual", Notes = "first" } });
+        await client.PostAsync(new UpdateBillingConfiguration { model = new BillingConfigurationModel { Id = "b1", Name = "Annual" } });
+
+        var stored = Assert.Single((await client.GetAsync(new GetBillingConfigurations())).Results);
+        Assert.Equal(("Annual", null), (stored.Name, stored.Notes));
+    }
+
+    [Fact]
+    public async Task An_upload_is_kept_as_bytes_and_served_as_a_file()
+    {
+        var client = await SignedIn("admin");
+        var png = new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 1, 2, 3 };
+
+        await client.PostAsync(new CreateDocument { DocumentId = "d1", Name = "Plan", FileName = "plan.png", Document = png });
+
+        Assert.Equal(png, (await client.GetAsync(new GetDocument { DocumentId = "d1" })).Value);
+        Assert.DoesNotContain((await client.GetAsync(new GetDocuments())).Results, d => d.Document == "System.Byte[]");
+        Assert.Equal("image/png", Velvobex.PortalServer.Api.ContentType(png));
+    }
+
+    [Fact]
+    public async Task A_model_without_a_parameterless_constructor_is_built_from_the_stored_models()
+    {
+        var client = await SignedIn("admin");
+        var header = Guid.NewGuid();
+        await client.PostAsync(new UpdateSurveyAnswer { Answer = new SurveyAnswerModel { Id = "a1", SurveyHeaderId = header.ToString(), Value = "42" } });
+
+        var survey = (await client.GetAsync(new GetSurveyDetails { SurveyHeaderId = header })).Item;
+
+        Assert.Equal("42", Assert.Single(survey.Answers).Value);
+    }
+
+    [Fact]
+    public async Task Search_terms_of_an_Or_query_widen_while_own_filters_narrow()
+    {
+        var client = await SignedIn("admin");
+        await client.PostAsync(new CreateUpdateProject { Id = "p1", Name = "North", Code = "N1", IsPinning = true });
+        await client.PostAsync(new CreateUpdateProject { Id = "p2", Name = "South", Code = "S1" });
+
+        var headers = await client.GetAsync<QueryList<SurveyHeadersModel>>(new GetSurveyHeaders(), new NameValueCollection { ["NameContains"] = "fire", ["SurveyNumberContains"] = "1002" });
+        var pinning = await client.GetAsync(new GetProjects { PinningFilter = "Enabled" });
+
+        Assert.Equal(2, headers.Results.Count);
+        Assert.Equal("p1", Assert.Single(pinning.Results).Id);
+    }
+
+    [Fact]
+    public async Task A_model_declaring_its_own_Id_is_stored_and_listed()
+    {
+        var client = await SignedIn("admin");
+
+        await client.PostAsync(new CreateUpdateCustomerTranslationCommand { TranslationId = "t1", Key = "Home_Title", Value = "Welcome" });
+
+        Assert.Contains((await client.GetAsync(new GetCustomerTranslations())).Results, t => t.Value == "Welcome");
+    }
+
+    [Fact]
+    public async Task A_message_published_to_a_channel_reaches_its_listener_only()
+    {
+        var http = _factory.CreateClient();
+        using var stream = await http.GetStreamAsync("/api/event-stream?channel=Updates");
+        using var reader = new StreamReader(stream);
+        Assert.StartsWith("data: Updates@cmd.onConnect", await reader.ReadLineAsync());
+
+        var events = _factory.Services.GetService(typeof(Store)) is Store store ? store.Events : null;
+        events.Publish("Other", "not for this listener");
+        events.Publish("Updates", "step 1");
+
+        await reader.ReadLineAsync();
+        Assert.Equal("data: Updates@cmd.String \"step 1\"", await reader.ReadLineAsync());
     }
 
     [Fact]

@@ -72,14 +72,14 @@ public class UsersTests : AdminModalContext
     }
 
     [Fact]
-    public async Task A_disabled_user_is_marked_disabled()
+    public async Task A_disabled_user_leaves_the_list_of_enabled_users()
     {
         await Open<UsersModal>();
         await Shows("Wes Client");
 
         await Act(() => Row("Wes Client").QuerySelectorAll("span").First(a => a.TextContent.Trim() == "Disable").ClickAsync(new()));
 
-        await Host.WaitForAssertionAsync(() => Assert.Contains("Disabled", Row("Wes Client").TextContent), TimeSpan.FromSeconds(10));
+        await Hides("Wes Client");
         Assert.NotNull((await Stored("webclient@velvobex.test")).Disabled);
     }
 }

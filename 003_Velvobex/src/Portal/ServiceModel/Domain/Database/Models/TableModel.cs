@@ -4,7 +4,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Database.Models;
 
 public class TableModel : PortalModel 
 {
-    public string Id { get; set; }
+    public override string Id { get; set; }
     public string Name { get; set; }
     public string Description { get; set; }
     public bool Auditing { get; set; }

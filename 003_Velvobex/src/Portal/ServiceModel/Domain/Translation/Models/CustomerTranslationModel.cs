@@ -4,7 +4,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Translation.Models;
 
 public class CustomerTranslationModel : PortalModel
 {
-    public string Id { get; set; }
+    public override string Id { get; set; }
 
     public string TranslationGroupId { get; set; }
 

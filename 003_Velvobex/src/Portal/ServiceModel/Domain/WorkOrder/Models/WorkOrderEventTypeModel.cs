@@ -8,7 +8,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.WorkOrder.Models
     /// </summary>
     public class WorkOrderEventTypeModel : PortalModel , IPickListEvent
     {
-        public string Id { get; set; }
+        public override string Id { get; set; }
         public string Name { get; set; }
     }
 }

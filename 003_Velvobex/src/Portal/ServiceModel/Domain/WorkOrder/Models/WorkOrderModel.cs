@@ -14,7 +14,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.WorkOrder.Models
     /// </summary>
     public class WorkOrderModel : PortalModel
     {
-        public string Id { get; set; }
+        public override string Id { get; set; }
 
         public string AbortReason { get; set; }
 
