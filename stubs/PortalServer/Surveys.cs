@@ -1,6 +1,7 @@
 // Part of the stand-in for the portal's API server: the survey requests no convention answers — a
-// survey's questions and answers, saving an answer, reassigning or reverting a survey, the users
-// with given roles, the buildings of the chosen areas, and the designer's question templates.
+// survey's questions and answers, its authorisation trail, saving an answer, reassigning or reverting
+// a survey, the users with given roles, the buildings of the chosen areas, and the designer's
+// question templates.
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Location.Models;
@@ -38,6 +39,12 @@ public class Surveys(Store store) : IHandler
                     Item = new SurveyModel(answers, questions,
                         (SurveyHeaderModel)Store.As(surveyHeader, typeof(SurveyHeaderModel)), null, details.ParentAnswerId?.ToString()),
                 };
+                return true;
+            case GetSurveyAuthorisationTrail trail:
+                // The trail of one survey, newest first (the general ItemId rule finds two ids here: PortalModel's StringId too).
+                var steps = store.All(typeof(SurveyAuthorisationTrailModel)).Cast<SurveyAuthorisationTrailModel>()
+                    .Where(t => Same(t.SurveyHeaderId, trail.ItemId)).OrderByDescending(t => t.Date).ToList();
+                answer = new QueryList<SurveyAuthorisationTrailModel> { Results = steps, Total = steps.Count };
                 return true;
             case UpdateSurveyAnswer update:
                 store.Remove(store.Find(typeof(SurveyAnswerModel), update.Answer?.Id)

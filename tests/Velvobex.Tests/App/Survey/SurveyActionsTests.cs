@@ -45,6 +45,17 @@ public class SurveyActionsTests : SurveyListContext
     }
 
     [Fact]
+    public async Task A_search_term_finds_the_surveys_any_of_whose_fields_hold_it()
+    {
+        await OpenList();
+
+        Screen.Find("input[placeholder='Type to filter...']").Input("Mill");
+
+        Screen.WaitForAssertion(() => Assert.DoesNotContain("S-1601", Screen.Markup));
+        Assert.Contains("S-1603", Assert.Single(Screen.FindAll("tbody tr")).TextContent);
+    }
+
+    [Fact]
     public async Task A_reassigned_and_reverted_survey_shows_its_new_owner_and_status()
     {
         await OpenList();
@@ -69,7 +80,12 @@ public class SurveyActionsTests : SurveyListContext
         await SignIn("admin@velvobex.test", "admin");
         var customer = await Client.GetAsync(new GetCustomer());
         customer.Features.Survey.I.EnableSurveyApprovals = true;
-        await Client.PostAsync(new UpdateCustomerRequest { Name = customer.Name, DomainName = customer.DomainName, Features = customer.Features });
+        // The save the Customer Features dialog sends; the request requires a provision key and trial expiry.
+        await Client.PostAsync(new UpdateCustomerRequest
+        {
+            Name = customer.Name, DomainName = customer.DomainName, Enabled = true, Features = customer.Features,
+            ProvisionKey = customer.ProvisionKey ?? "SURVEYS", TrialExpiry = customer.TrialExpiry ?? DateTime.Today,
+        });
         await OpenList();
 
         Shows("Awaiting approval");
