@@ -80,6 +80,7 @@ public class GridStack : ComponentBase, System.IDisposable
     {
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", "grid-stack");
+        builder.AddElementReferenceCapture(6, r => _element = r);
         if (RenderChildren)
         {
             builder.OpenComponent<CascadingValue<GridStack>>(2);

@@ -52,9 +52,9 @@ public class ReportDesigner : ComponentBase
     bool rendered = false;
 
     /// <summary>
-    /// Only ReportId is read from the incoming parameters. After the first render, a changed value
-    /// reloads the existing designer instead of recreating it. The old value must be compared
-    /// before the assignment below.
+    /// ReportId, Save and CssClass are read from the incoming parameters. After the first render, a
+    /// changed ReportId reloads the existing designer instead of recreating it. The old value must be
+    /// compared before the assignment below.
     /// </summary>
     public override async Task SetParametersAsync(ParameterView parameters)
     {
@@ -65,6 +65,8 @@ public class ReportDesigner : ComponentBase
         }
 
         ReportId = reportId;
+        Save = parameters.GetValueOrDefault<EventCallback<string>>(nameof(Save));
+        CssClass = parameters.GetValueOrDefault<string>(nameof(CssClass));
 
         // The empty view makes the base class assign nothing and only run its lifecycle.
         await base.SetParametersAsync(ParameterView.Empty);

@@ -61,6 +61,9 @@ namespace Velvobex.Portal.Blazor.Pages.Navigation
             // A null ParentId asks for the content that can be added at the top level.
             var options = await Client.GetAsync<GetAddContentOptions, QueryList<ContentModel>>(new GetAddContentOptions() { ParentId = null });
             ContentOptions = options.Results;
+            // The select shows its first option while bound to null, so that option is preset,
+            // as NavigationSet does.
+            ContentIdForAdd = ContentOptions.FirstOrDefault()?.Id;
             ShowAddContent = true;
         }
 

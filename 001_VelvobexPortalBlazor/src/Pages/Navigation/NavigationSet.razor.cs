@@ -136,7 +136,8 @@ public partial class NavigationSet
         else
         {
             var response = await Client.GetAsync(new GetNavigationChildren { Id = Parent.Id });
-            Items = response.Results;
+            // The parent's entry keeps the fresh list too, or its next render hands the old one back.
+            Items = Parent.Children = response.Results;
         }
     }
 

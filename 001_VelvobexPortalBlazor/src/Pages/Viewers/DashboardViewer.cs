@@ -11,6 +11,7 @@ namespace Velvobex.Portal.Blazor.Pages.Viewers
     /// shown in the script report viewer over the whole content area.
     /// </summary>
     [Authorize]
+    [Route("/Dashboards/{ReportId}")]
     public class DashboardViewer : VelvobexPageBase
     {
         [Parameter] public string ReportId { get; set; }

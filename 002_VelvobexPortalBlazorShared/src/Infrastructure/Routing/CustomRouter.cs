@@ -14,7 +14,7 @@ namespace Velvobex.Portal.Blazor.Infrastructure
     /// <summary>
     /// The app's router: the pages of Assemblies by their [Route] templates, plus the content pages
     /// of the user's menu. A page content is shown at its own Url by the page type it names, with its
-    /// parameters; a report or dashboard content at "Portal/Content/{ContentId}". The menu's contents
+    /// parameters and its ContentId; a report or dashboard content at "Portal/Content/{ContentId}". The menu's contents
     /// are added when the router starts, and a page made in the editor through AddRoute.
     /// </summary>
     public class CustomRouter : ComponentBase, IDisposable
@@ -76,6 +76,7 @@ namespace Velvobex.Portal.Blazor.Infrastructure
             var pageType = typeName == null ? null : Assemblies.Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
             if (pageType == null)
                 return null;
+            parameters["ContentId"] = content.Id;
 
             // Each value is converted to the type of the page parameter it sets; others are dropped.
             var values = new Dictionary<string, object>();

@@ -2,6 +2,7 @@ using Velvobex.Portal.ServiceModel.Objects;
 
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 
 namespace Velvobex.Portal.ServiceModel.Domain.Report.Models
 {
@@ -13,9 +14,12 @@ namespace Velvobex.Portal.ServiceModel.Domain.Report.Models
         public string? Value { get; set; }
         /// <summary>
         /// A case-sensitive match: bool writes "True" or "False", so only "True" reads back true,
-        /// and "true" reads false.
+        /// and "true" reads false. The ValueAs views of Value do not travel, so a read-back never
+        /// sets Value again from them.
         /// </summary>
+        [IgnoreDataMember]
         public bool ValueAsBoolean { get { return Value == "True"; } set { this.Value = value.ToString(); } }
+        [IgnoreDataMember]
         public DateTime? ValueAsDateTime {
             get
             {
@@ -36,6 +40,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Report.Models
                 this.Value = ((DateTime)value).ToString("yyyy-MM-dd");
             }
         }
+        [IgnoreDataMember]
         public DateTimeOffset? ValueAsDateTimeOffset
         {
             get

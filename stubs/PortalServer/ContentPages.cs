@@ -1,0 +1,60 @@
+// Part of the stand-in for the portal's API server: the content pages a menu entry shows — saving a
+// widget page's parameters, roles and publish window (UpdatePageContentCommand), the roles a content
+// is assigned to, and a stored external document's bytes (a video page's clip), kept as an
+// ImagesStoreModel row of table "ExternalDocument" under the document's id.
+using Microsoft.AspNetCore.StaticFiles;
+using ServiceStack.Text;
+using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
+using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Authorisation.Models;
+using Velvobex.Portal.ServiceModel.Domain.Content.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Content.Models;
+using Velvobex.Portal.ServiceModel.Domain.Content.Models.ContentTypes;
+using Velvobex.Portal.ServiceModel.Domain.ExternalDocument.Models;
+using Velvobex.Portal.ServiceModel.Domain.ExternalDocument.Queries;
+using Velvobex.Portal.ServiceModel.Objects;
+
+namespace Velvobex.PortalServer;
+
+public class ContentPages(Store store) : IHandler
+{
+    public bool TryAnswer(object request, SeedUser user, out object answer)
+    {
+        answer = null;
+        switch (request)
+        {
+            case UpdatePageContentCommand save:
+                var content = store.Find(typeof(ContentModel), save.Id) as ContentModel
+                    ?? throw new ApiError(404, "NotFound", $"No content has the id {save.Id}.");
+                var page = content.GetContent() as PageContent
+                    ?? throw new ApiError(400, "NotAPage", $"{content.Name} is no page content.");
+                page.Parameters = JsonSerializer.DeserializeFromString<Dictionary<string, string>>(save.ParametersAsJson)
+                    .ToDictionary(p => p.Key, p => (dynamic)p.Value);
+                content.Definition = JsonSerializer.SerializeToString(page);
+                content.Name = save.Name ?? content.Name;
+                (content.Publish, content.Expires) = (save.PublishDate, save.ExpiryDate);
+                foreach (var link in Links(save.Id))
+                    store.Remove(link);
+                foreach (var roleId in save.SelectedRoleIds ?? new())
+                    store.Add(new ContentRoleModel { Id = Guid.NewGuid().ToString(), ContentId = Guid.Parse(save.Id), RoleId = Guid.Parse(roleId) });
+                return true;
+            case GetRolesByContent byContent:
+                var assigned = Links(byContent.SelectedContentId).Select(l => l.RoleId.ToString()).ToHashSet(StringComparer.OrdinalIgnoreCase);
+                var roles = store.All(typeof(RoleModel)).Cast<RoleModel>().Where(r => assigned.Contains(r.Id) == byContent.Assigned).ToList();
+                answer = new QueryList<RoleModel> { Results = roles, Total = roles.Count };
+                return true;
+            case GetExternalDocumentData data:
+                var document = store.Find(typeof(ExternalDocumentModel), data.Id) as ExternalDocumentModel;
+                var file = store.All(typeof(ImagesStoreModel)).Cast<ImagesStoreModel>()
+                    .FirstOrDefault(f => f.TableName == "ExternalDocument" && f.KeyGuid?.ToString() == data.Id?.ToLowerInvariant())
+                    ?? throw new ApiError(404, "NotFound", $"No document is stored under {data.Id}.");
+                answer = new FileAnswer(file.Picture, new FileExtensionContentTypeProvider().TryGetContentType(document?.Filename ?? "", out var type)
+                    ? type : "application/octet-stream", document?.Filename);
+                return true;
+        }
+        return false;
+    }
+
+    private List<ContentRoleModel> Links(string contentId) => store.Stored(typeof(ContentRoleModel)).Cast<ContentRoleModel>()
+        .Where(l => string.Equals(l.ContentId.ToString(), contentId, StringComparison.OrdinalIgnoreCase)).ToList();
+}
