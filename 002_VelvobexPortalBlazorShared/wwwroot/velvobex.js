@@ -315,9 +315,18 @@
             if (!element) return;
             const g = gridOf(id);
             if (!g.el) attachGrid(g, element.closest('.grid-stack') || element.parentElement);
+            const placed = (g.items.get(key(widgetId)) || {}).ref;
             const it = readItem(element, g.items.get(key(widgetId)));
             it.ref = widgetRef;
             g.items.set(key(widgetId), it);
+            // A widget joining the grid on top of another goes below the others (gridstack's
+            // auto-position); its widget is told, so the place is kept when the page is saved.
+            const others = [...g.items.values()].filter(o => o !== it);
+            if (!placed && others.some(o => overlaps(o, it))) {
+                it.y = Math.max(...others.map(o => o.y + o.h));
+                element.setAttribute('gs-y', it.y);
+                call(widgetRef, 'VelvobexGridStack.OnSizeChange', it.x, it.y, it.w, it.h);
+            }
             if (makeWidget) layoutGrid(g);
         },
         RemoveWidget(id, widgetId) {

@@ -11,16 +11,24 @@ namespace Velvobex.Portal.Blazor.Shared
 {
     /// <summary>
     /// The side menu: the user's top menu entries from the server, each with its content, drawn by
-    /// MenuItem. In design mode a last entry adds a page at the top level.
+    /// MenuItem. In design mode a last entry adds a page at the top level. It loads the entries again
+    /// when a page says the menu changed (the navigation editor).
     /// </summary>
-    public class NavMenu : ComponentBase
+    public class NavMenu : ComponentBase, IDisposable
     {
         [Inject] private JsonHttpClient Client { get; set; }
+        [Inject] private Velvobex.Portal.Blazor.Shared.Infrastructure.ApplicationStateContainer AppState { get; set; }
         [CascadingParameter] public CascadingEditor Editor { get; set; }
 
         private UserNavigationModel _navigation;
 
-        protected override Task OnInitializedAsync() => ReloadMenu();
+        protected override Task OnInitializedAsync()
+        {
+            AppState.MenuChanged += ReloadMenu;
+            return ReloadMenu();
+        }
+
+        public void Dispose() => AppState.MenuChanged -= ReloadMenu;
 
         public async Task ReloadMenu()
         {

@@ -24,6 +24,9 @@ namespace Velvobex.Portal.Blazor.Pages.Navigation
         [Inject]
         JsonHttpClient Client { get; set; }
 
+        [Inject]
+        Velvobex.Portal.Blazor.Shared.Infrastructure.ApplicationStateContainer AppState { get; set; }
+
         List<NavigationModel> Roots { get; set; }
 
         List<ContentModel> AllContent { get; set; }
@@ -91,6 +94,7 @@ namespace Velvobex.Portal.Blazor.Pages.Navigation
                 });
                 CancelEdit();
                 await RefreshView();
+                await AppState.ChangeMenu();
             }
             else 
             {
@@ -101,6 +105,7 @@ namespace Velvobex.Portal.Blazor.Pages.Navigation
                 });
                 CancelEdit();
                 await RefreshView();
+                await AppState.ChangeMenu();
             }
         }
     }

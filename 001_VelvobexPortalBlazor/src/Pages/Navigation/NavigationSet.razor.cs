@@ -33,6 +33,9 @@ public partial class NavigationSet
     [Parameter]
     public NavigationModel Parent { get; set; }
 
+    [Inject]
+    private Velvobex.Portal.Blazor.Shared.Infrastructure.ApplicationStateContainer AppState { get; set; }
+
     [Parameter]
     public List<NavigationModel> Items
     {
@@ -128,6 +131,8 @@ public partial class NavigationSet
 
     private async Task ReloadView()
     {
+        // Reloads follow a change of the tree: the side menu shows it too.
+        await AppState.ChangeMenu();
         if (Parent == null)
         {
             var response = await Client.GetAsync(new GetNavigationRoots());
