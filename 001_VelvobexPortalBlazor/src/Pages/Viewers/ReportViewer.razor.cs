@@ -28,7 +28,8 @@ namespace Velvobex.Portal.Blazor.Pages.Viewers
         private PdfReportViewer reportViewer;
         private List<ReportParameter> parameters;
 
-        private EditContext editForm;
+        // A placeholder form until the parameters load, for a first render that comes before them.
+        private EditContext editForm = new(new object());
 
         public async Task RenderReport()
         {

@@ -64,6 +64,15 @@ public class ReportsTests : AppContext
     }
 
     [Fact]
+    public async Task A_user_whose_roles_open_no_report_sees_none()
+    {
+        await SignIn("webclient@velvobex.test", "webclient");
+        var page = Render<Velvobex.Portal.Blazor.Pages.Reports.Reports>();
+
+        page.WaitForAssertion(() => Assert.Contains("No Reports", page.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
     public async Task No_match_shows_no_reports()
     {
         var page = await Page();
