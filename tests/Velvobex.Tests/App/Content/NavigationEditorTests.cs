@@ -43,9 +43,34 @@ public class NavigationEditorTests : AppContext
     }
 
     [Fact]
+    public async Task Root_content_links_its_content_and_a_renamed_child_keeps_its_name()
+    {
+        var page = await Editor();
+
+        Click(page, "Add Root Content");
+        page.Find("div.navigationeditor-item input[type=text]").Change("Start");
+        page.Find("input[value='Save Changes']").Click();
+        page.Settle();
+        var start = (await Roots()).Single(n => n.Name == "Start");
+        Assert.Equal("c0000000-0000-4000-8000-000000000001", start.ContentId);
+        Assert.False(start.IsSubMenu);
+
+        var child = page.FindAll(".navigationeditor-level-1").Single(e => e.FirstChild.TextContent.Trim() == "Older site");
+        child.QuerySelector("i.fa-edit").ParentElement.Click();
+        page.Settle();
+        page.FindAll(".navigationeditor-level-1 input[type=text]").Single().Change("Archive");
+        page.Find(".navigationeditor-level-1 input[value='Save Changes']").Click();
+        page.Settle();
+        Click(page, "Add Root Submenu"); // the page draws the tree again from what it holds
+        Assert.Contains("Archive", page.FindAll(".navigationeditor-level-1").Select(e => e.FirstChild.TextContent.Trim()));
+        Assert.DoesNotContain("Older site", page.FindAll(".navigationeditor-level-1").Select(e => e.FirstChild.TextContent.Trim()));
+    }
+
+    [Fact]
     public async Task A_root_submenu_is_added_moved_up_and_deleted()
     {
         var page = await Editor();
+        var before = (await Roots()).Select(n => n.Name).ToList();
 
         Click(page, "Add Root Submenu");
         page.Find("input[type=text]").Change("Tools");
@@ -56,8 +81,9 @@ public class NavigationEditorTests : AppContext
         page.Settle();
         page.FindAll(".navigationeditor-level-0").Last().QuerySelector("i.fa-caret-up").ParentElement.Click();
         page.Settle();
-        Assert.Equal(new[] { "Home", "Sites", "Tools", "Administration" }, (await Roots()).Select(n => n.Name));
-        Assert.Equal(new[] { "Home", "Sites", "Tools", "Administration" }, page.FindAll(".navigationeditor-level-0").Select(e => e.FirstChild.TextContent.Trim()));
+        var moved = before.Take(before.Count - 1).Append("Tools").Append(before.Last()).ToList();
+        Assert.Equal(moved, (await Roots()).Select(n => n.Name));
+        Assert.Equal(moved, page.FindAll(".navigationeditor-level-0").Select(e => e.FirstChild.TextContent.Trim()));
 
         var tools = page.FindAll(".navigationeditor-level-0").Single(e => e.TextContent.Contains("Tools"));
         tools.QuerySelector("i.fa-trash").ParentElement.Click();
