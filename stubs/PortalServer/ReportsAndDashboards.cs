@@ -35,19 +35,12 @@ public class ReportsAndDashboards(Store store) : IHandler
         switch (request)
         {
             case GetReportsAndDashboardsView view when !_listing:
-                _listing = true;
-                try
-                {
-                    var list = (QueryList<ResourceModel>)(_conventions ??= new Conventions(store))
-                        .Answer(view, user, new HttpContextAccessor().HttpContext?.Request.Query ?? new QueryCollection());
-                    list.Results = list.Results.Where(r => MayOpen(user, r)).ToList();
-                    list.Total = list.Results.Count;
-                    answer = list;
-                }
-                finally
-                {
-                    _listing = false;
-                }
+                answer = Listed<ResourceModel>(view, user, r => MayOpen(user, r));
+                return true;
+            case GetReportsAndDashboardsAdmin admin when !_listing && !string.IsNullOrEmpty(admin.SystemResourceFilter):
+                // The system-resource toggles ("True", "False") name IsSystem in a spelling no general rule reads.
+                var flags = admin.SystemResourceFilter.Split(',', StringSplitOptions.TrimEntries);
+                answer = Listed<ResourcesModel>(admin, user, r => flags.Contains(r.IsSystem.ToString(), StringComparer.OrdinalIgnoreCase));
                 return true;
             case GetReports or GetDashboards:
                 var type = request is GetReports ? "report" : "dashboard";
@@ -91,6 +84,24 @@ public class ReportsAndDashboards(Store store) : IHandler
                 return true;
         }
         return false;
+    }
+
+    /// <summary>The list the conventions answer (with the query's own filters), narrowed to the rows kept.</summary>
+    private QueryList<T> Listed<T>(object request, SeedUser user, Func<T, bool> keep)
+    {
+        _listing = true;
+        try
+        {
+            var list = (QueryList<T>)(_conventions ??= new Conventions(store))
+                .Answer(request, user, new HttpContextAccessor().HttpContext?.Request.Query ?? new QueryCollection());
+            list.Results = list.Results.Where(keep).ToList();
+            list.Total = list.Results.Count;
+            return list;
+        }
+        finally
+        {
+            _listing = false;
+        }
     }
 
     /// <summary>

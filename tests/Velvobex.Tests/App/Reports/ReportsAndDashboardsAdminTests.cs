@@ -33,4 +33,15 @@ public class ReportsAndDashboardsAdminTests : AdminModalContext
         Assert.Equal(added.Id, designer.Instance.ReportId);
         Assert.Equal("{\"Parameters\":[]}", await Client.GetAsync(new GetReportJson { Id = added.Id }));
     }
+
+    [Fact]
+    public async Task The_system_resource_toggle_leaves_out_the_others()
+    {
+        await Open<ReportsAndDashboardsModal>();
+        await Shows("Fire door inspections");
+
+        await Click("System Resource");
+
+        await Hides("Fire door inspections");
+    }
 }
