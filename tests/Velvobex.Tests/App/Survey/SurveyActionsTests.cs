@@ -1,8 +1,11 @@
+using System.Text;
 using Bunit;
 using Velvobex.Portal.Blazor.Shared.Components.Inputs;
+using EventSource = Velvobex.Portal.Blazor.Shared.Components.EventSource;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Report.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Queries;
 
 namespace Velvobex.Tests.App.Survey;
@@ -95,5 +98,21 @@ public class SurveyActionsTests : SurveyListContext
 
         Shows("Sent for review by Ian Insight");
         Assert.DoesNotContain("Completed by Ada Admin", Screen.Markup);
+    }
+
+    [Fact]
+    public async Task The_template_s_report_renders_for_that_survey()
+    {
+        await OpenList();
+
+        Menu("S-1601", "Plant room check report");
+        Screen.WaitForState(() => Screen.FindComponents<EventSource>().Count > 0);
+        var stream = Screen.FindComponent<EventSource>();
+        // The browser's event stream connects, and the viewer asks for the render on its channel.
+        await Screen.InvokeAsync(() => stream.Instance.Connected.InvokeAsync(stream.Instance));
+
+        var pdf = Encoding.Latin1.GetString(await Client.GetAsync(new GetRenderedReport { Id = stream.Instance.Url.Split("channel=")[1] }));
+        Assert.Contains("(Plant room check report)", pdf);
+        Assert.Contains("(SelectedSurveyHeaderId: 16a00000-0000-4000-8000-000000000601)", pdf);
     }
 }
