@@ -361,7 +361,8 @@
             if (!s || !s.element) return;
             const head = s.element.querySelector('.dataTables_scrollHead');
             const body = s.element.querySelector('.dataTables_scrollBody, .dataTables_scrollBody_nopager');
-            if (!head || !body) return;
+            // The grid's body sits inside its head: clipping the head would clip the rows' menus.
+            if (!head || !body || head.contains(body)) return;
             head.style.overflow = 'hidden';
             head.style.paddingRight = (body.offsetWidth - body.clientWidth) + 'px'; // room for the body's scrollbar
             if (s.body !== body) {
@@ -969,6 +970,11 @@
         if (!menu) return;
         const show = !menu.classList.contains('show');
         menu.classList.toggle('show', show);
+        // As Bootstrap's positioning would, a menu that sticks out of the window opens on the other side.
+        menu.style.left = menu.style.right = '';
+        const r = menu.getBoundingClientRect();
+        if (show && r.left < 0) { menu.style.left = '100%'; menu.style.right = 'auto'; }
+        else if (show && r.right > window.innerWidth) { menu.style.left = 'auto'; menu.style.right = '0'; }
         t.parentElement.classList.toggle('show', show);
         t.setAttribute('aria-expanded', String(show));
     });

@@ -175,8 +175,8 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Inputs
             _select2Results = await RootComponentService.AddComponent(typeof(DynamicSelectItems<TValue>),
                 new
                 {
-                    Select2 = this,
-                    _select2,
+                    Select = this,
+                    Select2 = _select2,
                     clientBounds.Height,
                     clientBounds.Width,
                     Item,

@@ -185,11 +185,13 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Inputs
                 if (this.SearchFilter != null)
                 {
                     await this.RootComponentService.OnBlur(_search, _this);
-                    await this.RootComponentService.OnBlur(_addButton, _this);
                     await _search.FocusAsync();
                 }
 
             }
+            // The add button exists only while it is shown, so its blur is watched from then on.
+            if (_showAddButton)
+                await this.RootComponentService.OnBlur(_addButton, _this);
         }
 
         /// <summary>
@@ -205,7 +207,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Inputs
             {
                 bool _rootFocus = await JSRuntime.InvokeAsync<bool>("VelvobexComponent.HasFocus", _root);
                 bool _searchFocus = await JSRuntime.InvokeAsync<bool>("VelvobexComponent.HasFocus", _search);
-                bool _addFocus = await JSRuntime.InvokeAsync<bool>("VelvobexComponent.HasFocus", _addButton);
+                bool _addFocus = _showAddButton && await JSRuntime.InvokeAsync<bool>("VelvobexComponent.HasFocus", _addButton);
 
                 if (!_rootFocus && !_searchFocus && !_addFocus)
                     await this.OnLostFocus.InvokeAsync();

@@ -14,6 +14,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
         private readonly List<ModalReference> _modals = new();
 
         [Inject] private IModalService ModalService { get; set; }
+        [Inject] private NavigationManager Navigation { get; set; }
 
         [Parameter] public ModalSize? Size { get; set; }
         [Parameter] public bool? ContentScrollable { get; set; }
@@ -26,6 +27,14 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
                 service.OnModalInstanceAdded += OnModalInstanceAdded;
                 service.OnModalCloseRequested += OnModalCloseRequested;
             }
+            Navigation.LocationChanged += OnLocationChanged;
+        }
+
+        /// <summary>A dialog that navigates to a page is not left open over it.</summary>
+        private void OnLocationChanged(object sender, Microsoft.AspNetCore.Components.Routing.LocationChangedEventArgs e)
+        {
+            foreach (var modal in _modals.ToList())
+                OnModalCloseRequested(modal, ModalResult.Cancel());
         }
 
         private void OnModalInstanceAdded(ModalReference modal)
@@ -72,6 +81,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
                 service.OnModalInstanceAdded -= OnModalInstanceAdded;
                 service.OnModalCloseRequested -= OnModalCloseRequested;
             }
+            Navigation.LocationChanged -= OnLocationChanged;
         }
     }
 }
