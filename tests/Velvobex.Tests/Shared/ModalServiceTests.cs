@@ -1,4 +1,5 @@
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Modal.Services;
@@ -42,6 +43,17 @@ public class ModalServiceTests : SharedLibraryContext
         var result = await modal.Result;
         Assert.False(result.Cancelled);
         Assert.Equal(false, result.Data);
+    }
+
+    [Fact]
+    public async Task Navigating_to_a_page_cancels_the_open_dialog()
+    {
+        var (host, modal) = Open();
+
+        Services.GetRequiredService<NavigationManager>().NavigateTo("/PinAnchoring/true/1");
+
+        Assert.True((await modal.Result.WaitAsync(TimeSpan.FromSeconds(5))).Cancelled);
+        host.WaitForAssertion(() => Assert.DoesNotContain("Delete the item?", host.Markup));
     }
 
     [Fact]
