@@ -957,6 +957,7 @@
         if (window.bootstrap || (window.jQuery && window.jQuery.fn && window.jQuery.fn.dropdown)) return;
         const t = e.target.closest && e.target.closest('[data-toggle="dropdown"], [data-toggle="collapse"]');
         for (const open of document.querySelectorAll('.dropdown-menu.show')) {
+            if (open.classList.contains('keepOpen') && open.contains(e.target)) continue; // closes only on a click outside
             if (!t || !open.parentElement.contains(t)) { open.classList.remove('show'); open.parentElement.classList.remove('show'); }
         }
         if (!t) return;
