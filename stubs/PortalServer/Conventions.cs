@@ -26,17 +26,25 @@ public class Conventions(Store store)
     private static readonly HashSet<string> Paging = new(StringComparer.OrdinalIgnoreCase)
         { "skip", "take", "orderBy", "orderByDesc", "include", "fields", "format", "jsconfig" };
 
-    /// <summary>The server's handlers (every IHandler class, made with the store), asked before the conventions.</summary>
-    private readonly List<IHandler> _handlers = typeof(Conventions).Assembly.GetTypes()
-        .Where(t => typeof(IHandler).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract)
-        .Select(t => (IHandler)Activator.CreateInstance(t, store)).ToList();
+    /// <summary>The server's handlers (every IHandler or INarrowing class, made with the store): asked before the conventions, narrowing after.</summary>
+    private readonly List<object> _handlers = typeof(Conventions).Assembly.GetTypes()
+        .Where(t => (typeof(IHandler).IsAssignableFrom(t) || typeof(INarrowing).IsAssignableFrom(t)) && t.IsClass && !t.IsAbstract)
+        .Select(t => Activator.CreateInstance(t, store)).ToList();
 
     /// <summary>The answer to the request, or null for an empty 204; throws ApiError where there is none.</summary>
     public object Answer(object request, SeedUser user, IQueryCollection query)
     {
-        foreach (var handler in _handlers)
+        foreach (var handler in _handlers.OfType<IHandler>())
             if (handler.TryAnswer(request, user, out var handled))
                 return handled;
+        var answer = Conventional(request, user, query);
+        foreach (var narrowing in _handlers.OfType<INarrowing>())
+            answer = narrowing.Narrow(request, user, answer);
+        return answer;
+    }
+
+    private object Conventional(object request, SeedUser user, IQueryCollection query)
+    {
         var type = request.GetType();
         var response = type.GetInterfaces()
             .FirstOrDefault(i => i.IsGenericType && (i.GetGenericTypeDefinition() == typeof(IQuery<>) || i.GetGenericTypeDefinition() == typeof(IReturn<>)))
@@ -342,16 +350,19 @@ public class Conventions(Store store)
         }
 
         // The request's own filters: ItemId is the model's one other id; {X}Filter is X, Is{X} or
-        // X's plural, and a name that starts or ends with the model's name is the rest of it.
+        // X's plural, and a name that starts or ends with the model's name (or its singular) is the rest of it.
         if (string.IsNullOrWhiteSpace(Values.Text(value)))
             return (null, false);
         var words = new List<string> { name };
         if (name.EndsWith("Filter") && name.Length > 6)
             words[0] = name[..^6];
-        if (words[0].Length > stem.Length && words[0].StartsWith(stem))
-            words.Add(words[0][stem.Length..]);
-        if (words[0].Length > stem.Length && words[0].EndsWith(stem))
-            words.Add(words[0][..^stem.Length]);
+        foreach (var part in new[] { stem, stem.TrimEnd('s') })
+        {
+            if (words[0].Length > part.Length && words[0].StartsWith(part))
+                words.Add(words[0][part.Length..]);
+            if (words[0].Length > part.Length && words[0].EndsWith(part))
+                words.Add(words[0][..^part.Length]);
+        }
         var (own, word) = name == "ItemId"
             ? (Store.SingleId(m.GetProperties().Where(p => p != Store.KeyProperty(m))), name)
             : words.SelectMany(w => new[] { w, "Is" + w, w + "s" }.Select(n => (Property(n), w))).FirstOrDefault(c => c.Item1 != null);

@@ -16,6 +16,12 @@ public interface IHandler
     bool TryAnswer(object request, SeedUser user, out object answer);
 }
 
+/// <summary>Narrows what the conventions answered for a request (to the rows a user may see); the server's classes that implement it are asked in turn.</summary>
+public interface INarrowing
+{
+    object Narrow(object request, SeedUser user, object answer);
+}
+
 /// <summary>An answer sent as the file's own bytes (a picture, a document) rather than as JSON.</summary>
 public record FileAnswer(byte[] Bytes, string ContentType, string FileName = null);
 

@@ -26,8 +26,6 @@ builder.Services.AddSingleton(_ => Store.Load(new[]
     Path.Combine(AppContext.BaseDirectory, "seed.json"),
 }.First(File.Exists)));
 builder.Services.AddSingleton<Api>();
-// Lets an area handler read the query arguments a request does not carry (ReportsAndDashboards).
-builder.Services.AddHttpContextAccessor();
 
 var app = builder.Build();
 

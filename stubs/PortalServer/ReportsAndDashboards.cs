@@ -19,29 +19,16 @@ namespace Velvobex.PortalServer;
 /// <summary>A role a report or dashboard is assigned to: a row of the stand-in's store.</summary>
 public record ResourceRole(string ResourceId, string RoleId);
 
-public class ReportsAndDashboards(Store store) : IHandler
+public class ReportsAndDashboards(Store store) : IHandler, INarrowing
 {
     /// <summary>Roles that see every report; others see those assigned to one of their roles.</summary>
     private static readonly string[] Administrators = { "GodMode", "KingMode", "Administrator" };
-
-    /// <summary>Set while the conventions answer the list this handler then narrows.</summary>
-    [ThreadStatic] private static bool _listing;
-
-    private Conventions _conventions;
 
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {
         answer = null;
         switch (request)
         {
-            case GetReportsAndDashboardsView view when !_listing:
-                answer = Listed<ResourceModel>(view, user, r => MayOpen(user, r));
-                return true;
-            case GetReportsAndDashboardsAdmin admin when !_listing && !string.IsNullOrEmpty(admin.SystemResourceFilter):
-                // The system-resource toggles ("True", "False") name IsSystem in a spelling no general rule reads.
-                var flags = admin.SystemResourceFilter.Split(',', StringSplitOptions.TrimEntries);
-                answer = Listed<ResourcesModel>(admin, user, r => flags.Contains(r.IsSystem.ToString(), StringComparer.OrdinalIgnoreCase));
-                return true;
             case GetReports or GetDashboards:
                 var type = request is GetReports ? "report" : "dashboard";
                 answer = store.All(typeof(ResourceModel)).Cast<ResourceModel>().Where(r => r.Type == type && MayOpen(user, r))
@@ -86,22 +73,15 @@ public class ReportsAndDashboards(Store store) : IHandler
         return false;
     }
 
-    /// <summary>The list the conventions answer (with the query's own filters), narrowed to the rows kept.</summary>
-    private QueryList<T> Listed<T>(object request, SeedUser user, Func<T, bool> keep)
+    /// <summary>The reports and dashboards list the conventions answered, narrowed to what the user may open.</summary>
+    public object Narrow(object request, SeedUser user, object answer)
     {
-        _listing = true;
-        try
+        if (request is GetReportsAndDashboardsView && answer is QueryList<ResourceModel> list)
         {
-            var list = (QueryList<T>)(_conventions ??= new Conventions(store))
-                .Answer(request, user, new HttpContextAccessor().HttpContext?.Request.Query ?? new QueryCollection());
-            list.Results = list.Results.Where(keep).ToList();
+            list.Results = list.Results.Where(r => MayOpen(user, r)).ToList();
             list.Total = list.Results.Count;
-            return list;
         }
-        finally
-        {
-            _listing = false;
-        }
+        return answer;
     }
 
     /// <summary>
