@@ -1,4 +1,6 @@
-// Part of the stand-in for the portal's API server: credentials sign-in and sign-out as a cookie session.
+// Part of the stand-in for the portal's API server: credentials sign-in (with the user's time-based
+// 2FA code once registered) and sign-out as a cookie session, whose claims also keep the session's
+// impersonation.
 using System.Security.Claims;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
@@ -9,8 +11,24 @@ namespace Velvobex.PortalServer;
 
 public static class Auth
 {
+    /// <summary>Claim naming the customer the session impersonates.</summary>
+    public const string ImpersonatedCustomer = "impersonated-customer";
+
+    /// <summary>Claim naming the user who impersonates the session's user.</summary>
+    public const string Impersonator = "impersonator";
+
+    private static readonly AsyncLocal<HttpContext> current = new();
+
+    /// <summary>The request being answered, for the handlers that read or change its session.</summary>
+    public static HttpContext Current => current.Value;
+
     public static void MapAuth(this WebApplication app)
     {
+        app.Use((ctx, next) =>
+        {
+            current.Value = ctx;
+            return next(ctx);
+        });
         app.MapMethods("/api/auth", new[] { "GET", "POST" }, (HttpContext ctx) => Authenticate(ctx, null));
         app.MapMethods("/api/auth/{provider}", new[] { "GET", "POST" }, (HttpContext ctx, string provider) => Authenticate(ctx, provider));
     }
@@ -49,10 +67,14 @@ public static class Auth
                 await ApiError.Write(ctx, 401, new ResponseStatus("Unauthorized", "Invalid UserName or Password"));
                 return;
             }
-            var claims = new List<Claim> { new(ClaimTypes.Name, user.UserName), new(ClaimTypes.NameIdentifier, user.UserId ?? "") };
-            claims.AddRange((user.Roles ?? new()).Select(r => new Claim(ClaimTypes.Role, r)));
-            await ctx.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme,
-                new ClaimsPrincipal(new ClaimsIdentity(claims, CookieAuthenticationDefaults.AuthenticationScheme)));
+            if (user.HasTwoFactor && !TwoFactor.Verify(user.TwoFactorSecret, request.AccessToken))
+            {
+                await ApiError.Write(ctx, 401, string.IsNullOrEmpty(request.AccessToken)
+                    ? new ResponseStatus("Unauthorized", Velvobex.Portal.ServiceModel.Domain.Authentication.AuthenticationError.Requires2FA)
+                    : new ResponseStatus("Unauthorized", "2FA code invalid. Please verify and re-enter."));
+                return;
+            }
+            await SignIn(ctx, user);
         }
         else
         {
@@ -67,5 +89,15 @@ public static class Auth
             UserName = user.UserName,
             DisplayName = user.FullName ?? user.UserName,
         });
+    }
+
+    /// <summary>Starts the session of the user, with the session's other claims (its impersonation).</summary>
+    public static Task SignIn(HttpContext ctx, SeedUser user, params Claim[] session)
+    {
+        var claims = new List<Claim> { new(ClaimTypes.Name, user.UserName), new(ClaimTypes.NameIdentifier, user.UserId ?? "") };
+        claims.AddRange((user.Roles ?? new()).Select(r => new Claim(ClaimTypes.Role, r)));
+        claims.AddRange(session);
+        return ctx.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme,
+            new ClaimsPrincipal(new ClaimsIdentity(claims, CookieAuthenticationDefaults.AuthenticationScheme)));
     }
 }

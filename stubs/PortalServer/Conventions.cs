@@ -44,12 +44,6 @@ public class Conventions(Store store)
 
         switch (request)
         {
-            case GetAuthenticatedUser:
-                return CurrentUser(user);
-            case GetCustomer:
-                var customers = store.All(typeof(CustomerModel)).Cast<CustomerModel>().ToList();
-                return customers.FirstOrDefault(c => c.CustomerId == user?.CustomerId) ?? customers.FirstOrDefault()
-                    ?? throw new ApiError(404, "NotFound", "The store holds no customer.");
             case CreateTranslationCommand add:
                 if (!store.All(typeof(TranslationModel)).Cast<TranslationModel>().Any(t => t.Key == add.Key))
                     store.Add(new TranslationModel { Id = Guid.NewGuid(), Key = add.Key, Value = add.Value });
@@ -92,17 +86,6 @@ public class Conventions(Store store)
         if (response != null)
             return Query(request, response, query);
         throw ApiError.NotImplemented(type, "it declares no answer and is no command");
-    }
-
-    private static AuthenticatedUserModel CurrentUser(SeedUser user)
-    {
-        if (user == null)
-            return new AuthenticatedUserModel { IsAuthenticated = false };
-        var model = (AuthenticatedUserModel)Store.As(user, typeof(AuthenticatedUserModel));
-        model.IsAuthenticated = true;
-        model.AuthProvider = "credentials";
-        model.UserAuthName ??= user.UserName;
-        return model;
     }
 
     /// <summary>CreateUpdateX, CreateX, UpdateX: the model named after X, found by its key or added.</summary>

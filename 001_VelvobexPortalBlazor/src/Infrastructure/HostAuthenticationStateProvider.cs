@@ -9,7 +9,8 @@ namespace Velvobex.Portal.Blazor.Shared.Infrastructure;
 
 /// <summary>
 /// The signed-in user as the API server's cookie session knows it. The state is asked for once and
-/// kept until Reset; a user whose password has expired raises PasswordExpired.
+/// kept until Reset; a user whose password has expired raises PasswordExpired, also to a handler
+/// that subscribes after the state was loaded.
 /// </summary>
 public class HostAuthenticationStateProvider : AuthenticationStateProvider
 {
@@ -23,7 +24,19 @@ public class HostAuthenticationStateProvider : AuthenticationStateProvider
         _client = client;
     }
 
-    public event EventHandler PasswordExpired;
+    private EventHandler _passwordExpired;
+    private bool _expired;
+
+    public event EventHandler PasswordExpired
+    {
+        add
+        {
+            _passwordExpired += value;
+            if (_expired)
+                value(this, EventArgs.Empty);
+        }
+        remove => _passwordExpired -= value;
+    }
 
     public override Task<AuthenticationState> GetAuthenticationStateAsync() => _state ??= LoadAsync();
 
@@ -59,11 +72,13 @@ public class HostAuthenticationStateProvider : AuthenticationStateProvider
             new(VelvobexClaimTypes.FirstName, user.FirstName ?? user.Profile?.FirstName ?? ""),
             new(VelvobexClaimTypes.LastName, user.LastName ?? user.Profile?.LastName ?? ""),
             new(VelvobexClaimTypes.FullName, user.FullName ?? ""),
+            new(ClaimTypes.Email, user.Email ?? ""),
         };
         claims.AddRange((user.Roles ?? new()).Select(role => new Claim(ClaimTypes.Role, role)));
 
-        if (user.PasswordExpired || user.PasswordChangeRequired)
-            PasswordExpired?.Invoke(this, EventArgs.Empty);
+        _expired = user.PasswordExpired || user.PasswordChangeRequired;
+        if (_expired)
+            _passwordExpired?.Invoke(this, EventArgs.Empty);
 
         return new AuthenticationState(new ClaimsPrincipal(new VelvobexIdentity(claims, user.AuthProvider ?? "credentials")));
     }

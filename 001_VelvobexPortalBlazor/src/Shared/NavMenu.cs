@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Velvobex.Portal.Blazor.Shared.Components.Widgets;
@@ -11,16 +12,23 @@ namespace Velvobex.Portal.Blazor.Shared
 {
     /// <summary>
     /// The side menu: the user's top menu entries from the server, each with its content, drawn by
-    /// MenuItem. In design mode a last entry adds a page at the top level.
+    /// MenuItem. In design mode a last entry adds a page at the top level. The entries are given the
+    /// signed-in user's AuthenticationState, which decides who may edit, delete and drag them.
     /// </summary>
     public class NavMenu : ComponentBase
     {
         [Inject] private JsonHttpClient Client { get; set; }
+        [Inject] private AuthenticationStateProvider AuthenticationStateProvider { get; set; }
         [CascadingParameter] public CascadingEditor Editor { get; set; }
 
         private UserNavigationModel _navigation;
+        private AuthenticationState _authenticationState;
 
-        protected override Task OnInitializedAsync() => ReloadMenu();
+        protected override async Task OnInitializedAsync()
+        {
+            _authenticationState = await AuthenticationStateProvider.GetAuthenticationStateAsync();
+            await ReloadMenu();
+        }
 
         public async Task ReloadMenu()
         {
@@ -36,6 +44,17 @@ namespace Velvobex.Portal.Blazor.Shared
             builder.AddAttribute(3, "class", "sidebar-content");
             builder.OpenElement(4, "ul");
             builder.AddAttribute(5, "class", "nav nav-sidebar");
+            builder.OpenComponent<CascadingValue<AuthenticationState>>(17);
+            builder.AddAttribute(18, "Value", _authenticationState);
+            builder.AddAttribute(19, "ChildContent", (RenderFragment)BuildEntries);
+            builder.CloseComponent();
+            builder.CloseElement();
+            builder.CloseElement();
+            builder.CloseElement();
+        }
+
+        private void BuildEntries(RenderTreeBuilder builder)
+        {
             if (_navigation != null)
             {
                 foreach (var item in _navigation.NavigationItems.OrderBy(n => n.Order))
@@ -62,9 +81,6 @@ namespace Velvobex.Portal.Blazor.Shared
                     builder.CloseElement();
                 }
             }
-            builder.CloseElement();
-            builder.CloseElement();
-            builder.CloseElement();
         }
     }
 }

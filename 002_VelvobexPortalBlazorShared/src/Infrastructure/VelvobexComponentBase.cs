@@ -73,6 +73,10 @@ namespace Velvobex.Portal.Blazor.Shared.Infrastructure
         /// <summary>Runs the action with the Block overlay shown, hiding it again however the action ends.</summary>
         protected async Task ExecuteWithSpinner(Func<Task> action)
         {
+            // Before the first render there is no Block yet: yielding lets the component render
+            // it first, so that a Block shown on load is hidden here when the action ends.
+            if (Block == null)
+                await Task.Yield();
             if (Block != null)
                 await Block.Show();
             try

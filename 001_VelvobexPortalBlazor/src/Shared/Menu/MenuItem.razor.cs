@@ -232,12 +232,13 @@ namespace Velvobex.Portal.Blazor.Shared.Menu
         private async Task HandleDrop(DragEventArgs e, NavigationModel target, bool isChild)
         {
             // The dragged entry is read before the shared state is cleared. Clearing comes before
-            // the canDrop check, so a rejected drop still ends the drag.
+            // the canDrop check, so a rejected drop still ends the drag. A drop on a nested entry
+            // bubbles to its parents after the drag was ended there: they have nothing to move.
             var subTarget = draggedModel;
             dragCounter = 0;
             dropClass = "";
             draggedModel = null;
-            if (!canDrop)
+            if (!canDrop || subTarget == null)
             {
                 return;
             }

@@ -398,10 +398,11 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Widgets
 
                         updatePageCommand.Url = contentModel?.Item?.Url;
                         var json = ServiceStack.Text.JsonObject.Parse(contentModel?.Item?.Definition);
-                        var def = json["TypeName"]?.ToString();
+                        var def = json["TypeName"]?.ToString() ?? "";
                         // The page type is inferred from the TypeName text in the content
                         // definition: any name containing "report" (case-insensitive) wins over
-                        // "dashboard", and everything else counts as Html.
+                        // "dashboard", and everything else (or none, as for Url content) counts
+                        // as Html.
                         if (def.ToLower().Contains("report"))
                             pageType = PageType.Report.ToString();
                         else if (def.ToLower().Contains("dashboard"))
