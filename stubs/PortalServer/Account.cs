@@ -22,7 +22,7 @@ public partial class SeedUser
     /// <summary>The base32 secret of the user's authenticator: issued on registration, in force once HasTwoFactor.</summary>
     public string TwoFactorSecret { get; set; }
 
-    /// <summary>The password reset link last created for the user.</summary>
+    /// <summary>The user's password reset link: the last one created.</summary>
     public Guid? ResetLinkId { get; set; }
 }
 
@@ -88,6 +88,9 @@ public class Account(Store store) : IHandler
                 var forgetful = store.Users.FirstOrDefault(u => string.Equals(u.Email ?? u.UserName, reset.EmailAddress, StringComparison.OrdinalIgnoreCase));
                 if (forgetful != null)
                 {
+                    // A new link replaces the user's last one.
+                    if (store.Find(typeof(ActivationLinkModel), forgetful.ResetLinkId?.ToString()) is { } last)
+                        store.Remove(last);
                     forgetful.ResetLinkId = Guid.NewGuid();
                     store.Add(new ActivationLinkModel { ActivationLinkId = forgetful.ResetLinkId.Value, IsPasswordReset = true });
                     Console.WriteLine($"Password reset link for {forgetful.UserName}: {reset.ActivationUrl}/{forgetful.ResetLinkId}");
@@ -149,11 +152,9 @@ public class Account(Store store) : IHandler
     {
         if (!string.IsNullOrEmpty(change.ActivationId))
         {
-            var link = store.Find(typeof(ActivationLinkModel), change.ActivationId)
+            user = store.Users.FirstOrDefault(u => string.Equals(u.ResetLinkId?.ToString(), change.ActivationId, StringComparison.OrdinalIgnoreCase))
                 ?? throw new ApiError(404, "NotFound", "The password reset link is not valid.");
-            user = store.Users.FirstOrDefault(u => u.ResetLinkId?.ToString() == ((ActivationLinkModel)link).ActivationLinkId.ToString())
-                ?? throw new ApiError(404, "NotFound", "The password reset link is not valid.");
-            store.Remove(link);
+            store.Remove(store.Find(typeof(ActivationLinkModel), change.ActivationId));
             user.ResetLinkId = null;
         }
         if (user == null)
