@@ -66,7 +66,8 @@ public class Account(Store store) : IHandler
                 return true;
             case GetTwoFactorRegistrationDetails details:
                 var registering = Target(details.UserId, user);
-                registering.TwoFactorSecret = TwoFactor.NewSecret();
+                // A user keeps the secret issued until 2FA is reset, so the QR shown again stays valid.
+                registering.TwoFactorSecret ??= TwoFactor.NewSecret();
                 answer = new TwoFactorSecretModel
                 {
                     Secret = registering.TwoFactorSecret,
