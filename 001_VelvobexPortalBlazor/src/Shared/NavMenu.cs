@@ -12,13 +12,15 @@ namespace Velvobex.Portal.Blazor.Shared
 {
     /// <summary>
     /// The side menu: the user's top menu entries from the server, each with its content, drawn by
-    /// MenuItem. In design mode a last entry adds a page at the top level. The entries are given the
+    /// MenuItem. In design mode a last entry adds a page at the top level. It loads the entries again
+    /// when a page says the menu changed (the navigation editor). The entries are given the
     /// signed-in user's AuthenticationState, which decides who may edit, delete and drag them.
     /// </summary>
-    public class NavMenu : ComponentBase
+    public class NavMenu : ComponentBase, IDisposable
     {
         [Inject] private JsonHttpClient Client { get; set; }
         [Inject] private AuthenticationStateProvider AuthenticationStateProvider { get; set; }
+        [Inject] private Velvobex.Portal.Blazor.Shared.Infrastructure.ApplicationStateContainer AppState { get; set; }
         [CascadingParameter] public CascadingEditor Editor { get; set; }
 
         private UserNavigationModel _navigation;
@@ -26,9 +28,12 @@ namespace Velvobex.Portal.Blazor.Shared
 
         protected override async Task OnInitializedAsync()
         {
+            AppState.MenuChanged += ReloadMenu;
             _authenticationState = await AuthenticationStateProvider.GetAuthenticationStateAsync();
             await ReloadMenu();
         }
+
+        public void Dispose() => AppState.MenuChanged -= ReloadMenu;
 
         public async Task ReloadMenu()
         {
