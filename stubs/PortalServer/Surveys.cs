@@ -1,7 +1,6 @@
 // Part of the stand-in for the portal's API server: the survey requests no convention answers — a
-// survey's questions and answers, its authorisation trail, saving an answer, reassigning or reverting
-// a survey, the users with given roles, the buildings of the chosen areas, and the designer's
-// question templates.
+// survey's questions and answers, its authorisation trail, reassigning or reverting a survey, the
+// users with given roles, the buildings of the chosen areas, and the designer's question templates.
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Location.Models;
@@ -26,8 +25,7 @@ public class Surveys(Store store) : IHandler
                 foreach (var header in store.Stored(typeof(SurveyHeadersModel)).OfType<SurveyHeadersModel>())
                     header.TemplateConfig = (store.Find(typeof(SurveyTemplateModel), header.SurveyTemplateId.ToString()) as SurveyTemplateModel)?.TemplateConfig;
                 return false;
-            case GetSurveyDetails details:
-                var surveyHeader = Header(details.SurveyHeaderId.ToString());
+            case GetSurveyDetails details when store.Find(typeof(SurveyHeadersModel), details.SurveyHeaderId.ToString()) is SurveyHeadersModel surveyHeader:
                 var questions = Questions(surveyHeader.SurveyTemplateId.ToString());
                 var answers = store.Stored(typeof(SurveyAnswerModel)).Cast<SurveyAnswerModel>()
                     .Where(a => Same(a.SurveyHeaderId, surveyHeader.Id)).ToList();
@@ -46,13 +44,9 @@ public class Surveys(Store store) : IHandler
                     .Where(t => Same(t.SurveyHeaderId, trail.ItemId)).OrderByDescending(t => t.Date).ToList();
                 answer = new QueryList<SurveyAuthorisationTrailModel> { Results = steps, Total = steps.Count };
                 return true;
-            case UpdateSurveyAnswer update:
-                store.Remove(store.Find(typeof(SurveyAnswerModel), update.Answer?.Id)
-                    ?? throw new ApiError(404, "NotFound", $"No survey answer has the id {update.Answer?.Id}."));
-                store.Add(update.Answer);
-                return true;
             case AssignSurveyCommand assign:
-                var assigned = Header(assign.Id);
+                var assigned = store.Find(typeof(SurveyHeadersModel), assign.Id) as SurveyHeadersModel
+                    ?? throw new ApiError(404, "NotFound", $"No survey has the id {assign.Id}.");
                 var owner = (UserModel)store.Find(typeof(UserModel), assign.UserId.ToString())
                     ?? throw new ApiError(404, "NotFound", $"No user has the id {assign.UserId}.");
                 (assigned.UserId, assigned.OwnedByName) = (assign.UserId, owner.FullName);
@@ -88,9 +82,6 @@ public class Surveys(Store store) : IHandler
         }
         return false;
     }
-
-    private SurveyHeadersModel Header(string id) => store.Find(typeof(SurveyHeadersModel), id) as SurveyHeadersModel
-        ?? throw new ApiError(404, "NotFound", $"No survey has the id {id}.");
 
     private List<SurveyQuestionModel> Questions(string surveyTemplateId) => store.Stored(typeof(SurveyQuestionModel))
         .Cast<SurveyQuestionModel>().Where(q => Same(q.SurveyTemplateId, surveyTemplateId)).ToList();

@@ -105,14 +105,14 @@ public class SurveyActionsTests : SurveyListContext
     {
         await OpenList();
 
-        Menu("S-1601", "Plant room check report");
+        Menu("S-1001", "Fire door inspections");
         Screen.WaitForState(() => Screen.FindComponents<EventSource>().Count > 0);
         var stream = Screen.FindComponent<EventSource>();
         // The browser's event stream connects, and the viewer asks for the render on its channel.
         await Screen.InvokeAsync(() => stream.Instance.Connected.InvokeAsync(stream.Instance));
 
         var pdf = Encoding.Latin1.GetString(await Client.GetAsync(new GetRenderedReport { Id = stream.Instance.Url.Split("channel=")[1] }));
-        Assert.Contains("(Plant room check report)", pdf);
-        Assert.Contains("(SelectedSurveyHeaderId: 16a00000-0000-4000-8000-000000000601)", pdf);
+        Assert.Contains("(Fire door inspections)", pdf);
+        Assert.Contains("(SelectedSurveyHeaderId: d0000000-0000-4000-8000-000000000001)", pdf);
     }
 }
