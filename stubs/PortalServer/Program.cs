@@ -26,6 +26,8 @@ builder.Services.AddSingleton(_ => Store.Load(new[]
     Path.Combine(AppContext.BaseDirectory, "seed.json"),
 }.First(File.Exists)));
 builder.Services.AddSingleton<Api>();
+// Lets an area handler read the query string's filters of the request it answers (Pinning's GetDrawings).
+builder.Services.AddHttpContextAccessor();
 
 var app = builder.Build();
 

@@ -1,5 +1,6 @@
 // Stand-in for SkiaSharp.Views.Blazor's SKCanvasView: a component that lets its owner paint on a
-// SkiaSharp raster surface (OnPaintSurface) and shows the result as a PNG image in the page. The
+// surface of the SkiaSharp stand-in (OnPaintSurface), which records the drawing as SVG, and shows
+// that SVG inline in the page (the element's own pointer events reach the owner). The
 // drawing size is the element's size on the page (read with VelvobexComponent.GetBounds), or
 // 800x600 until it is known. The names of the private fields dpi and canvasSize are read by
 // reflection by callers and must stay.
@@ -26,7 +27,7 @@ public class SKCanvasView : ComponentBase
     private double dpi = 1;
     private SKSize canvasSize = new(800, 600);
     private ElementReference _element;
-    private string _image;
+    private string _svg;
 
     [Inject] private IJSRuntime JS { get; set; }
 
@@ -44,12 +45,10 @@ public class SKCanvasView : ComponentBase
     {
         var scale = IgnorePixelScaling ? 1 : dpi;
         var info = new SKImageInfo(Math.Max(1, (int)(canvasSize.Width * scale)), Math.Max(1, (int)(canvasSize.Height * scale)));
-        using var surface = SKSurface.Create(info);
+        var surface = new SKSurface(info);
         surface.Canvas.Clear(SKColors.Transparent);
         OnPaintSurface?.Invoke(new SKPaintSurfaceEventArgs(surface, info));
-        using var image = surface.Snapshot();
-        using var png = image.Encode(SKEncodedImageFormat.Png, 100);
-        _image = "data:image/png;base64," + Convert.ToBase64String(png.ToArray());
+        _svg = $"<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 {info.Width} {info.Height}\" width=\"100%\" height=\"100%\" style=\"display:block;pointer-events:none\">{surface.Canvas.Svg}</svg>";
     }
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
@@ -68,11 +67,10 @@ public class SKCanvasView : ComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         Paint();
-        builder.OpenElement(0, "img");
+        builder.OpenElement(0, "div");
         builder.AddMultipleAttributes(1, AdditionalAttributes);
-        builder.AddAttribute(2, "src", _image);
-        builder.AddAttribute(3, "draggable", "false");
-        builder.AddElementReferenceCapture(4, e => _element = e);
+        builder.AddElementReferenceCapture(2, e => _element = e);
+        builder.AddMarkupContent(3, _svg);
         builder.CloseElement();
     }
 

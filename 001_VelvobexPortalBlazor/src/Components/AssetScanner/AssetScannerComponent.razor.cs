@@ -418,14 +418,14 @@ namespace Velvobex.Portal.Blazor.Components.AssetScanner
 
 		private async Task GetBuilding()
 		{
-			var buildingResult = await Client.GetAsync<BuildingModel>(new GetBuildingById
+			var buildingResult = await Client.GetAsync<QuerySingleton<BuildingModel>>(new GetBuildingById
 			{
 				BuildingId = scannedAssetModel.BuildingId
 			});
 
-			// This endpoint returns the model directly rather than wrapped in QuerySingleton; a
-			// null response becomes an empty model.
-			building = buildingResult ?? new BuildingModel();
+			// The building comes wrapped in QuerySingleton, as the request declares; a null Item
+			// becomes an empty model.
+			building = buildingResult.Item ?? new BuildingModel();
 		}
 
 		private async Task WorkOrderDrilldown(string workOrderId)

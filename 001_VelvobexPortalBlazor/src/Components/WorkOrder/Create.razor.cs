@@ -928,7 +928,7 @@ namespace Velvobex.Portal.Blazor.Components.WorkOrder
 
                 if (categories.Results.Any())
                 {
-                    await OnCategoryChanged(categories.Results.FirstOrDefault().Id);
+                    await OnCategoryChanged(categories.Results.FirstOrDefault().Name);
                 }
             });
         }

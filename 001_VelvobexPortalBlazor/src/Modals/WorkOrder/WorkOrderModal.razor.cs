@@ -165,9 +165,9 @@ namespace Velvobex.Portal.Blazor.Modals.WorkOrder
             var Parameters = new AddNoteToWorkOrder();
             Parameters.Id = Model.Id;
 
-            // This only re-renders the popup. Model is not fetched again here, so the data on
-            // screen is what was already loaded.
-            await ShowModal<AddNotesModal<AddNoteToWorkOrder>>(new { Model = Parameters }); 
+            // A saved note is read back with the work order, so it shows in the notes.
+            var result = await ShowModal<AddNotesModal<AddNoteToWorkOrder>>(new { Model = Parameters });
+            if (!result.Cancelled) Model = await LoadModel(Model.Id);
             StateHasChanged();
         }
 

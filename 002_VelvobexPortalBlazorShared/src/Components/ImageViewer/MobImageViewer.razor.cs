@@ -841,9 +841,9 @@ public partial class MobImageViewer : VelvobexComponentBase
             float pointScaleY = ScaleIcons ? IconScale / point.Scale : AlternateIconScale / (float)dpi;
 
             var svg = await GetSvgForIcon("solid", point.PinTemplate.Icon.Id, point.PinTemplate.Icon.Source);
-            // GetSvgForIcon returns null when an icon cannot be loaded, and this return ends the
-            // whole paint pass, so points later in the enumeration are not drawn.
-            if (svg == null) return;
+            // GetSvgForIcon returns null when an icon cannot be loaded: that point is skipped and
+            // the later points are still drawn.
+            if (svg == null) continue;
             // This key must match the one GetSvgForIcon builds ("solid-" plus the icon id). Both
             // caches are filled together, so a hit in _iconCache implies an entry here.
             var iconScale = _iconScaleCache["solid-" + point.PinTemplate.Icon.Id];
