@@ -1,12 +1,15 @@
 // Part of the stand-in for the portal's API server: drawings and pinning, which no convention
 // answers — the drawing list with each drawing's project, building and level names and its pinning
-// counts (a join in the real server), a drawing's anchor points (kept as its DrawingMetadata), and
-// the pinning work orders on a drawing: created, listed by user, their PinningData read and saved.
+// counts (a join in the real server), a drawing's anchor points (kept as its DrawingMetadata), a pin's
+// custom icon as SVG text, and the pinning work orders on a drawing: created, listed by user, their
+// PinningData read and saved.
 // A pinning work order is on the drawings of its building.
 using Newtonsoft.Json;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Commands;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Models;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Icon.Models;
+using Velvobex.Portal.ServiceModel.Domain.Icon.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Location.Models;
 using Velvobex.Portal.ServiceModel.Domain.Pinning.Models;
 using Velvobex.Portal.ServiceModel.Domain.Pinning.Queries;
@@ -20,19 +23,29 @@ using UserModel = Velvobex.Portal.ServiceModel.Domain.Authentication.Models.User
 
 namespace Velvobex.PortalServer;
 
-public class Pinning(Store store) : IHandler
+public class Pinning : IHandler
 {
+    private readonly Store store;
+
+    public Pinning(Store store)
+    {
+        this.store = store;
+        // A seeded drawing carries its image as base64 in Document: kept as its file, as an upload's is.
+        foreach (var document in store.Stored(typeof(DocumentModel)).OfType<DocumentModel>().Where(d => d.IsDrawing && d.Document != null && store.FileOf(d) == null))
+        {
+            var bytes = new byte[document.Document.Length];
+            if (Convert.TryFromBase64String(document.Document, bytes, out var length))
+                store.KeepFile(document, bytes[..length]);
+        }
+    }
+
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {
         answer = null;
         switch (request)
         {
-            case GetDrawings when store is not DrawingList:
-                // The list rule answers (filters, search, paging) from the joined rows.
-                var drawings = new DrawingList();
-                foreach (var document in store.Stored(typeof(DocumentModel)).OfType<DocumentModel>().Where(d => d.IsDrawing))
-                    drawings.Add(Join(document, user));
-                answer = new Conventions(drawings).Answer(request, user, new HttpContextAccessor().HttpContext.Request.Query);
+            case GetDrawings when store is not ListView:
+                answer = ListView.Answer(store.Stored(typeof(DocumentModel)).OfType<DocumentModel>().Where(d => d.IsDrawing).Select(d => Join(d, user)), request, user);
                 return true;
             case GetDrawingMetadata metadata:
                 answer = new ScalarResponse<string> { Value = Document(metadata.DocumentId).DrawingMetadata };
@@ -44,6 +57,9 @@ public class Pinning(Store store) : IHandler
                 var workOrder = WorkOrders.Raise(store, user, create.Type, create.BuildingId, create.ShortDescription ?? "Pinning", create.LongDescription);
                 workOrder.PinningData = JsonConvert.SerializeObject(create.PinningData ?? new ImageLayerCollection());
                 answer = new ScalarResponse<string> { Value = workOrder.Id };
+                return true;
+            case GetCustomIconScalarPicture icon:
+                answer = new ScalarResponse<string> { Value = (store.Find(typeof(CustomIconModel), icon.Id) as CustomIconModel)?.Picture };
                 return true;
             case GetWorkOrderPinningData data:
                 answer = new ScalarResponse<string> { Value = WorkOrders.Find(store, data.Id).PinningData };
@@ -90,8 +106,17 @@ public class Pinning(Store store) : IHandler
         return new QueryList<T> { Results = results, Total = results.Count };
     }
 
-    /// <summary>The joined drawing rows of one GetDrawings, for the list rule to answer from.</summary>
-    private class DrawingList : Store
+}
+
+/// <summary>Rows a handler made (joined, or picked where the list rule can't pick them), for the list rule to answer from.</summary>
+public class ListView : Store
+{
+    /// <summary>The list rule's answer to the request from these rows alone, with the query string's filters, sort and page.</summary>
+    public static object Answer(IEnumerable<object> rows, object request, SeedUser user)
     {
+        var view = new ListView();
+        foreach (var row in rows)
+            view.Add(row);
+        return new Conventions(view).Answer(request, user, new HttpContextAccessor().HttpContext.Request.Query);
     }
 }

@@ -26,7 +26,7 @@ builder.Services.AddSingleton(_ => Store.Load(new[]
     Path.Combine(AppContext.BaseDirectory, "seed.json"),
 }.First(File.Exists)));
 builder.Services.AddSingleton<Api>();
-// Lets an area handler read the query string's filters of the request it answers (Pinning's GetDrawings).
+// Lets an area handler's list (ListView, Pinning.cs) read the query string of the request it answers.
 builder.Services.AddHttpContextAccessor();
 
 var app = builder.Build();

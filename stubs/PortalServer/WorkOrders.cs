@@ -1,10 +1,11 @@
 // Part of the stand-in for the portal's API server: raising a work order (a number, dates and its
-// photos), and a work order's notes, events and photos (a note is added to its notes, an event and a
-// photo are kept beside it), which no convention answers.
+// photos), a work order's notes, events and photos (a note is added to its notes, an event and a
+// photo are kept beside it), and an asset's planned work orders, which no convention answers.
 using Velvobex.Portal.ServiceModel.Domain.Asset.Models;
 using Velvobex.Portal.ServiceModel.Domain.Location.Models;
 using Velvobex.Portal.ServiceModel.Domain.WorkOrder.Commands;
 using Velvobex.Portal.ServiceModel.Domain.WorkOrder.Models;
+using Velvobex.Portal.ServiceModel.Domain.WorkOrder.Queries;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.ServiceModel.Types.WorkOrder;
 
@@ -26,6 +27,10 @@ public class WorkOrders(Store store) : IHandler
                 foreach (var photo in create.Photos ?? new())
                     AddPhoto(workOrder.Id, photo.Photo, photo.Notes, photo.PictureType, user);
                 answer = new ScalarResponse<Dictionary<string, string>> { Value = new() { ["WorkOrderId"] = workOrder.Id } };
+                return true;
+            case GetWorkOrdersByAssetId { WorkOrderType: WorkOrderType.PM } planned when store is not ListView:
+                // PM is the type's default value, which the list rule takes for no filter: pick them here.
+                answer = ListView.Answer(store.Stored(typeof(WorkOrderModel)).OfType<WorkOrderModel>().Where(w => w.Type == WorkOrderType.PM), planned, user);
                 return true;
             case AddNoteToWorkOrder note:
                 var noted = Find(store, note.Id);

@@ -57,7 +57,7 @@ public class SKCanvasView : ComponentBase
             return;
 
         var bounds = await JS.InvokeAsync<Bounds>("VelvobexComponent.GetBounds", _element);
-        if (bounds.Width > 0 && bounds.Height > 0)
+        if (bounds?.Width > 0 && bounds.Height > 0)
         {
             canvasSize = new SKSize((float)bounds.Width, (float)bounds.Height);
             StateHasChanged();

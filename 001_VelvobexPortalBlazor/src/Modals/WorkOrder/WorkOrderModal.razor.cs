@@ -167,7 +167,7 @@ namespace Velvobex.Portal.Blazor.Modals.WorkOrder
 
             // A saved note is read back with the work order, so it shows in the notes.
             var result = await ShowModal<AddNotesModal<AddNoteToWorkOrder>>(new { Model = Parameters });
-            if (!result.Cancelled) Model = await LoadModel(Model.Id);
+            if (!result.Cancelled) this.Model = await LoadModel(Model.Id);
             StateHasChanged();
         }
 

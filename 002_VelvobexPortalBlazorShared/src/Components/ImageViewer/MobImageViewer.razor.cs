@@ -1079,7 +1079,11 @@ public partial class MobImageViewer : VelvobexComponentBase
                 // in a 512×512 svg root so that SKSvg gets a standalone document.
                 svgContent = svgElement?.FirstNode.ToString();
 
-                if (svgContent == null) return null;
+                if (svgContent == null)
+                {
+                    block?.Hide();
+                    return null;
+                }
 
                 svgContent = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><svg xmlns=\"http://www.w3.org/2000/svg\" height=\"512\" width=\"512\">" + svgContent + "</svg>";
                 using (var reader = XmlReader.Create(new StringReader(svgContent)))
@@ -1157,9 +1161,10 @@ public partial class MobImageViewer : VelvobexComponentBase
             }
         }
 
+        // The overlay shown for the load is hidden whether or not the icon loaded.
+        block?.Hide();
         if (picture != null)
         {
-            block?.Hide();
             // Blazor WebAssembly runs on one thread, but two paint passes can both await the same
             // uncached icon. The re-check prevents Dictionary.Add from throwing on the second
             // arrival.

@@ -1,0 +1,119 @@
+using Bunit;
+using Microsoft.AspNetCore.Components.Web;
+using Newtonsoft.Json;
+using Velvobex.Portal.Blazor.Pages;
+using Velvobex.Portal.Blazor.Pages.Pinning;
+using Velvobex.Portal.Blazor.Shared.Components.ImageViewer;
+using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Pinning.Models;
+using Velvobex.Portal.ServiceModel.Domain.WorkOrder.Queries;
+
+namespace Velvobex.Tests.App.Pinning;
+
+/// <summary>The pinning pages (explorer, editor, anchoring, component test) on the seeded drawing, against the stand-in server.</summary>
+public class PinningTests : AppContext
+{
+    private const string Project = "17a00000-0000-4000-8000-000000000001", Building = "17a00000-0000-4000-8000-000000000011",
+        Level = "17a00000-0000-4000-8000-000000000021", Drawing = "17a00000-0000-4000-8000-000000000051";
+
+    private async Task<IRenderedComponent<MobImageViewer>> Viewer(bool create = false, bool anchoring = false)
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        return Render<MobImageViewer>(p => _ = anchoring
+            ? p.Add(v => v.DrawingId, Drawing).Add(v => v.AnchoringMode, true)
+            : p.Add(v => v.DrawingId, Drawing).Add(v => v.BuildingId, Building).Add(v => v.LevelId, Level).Add(v => v.ProjectId, Project).Add(v => v.CreateWorkOrder, create));
+    }
+
+    /// <summary>Presses and releases on the canvas at a point of the page (the viewer takes its very first release for the end of a drag).</summary>
+    private static void Click(IRenderedComponent<MobImageViewer> viewer, double x, double y)
+    {
+        viewer.Find("div[tabindex='0']").MouseDown(new MouseEventArgs { OffsetX = x, OffsetY = y });
+        viewer.Find("div[tabindex='0']").MouseUp(new MouseEventArgs { OffsetX = x, OffsetY = y });
+    }
+
+    /// <summary>Retries the check until the server shows what a save (which renders nothing) sent.</summary>
+    private static async Task Eventually(Func<Task> check)
+    {
+        for (var attempt = 0; ; attempt++)
+        {
+            try
+            {
+                await check();
+                return;
+            }
+            catch (Exception) when (attempt < 50)
+            {
+                await Task.Delay(200);
+            }
+        }
+    }
+
+    [Fact]
+    public async Task A_loaded_work_orders_pin_is_painted_into_the_pages_svg()
+    {
+        var viewer = await Viewer();
+
+        // The drawing's image, then the pin's Font Awesome icon (fire-extinguisher) drawn over it.
+        viewer.WaitForAssertion(() => Assert.Matches("<svg [^>]*viewBox.*<image [^>]*data:image/png;base64,.*<path d=\"M434.027 26.329", viewer.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task The_explorer_lists_drawings_with_their_project_and_finds_one_by_search()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        var page = Render<PinExplorerPage>();
+        page.WaitForAssertion(() => Assert.Contains("Harbour Point first floor", page.Markup), TimeSpan.FromSeconds(10));
+        Assert.Contains("<span Title=\"Riverside Campus\">", page.Markup);
+
+        page.Settle();
+        page.Find("input[type=search]").Input("Riverside");
+
+        page.WaitForAssertion(() => Assert.DoesNotContain("Harbour Point first floor", page.Markup), TimeSpan.FromSeconds(10));
+        Assert.Contains("Riverside House ground floor", page.Markup);
+    }
+
+    [Fact]
+    public async Task A_pinning_work_order_is_created_on_the_drawing_and_a_placed_pin_is_saved()
+    {
+        var viewer = await Viewer(create: true);
+        viewer.WaitForAssertion(() => Assert.Contains("Layer 1", viewer.Markup), TimeSpan.FromSeconds(10));
+
+        Click(viewer, 400, 300);
+        Click(viewer, 400, 300);
+        viewer.WaitForAssertion(() => Assert.Contains("1 Point(s)", viewer.Markup));
+        viewer.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
+
+        var created = (await Client.GetAsync(new GetPinningWorkOrdersByUsers { ProjectId = Project, BuildingId = Building, LevelId = Level, DocumentId = Drawing, Users = new() { "5a1e0c3e-0000-4000-8000-000000000001" } }))
+            .Results.Single(w => w.Id != "17a00000-0000-4000-8000-000000000074");
+        await Eventually(async () => Assert.Single(JsonConvert.DeserializeObject<ImageLayerCollection>(
+            (await Client.GetAsync(new GetWorkOrderPinningData { Id = created.Id })).Value).Layers.Single().Points));
+    }
+
+    [Fact]
+    public async Task Anchor_points_set_on_the_drawing_are_saved_and_shown_on_reopening()
+    {
+        var viewer = await Viewer(anchoring: true);
+        viewer.WaitForAssertion(() => Assert.Contains("<image", viewer.Markup), TimeSpan.FromSeconds(10));
+
+        foreach (var (x, y) in new[] { (200, 200), (200, 200), (500, 400) })
+            Click(viewer, x, y);
+        viewer.WaitForAssertion(() => Assert.Equal("2", viewer.Find("button.bg-warning .badge").TextContent.Trim()));
+        viewer.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
+
+        await Eventually(async () => Assert.Equal(2,
+            JsonConvert.DeserializeObject<ImageLayerCollection>((await Client.GetAsync(new GetDrawingMetadata { DocumentId = Drawing })).Value).Layers.Single().Points.Count));
+        var reopened = Render<MobImageViewer>(p => p.Add(v => v.DrawingId, Drawing).Add(v => v.AnchoringMode, true));
+        reopened.WaitForAssertion(() => Assert.Contains("Clear Points", reopened.Markup), TimeSpan.FromSeconds(10));
+        Assert.Equal("2", reopened.Find("button.bg-warning .badge").TextContent.Trim());
+    }
+
+    [Fact]
+    public async Task The_component_test_page_shows_the_viewer()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        var page = Render<ComponentTest>(p => p.Add(c => c.Id, "1"));
+
+        page.WaitForAssertion(() => Assert.Contains("Pinning Explorer", page.Markup));
+        Assert.Matches("<svg [^>]*viewBox=\"0 0 800 600\"", page.Markup);
+    }
+}
