@@ -26,7 +26,7 @@ public class SKCanvas
     {
         _svg.Clear();
         if (color.Alpha > 0)
-            _svg.Append($"<rect x=\"{SkiaSharp.Svg.N(_bounds.Left)}\" y=\"{SkiaSharp.Svg.N(_bounds.Top)}\" width=\"{SkiaSharp.Svg.N(_bounds.Width)}\" height=\"{SkiaSharp.Svg.N(_bounds.Height)}\" fill=\"{color.ToSvg()}\"/>");
+            _svg.Append($"<rect x=\"{N(_bounds.Left)}\" y=\"{N(_bounds.Top)}\" width=\"{N(_bounds.Width)}\" height=\"{N(_bounds.Height)}\" fill=\"{color.ToSvg()}\"/>");
     }
 
     public void Translate(float dx, float dy) => TotalMatrix = TotalMatrix.PreConcat(SKMatrix.CreateTranslation(dx, dy));
@@ -38,7 +38,7 @@ public class SKCanvas
 
     public void DrawText(string text, float x, float y, SKPaint paint)
     {
-        var anchor = paint.TextAlign switch { SKTextAlign.Center => "middle", SKTextAlign.Right => "end", _ => "start" };
+        var anchor = paint.TextAlign == SKTextAlign.Center ? "middle" : "start";
         Add($"<text x=\"{N(x)}\" y=\"{N(y)}\" font-family=\"sans-serif\" font-size=\"{N(paint.TextSize)}\" text-anchor=\"{anchor}\"{paint.Fill()}",
             TotalMatrix, paint, $">{WebUtility.HtmlEncode(text)}</text>");
     }

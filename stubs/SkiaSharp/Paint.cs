@@ -10,7 +10,7 @@ public enum SKPaintStyle { Fill, Stroke }
 
 public enum SKStrokeCap { Butt, Round }
 
-public enum SKTextAlign { Left, Center, Right }
+public enum SKTextAlign { Left, Center }
 
 public enum SKBlendMode { SrcOver, Modulate, ColorDodge }
 
@@ -110,11 +110,6 @@ public class SKPaint : IDisposable
     /// <summary>The attributes that paint a shape's inside or outline, as Style says.</summary>
     internal string Fill() => Style == SKPaintStyle.Stroke ? " fill=\"none\"" + Stroke() : $" fill=\"{Color.ToSvg()}\"";
 
-    /// <summary>The blend mode as the CSS mix-blend-mode it is (source-over draws plainly).</summary>
-    internal string Blend() => BlendMode switch
-    {
-        SKBlendMode.ColorDodge => " style=\"mix-blend-mode:color-dodge\"",
-        SKBlendMode.Modulate => " style=\"mix-blend-mode:multiply\"",
-        _ => "",
-    };
+    /// <summary>The blend mode as the CSS mix-blend-mode it is (source-over draws plainly; the project blends only by colour dodge).</summary>
+    internal string Blend() => BlendMode == SKBlendMode.ColorDodge ? " style=\"mix-blend-mode:color-dodge\"" : "";
 }
