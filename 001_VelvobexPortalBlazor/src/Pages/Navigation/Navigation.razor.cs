@@ -24,6 +24,9 @@ namespace Velvobex.Portal.Blazor.Pages.Navigation
         [Inject]
         JsonHttpClient Client { get; set; }
 
+        [Inject]
+        Velvobex.Portal.Blazor.Shared.Infrastructure.ApplicationStateContainer AppState { get; set; }
+
         List<NavigationModel> Roots { get; set; }
 
         List<ContentModel> AllContent { get; set; }
@@ -61,6 +64,9 @@ namespace Velvobex.Portal.Blazor.Pages.Navigation
             // A null ParentId asks for the content that can be added at the top level.
             var options = await Client.GetAsync<GetAddContentOptions, QueryList<ContentModel>>(new GetAddContentOptions() { ParentId = null });
             ContentOptions = options.Results;
+            // The select shows its first option while bound to null, so that option is preset,
+            // as NavigationSet does.
+            ContentIdForAdd = ContentOptions.FirstOrDefault()?.Id;
             ShowAddContent = true;
         }
 
@@ -88,6 +94,7 @@ namespace Velvobex.Portal.Blazor.Pages.Navigation
                 });
                 CancelEdit();
                 await RefreshView();
+                await AppState.ChangeMenu();
             }
             else 
             {
@@ -98,6 +105,7 @@ namespace Velvobex.Portal.Blazor.Pages.Navigation
                 });
                 CancelEdit();
                 await RefreshView();
+                await AppState.ChangeMenu();
             }
         }
     }
