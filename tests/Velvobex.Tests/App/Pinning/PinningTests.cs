@@ -103,8 +103,7 @@ public class PinningTests : AppContext
         await Eventually(async () => Assert.Equal(2,
             JsonConvert.DeserializeObject<ImageLayerCollection>((await Client.GetAsync(new GetDrawingMetadata { DocumentId = Drawing })).Value).Layers.Single().Points.Count));
         var reopened = Render<MobImageViewer>(p => p.Add(v => v.DrawingId, Drawing).Add(v => v.AnchoringMode, true));
-        reopened.WaitForAssertion(() => Assert.Contains("Clear Points", reopened.Markup), TimeSpan.FromSeconds(10));
-        Assert.Equal("2", reopened.Find("button.bg-warning .badge").TextContent.Trim());
+        reopened.WaitForAssertion(() => Assert.Equal("2", reopened.Find("button.bg-warning .badge").TextContent.Trim()), TimeSpan.FromSeconds(10));
     }
 
     [Fact]

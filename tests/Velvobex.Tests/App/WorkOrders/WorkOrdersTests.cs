@@ -39,8 +39,10 @@ public class WorkOrdersTests : AppContext
         var form = Render<CreateWorkOrderComponent>(p => p.Add(c => c.AssetId, Asset).Add(c => c.Contract, "TEST")
             .Add(c => c.OnTaskCreated, EventCallback.Factory.Create<string>(this, number => created = number)));
 
-        // The first category is preset, so its problems are offered.
-        form.WaitForAssertion(() => Assert.NotEmpty(form.FindComponents<DynamicSelect<WorkOrderProblemModel>>()), TimeSpan.FromSeconds(10));
+        // The asset's building and location are taken over; the first category is preset, so its problems are offered.
+        form.WaitForAssertion(() => Assert.Contains("Plant room", form.Markup), TimeSpan.FromSeconds(10));
+        form.Settle();
+        Assert.NotEmpty(form.FindComponents<DynamicSelect<WorkOrderProblemModel>>());
         var problems = form.FindComponent<DynamicSelect<WorkOrderProblemModel>>();
         await form.InvokeAsync(() => problems.Instance.OnSelectedItemChanged.InvokeAsync(problems.Instance.Items.Single(i => i.Name == "Noisy fan")));
         form.FindAll("button").First(b => b.TextContent.Contains("Submit")).Click();
