@@ -1,9 +1,11 @@
 // Stand-in for SkiaSharp.Views.Blazor's SKCanvasView: a component that lets its owner paint on a
 // surface of the SkiaSharp stand-in (OnPaintSurface), which records the drawing as SVG, and shows
-// that SVG inline in the page (the element's own pointer events reach the owner). The
-// drawing size is the element's size on the page (read with VelvobexComponent.GetBounds), or
-// 800x600 until it is known. The names of the private fields dpi and canvasSize are read by
+// that SVG inline in the page (the element's own pointer events reach the owner). The drawing size
+// is the element's size on the page (read with VelvobexComponent.GetBounds after each render, so it
+// follows the layout; where the layout leaves the height to the content, the drawing keeps its own),
+// or 800x600 until it is known. The names of the private fields dpi and canvasSize are read by
 // reflection by callers and must stay.
+using System.Globalization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
@@ -48,16 +50,13 @@ public class SKCanvasView : ComponentBase
         var surface = new SKSurface(info);
         surface.Canvas.Clear(SKColors.Transparent);
         OnPaintSurface?.Invoke(new SKPaintSurfaceEventArgs(surface, info));
-        _svg = $"<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 {info.Width} {info.Height}\" width=\"100%\" height=\"100%\" style=\"display:block;pointer-events:none\">{surface.Canvas.Svg}</svg>";
+        _svg = $"<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 {info.Width} {info.Height}\" width=\"100%\" height=\"{canvasSize.Height.ToString(CultureInfo.InvariantCulture)}\" style=\"display:block;pointer-events:none\">{surface.Canvas.Svg}</svg>";
     }
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
-        if (!firstRender)
-            return;
-
         var bounds = await JS.InvokeAsync<Bounds>("VelvobexComponent.GetBounds", _element);
-        if (bounds?.Width > 0 && bounds.Height > 0)
+        if (bounds?.Width > 0 && bounds.Height > 0 && ((float)bounds.Width != canvasSize.Width || (float)bounds.Height != canvasSize.Height))
         {
             canvasSize = new SKSize((float)bounds.Width, (float)bounds.Height);
             StateHasChanged();
