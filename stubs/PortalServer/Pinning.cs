@@ -59,7 +59,9 @@ public class Pinning : IHandler
                 answer = new ScalarResponse<string> { Value = workOrder.Id };
                 return true;
             case GetCustomIconScalarPicture icon:
-                answer = new ScalarResponse<string> { Value = (store.Find(typeof(CustomIconModel), icon.Id) as CustomIconModel)?.Picture };
+                // The picture is kept as base64, as the icon register uploads it; the viewer reads the SVG text.
+                var picture = (store.Find(typeof(CustomIconModel), icon.Id) as CustomIconModel)?.Picture;
+                answer = new ScalarResponse<string> { Value = picture == null ? null : System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(picture)) };
                 return true;
             case GetWorkOrderPinningData data:
                 answer = new ScalarResponse<string> { Value = WorkOrders.Find(store, data.Id).PinningData };
@@ -106,17 +108,16 @@ public class Pinning : IHandler
         return new QueryList<T> { Results = results, Total = results.Count };
     }
 
-}
-
-/// <summary>Rows a handler made (joined, or picked where the list rule can't pick them), for the list rule to answer from.</summary>
-public class ListView : Store
-{
-    /// <summary>The list rule's answer to the request from these rows alone, with the query string's filters, sort and page.</summary>
-    public static object Answer(IEnumerable<object> rows, object request, SeedUser user)
+    /// <summary>Rows a handler joined (names the real server reads from other tables), for the list rule to answer from.</summary>
+    private class ListView : Store
     {
-        var view = new ListView();
-        foreach (var row in rows)
-            view.Add(row);
-        return new Conventions(view).Answer(request, user, new HttpContextAccessor().HttpContext.Request.Query);
+        /// <summary>The list rule's answer to the request from these rows alone, with the query string's filters, sort and page.</summary>
+        public static object Answer(IEnumerable<object> rows, object request, SeedUser user)
+        {
+            var view = new ListView();
+            foreach (var row in rows)
+                view.Add(row);
+            return new Conventions(view).Answer(request, user, new HttpContextAccessor().HttpContext.Request.Query);
+        }
     }
 }

@@ -11,7 +11,7 @@ using Velvobex.Portal.ServiceModel.Types.WorkOrder;
 
 namespace Velvobex.PortalServer;
 
-public class WorkOrders(Store store) : IHandler
+public class WorkOrders(Store store) : IHandler, INarrowing
 {
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {
@@ -27,10 +27,6 @@ public class WorkOrders(Store store) : IHandler
                 foreach (var photo in create.Photos ?? new())
                     AddPhoto(workOrder.Id, photo.Photo, photo.Notes, photo.PictureType, user);
                 answer = new ScalarResponse<Dictionary<string, string>> { Value = new() { ["WorkOrderId"] = workOrder.Id } };
-                return true;
-            case GetWorkOrdersByAssetId { WorkOrderType: WorkOrderType.PM } planned when store is not ListView:
-                // PM is the type's default value, which the list rule takes for no filter: pick them here.
-                answer = ListView.Answer(store.Stored(typeof(WorkOrderModel)).OfType<WorkOrderModel>().Where(w => w.Type == WorkOrderType.PM), planned, user);
                 return true;
             case AddNoteToWorkOrder note:
                 var noted = Find(store, note.Id);
@@ -48,6 +44,14 @@ public class WorkOrders(Store store) : IHandler
                 return true;
         }
         return false;
+    }
+
+    /// <summary>An asset's planned (PM) work orders: PM is the type's default value, which the list rule takes for no filter.</summary>
+    public object Narrow(object request, SeedUser user, object answer)
+    {
+        if (request is GetWorkOrdersByAssetId { WorkOrderType: WorkOrderType.PM } && answer is QueryList<WorkOrderModel> listed)
+            (listed.Results, listed.Total) = (listed.Results.Where(w => w.Type == WorkOrderType.PM).ToList(), listed.Results.Count(w => w.Type == WorkOrderType.PM));
+        return answer;
     }
 
     /// <summary>A new work order of the type, logged now by the user, with the next number.</summary>
