@@ -35,6 +35,15 @@ public partial class DeviceTrackingModal : VelvobexComponentBase
     private DateTimeOffset? _startDate;
     private DateTimeOffset? _endDate;
 
+    protected override void OnInitialized()
+    {
+        // The presets are set before the first render, when the picker reads its options. Each
+        // preset's end is the next day's midnight, e.g. Today runs from today 00:00 to tomorrow 00:00.
+        _inputDateRangeOptions.Ranges.Add(new DateRange("Today", DateTime.Today, DateTime.Today.AddDays(1)));
+        _inputDateRangeOptions.Ranges.Add(new DateRange("Yesterday", DateTime.Today.AddDays(-1), DateTime.Today));
+        _inputDateRangeOptions.Ranges.Add(new DateRange("2 Days Ago", DateTime.Today.AddDays(-2), DateTime.Today.AddDays(-1)));
+    }
+
     protected override async Task OnParametersSetAsync()
     {
         // With loadAll the query carries only the device identifier, so the full recorded history
@@ -42,16 +51,6 @@ public partial class DeviceTrackingModal : VelvobexComponentBase
         await LoadDeviceTracking(DeviceIdentifier, null, null, loadAll:true);
 
         await base.OnParametersSetAsync();
-
-        if(_inputDateRange != null)
-        {
-            // Each preset's end is the next day's midnight, e.g. Today runs from today 00:00 to
-            // tomorrow 00:00.
-            _inputDateRangeOptions.Ranges.Add(new DateRange("Today", DateTime.Today, DateTime.Today.AddDays(1)));
-            _inputDateRangeOptions.Ranges.Add(new DateRange("Yesterday", DateTime.Today.AddDays(-1), DateTime.Today));
-            _inputDateRangeOptions.Ranges.Add(new DateRange("2 Days Ago", DateTime.Today.AddDays(-2), DateTime.Today.AddDays(-1)));
-        }
-        
     }
 
     private async Task LoadDeviceTracking(string deviceIdentifier, DateTimeOffset? startDate, DateTimeOffset? endDate, bool loadAll = false)

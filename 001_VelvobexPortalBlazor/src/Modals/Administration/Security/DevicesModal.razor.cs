@@ -175,7 +175,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
 
         private Task OnTrackDevice(DeviceModel device)
         {
-            return ShowModal<DeviceTrackingModal>(new { DeviceIdentifier = device.Identifier });
+            return ShowModal<DeviceTrackingModal>(new { DeviceIdentifier = device.IdentifierString });
         }
 
         private async Task OnEditDevice(DeviceModel device)

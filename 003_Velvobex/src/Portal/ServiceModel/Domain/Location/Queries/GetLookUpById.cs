@@ -1,4 +1,4 @@
-using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
+using Velvobex.Portal.ServiceModel.Domain.LookUps.Models;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.ServiceModel.Types;
 using ServiceStack.Velvobex;

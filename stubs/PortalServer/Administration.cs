@@ -1,0 +1,176 @@
+// Part of the stand-in for the portal's API server: the Administration entries' requests that no
+// convention answers — resetting a user's failed sign-ins and deleting a user, who belongs to what
+// (users' roles and data groups, child data groups, a role's reports) as the assignment tabs read and
+// save it, the location pickers' buildings of areas and levels of buildings, and the countries the
+// framework knows.
+using System.Globalization;
+using Velvobex.Portal.ServiceModel.Domain.Authentication.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
+using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Authorisation.Models;
+using Velvobex.Portal.ServiceModel.Domain.Country.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Country.Models;
+using Velvobex.Portal.ServiceModel.Domain.DataGroup.Commands;
+using Velvobex.Portal.ServiceModel.Domain.DataGroup.Models;
+using Velvobex.Portal.ServiceModel.Domain.DataGroup.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Location.Models;
+using Velvobex.Portal.ServiceModel.Domain.Location.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Report.Models;
+using Velvobex.Portal.ServiceModel.Domain.Report.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Resources.Models;
+using Velvobex.Portal.ServiceModel.Objects;
+
+namespace Velvobex.PortalServer;
+
+public class Administration(Store store) : IHandler
+{
+    private const string Roles = "roles", Groups = "groups", Children = "children", Reports = "reports";
+
+    /// <summary>What each id is linked to, per relation: a user's role names, a user's data groups, a group's child groups, a role's reports.</summary>
+    private readonly Dictionary<string, List<string>> _links = new();
+
+    public bool TryAnswer(object request, SeedUser user, out object answer)
+    {
+        answer = null;
+        switch (request)
+        {
+            case ResetUserLoginAttempts reset:
+                User(reset.SelectedUserId).InvalidLoginAttempts = 0;
+                return true;
+            case DeleteUser delete:
+                store.Remove(User(delete.SelectedUserId));
+                store.Users.RemoveAll(u => u.UserId == delete.SelectedUserId);
+                return true;
+            case GetRolesByUser roles:
+                answer = Split(All<RoleModel>(), r => Links(Roles, roles.SelectedUserId).Contains(r.Name), roles.Assigned);
+                return true;
+            case GetUsersByRole users:
+                var role = All<RoleModel>().FirstOrDefault(r => r.Id == users.RoleId);
+                answer = Split(All<UserModel>(), u => Links(Roles, u.Id).Contains(role?.Name), users.Assigned);
+                return true;
+            case GetReportsByRole reports:
+                answer = Split(All<ResourceModel>().Where(r => r.Type == "report").Select(r => new ReportModel { Id = r.Id, Name = r.Name }),
+                    r => Links(Reports, reports.RoleId).Contains(r.Id), reports.Assigned);
+                return true;
+            case GetDataGroupsByUser groups:
+                answer = Split(All<DataGroupModel>(), g => Links(Groups, groups.SelectedUserId).Contains(g.Id), groups.Assigned);
+                return true;
+            case GetUsersByDataGroup members:
+                answer = Split(All<UserModel>(), u => Links(Groups, u.Id).Contains(members.DataGroupId), members.Assigned);
+                return true;
+            case GetChildDataGroups children:
+                answer = Split(All<DataGroupModel>().Where(g => g.Id != children.DataGroupId), g => Links(Children, children.DataGroupId).Contains(g.Id), children.Assigned);
+                return true;
+            case GetBuildingsByAreas buildings:
+                answer = List(All<BuildingModel>().Where(b => buildings.AreaIds?.Count is null or 0 || buildings.AreaIds.Contains(b.AreaId)));
+                return true;
+            case GetLevelsByBuildings levels:
+                var linked = All<LevelBuildingModel>().Where(l => levels.BuildingIds?.Contains(l.BuildingId) == true).Select(l => l.LevelId).ToHashSet();
+                answer = List(All<LevelModel>().Where(l => linked.Contains(l.Id)));
+                return true;
+            case CreateAllCountries:
+                foreach (var region in Regions())
+                {
+                    store.Add(new CountryModel
+                    {
+                        Id = Guid.NewGuid().ToString(), EnglishName = region.EnglishName, NativeName = region.NativeName,
+                        ISOAlpha2Code = region.TwoLetterISORegionName, ISOAlpha3Code = region.ThreeLetterISORegionName,
+                        Currency = region.CurrencyEnglishName, CurrencyCode = region.ISOCurrencySymbol,
+                        CustomerId = Guid.TryParse(user?.CustomerId, out var customer) ? customer : Guid.Empty,
+                    });
+                }
+                return true;
+
+            // Saves that carry assignments: the links change here, the record itself is stored by the conventions.
+            case CreateUserRequest create:
+                Assign(create.Id, create.RolesToAssign, create.RolesToUnassign, create.DataGroupsToAssign, create.DataGroupsToUnassign);
+                return false;
+            case UpdateUserRequest update:
+                Assign(update.Id, update.RolesToAssign, update.RolesToUnassign, update.DataGroupsToAssign, update.DataGroupsToUnassign);
+                return false;
+            case CreateUpdateRole save:
+                // Users hold their roles by name: a renamed role keeps its members.
+                var renamed = All<RoleModel>().FirstOrDefault(r => r.Id == save.Id && r.Name != save.Name)?.Name;
+                foreach (var member in All<UserModel>().Select(u => Links(Roles, u.Id)))
+                    if (renamed != null && member.Remove(renamed))
+                        member.Add(save.Name);
+                Members(Roles, save.Name, save.UsersToAssign, save.UsersToUnassign);
+                Change(Links(Reports, save.Id), save.ReportsToAssign?.Select(r => r.Id), save.ReportsToUnassign?.Select(r => r.Id));
+                return false;
+            case CreateUpdateDataGroup group:
+                Members(Groups, group.Id, group.UsersToAssign, group.UsersToUnassign);
+                Change(Links(Children, group.Id), group.ChildDataGroupsToAssign?.Select(g => g.Id), group.ChildDataGroupsToUnassign?.Select(g => g.Id));
+                return false;
+        }
+        return false;
+    }
+
+    private List<T> All<T>() => store.All(typeof(T)).Cast<T>().ToList();
+
+    private UserModel User(string id) =>
+        (UserModel)store.Find(typeof(UserModel), id) ?? throw new ApiError(404, "NotFound", $"No user has the id {id}.");
+
+    /// <summary>
+    /// The links of an id under a relation. A seeded user's roles are the very list sign-in reads,
+    /// so what is assigned takes effect when the user signs in again.
+    /// </summary>
+    private List<string> Links(string relation, string id)
+    {
+        lock (_links)
+        {
+            var key = relation + ":" + id;
+            if (!_links.TryGetValue(key, out var links))
+            {
+                var seeded = relation == Roles ? store.Users.FirstOrDefault(u => u.UserId == id) : null;
+                links = _links[key] = seeded == null ? new() : seeded.Roles ??= new();
+            }
+            return links;
+        }
+    }
+
+    private static void Link(List<string> links, string id, bool linked)
+    {
+        links.Remove(id);
+        if (linked)
+            links.Add(id);
+    }
+
+    private static void Change(List<string> links, IEnumerable<string> assign, IEnumerable<string> unassign)
+    {
+        foreach (var id in assign ?? Enumerable.Empty<string>())
+            Link(links, id, true);
+        foreach (var id in unassign ?? Enumerable.Empty<string>())
+            Link(links, id, false);
+    }
+
+    /// <summary>Links the users assigned to a role or group to it, and unlinks those unassigned.</summary>
+    private void Members(string relation, string id, List<UserModel> assign, List<UserModel> unassign)
+    {
+        foreach (var member in assign ?? new())
+            Link(Links(relation, member.Id), id, true);
+        foreach (var member in unassign ?? new())
+            Link(Links(relation, member.Id), id, false);
+    }
+
+    private void Assign(string userId, List<RoleModel> roles, List<RoleModel> noRoles, List<DataGroupModel> groups, List<DataGroupModel> noGroups)
+    {
+        Change(Links(Roles, userId), roles?.Select(r => r.Name), noRoles?.Select(r => r.Name));
+        Change(Links(Groups, userId), groups?.Select(g => g.Id), noGroups?.Select(g => g.Id));
+    }
+
+    /// <summary>The items on one side of an assignment tab: those linked, or those not.</summary>
+    private static QueryList<T> Split<T>(IEnumerable<T> items, Func<T, bool> linked, bool assigned) =>
+        List(items.Where(i => linked(i) == assigned));
+
+    private static QueryList<T> List<T>(IEnumerable<T> items)
+    {
+        var results = items.ToList();
+        return new QueryList<T> { Results = results, Total = results.Count };
+    }
+
+    /// <summary>Every country the framework's cultures name, once each.</summary>
+    private static IEnumerable<RegionInfo> Regions() => CultureInfo.GetCultures(CultureTypes.SpecificCultures)
+        .Select(c => new RegionInfo(c.Name))
+        .Where(r => r.TwoLetterISORegionName.All(char.IsLetter))
+        .GroupBy(r => r.TwoLetterISORegionName).Select(g => g.First()).OrderBy(r => r.EnglishName);
+}
