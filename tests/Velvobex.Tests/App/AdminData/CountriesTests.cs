@@ -5,7 +5,7 @@ using Velvobex.Portal.ServiceModel.Domain.Country.Queries;
 
 namespace Velvobex.Tests.App.AdminData;
 
-/// <summary>Countries: the list, adding a country through its dialog, deleting it.</summary>
+/// <summary>Countries: the list, adding a country through its dialog, deleting it, populating an empty list.</summary>
 public class CountriesTests : AdminModalContext
 {
     [Fact]
@@ -50,5 +50,17 @@ public class CountriesTests : AdminModalContext
 
         Host.WaitForAssertion(() => Assert.DoesNotContain("Norway", Host.Markup), Wait);
         Assert.Empty((await Client.GetAsync(new GetCountries())).Results);
+    }
+
+    [Fact]
+    public async Task Populating_an_empty_list_adds_the_framework_s_countries()
+    {
+        await Open<CountriesModal>();
+
+        Host.WaitForAssertion(() => Host.Find("button[title='Populate database with default countries']").Click(), Wait);
+
+        See("Afghanistan");
+        var countries = (await Client.GetAsync(new GetCountries())).Results;
+        Assert.Contains(countries, c => c.ISOAlpha3Code == "GBR" && c.CurrencyCode == "GBP" && c.EnglishName == "United Kingdom");
     }
 }

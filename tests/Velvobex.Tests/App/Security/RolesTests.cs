@@ -1,12 +1,18 @@
 using Bunit;
 using Velvobex.Portal.Blazor.Modals.Administration.Security;
+using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
+using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Authorisation.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Report.Models;
+using Velvobex.Portal.ServiceModel.Domain.Report.Queries;
 
 namespace Velvobex.Tests.App.Security;
 
-/// <summary>Administration / Roles: creating and deleting a role.</summary>
-public class RolesTests : AdminModalContext
+/// <summary>Administration / Roles: creating and deleting a role, and its users and reports.</summary>
+public class RolesTests : AssignmentContext
 {
+    private const string SiteManager = "7e000000-0000-4000-8000-000000000001";
+
     private async Task<List<string>> RoleNames() => (await Client.GetAsync(new GetRoles())).Results.Select(r => r.Name).ToList();
 
     [Fact]
@@ -36,5 +42,26 @@ public class RolesTests : AdminModalContext
 
         await Hides("Site Manager");
         Assert.DoesNotContain("Site Manager", await RoleNames());
+    }
+
+    [Fact]
+    public async Task A_role_s_assigned_user_and_report_are_kept()
+    {
+        await Open<RolesModal>();
+        await Shows("Site Manager");
+
+        await Act(() => Host.FindAll("tr").First(r => r.TextContent.Contains("Site Manager")).DoubleClickAsync(new()));
+        await Shows("Assigned Users");
+        await Click("Assigned Users", "a.nav-link");
+        await Assign<UserModel>("Wes Client [webclient@velvobex.test]");
+        await Click("Assigned Reports", "a.nav-link");
+        await Assign<ReportModel>("Open work orders");
+        await Click("Save", "button.btn-success");
+
+        await Hides("Assigned Reports");
+        var users = await Client.GetAsync(new GetUsersByRole { Assigned = true, RoleId = SiteManager });
+        Assert.Equal("Wes Client", Assert.Single(users.Results).FullName);
+        var reports = await Client.GetAsync(new GetReportsByRole { Assigned = true, RoleId = SiteManager });
+        Assert.Equal("Open work orders", Assert.Single(reports.Results).Name);
     }
 }

@@ -2,12 +2,17 @@ using Bunit;
 using Velvobex.Portal.Blazor.Modals.Administration.Security;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Authorisation.Models;
+using Velvobex.Portal.ServiceModel.Domain.DataGroup.Models;
+using Velvobex.Portal.ServiceModel.Domain.DataGroup.Queries;
 
 namespace Velvobex.Tests.App.Security;
 
-/// <summary>Administration / Users: the list, creating, editing and disabling a user.</summary>
-public class UsersTests : AdminModalContext
+/// <summary>Administration / Users: the list, creating, editing, disabling, resetting and deleting a user, and what is assigned to a user.</summary>
+public class UsersTests : AssignmentContext
 {
+    private const string Wes = "5a1e0c3e-0000-4000-8000-000000000002";
+
     private async Task<UserModel> Stored(string email) =>
         (await Client.GetAsync(new GetUsers())).Results.SingleOrDefault(u => u.EmailAddress == email);
 
@@ -81,5 +86,51 @@ public class UsersTests : AdminModalContext
 
         await Host.WaitForAssertionAsync(() => Assert.Contains("Disabled", Row("Wes Client").TextContent), TimeSpan.FromSeconds(10));
         Assert.NotNull((await Stored("webclient@velvobex.test")).Disabled);
+    }
+
+    [Fact]
+    public async Task A_role_and_a_data_group_moved_to_the_user_are_kept()
+    {
+        await Open<UsersModal>();
+        await Shows("Wes Client");
+
+        await Act(() => Row("Wes Client").DoubleClickAsync(new()));
+        await Shows("Confirm Password");
+        await Click("Roles", "a.nav-link");
+        await Assign<RoleModel>("Site Manager");
+        await Click("Data Groups", "a.nav-link");
+        await Assign<DataGroupModel>("North region");
+        await Click("Save", "button.btn-success");
+
+        await Hides("Confirm Password");
+        var roles = await Client.GetAsync(new GetRolesByUser { Assigned = true, SelectedUserId = Wes });
+        Assert.Equal(new[] { "Site Manager", "Web Client" }, roles.Results.Select(r => r.Name).Order());
+        var groups = await Client.GetAsync(new GetDataGroupsByUser { Assigned = true, SelectedUserId = Wes });
+        Assert.Equal("North region", Assert.Single(groups.Results).Name);
+    }
+
+    [Fact]
+    public async Task Resetting_login_attempts_clears_the_count()
+    {
+        await Open<UsersModal>();
+        await Shows("Lee Locked");
+
+        await RowAction("Lee Locked", "Reset Login Attempts");
+
+        await Eventually(async () => (await Stored("locked@velvobex.test")).InvalidLoginAttempts == 0);
+    }
+
+    [Fact]
+    public async Task A_confirmed_delete_removes_the_user()
+    {
+        await Open<UsersModal>();
+        await Shows("Lee Locked");
+
+        await RowAction("Lee Locked", "Delete");
+        await Shows("This will be permanently deleted");
+        await Click("Yes");
+
+        await Hides("Lee Locked");
+        Assert.Null(await Stored("locked@velvobex.test"));
     }
 }
