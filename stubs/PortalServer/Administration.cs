@@ -1,8 +1,8 @@
 // Part of the stand-in for the portal's API server: the Administration entries' requests that no
 // convention answers — resetting a user's failed sign-ins and deleting a user, who belongs to what
 // (users' roles and data groups, child data groups, a role's reports) as the assignment tabs read and
-// save it, the location pickers' buildings of areas and levels of buildings, and the countries the
-// framework knows.
+// save it, the data groups' Not Scoped filter, the location pickers' buildings of areas and levels of
+// buildings, and the countries the framework knows.
 using System.Globalization;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
@@ -22,12 +22,24 @@ using Velvobex.Portal.ServiceModel.Objects;
 
 namespace Velvobex.PortalServer;
 
-public class Administration(Store store) : IHandler
+public class Administration : IHandler
 {
     private const string Roles = "roles", Groups = "groups", Children = "children", Reports = "reports";
 
-    /// <summary>What each id is linked to, per relation: a user's role names, a user's data groups, a group's child groups, a role's reports.</summary>
+    private readonly Store store;
+
+    /// <summary>What each id is linked to where no model holds it: a user's data groups, a group's child groups, a role's reports.</summary>
     private readonly Dictionary<string, List<string>> _links = new();
+
+    public Administration(Store store)
+    {
+        this.store = store;
+        // A user's roles are the user model's Roles; a seeded user's are the very list sign-in reads,
+        // so a role assigned takes effect when the user signs in again.
+        foreach (var seeded in store.Users)
+            if (store.Find(typeof(UserModel), seeded.UserId) is UserModel model)
+                model.Roles = seeded.Roles ??= new();
+    }
 
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {
@@ -61,6 +73,11 @@ public class Administration(Store store) : IHandler
             case GetChildDataGroups children:
                 answer = Split(All<DataGroupModel>().Where(g => g.Id != children.DataGroupId), g => Links(Children, children.DataGroupId).Contains(g.Id), children.Assigned);
                 return true;
+            case GetDataGroups { ScopedFilter: { } scoped } groups:
+                // "Not Scoped" is false, which the conventions take for no filter.
+                groups.ScopedFilter = null;
+                answer = Narrowed(groups, All<DataGroupsModel>().Where(g => g.Scoped == scoped), user);
+                return true;
             case GetBuildingsByAreas buildings:
                 answer = List(All<BuildingModel>().Where(b => buildings.AreaIds?.Count is null or 0 || buildings.AreaIds.Contains(b.AreaId)));
                 return true;
@@ -83,6 +100,9 @@ public class Administration(Store store) : IHandler
 
             // Saves that carry assignments: the links change here, the record itself is stored by the conventions.
             case CreateUserRequest create:
+                // The new user's record is begun here to hold its roles; the conventions fill it in.
+                if (create.Id != null && store.Find(typeof(UserModel), create.Id) == null)
+                    store.Add(new UserModel { Id = create.Id });
                 Assign(create.Id, create.RolesToAssign, create.RolesToUnassign, create.DataGroupsToAssign, create.DataGroupsToUnassign);
                 return false;
             case UpdateUserRequest update:
@@ -105,26 +125,32 @@ public class Administration(Store store) : IHandler
         return false;
     }
 
+    /// <summary>
+    /// A list query answered by the conventions over only the rows an own filter lets through (the
+    /// request no longer carrying it), searched, sorted and paged by the query string it came with.
+    /// </summary>
+    public static object Narrowed(object request, IEnumerable<object> rows, SeedUser user)
+    {
+        var view = new Store();
+        foreach (var row in rows)
+            view.Add(row);
+        return new Conventions(view).Answer(request, user, new HttpContextAccessor().HttpContext?.Request.Query ?? QueryCollection.Empty);
+    }
+
     private List<T> All<T>() => store.All(typeof(T)).Cast<T>().ToList();
 
     private UserModel User(string id) =>
         (UserModel)store.Find(typeof(UserModel), id) ?? throw new ApiError(404, "NotFound", $"No user has the id {id}.");
 
-    /// <summary>
-    /// The links of an id under a relation. A seeded user's roles are the very list sign-in reads,
-    /// so what is assigned takes effect when the user signs in again.
-    /// </summary>
+    /// <summary>The links of an id under a relation: a user's role names are the user's Roles.</summary>
     private List<string> Links(string relation, string id)
     {
+        if (relation == Roles)
+            return store.Find(typeof(UserModel), id) is UserModel user ? user.Roles ??= new() : new();
         lock (_links)
         {
             var key = relation + ":" + id;
-            if (!_links.TryGetValue(key, out var links))
-            {
-                var seeded = relation == Roles ? store.Users.FirstOrDefault(u => u.UserId == id) : null;
-                links = _links[key] = seeded == null ? new() : seeded.Roles ??= new();
-            }
-            return links;
+            return _links.TryGetValue(key, out var links) ? links : _links[key] = new();
         }
     }
 

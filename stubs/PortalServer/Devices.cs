@@ -1,8 +1,10 @@
 // Part of the stand-in for the portal's API server: the Devices entry's requests that no convention
-// answers — the device actions (authorise, ban, tracking, sync and kill flags), the assigned user of
-// UpdateDevice, and the track points (the last one per device, or one device's between two dates).
+// answers — the list's status and role filters, the device actions (authorise, ban, tracking, sync
+// and kill flags), the assigned user of UpdateDevice, and the track points (the last one per device,
+// or one device's between two dates).
 using ServiceStack;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
+using Velvobex.Portal.ServiceModel.Domain.Authorisation.Models;
 using Velvobex.Portal.ServiceModel.Domain.Device.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Device.Models;
 using Velvobex.Portal.ServiceModel.Domain.Device.Queries;
@@ -22,6 +24,16 @@ public class Devices(Store store) : IHandler
                 var last = Points().GroupBy(p => p.DeviceIdentifier).Select(g => g.Last()).Select(Described)
                     .Where(p => all.SelectedUserId == null || p.DefaultUser?.Id == all.SelectedUserId || p.LastLoggedUser?.Id == all.SelectedUserId);
                 answer = List(last);
+                return true;
+            case GetDevices list when !string.IsNullOrEmpty(list.DeviceStatus) || !string.IsNullOrEmpty(list.RoleFilter):
+                // The status is whether the device is authorised; the roles are those of its assigned or last signed-in user.
+                var statuses = list.DeviceStatus?.Split(',') ?? Array.Empty<string>();
+                var roles = store.All(typeof(RoleModel)).Cast<RoleModel>().Where(r => list.RoleFilter?.Split(',').Contains(r.Id) == true).Select(r => r.Name).ToList();
+                var rows = store.All(typeof(DevicesModel)).Cast<DevicesModel>()
+                    .Where(d => statuses.Length == 0 || statuses.Contains((d.IsAuthorised ? DeviceStatus.Authorised : DeviceStatus.Unauthorised).ToString()))
+                    .Where(d => string.IsNullOrEmpty(list.RoleFilter) || UsersOf(d).Any(u => u?.Roles?.Intersect(roles).Any() == true)).ToList();
+                list.DeviceStatus = list.RoleFilter = null;
+                answer = Administration.Narrowed(list, rows, user);
                 return true;
             case GetDeviceTracking one:
                 answer = List(Points().Where(p => string.Equals(p.DeviceIdentifier, one.DeviceIdentifier, StringComparison.OrdinalIgnoreCase)
@@ -66,10 +78,18 @@ public class Devices(Store store) : IHandler
         var device = store.All(typeof(DeviceModel)).Cast<DeviceModel>()
             .FirstOrDefault(d => string.Equals(d.IdentifierString, point.DeviceIdentifier, StringComparison.OrdinalIgnoreCase));
         point.Device = device;
-        point.DefaultUser = User(device?.AutoLoginUserId?.ToString());
-        point.LastLoggedUser = store.All(typeof(UserModel)).Cast<UserModel>().FirstOrDefault(u => device?.LastLoginUserName != null && u.Name == device.LastLoginUserName);
+        var users = UsersOf(device);
+        point.DefaultUser = users[0];
+        point.LastLoggedUser = users[1];
         return point;
     }
+
+    /// <summary>The device's assigned user and its last signed-in user (null where there is none).</summary>
+    private UserModel[] UsersOf(DeviceModel device) => new[]
+    {
+        User(device?.AutoLoginUserId?.ToString()),
+        store.All(typeof(UserModel)).Cast<UserModel>().FirstOrDefault(u => device?.LastLoginUserName != null && u.Name == device.LastLoginUserName),
+    };
 
     private UserModel User(string id) => (UserModel)store.Find(typeof(UserModel), id);
 

@@ -26,6 +26,8 @@ builder.Services.AddSingleton(_ => Store.Load(new[]
     Path.Combine(AppContext.BaseDirectory, "seed.json"),
 }.First(File.Exists)));
 builder.Services.AddSingleton<Api>();
+// Lets a handler that narrows a list read the query string the list was asked with.
+builder.Services.AddHttpContextAccessor();
 
 var app = builder.Build();
 

@@ -32,4 +32,16 @@ public class DataGroupsTests : AssignmentContext
         var children = await Client.GetAsync(new GetChildDataGroups { Assigned = true, DataGroupId = North });
         Assert.Equal("South region", Assert.Single(children.Results).Name);
     }
+
+    [Fact]
+    public async Task The_not_scoped_filter_lists_the_unscoped_groups()
+    {
+        await Open<DataGroupsModal>();
+        await Shows("North region");
+
+        await Click("Not Scoped");
+
+        await Hides("North region");
+        await Shows("South region");
+    }
 }

@@ -77,4 +77,21 @@ public class DevicesTests : AssignmentContext
         await Host.WaitForAssertionAsync(() => Assert.Equal(3, Markers(Host.FindComponent<DevicesModal>()).Count), TimeSpan.FromSeconds(10));
         Assert.Contains(Markers(Host.FindComponent<DevicesModal>()), m => m.EndsWith("Site tablet Wes Client"));
     }
+
+    [Fact]
+    public async Task The_status_and_role_filters_narrow_the_list()
+    {
+        await Open<DevicesModal>();
+        await Shows("Site tablet");
+        await Hides("Spare tablet");
+
+        await Click("Unauthorised");
+        await Shows("Spare tablet");
+        await Hides("Site tablet");
+        await Click("Unauthorised");
+        await Click("User Manager");
+
+        await Shows("Van phone");
+        await Hides("Site tablet");
+    }
 }

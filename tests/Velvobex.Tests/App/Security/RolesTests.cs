@@ -64,4 +64,16 @@ public class RolesTests : AssignmentContext
         var reports = await Client.GetAsync(new GetReportsByRole { Assigned = true, RoleId = SiteManager });
         Assert.Equal("Open work orders", Assert.Single(reports.Results).Name);
     }
+
+    [Fact]
+    public async Task The_user_roles_filter_hides_the_system_roles()
+    {
+        await Open<RolesModal>();
+        await Shows("User Manager");
+
+        await Click("User Roles");
+
+        await Hides("User Manager");
+        await Shows("Site Manager");
+    }
 }

@@ -133,4 +133,24 @@ public class UsersTests : AssignmentContext
         await Hides("Lee Locked");
         Assert.Null(await Stored("locked@velvobex.test"));
     }
+
+    [Fact]
+    public async Task The_disabled_and_role_filters_narrow_the_list()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        await Client.PostAsync(new Velvobex.Portal.ServiceModel.Domain.Authentication.Commands.DisableEnableUser { SelectedUserId = "18a05000-0000-4000-8000-000000000001", Disable = true });
+        await Open<UsersModal>();
+        await Shows("Wes Client");
+        await Hides("Lee Locked");
+
+        await Click("Disabled");
+        await Shows("Lee Locked");
+        await Hides("Wes Client");
+        await Click("Disabled");
+        await Shows("Wes Client");
+        await Click("Administrator");
+
+        await Hides("Wes Client");
+        await Shows("Ada Admin");
+    }
 }
