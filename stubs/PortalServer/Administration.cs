@@ -24,11 +24,11 @@ namespace Velvobex.PortalServer;
 
 public class Administration : IHandler
 {
-    private const string Roles = "roles", Groups = "groups", Children = "children", Reports = "reports";
+    private const string Roles = "roles", Groups = "groups", Children = "children";
 
     private readonly Store store;
 
-    /// <summary>What each id is linked to where no model holds it: a user's data groups, a group's child groups, a role's reports.</summary>
+    /// <summary>What each id is linked to where no model holds it: a user's data groups, a group's child groups.</summary>
     private readonly Dictionary<string, List<string>> _links = new();
 
     public Administration(Store store)
@@ -62,7 +62,7 @@ public class Administration : IHandler
                 return true;
             case GetReportsByRole reports:
                 answer = Split(All<ResourceModel>().Where(r => r.Type == "report").Select(r => new ReportModel { Id = r.Id, Name = r.Name }),
-                    r => Links(Reports, reports.RoleId).Contains(r.Id), reports.Assigned);
+                    r => ReportsOf(reports.RoleId).Any(l => l.ResourceId == r.Id), reports.Assigned);
                 return true;
             case GetDataGroupsByUser groups:
                 answer = Split(All<DataGroupModel>(), g => Links(Groups, groups.SelectedUserId).Contains(g.Id), groups.Assigned);
@@ -115,7 +115,10 @@ public class Administration : IHandler
                     if (renamed != null && member.Remove(renamed))
                         member.Add(save.Name);
                 Members(Roles, save.Name, save.UsersToAssign, save.UsersToUnassign);
-                Change(Links(Reports, save.Id), save.ReportsToAssign?.Select(r => r.Id), save.ReportsToUnassign?.Select(r => r.Id));
+                foreach (var link in ReportsOf(save.Id).Where(l => save.ReportsToUnassign?.Any(r => r.Id == l.ResourceId) == true))
+                    store.Remove(link);
+                foreach (var report in (save.ReportsToAssign ?? new()).Where(r => !ReportsOf(save.Id).Any(l => l.ResourceId == r.Id)))
+                    store.Add(new ResourceRole(report.Id, save.Id));
                 return false;
             case CreateUpdateDataGroup group:
                 Members(Groups, group.Id, group.UsersToAssign, group.UsersToUnassign);
@@ -136,6 +139,10 @@ public class Administration : IHandler
             view.Add(row);
         return new Conventions(view).Answer(request, user, new HttpContextAccessor().HttpContext?.Request.Query ?? QueryCollection.Empty);
     }
+
+    /// <summary>The reports a role is assigned to: the same rows as the roles of a report (ReportsAndDashboards).</summary>
+    private List<ResourceRole> ReportsOf(string roleId) =>
+        store.Stored(typeof(ResourceRole)).Cast<ResourceRole>().Where(l => l.RoleId == roleId).ToList();
 
     private List<T> All<T>() => store.All(typeof(T)).Cast<T>().ToList();
 

@@ -26,7 +26,7 @@ builder.Services.AddSingleton(_ => Store.Load(new[]
     Path.Combine(AppContext.BaseDirectory, "seed.json"),
 }.First(File.Exists)));
 builder.Services.AddSingleton<Api>();
-// Lets a handler that narrows a list read the query string the list was asked with.
+// Lets an area handler read the query arguments a request does not carry (ReportsAndDashboards).
 builder.Services.AddHttpContextAccessor();
 
 var app = builder.Build();

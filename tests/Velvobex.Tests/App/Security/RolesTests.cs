@@ -63,6 +63,8 @@ public class RolesTests : AssignmentContext
         Assert.Equal("Wes Client", Assert.Single(users.Results).FullName);
         var reports = await Client.GetAsync(new GetReportsByRole { Assigned = true, RoleId = SiteManager });
         Assert.Equal("Open work orders", Assert.Single(reports.Results).Name);
+        var roles = await Client.GetAsync(new GetRolesByResource { Assigned = true, SelectedResourceId = reports.Results[0].Id });
+        Assert.Equal("Site Manager", Assert.Single(roles.Results).Name);
     }
 
     [Fact]
