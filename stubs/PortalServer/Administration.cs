@@ -22,7 +22,7 @@ using Velvobex.Portal.ServiceModel.Objects;
 
 namespace Velvobex.PortalServer;
 
-public class Administration : IHandler
+public class Administration : IHandler, INarrowing
 {
     private const string Roles = "roles", Groups = "groups", Children = "children";
 
@@ -72,11 +72,6 @@ public class Administration : IHandler
                 return true;
             case GetChildDataGroups children:
                 answer = Split(All<DataGroupModel>().Where(g => g.Id != children.DataGroupId), g => Links(Children, children.DataGroupId).Contains(g.Id), children.Assigned);
-                return true;
-            case GetDataGroups { ScopedFilter: { } scoped } groups:
-                // "Not Scoped" is false, which the conventions take for no filter.
-                groups.ScopedFilter = null;
-                answer = Narrowed(groups, All<DataGroupsModel>().Where(g => g.Scoped == scoped), user);
                 return true;
             case GetBuildingsByAreas buildings:
                 answer = List(All<BuildingModel>().Where(b => buildings.AreaIds?.Count is null or 0 || buildings.AreaIds.Contains(b.AreaId)));
@@ -128,16 +123,16 @@ public class Administration : IHandler
         return false;
     }
 
-    /// <summary>
-    /// A list query answered by the conventions over only the rows an own filter lets through (the
-    /// request no longer carrying it), searched, sorted and paged by the query string it came with.
-    /// </summary>
-    public static object Narrowed(object request, IEnumerable<object> rows, SeedUser user)
+    /// <summary>The data groups the conventions listed, narrowed by the Scoped filter: its "Not Scoped" is false, which they take for no filter.</summary>
+    public object Narrow(object request, SeedUser user, object answer) =>
+        request is GetDataGroups { ScopedFilter: { } scoped } && answer is QueryList<DataGroupsModel> groups ? Kept(groups, g => g.Scoped == scoped) : answer;
+
+    /// <summary>The list with only the rows kept.</summary>
+    public static QueryList<T> Kept<T>(QueryList<T> list, Func<T, bool> keep)
     {
-        var view = new Store();
-        foreach (var row in rows)
-            view.Add(row);
-        return new Conventions(view).Answer(request, user, new HttpContextAccessor().HttpContext?.Request.Query ?? QueryCollection.Empty);
+        list.Results = list.Results.Where(keep).ToList();
+        list.Total = list.Results.Count;
+        return list;
     }
 
     /// <summary>The reports a role is assigned to: the same rows as the roles of a report (ReportsAndDashboards).</summary>

@@ -1,7 +1,7 @@
 // Part of the stand-in for the portal's API server: the Devices entry's requests that no convention
-// answers — the list's status and role filters, the device actions (authorise, ban, tracking, sync
-// and kill flags), the assigned user of UpdateDevice, and the track points (the last one per device,
-// or one device's between two dates).
+// answers — the device actions (authorise, ban, tracking, sync and kill flags), the assigned user of
+// UpdateDevice, the track points (the last one per device, or one device's between two dates) — and
+// the list's status and role filters, narrowing what the conventions list.
 using ServiceStack;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Domain.Authorisation.Models;
@@ -13,7 +13,7 @@ using Velvobex.Portal.ServiceModel.Types;
 
 namespace Velvobex.PortalServer;
 
-public class Devices(Store store) : IHandler
+public class Devices(Store store) : IHandler, INarrowing
 {
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {
@@ -24,16 +24,6 @@ public class Devices(Store store) : IHandler
                 var last = Points().GroupBy(p => p.DeviceIdentifier).Select(g => g.Last()).Select(Described)
                     .Where(p => all.SelectedUserId == null || p.DefaultUser?.Id == all.SelectedUserId || p.LastLoggedUser?.Id == all.SelectedUserId);
                 answer = List(last);
-                return true;
-            case GetDevices list when !string.IsNullOrEmpty(list.DeviceStatus) || !string.IsNullOrEmpty(list.RoleFilter):
-                // The status is whether the device is authorised; the roles are those of its assigned or last signed-in user.
-                var statuses = list.DeviceStatus?.Split(',') ?? Array.Empty<string>();
-                var roles = store.All(typeof(RoleModel)).Cast<RoleModel>().Where(r => list.RoleFilter?.Split(',').Contains(r.Id) == true).Select(r => r.Name).ToList();
-                var rows = store.All(typeof(DevicesModel)).Cast<DevicesModel>()
-                    .Where(d => statuses.Length == 0 || statuses.Contains((d.IsAuthorised ? DeviceStatus.Authorised : DeviceStatus.Unauthorised).ToString()))
-                    .Where(d => string.IsNullOrEmpty(list.RoleFilter) || UsersOf(d).Any(u => u?.Roles?.Intersect(roles).Any() == true)).ToList();
-                list.DeviceStatus = list.RoleFilter = null;
-                answer = Administration.Narrowed(list, rows, user);
                 return true;
             case GetDeviceTracking one:
                 answer = List(Points().Where(p => string.Equals(p.DeviceIdentifier, one.DeviceIdentifier, StringComparison.OrdinalIgnoreCase)
@@ -66,6 +56,21 @@ public class Devices(Store store) : IHandler
         var id = ((PortalCommand)request).Id;
         change((DeviceModel)store.Find(typeof(DeviceModel), id) ?? throw new ApiError(404, "NotFound", $"No device has the id {id}."));
         return true;
+    }
+
+    /// <summary>
+    /// The devices the conventions listed, narrowed by the status (whether a device is authorised) and
+    /// the roles (those of its assigned or last signed-in user), which no model property is named like.
+    /// </summary>
+    public object Narrow(object request, SeedUser user, object answer)
+    {
+        if (request is not GetDevices list || answer is not QueryList<DevicesModel> devices)
+            return answer;
+        var statuses = list.DeviceStatus?.Split(',', StringSplitOptions.RemoveEmptyEntries) ?? Array.Empty<string>();
+        var roles = list.RoleFilter?.Split(',', StringSplitOptions.RemoveEmptyEntries)
+            .Select(id => (store.Find(typeof(RoleModel), id) as RoleModel)?.Name).ToList();
+        return Administration.Kept(devices, d => (statuses.Length == 0 || statuses.Contains((d.IsAuthorised ? DeviceStatus.Authorised : DeviceStatus.Unauthorised).ToString()))
+            && (roles == null || UsersOf(d).Any(u => u?.Roles?.Intersect(roles).Any() == true)));
     }
 
     private List<GeoPositionModel> Points() =>
