@@ -22,7 +22,7 @@ using Velvobex.Portal.ServiceModel.Objects;
 
 namespace Velvobex.PortalServer;
 
-public class Administration : IHandler, INarrowing
+public class Administration : IHandler
 {
     private const string Roles = "roles", Groups = "groups", Children = "children";
 
@@ -121,18 +121,6 @@ public class Administration : IHandler, INarrowing
                 return false;
         }
         return false;
-    }
-
-    /// <summary>The data groups the conventions listed, narrowed by the Scoped filter: its "Not Scoped" is false, which they take for no filter.</summary>
-    public object Narrow(object request, SeedUser user, object answer) =>
-        request is GetDataGroups { ScopedFilter: { } scoped } && answer is QueryList<DataGroupsModel> groups ? Kept(groups, g => g.Scoped == scoped) : answer;
-
-    /// <summary>The list with only the rows kept.</summary>
-    public static QueryList<T> Kept<T>(QueryList<T> list, Func<T, bool> keep)
-    {
-        list.Results = list.Results.Where(keep).ToList();
-        list.Total = list.Results.Count;
-        return list;
     }
 
     /// <summary>The reports a role is assigned to: the same rows as the roles of a report (ReportsAndDashboards).</summary>

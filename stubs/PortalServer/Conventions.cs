@@ -26,9 +26,9 @@ public class Conventions(Store store)
     private static readonly HashSet<string> Paging = new(StringComparer.OrdinalIgnoreCase)
         { "skip", "take", "orderBy", "orderByDesc", "include", "fields", "format", "jsconfig" };
 
-    /// <summary>The server's handlers (every IHandler or INarrowing class, made with the store): asked before the conventions, narrowing after.</summary>
+    /// <summary>The server's handlers (every IHandler or IRows class, made with the store): asked before the conventions, and for the rows of a list.</summary>
     private readonly List<object> _handlers = typeof(Conventions).Assembly.GetTypes()
-        .Where(t => (typeof(IHandler).IsAssignableFrom(t) || typeof(INarrowing).IsAssignableFrom(t)) && t.IsClass && !t.IsAbstract)
+        .Where(t => (typeof(IHandler).IsAssignableFrom(t) || typeof(IRows).IsAssignableFrom(t)) && t.IsClass && !t.IsAbstract)
         .Select(t => Activator.CreateInstance(t, store)).ToList();
 
     /// <summary>The answer to the request, or null for an empty 204; throws ApiError where there is none.</summary>
@@ -37,14 +37,6 @@ public class Conventions(Store store)
         foreach (var handler in _handlers.OfType<IHandler>())
             if (handler.TryAnswer(request, user, out var handled))
                 return handled;
-        var answer = Conventional(request, user, query);
-        foreach (var narrowing in _handlers.OfType<INarrowing>())
-            answer = narrowing.Narrow(request, user, answer);
-        return answer;
-    }
-
-    private object Conventional(object request, SeedUser user, IQueryCollection query)
-    {
         var type = request.GetType();
         var response = type.GetInterfaces()
             .FirstOrDefault(i => i.IsGenericType && (i.GetGenericTypeDefinition() == typeof(IQuery<>) || i.GetGenericTypeDefinition() == typeof(IReturn<>)))
@@ -253,21 +245,25 @@ public class Conventions(Store store)
 
     /// <summary>
     /// The model's entities that match the request's set values and the query's other arguments:
-    /// X equal, XContains, XIn (a list or comma-joined), {Model}Id as the model's key, and the
+    /// X equal, XContains, XIn (a list or comma-joined), XBetween, {Model}Id as the model's key, and the
     /// request's own filters that name a property in another spelling. Under [QueryData] with the
     /// Or term the plain terms are ORed; the model's Ensure/And fields and the own filters stay ANDed.
-    /// A model without a key is the customer's one record.
+    /// The rows are the store's (for a model without a key the customer's one record), as the
+    /// IRows classes narrow or replace them.
     /// </summary>
     private List<object> Select(Type m, object request, IQueryCollection query, SeedUser user)
     {
+        // A nullable value the request sets is a term even where it is its type's default (WorkOrderType=PM, ScopedFilter=false).
         var carried = Values.Carried(request.GetType()).ToList();
-        var terms = carried.Select(p => (p.Name, Value: p.GetValue(request)))
+        var terms = carried.Select(p => (p.Name, Value: p.GetValue(request), Set: Nullable.GetUnderlyingType(p.PropertyType) != null && p.GetValue(request) != null))
             .Concat(query.Where(q => !carried.Any(p => p.Name.Equals(q.Key, StringComparison.OrdinalIgnoreCase)))
-                .Select(q => (Name: q.Key, Value: (object)string.Join(",", q.Value.ToArray()))))
-            .Where(t => !Paging.Contains(t.Name) && !Values.IsEmpty(t.Value));
+                .Select(q => (Name: q.Key, Value: (object)string.Join(",", q.Value.ToArray()), Set: false)))
+            .Where(t => !Paging.Contains(t.Name) && (t.Set || !Values.IsEmpty(t.Value)));
 
         IEnumerable<object> rows = Store.KeyProperty(m) != null ? store.All(m)
             : new[] { store.Single(m, user?.CustomerId) }.Where(e => e != null);
+        foreach (var source in _handlers.OfType<IRows>())
+            rows = source.Rows(request, user, m, rows);
         var or = request.GetType().GetCustomAttribute<QueryDataAttribute>(true)?.DefaultTerm == QueryTerm.Or;
         var tests = terms.Select(t => Matcher(m, t.Name, t.Value)).Where(t => t.Test != null).ToList();
         var all = tests.Where(t => !or || t.Always).Select(t => t.Test).ToList();
@@ -323,6 +319,12 @@ public class Conventions(Store store)
         {
             var options = Options(within);
             return (e => options.Contains(Values.Text(within.GetValue(e)) ?? ""), Ensured(within));
+        }
+        if (name.EndsWith("Between", StringComparison.OrdinalIgnoreCase) && Property(name[..^7]) is { } between
+            && (value is IEnumerable pair and not string ? pair.Cast<object>() : Values.Text(value).Split(',')).ToList() is [var low, var high]
+            && Values.TryCoerce(low, between.PropertyType, out var from) && Values.TryCoerce(high, between.PropertyType, out var to))
+        {
+            return (e => between.GetValue(e) is { } v && Comparer.Default.Compare(v, from) >= 0 && Comparer.Default.Compare(v, to) <= 0, Ensured(between));
         }
         var stem = Store.Stem(m);
         if (name.Length > 2 && name.EndsWith("Id") && (stem.StartsWith(name[..^2], StringComparison.OrdinalIgnoreCase) || stem.EndsWith(name[..^2], StringComparison.OrdinalIgnoreCase))

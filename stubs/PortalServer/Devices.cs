@@ -13,7 +13,7 @@ using Velvobex.Portal.ServiceModel.Types;
 
 namespace Velvobex.PortalServer;
 
-public class Devices(Store store) : IHandler, INarrowing
+public class Devices(Store store) : IHandler, IRows
 {
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {
@@ -59,17 +59,17 @@ public class Devices(Store store) : IHandler, INarrowing
     }
 
     /// <summary>
-    /// The devices the conventions listed, narrowed by the status (whether a device is authorised) and
-    /// the roles (those of its assigned or last signed-in user), which no model property is named like.
+    /// The devices list narrowed by the status (whether a device is authorised) and the roles (those
+    /// of its assigned or last signed-in user), which no model property is named like.
     /// </summary>
-    public object Narrow(object request, SeedUser user, object answer)
+    public IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows)
     {
-        if (request is not GetDevices list || answer is not QueryList<DevicesModel> devices)
-            return answer;
+        if (request is not GetDevices list)
+            return rows;
         var statuses = list.DeviceStatus?.Split(',', StringSplitOptions.RemoveEmptyEntries) ?? Array.Empty<string>();
         var roles = list.RoleFilter?.Split(',', StringSplitOptions.RemoveEmptyEntries)
             .Select(id => (store.Find(typeof(RoleModel), id) as RoleModel)?.Name).ToList();
-        return Administration.Kept(devices, d => (statuses.Length == 0 || statuses.Contains((d.IsAuthorised ? DeviceStatus.Authorised : DeviceStatus.Unauthorised).ToString()))
+        return rows.Cast<DevicesModel>().Where(d => (statuses.Length == 0 || statuses.Contains((d.IsAuthorised ? DeviceStatus.Authorised : DeviceStatus.Unauthorised).ToString()))
             && (roles == null || UsersOf(d).Any(u => u?.Roles?.Intersect(roles).Any() == true)));
     }
 

@@ -16,10 +16,15 @@ public interface IHandler
     bool TryAnswer(object request, SeedUser user, out object answer);
 }
 
-/// <summary>Narrows what the conventions answered for a request (to the rows a user may see); the server's classes that implement it are asked in turn.</summary>
-public interface INarrowing
+/// <summary>
+/// Gives the list rule the rows of a model for a request, before it filters, sorts and pages them:
+/// the store's rows narrowed (to what a user may see, by a filter no property is named like) or rows
+/// joined from other records. Every class of the server that implements it is asked in turn.
+/// </summary>
+public interface IRows
 {
-    object Narrow(object request, SeedUser user, object answer);
+    /// <summary>The rows of model m to answer the request from; the given rows where the request is not one of this class's.</summary>
+    IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows);
 }
 
 /// <summary>An answer sent as the file's own bytes (a picture, a document) rather than as JSON.</summary>

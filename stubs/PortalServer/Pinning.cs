@@ -23,7 +23,7 @@ using UserModel = Velvobex.Portal.ServiceModel.Domain.Authentication.Models.User
 
 namespace Velvobex.PortalServer;
 
-public class Pinning : IHandler
+public class Pinning : IHandler, IRows
 {
     private readonly Store store;
 
@@ -44,9 +44,6 @@ public class Pinning : IHandler
         answer = null;
         switch (request)
         {
-            case GetDrawings when store is not ListView:
-                answer = ListView.Answer(store.Stored(typeof(DocumentModel)).OfType<DocumentModel>().Where(d => d.IsDrawing).Select(d => Join(d, user)), request, user);
-                return true;
             case GetDrawingMetadata metadata:
                 answer = new ScalarResponse<string> { Value = Document(metadata.DocumentId).DrawingMetadata };
                 return true;
@@ -80,6 +77,11 @@ public class Pinning : IHandler
         return false;
     }
 
+    /// <summary>The drawing list's rows: the drawing documents, joined with the names the filters and columns read.</summary>
+    public IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows) => request is GetDrawings
+        ? store.Stored(typeof(DocumentModel)).OfType<DocumentModel>().Where(d => d.IsDrawing).Select(d => Join(d, user))
+        : rows;
+
     /// <summary>The drawing row of a document: the names of its building, level and the building's project, and the user's pinning.</summary>
     private DrawingModel Join(DocumentModel document, SeedUser user)
     {
@@ -106,18 +108,5 @@ public class Pinning : IHandler
     {
         var results = rows.ToList();
         return new QueryList<T> { Results = results, Total = results.Count };
-    }
-
-    /// <summary>Rows a handler joined (names the real server reads from other tables), for the list rule to answer from.</summary>
-    private class ListView : Store
-    {
-        /// <summary>The list rule's answer to the request from these rows alone, with the query string's filters, sort and page.</summary>
-        public static object Answer(IEnumerable<object> rows, object request, SeedUser user)
-        {
-            var view = new ListView();
-            foreach (var row in rows)
-                view.Add(row);
-            return new Conventions(view).Answer(request, user, new HttpContextAccessor().HttpContext.Request.Query);
-        }
     }
 }

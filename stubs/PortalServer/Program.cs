@@ -26,8 +26,6 @@ builder.Services.AddSingleton(_ => Store.Load(new[]
     Path.Combine(AppContext.BaseDirectory, "seed.json"),
 }.First(File.Exists)));
 builder.Services.AddSingleton<Api>();
-// Lets Pinning's ListView hand the list rule rows it joined, with the query string's own filters.
-builder.Services.AddHttpContextAccessor();
 
 var app = builder.Build();
 

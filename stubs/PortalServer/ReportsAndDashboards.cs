@@ -19,7 +19,7 @@ namespace Velvobex.PortalServer;
 /// <summary>A role a report or dashboard is assigned to: a row of the stand-in's store.</summary>
 public record ResourceRole(string ResourceId, string RoleId);
 
-public class ReportsAndDashboards(Store store) : IHandler, INarrowing
+public class ReportsAndDashboards(Store store) : IHandler, IRows
 {
     /// <summary>Roles that see every report; others see those assigned to one of their roles.</summary>
     private static readonly string[] Administrators = { "GodMode", "KingMode", "Administrator" };
@@ -73,16 +73,9 @@ public class ReportsAndDashboards(Store store) : IHandler, INarrowing
         return false;
     }
 
-    /// <summary>The reports and dashboards list the conventions answered, narrowed to what the user may open.</summary>
-    public object Narrow(object request, SeedUser user, object answer)
-    {
-        if (request is GetReportsAndDashboardsView && answer is QueryList<ResourceModel> list)
-        {
-            list.Results = list.Results.Where(r => MayOpen(user, r)).ToList();
-            list.Total = list.Results.Count;
-        }
-        return answer;
-    }
+    /// <summary>The reports and dashboards list: only what the user may open.</summary>
+    public IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows) =>
+        request is GetReportsAndDashboardsView ? rows.Where(r => MayOpen(user, (ResourceModel)r)) : rows;
 
     /// <summary>
     /// A user may open a report when they hold a role the report requests require, and are an

@@ -11,7 +11,7 @@ using Velvobex.Portal.ServiceModel.Types.WorkOrder;
 
 namespace Velvobex.PortalServer;
 
-public class WorkOrders(Store store) : IHandler, INarrowing
+public class WorkOrders(Store store) : IHandler
 {
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {
@@ -44,14 +44,6 @@ public class WorkOrders(Store store) : IHandler, INarrowing
                 return true;
         }
         return false;
-    }
-
-    /// <summary>An asset's planned (PM) work orders: PM is the type's default value, which the list rule takes for no filter.</summary>
-    public object Narrow(object request, SeedUser user, object answer)
-    {
-        if (request is GetWorkOrdersByAssetId { WorkOrderType: WorkOrderType.PM } && answer is QueryList<WorkOrderModel> listed)
-            (listed.Results, listed.Total) = (listed.Results.Where(w => w.Type == WorkOrderType.PM).ToList(), listed.Results.Count(w => w.Type == WorkOrderType.PM));
-        return answer;
     }
 
     /// <summary>A new work order of the type, logged now by the user, with the next number.</summary>

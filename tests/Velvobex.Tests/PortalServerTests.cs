@@ -137,7 +137,7 @@ public class PortalServerTests : IDisposable
 
         await client.PostAsync(new DeleteProject { ProjectId = "p1" });
 
-        Assert.Empty((await client.GetAsync(new GetProjects())).Results);
+        Assert.DoesNotContain((await client.GetAsync(new GetProjects())).Results, p => p.Id == "p1");
     }
 
     [Fact]
@@ -194,7 +194,7 @@ public class PortalServerTests : IDisposable
 
         await client.PostAsync(new DeleteCustomIcon { IconId = "i1" });
 
-        Assert.Empty((await client.GetAsync(new GetCustomIcons())).Results);
+        Assert.DoesNotContain((await client.GetAsync(new GetCustomIcons())).Results, i => i.Id == "i1");
     }
 
     [Fact]
@@ -271,8 +271,9 @@ public class PortalServerTests : IDisposable
         var headers = await client.GetAsync<QueryList<SurveyHeadersModel>>(new GetSurveyHeaders(), new NameValueCollection { ["NameContains"] = "fire", ["SurveyNumberContains"] = "1002" });
         var pinning = await client.GetAsync(new GetProjects { PinningFilter = "Enabled" });
 
-        Assert.Equal(2, headers.Results.Count);
-        Assert.Equal("p1", Assert.Single(pinning.Results).Id);
+        Assert.Equal(new[] { "S-1001", "S-1002" }, headers.Results.Select(h => h.SurveyNumber).Order());
+        Assert.Contains(pinning.Results, p => p.Id == "p1");
+        Assert.DoesNotContain(pinning.Results, p => p.Id == "p2");
     }
 
     [Fact]

@@ -47,8 +47,12 @@ public class ContentPagesTests : AppContext
         string[] entries = ["Reports", "Fire door inspections", "Estate overview", "Site noticeboard", "Induction video", "Navigation editor"];
         Assert.All(entries, e => Assert.Contains(menu.FindAll("a span"), s => s.TextContent == e));
 
-        menu.FindAll("a").First(a => a.TextContent.Trim() == "Fire door inspections").Click();
-        Assert.EndsWith("/Portal/Content/15a00000-0000-4000-8000-000000000102", Nav.Uri);
+        // The menu renders again once the signed-in user's state arrives: click the entry as it then stands.
+        menu.WaitForAssertion(() =>
+        {
+            menu.FindAll("a").First(a => a.TextContent.Trim() == "Fire door inspections").Click();
+            Assert.EndsWith("/Portal/Content/15a00000-0000-4000-8000-000000000102", Nav.Uri);
+        });
         menu.FindAll("a").First(a => a.TextContent.Trim() == "Site noticeboard").Click();
         Assert.EndsWith("/Pages/Noticeboard", Nav.Uri);
     }

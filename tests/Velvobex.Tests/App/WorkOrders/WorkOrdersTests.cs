@@ -70,6 +70,7 @@ public class WorkOrdersTests : AppContext
         host.WaitForAssertion(() => Assert.False(host.FindAll("button").Last(b => b.TextContent.Trim() == "Save").HasAttribute("disabled")));
         host.FindAll("button").Last(b => b.TextContent.Trim() == "Save").Click();
 
+        host.WaitForAssertion(() => Assert.Empty(host.FindAll("textarea#noteText")), TimeSpan.FromSeconds(10));
         host.WaitForAssertion(() => Assert.Contains("Belt replaced", host.Markup), TimeSpan.FromSeconds(10));
         Assert.Equal("Belt replaced", (await Client.GetAsync(new GetWorkOrderDetail(Planned))).Item.Notes);
     }
