@@ -13,18 +13,13 @@ using Velvobex.Portal.ServiceModel.Types.Surveys;
 
 namespace Velvobex.PortalServer;
 
-public class Surveys(Store store) : IHandler
+public class Surveys(Store store) : IHandler, IRows
 {
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {
         answer = null;
         switch (request)
         {
-            case GetSurveyHeaders:
-                // A header's TemplateConfig is its template's (a join in the real server): refresh it, then let the list rule answer.
-                foreach (var header in store.Stored(typeof(SurveyHeadersModel)).OfType<SurveyHeadersModel>())
-                    header.TemplateConfig = (store.Find(typeof(SurveyTemplateModel), header.SurveyTemplateId.ToString()) as SurveyTemplateModel)?.TemplateConfig;
-                return false;
             case GetSurveyDetails details when store.Find(typeof(SurveyHeadersModel), details.SurveyHeaderId.ToString()) is SurveyHeadersModel surveyHeader:
                 var questions = Questions(surveyHeader.SurveyTemplateId.ToString());
                 var answers = store.Stored(typeof(SurveyAnswerModel)).Cast<SurveyAnswerModel>()
@@ -82,6 +77,15 @@ public class Surveys(Store store) : IHandler
         }
         return false;
     }
+
+    /// <summary>The survey list's rows, each with its template's TemplateConfig (a join in the real server).</summary>
+    public IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows) => request is GetSurveyHeaders
+        ? rows.OfType<SurveyHeadersModel>().Select(header =>
+        {
+            header.TemplateConfig = (store.Find(typeof(SurveyTemplateModel), header.SurveyTemplateId.ToString()) as SurveyTemplateModel)?.TemplateConfig;
+            return header;
+        })
+        : rows;
 
     private List<SurveyQuestionModel> Questions(string surveyTemplateId) => store.Stored(typeof(SurveyQuestionModel))
         .Cast<SurveyQuestionModel>().Where(q => Same(q.SurveyTemplateId, surveyTemplateId)).ToList();
