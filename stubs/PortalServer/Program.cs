@@ -34,6 +34,7 @@ app.UseStaticFiles();
 app.UseAuthentication();
 
 app.MapAuth();
+Billing.MapPaymentSetup(app);
 app.Services.GetRequiredService<Api>().Map(app);
 app.MapGet("/v1/{**path}", (string path) => Results.Content(
     $"<!DOCTYPE html><html><head><title>Older site</title></head><body><h1>Older site</h1>" +

@@ -145,9 +145,8 @@ namespace Velvobex.Portal.Blazor.Components.Billing
                 rowBuilder.AddMarkupContent(72, "\r\n            ");
                 rowBuilder.OpenElement(73, "td");
                 rowBuilder.AddAttribute(74, "class", "cw-3");
-                // StartDate is a nullable value read with .Value, so a row whose StartDate is null
-                // throws here and breaks the render.
-                rowBuilder.AddContent(75, context.StartDate.Value.ToString("d"));
+                // A row without a StartDate shows an empty cell.
+                rowBuilder.AddContent(75, context.StartDate?.ToString("d"));
                 rowBuilder.CloseElement();
                 rowBuilder.AddMarkupContent(76, "\r\n            ");
                 rowBuilder.OpenElement(77, "td");

@@ -13,7 +13,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer;
     "Customer Features",
     "Customer",
     "cog",
-    ModalSize.Default,
+    ModalSize.ExtraLarge,
     true,
     new string[] { "GodMode", "KingMode" },
     true,
