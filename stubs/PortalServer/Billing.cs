@@ -101,8 +101,7 @@ public class Billing(Store store) : IHandler
                 Close(Profiled());
                 return true;
             case ForceEndOfTrialRequest:
-                Profiled().InTrial = false;
-                details.TrialExpiry = DateTime.Today;
+                Profiled().Customer.InTrial = details.InTrial = false;
                 if (Generate(details) is { } first)
                     Decline(first);
                 return true;
@@ -116,9 +115,9 @@ public class Billing(Store store) : IHandler
     }
 
     /// <summary>
-    /// The customer's billing details with what follows from its invoices and today's date: the
-    /// current billing period, the customer's own record, and whether invoices are outstanding. Null
-    /// where billing is not on.
+    /// The customer's billing details with what follows from the customer's record, its invoices and
+    /// today's date: the address and trial, the current billing period, and whether invoices are
+    /// outstanding. Null where billing is not on.
     /// </summary>
     private BillingDetailsExtended Details(SeedUser user)
     {
@@ -126,7 +125,8 @@ public class Billing(Store store) : IHandler
             .FirstOrDefault(d => d.Customer?.CustomerId == user?.CustomerId);
         if (details == null)
             return null;
-        details.Customer = store.Stored(typeof(CustomerModel)).Cast<CustomerModel>().FirstOrDefault(c => c.CustomerId == user.CustomerId) ?? details.Customer;
+        details.Customer = store.Stored(typeof(CustomerModel)).Cast<CustomerModel>().FirstOrDefault(c => c.CustomerId == user?.CustomerId) ?? details.Customer;
+        (details.InTrial, details.TrialExpiry) = (details.Customer.InTrial, details.Customer.TrialExpiry);
         var today = DateTime.Today;
         details.CurrentBillingPeriodStart = details.CurrentBillingAnnual ? new DateTime(today.Year, 1, 1) : new DateTime(today.Year, today.Month, 1);
         details.CurrentBillingPeriodEnd = (details.CurrentBillingAnnual ? details.CurrentBillingPeriodStart.AddYears(1) : details.CurrentBillingPeriodStart.AddMonths(1)).AddDays(-1);
