@@ -10,6 +10,7 @@ using Velvobex.Portal.ServiceModel.Domain.Billing.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Models;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Models;
+using Velvobex.Portal.ServiceModel.Domain.Resources.Models;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.ServiceModel.Types;
 
@@ -19,6 +20,8 @@ public class Billing(Store store) : IHandler
 {
     /// <summary>Invoices in these states are settled; any other state is outstanding.</summary>
     private static readonly string[] Settled = { "Paid", "Cancelled", "Refunded" };
+
+    private const string InvoiceReport = "13a00000-0000-4000-8000-000000000041";
 
     private const string Declined = "Charge declined: no payment method is set up.";
 
@@ -59,6 +62,12 @@ public class Billing(Store store) : IHandler
             case SetupPaymentMethodRequestWeb setup:
                 Profiled();
                 answer = new BillingSetup { RedirectUrl = "payment-setup?return=" + Uri.EscapeDataString(setup.CancelUrl ?? "") };
+                return true;
+            case GetInvoiceReportIdRequest:
+                // The report that renders an invoice from its id: one of the server's own (system) reports.
+                if (store.Find(typeof(ResourceModel), InvoiceReport) == null)
+                    store.Add(new ResourcesModel { Id = InvoiceReport, Name = "Invoice", Type = "report", IsSystem = true, Config = new() });
+                answer = Text(InvoiceReport);
                 return true;
             case GenerateInvoicesRequest:
                 answer = new ScalarResponse<int> { Value = Generate(Profiled()) == null ? 0 : 1 };

@@ -41,7 +41,7 @@ public class CustomerAdministration : IHandler
                 answer = Store.As(Customer(user) ?? throw new ApiError(404, "NotFound", "The store holds no customer."), typeof(CustomerAdminModel));
                 return true;
             case GetTheme:
-                var branding = Branding();
+                var branding = Branding(user);
                 answer = "/* The customer's theme, built from its branding colours. */\n" +
                     $":root {{ --brand-foreground: {Colour(branding.ForegroundColor)}; --brand-background: {Colour(branding.BackgroundColor)}; }}\n" +
                     "body { background-color: var(--brand-background); }\n" +
@@ -49,10 +49,8 @@ public class CustomerAdministration : IHandler
                     ".btn-primary, .bg-primary { background-color: var(--brand-foreground); border-color: var(--brand-foreground); }\n";
                 return true;
             case GetLogo:
-                var logo = Branding().Logo;
-                answer = logo is { Length: > 0 }
-                    ? new FileAnswer(logo, logo[0] == 0x89 ? "image/png" : "image/svg+xml")
-                    : new FileAnswer(Encoding.UTF8.GetBytes(Placeholder), "image/svg+xml");
+                var logo = Branding(user).Logo is { Length: > 0 } uploaded ? uploaded : Encoding.UTF8.GetBytes(Placeholder);
+                answer = new FileAnswer(logo, Api.ContentType(logo));
                 return true;
             case GetCustomerTranslations:
                 // The customer's rows are brought up to date; the conventions filter, sort and page them.
@@ -84,8 +82,8 @@ public class CustomerAdministration : IHandler
         return customers.FirstOrDefault(c => c.CustomerId == user?.CustomerId) ?? customers.FirstOrDefault();
     }
 
-    private CustomerBrandingModel Branding() =>
-        _store.All(typeof(CustomerBrandingModel)).Cast<CustomerBrandingModel>().FirstOrDefault() ?? new CustomerBrandingModel();
+    private CustomerBrandingModel Branding(SeedUser user) =>
+        _store.Single(typeof(CustomerBrandingModel), user?.CustomerId) as CustomerBrandingModel ?? new CustomerBrandingModel();
 
     /// <summary>A colour as CSS takes it; anything that could end the declaration is dropped.</summary>
     private static string Colour(string value) => System.Text.RegularExpressions.Regex.Replace(value ?? "", @"[^#\w(),.% ]", "");

@@ -63,14 +63,15 @@ public class BillingTests : CustomerContext
         await Enter("Discount (%):", "10");
         await Press("Update Subscription");
         await Tab("Billing Contact");
+        await Enter("Address Line 1:", "1 Minster Yard");
         await Enter("Town:", "York");
-        await Enter("Telephone:", "01904 000000");
+        await Enter("Post Code:", "YO1 7HH");
         await Press("Update Contact Details");
         await Until(async () => (await Billing()).Customer.Town == "York");
 
         await Open<BillingModal>();
         await Shows("GBP 12.00 per user per month less 10% discount");
-        await Shows("01904 000000");
+        await Shows("YO1 7HH");
         await Enter("Email Address for billing enquiries:", "");
         await Press("Update Contact Details");
         await Shows("must not be empty");
@@ -146,8 +147,8 @@ public class BillingTests : CustomerContext
         await Press("Cancel your account");
         await Press("Yes");
 
-        var navigation = Services.GetRequiredService<NavigationManager>();
-        await Host.WaitForAssertionAsync(() => Assert.Equal("http://localhost/", navigation.Uri));
+        var navigation = (BunitNavigationManager)Services.GetRequiredService<NavigationManager>();
+        await Host.WaitForAssertionAsync(() => Assert.Contains(navigation.History, entry => entry.Uri == "http://localhost/" && entry.Options.ForceLoad));
         Assert.False((await Client.GetAsync(new GetAuthenticatedUser())).IsAuthenticated);
         await SignIn("admin@velvobex.test", "admin");
         Assert.NotNull((await Client.GetAsync(new GetCustomer())).Cancelled);

@@ -1,4 +1,8 @@
 using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Velvobex.Portal.Blazor.Shared.Components.RootComponent;
+using Velvobex.Portal.Blazor.Shared.Components.RootComponent.Services;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Models;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Queries;
 
@@ -11,11 +15,17 @@ public abstract class CustomerContext : Security.AdminModalContext
     protected Task Tab(string title) => Press(title, "a.nav-link");
 
     /// <summary>Types the value into the input that matches the selector at that place, again if a load overwrote it.</summary>
-    protected Task Type(string selector, int at, string value) => Host.WaitForAssertionAsync(() =>
+    protected Task Type(string selector, int at, string value) => Type(() => Host.FindAll(selector)[at], value);
+
+    /// <summary>Types the value into the input under the label, again if a load overwrote it.</summary>
+    protected Task Enter(string label, string value) =>
+        Type(() => Host.FindAll("input").First(i => i.ParentElement.Children.Any(l => l.TextContent.Trim() == label)), value);
+
+    private Task Type(Func<AngleSharp.Dom.IElement> input, string value) => Host.WaitForAssertionAsync(() =>
     {
-        if (Host.FindAll(selector)[at].GetAttribute("value") != value)
-            Act(() => Host.FindAll(selector)[at].ChangeAsync(new() { Value = value })).GetAwaiter().GetResult();
-        Assert.Equal(value, Host.FindAll(selector)[at].GetAttribute("value"));
+        if (input().GetAttribute("value") != value)
+            Act(() => input().ChangeAsync(new() { Value = value })).GetAwaiter().GetResult();
+        Assert.Equal(value, input().GetAttribute("value"));
     }, TimeSpan.FromSeconds(10));
 
     /// <summary>Clicks the button (or other element) whose text is the label, once the screen shows it.</summary>
@@ -25,9 +35,20 @@ public abstract class CustomerContext : Security.AdminModalContext
         await Act(() => Host.FindAll(selector).First(b => b.TextContent.Trim() == label).ClickAsync(new()));
     }
 
-    /// <summary>Types the value into the input under the label, again if a load overwrote it.</summary>
-    protected Task Enter(string label, string value) => Type($"input", Host.FindAll("input").ToList()
-        .FindIndex(i => i.ParentElement.Children.Any(l => l.TextContent.Trim() == label)), value);
+    private IRenderedComponent<RootComponent> _root;
+
+    /// <summary>Opens the dialog's drop-down at that place and picks the item, in the root component the list opens in.</summary>
+    protected async Task Pick(int select, string item)
+    {
+        // The list opens at the select's size, which the page's script measures.
+        JSInterop.Setup<BoundingClientRect>("window.VelvobexComponent.GetBounds", _ => true).SetResult(new BoundingClientRect());
+        _root ??= Render<CascadingValue<IRootComponentService>>(p => p
+            .Add(c => c.Value, Services.GetRequiredService<IRootComponentService>()).AddChildContent<RootComponent>()).FindComponent<RootComponent>();
+        await Host.WaitForAssertionAsync(() => Assert.True(Host.FindAll(".select2-container").Count > select), TimeSpan.FromSeconds(10));
+        await Act(() => Host.FindAll(".select2-container")[select].ClickAsync(new()));
+        await _root.WaitForAssertionAsync(() => Assert.Contains(_root.FindAll("li.select2-results__option"), o => o.TextContent.Trim() == item), TimeSpan.FromSeconds(10));
+        await Act(() => _root.FindAll("li.select2-results__option").First(o => o.TextContent.Trim() == item).MouseDownAsync(new()));
+    }
 
     /// <summary>Waits until the server shows what the screen's action did.</summary>
     protected static async Task Until(Func<Task<bool>> done)
