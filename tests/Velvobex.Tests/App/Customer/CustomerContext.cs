@@ -48,6 +48,9 @@ public abstract class CustomerContext : Security.AdminModalContext
         await Act(() => Host.FindAll(".select2-container")[select].ClickAsync(new()));
         await _root.WaitForAssertionAsync(() => Assert.Contains(_root.FindAll("li.select2-results__option"), o => o.TextContent.Trim() == item), TimeSpan.FromSeconds(10));
         await Act(() => _root.FindAll("li.select2-results__option").First(o => o.TextContent.Trim() == item).MouseDownAsync(new()));
+        // The select tells its dialog once its list has closed: the dialog settles after that.
+        await Host.WaitForAssertionAsync(() => Assert.Contains(item, Host.FindAll(".select2-selection__rendered")[select].TextContent), TimeSpan.FromSeconds(10));
+        Host.Settle();
     }
 
     /// <summary>Waits until the server shows what the screen's action did.</summary>

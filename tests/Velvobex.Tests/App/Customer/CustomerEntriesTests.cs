@@ -12,6 +12,14 @@ public class CustomerEntriesTests : CustomerContext
 {
     private string Value(string selector, int at = 0) => Host.FindAll(selector)[at].GetAttribute("value");
 
+    /// <summary>Opens the features dialog once its loads (fields, translation group, roles) have shown.</summary>
+    private async Task OpenFeatures()
+    {
+        await Open<CustomerFeaturesModal>();
+        await Shows("English (United Kingdom)");
+        Host.Settle();
+    }
+
     [Fact]
     public async Task Branding_colours_are_saved_shown_again_served_as_the_theme_and_an_empty_one_refused()
     {
@@ -65,13 +73,13 @@ public class CustomerEntriesTests : CustomerContext
     [Fact]
     public async Task Customer_features_picked_and_ticked_are_saved_and_shown_again_and_a_long_pin_refused()
     {
-        await Open<CustomerFeaturesModal>();
+        await OpenFeatures();
         await Pick(0, "large");
-        await Act(() => Host.FindAll("tr").First(r => r.TextContent.StartsWith("Notes")).QuerySelector("input").ChangeAsync(new() { Value = true }));
+        await Act(() => Host.FindAll("tr").First(r => r.TextContent.Trim().StartsWith("Notes")).QuerySelector("input").ChangeAsync(new() { Value = true }));
         await Press("Save");
         await Until(async () => (await Client.GetAsync(new GetCustomer())).Features.PictureSize == "large");
 
-        await Open<CustomerFeaturesModal>();
+        await OpenFeatures();
         await Host.WaitForAssertionAsync(() => Assert.Equal("large", Host.FindAll(".select2-selection__rendered")[0].TextContent.Trim()));
         Assert.Equal("Notes", (await Client.GetAsync(new GetCustomer())).Features.HiddenFields);
         await Enter("Self registration PIN:", "123456789");
