@@ -1,3 +1,4 @@
+using System.Text;
 using Bunit;
 using Bunit.TestDoubles;
 using Microsoft.AspNetCore.Components;
@@ -7,6 +8,8 @@ using Velvobex.Portal.ServiceModel.Domain.Authentication.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Report.Queries;
+using EventSource = Velvobex.Portal.Blazor.Shared.Components.EventSource;
 
 namespace Velvobex.Tests.App.Customer;
 
@@ -52,6 +55,24 @@ public class BillingTests : CustomerContext
 
         await Shows("Cancelled");
         Assert.False((await Billing()).HasOutstandingInvoices);
+    }
+
+    [Fact]
+    public async Task Downloading_an_invoice_renders_it_in_the_report_viewer()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        await Client.PostAsync(new GenerateInvoicesRequest());
+        await Open<BillingModal>();
+        await Tab("Invoices");
+        await Host.WaitForAssertionAsync(() => Host.Find("button[title='Download']"));
+        await Act(() => Host.Find("button[title='Download']").ClickAsync(new()));
+
+        await Host.WaitForAssertionAsync(() => Assert.NotEmpty(Host.FindComponents<EventSource>()));
+        var stream = Host.FindComponent<EventSource>();
+        await Host.InvokeAsync(() => stream.Instance.Connected.InvokeAsync(stream.Instance));
+        var pdf = Encoding.Latin1.GetString(await Client.GetAsync(new GetRenderedReport { Id = stream.Instance.Url.Split("channel=")[1] }));
+        Assert.Contains("(Invoice)", pdf);
+        Assert.Contains($"(InvoiceId: {(await Client.GetAsync(new GetInvoicesRequest())).Single().Id})", pdf);
     }
 
     [Fact]
