@@ -46,7 +46,7 @@ public class CustomerAdministration : IHandler
                     $":root {{ --brand-foreground: {Colour(branding.ForegroundColor)}; --brand-background: {Colour(branding.BackgroundColor)}; }}\n" +
                     "body { background-color: var(--brand-background); }\n" +
                     ".navbar { border-bottom: 3px solid var(--brand-foreground); }\n" +
-                    ".btn-primary, .bg-primary { background-color: var(--brand-foreground); border-color: var(--brand-foreground); }\n";
+                    ".nav-tabs .nav-link.active { border-top: 2px solid var(--brand-foreground); }\n";
                 return true;
             case GetLogo:
                 var logo = Branding(user).Logo is { Length: > 0 } uploaded ? uploaded : Encoding.UTF8.GetBytes(Placeholder);

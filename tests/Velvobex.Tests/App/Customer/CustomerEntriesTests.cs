@@ -114,10 +114,12 @@ public class CustomerEntriesTests : CustomerContext
     }
 
     [Fact]
-    public async Task A_translation_is_set_shown_again_and_reset()
+    public async Task A_translation_found_by_its_key_is_set_shown_again_and_reset()
     {
         AngleSharp.Dom.IElement Input() => Host.FindAll("tr").First(r => r.TextContent.Contains("SignIn")).QuerySelector("input");
         await Open<TranslationModal>();
+        await Host.WaitForAssertionAsync(() => Host.Find("input[type=search]"));
+        await Act(() => Host.Find("input[type=search]").InputAsync(new() { Value = "SignIn" }));
         await Host.WaitForAssertionAsync(() => Assert.Equal("Sign In", Input().GetAttribute("value")));
         await Act(() => Input().ChangeAsync(new() { Value = "Log in" }));
         await Until(async () => (await Client.GetAsync(new GetCustomerTranslations())).Results.Any(t => t.Value == "Log in"));

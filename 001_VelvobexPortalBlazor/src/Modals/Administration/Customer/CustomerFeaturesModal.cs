@@ -13,7 +13,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer;
     "Customer Features",
     "Customer",
     "cog",
-    ModalSize.ExtraLarge,
+    ModalSize.FullSize,
     true,
     new string[] { "GodMode", "KingMode" },
     true,

@@ -10,7 +10,8 @@ namespace Velvobex.Portal.ServiceModel.Domain.Navigation.Queries
 {
     /// <summary>
     /// The interface texts with the customer's own wording where set; the grid filters on
-    /// KeyContains, DefaultValueContains, ValueContains and PageIn.
+    /// KeyContains, DefaultValueContains, ValueContains (one search text, any of them matching)
+    /// and PageIn.
     /// </summary>
     [Authenticate]
     [RequiresAnyRole(
@@ -18,6 +19,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Navigation.Queries
         nameof(PortalRole.GodMode),
         nameof(PortalRole.Administrator))]
     [Route("/CustomerTranslations", Verbs.GET)]
+    [QueryData(QueryTerm.Or)]
     public class GetCustomerTranslations : QueryData<CustomerTranslationsModel>, IQuery<QueryList<CustomerTranslationsModel>>, IUserBoundMessage
     {
         public UserContext Context { get; set; }
