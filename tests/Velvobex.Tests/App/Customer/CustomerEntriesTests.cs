@@ -1,4 +1,5 @@
 using Bunit;
+using Microsoft.AspNetCore.Components.Forms;
 using Velvobex.Portal.Blazor.Modals.Administration.Customer;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Commands;
@@ -21,17 +22,21 @@ public class CustomerEntriesTests : CustomerContext
     }
 
     [Fact]
-    public async Task Branding_colours_are_saved_shown_again_served_as_the_theme_and_an_empty_one_refused()
+    public async Task Branding_colours_and_logo_are_saved_shown_again_served_and_an_empty_colour_refused()
     {
+        var logo = new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 1, 2, 3 };
         await Open<BrandingModal>();
         await Type("input[type=color]", 0, "#123456");
         await Type("input[type=color]", 1, "#abcdef");
+        await Host.InvokeAsync(() => Host.FindComponents<InputFile>()[0].UploadFiles(InputFileContent.CreateFromBinary(logo, "logo.png")));
+        await Shows("data:image/png;base64," + Convert.ToBase64String(logo));
         await Press("Save");
         await Until(async () => (await Client.GetAsync(new GetCustomerBranding())).BackgroundColor == "#abcdef");
 
         await Open<BrandingModal>();
         await Host.WaitForAssertionAsync(() => Assert.Equal("#123456", Value("input[type=color]")));
         Assert.Contains("--brand-foreground: #123456", await Client.GetAsync<string>(new GetTheme { Theme = "default" }));
+        Assert.Equal(logo, await Client.GetAsync<byte[]>(new GetLogo()));
         await Type("input[type=color]", 0, "");
         await Press("Save");
         await Shows("'Foreground Color' must not be empty.");
