@@ -1,8 +1,11 @@
 // Stand-in for SkiaSharp.Views.Blazor's SKCanvasView: a component that lets its owner paint on a
-// SkiaSharp raster surface (OnPaintSurface) and shows the result as a PNG image in the page. The
-// drawing size is the element's size on the page (read with VelvobexComponent.GetBounds), or
-// 800x600 until it is known. The names of the private fields dpi and canvasSize are read by
+// surface of the SkiaSharp stand-in (OnPaintSurface), which records the drawing as SVG, and shows
+// that SVG inline in the page (the element's own pointer events reach the owner). The drawing size
+// is the element's size on the page (read with VelvobexComponent.GetBounds after each render, so it
+// follows the layout; where the layout leaves the height to the content, the drawing keeps its own),
+// or 800x600 until it is known. The names of the private fields dpi and canvasSize are read by
 // reflection by callers and must stay.
+using System.Globalization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
@@ -26,7 +29,7 @@ public class SKCanvasView : ComponentBase
     private double dpi = 1;
     private SKSize canvasSize = new(800, 600);
     private ElementReference _element;
-    private string _image;
+    private string _svg;
 
     [Inject] private IJSRuntime JS { get; set; }
 
@@ -44,21 +47,16 @@ public class SKCanvasView : ComponentBase
     {
         var scale = IgnorePixelScaling ? 1 : dpi;
         var info = new SKImageInfo(Math.Max(1, (int)(canvasSize.Width * scale)), Math.Max(1, (int)(canvasSize.Height * scale)));
-        using var surface = SKSurface.Create(info);
+        var surface = new SKSurface(info);
         surface.Canvas.Clear(SKColors.Transparent);
         OnPaintSurface?.Invoke(new SKPaintSurfaceEventArgs(surface, info));
-        using var image = surface.Snapshot();
-        using var png = image.Encode(SKEncodedImageFormat.Png, 100);
-        _image = "data:image/png;base64," + Convert.ToBase64String(png.ToArray());
+        _svg = $"<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 {info.Width} {info.Height}\" width=\"100%\" height=\"{canvasSize.Height.ToString(CultureInfo.InvariantCulture)}\" style=\"display:block;pointer-events:none\">{surface.Canvas.Svg}</svg>";
     }
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
-        if (!firstRender)
-            return;
-
         var bounds = await JS.InvokeAsync<Bounds>("VelvobexComponent.GetBounds", _element);
-        if (bounds.Width > 0 && bounds.Height > 0)
+        if (bounds?.Width > 0 && bounds.Height > 0 && ((float)bounds.Width != canvasSize.Width || (float)bounds.Height != canvasSize.Height))
         {
             canvasSize = new SKSize((float)bounds.Width, (float)bounds.Height);
             StateHasChanged();
@@ -68,11 +66,10 @@ public class SKCanvasView : ComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         Paint();
-        builder.OpenElement(0, "img");
+        builder.OpenElement(0, "div");
         builder.AddMultipleAttributes(1, AdditionalAttributes);
-        builder.AddAttribute(2, "src", _image);
-        builder.AddAttribute(3, "draggable", "false");
-        builder.AddElementReferenceCapture(4, e => _element = e);
+        builder.AddElementReferenceCapture(2, e => _element = e);
+        builder.AddMarkupContent(3, _svg);
         builder.CloseElement();
     }
 
