@@ -96,15 +96,15 @@ public class Billing(Store store) : IHandler
                 answer = Text($"The App Store receipt of invoice {Invoice(verify.InvoiceId).Reference} is refused: there is no App Store here to verify it with.");
                 return true;
             case GetEmailTemplatesRequest:
-                answer = DefaultTemplates.ToDictionary(t => t.Key, t => Copy(_templates.GetValueOrDefault((user?.CustomerId, t.Key)) ?? t.Value));
+                answer = DefaultTemplates.ToDictionary(t => t.Key, t => Copy(_templates.GetValueOrDefault((CustomerAdministration.CustomerOf(user), t.Key)) ?? t.Value));
                 return true;
             case UpdateBillingEmailTemplateRequest template:
                 if (!DefaultTemplates.ContainsKey(template.Key ?? ""))
                     throw new ApiError(404, "NotFound", $"No billing e-mail template is named {template.Key}.");
                 if (template.Template == null)
-                    _templates.Remove((user?.CustomerId, template.Key));
+                    _templates.Remove((CustomerAdministration.CustomerOf(user), template.Key));
                 else
-                    _templates[(user?.CustomerId, template.Key)] = Copy(template.Template);
+                    _templates[(CustomerAdministration.CustomerOf(user), template.Key)] = Copy(template.Template);
                 return true;
             case TurnOffBillingRequest:
                 Close(Profiled());
@@ -131,10 +131,10 @@ public class Billing(Store store) : IHandler
     private BillingDetailsExtended Details(SeedUser user)
     {
         var details = store.Stored(typeof(BillingDetailsExtended)).OfType<BillingDetailsExtended>()
-            .FirstOrDefault(d => d.Customer?.CustomerId == user?.CustomerId);
+            .FirstOrDefault(d => d.Customer?.CustomerId == CustomerAdministration.CustomerOf(user));
         if (details == null)
             return null;
-        details.Customer = store.Stored(typeof(CustomerModel)).Cast<CustomerModel>().FirstOrDefault(c => c.CustomerId == user?.CustomerId) ?? details.Customer;
+        details.Customer = store.Stored(typeof(CustomerModel)).Cast<CustomerModel>().FirstOrDefault(c => c.CustomerId == details.Customer.CustomerId) ?? details.Customer;
         (details.InTrial, details.TrialExpiry) = (details.Customer.InTrial, details.Customer.TrialExpiry);
         var today = DateTime.Today;
         details.CurrentBillingPeriodStart = details.CurrentBillingAnnual ? new DateTime(today.Year, 1, 1) : new DateTime(today.Year, today.Month, 1);

@@ -76,10 +76,13 @@ public class CustomerAdministration : IHandler
         return false;
     }
 
+    /// <summary>The customer the session acts for: the one impersonated, else the user's own (as GetCustomer answers).</summary>
+    public static string CustomerOf(SeedUser user) => Auth.Current?.User?.FindFirst(Auth.ImpersonatedCustomer)?.Value ?? user?.CustomerId;
+
     private CustomerModel Customer(SeedUser user)
     {
         var customers = _store.All(typeof(CustomerModel)).Cast<CustomerModel>().ToList();
-        return customers.FirstOrDefault(c => c.CustomerId == user?.CustomerId) ?? customers.FirstOrDefault();
+        return customers.FirstOrDefault(c => c.CustomerId == CustomerOf(user)) ?? customers.FirstOrDefault();
     }
 
     private CustomerBrandingModel Branding(SeedUser user) =>
@@ -95,13 +98,13 @@ public class CustomerAdministration : IHandler
     private List<CustomerTranslationsModel> Translations(SeedUser user)
     {
         var rows = _store.Stored(typeof(CustomerTranslationsModel)).OfType<CustomerTranslationsModel>()
-            .Where(r => r.CustomerId == user?.CustomerId).ToList();
+            .Where(r => r.CustomerId == CustomerOf(user)).ToList();
         foreach (var key in _store.All(typeof(TranslationModel)).Cast<TranslationModel>().Where(t => t.Key?.Contains('_') == true))
         {
             var row = rows.FirstOrDefault(r => r.Key == key.Key);
             if (row == null)
             {
-                row = new CustomerTranslationsModel { Id = Guid.Empty.ToString(), Key = key.Key, CustomerId = user?.CustomerId };
+                row = new CustomerTranslationsModel { Id = Guid.Empty.ToString(), Key = key.Key, CustomerId = CustomerOf(user) };
                 _store.Add(row);
                 rows.Add(row);
             }
