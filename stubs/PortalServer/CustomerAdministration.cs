@@ -57,8 +57,9 @@ public class CustomerAdministration : IHandler
                 Translations(user);
                 return false;
             case CreateUpdateCustomerTranslationCommand edit:
-                var row = Translations(user).FirstOrDefault(t => t.Key == edit.Key)
-                    ?? throw new ApiError(404, "NotFound", $"No translation has the key {edit.Key}.");
+                var row = Translations(user).FirstOrDefault(t => t.Key == edit.Key);
+                if (row == null)
+                    _store.Add(row = new CustomerTranslationsModel { Key = edit.Key, CustomerId = CustomerOf(user) });
                 (row.Id, row.Value, row.DisplayValue) = (edit.TranslationId, edit.Value, edit.Value);
                 return true;
             case DeleteCustomerTranslation reset:
