@@ -39,7 +39,7 @@ public class Account(Store store) : IHandler
                 return true;
             case GetCustomer:
                 var customers = store.All(typeof(CustomerModel)).Cast<CustomerModel>().ToList();
-                answer = customers.FirstOrDefault(c => c.CustomerId == CustomerOf(user, session)) ?? customers.FirstOrDefault()
+                answer = customers.FirstOrDefault(c => c.CustomerId == Auth.CustomerOf(user)) ?? customers.FirstOrDefault()
                     ?? throw new ApiError(404, "NotFound", "The store holds no customer.");
                 return true;
             case ImpersonateCustomer impersonate:
@@ -116,14 +116,12 @@ public class Account(Store store) : IHandler
         model.IsAuthenticated = true;
         model.AuthProvider = "credentials";
         model.UserAuthName ??= user.UserName;
-        model.CustomerId = CustomerOf(user, session);
+        model.CustomerId = Auth.CustomerOf(user);
         model.IsImpersonatingCustomer = session?.FindFirst(Auth.ImpersonatedCustomer) != null;
         model.IsImpersonatingUser = session?.FindFirst(Auth.Impersonator) != null;
         return model;
     }
 
-    private static string CustomerOf(SeedUser user, ClaimsPrincipal session) =>
-        session?.FindFirst(Auth.ImpersonatedCustomer)?.Value ?? user?.CustomerId;
 
     /// <summary>The session's claims of the given types, to carry into its next start.</summary>
     private static IEnumerable<Claim> Claims(ClaimsPrincipal session, params string[] types) =>

@@ -97,9 +97,9 @@ public class Api(Store store, ILogger<Api> log)
             Authorise(type, user);
             var request = await Bind(ctx, type);
             if (request is IUserBoundMessage bound)
-                bound.Context = user == null ? null : new UserContext { UserId = user.UserId, CustomerId = user.CustomerId, Roles = user.Roles?.ToList() ?? new() };
+                bound.Context = user == null ? null : new UserContext { UserId = user.UserId, CustomerId = Auth.CustomerOf(user), Roles = user.Roles?.ToList() ?? new() };
             if (request is UserBoundPortalCommand command)
-                command.CustomerId = user?.CustomerId;
+                command.CustomerId = Auth.CustomerOf(user);
             await Validate(request);
 
             var answer = _conventions.Answer(request, user, ctx.Request.Query);
@@ -107,11 +107,12 @@ public class Api(Store store, ILogger<Api> log)
                 ctx.Response.StatusCode = 204;
             else if (answer is FileAnswer file)
                 await WriteFile(ctx, file);
-            else if (answer is byte[] || (answer is string && type.GetCustomAttribute<AddHeaderAttribute>()?.ContentType != null))
+            else if (answer is byte[] or string)
             {
-                // Bytes (and a string the DTO declares another content type for) are sent as they are.
+                // Bytes and text are sent as they are, text as plain text unless the DTO declares another type.
                 var bytes = answer as byte[] ?? System.Text.Encoding.UTF8.GetBytes((string)answer);
-                await WriteFile(ctx, new FileAnswer(bytes, type.GetCustomAttribute<AddHeaderAttribute>()?.ContentType ?? ContentType(bytes)));
+                await WriteFile(ctx, new FileAnswer(bytes, type.GetCustomAttribute<AddHeaderAttribute>()?.ContentType
+                    ?? (answer is string ? "text/plain; charset=utf-8" : ContentType(bytes))));
             }
             else
                 await ApiError.WriteJson(ctx, answer);

@@ -22,6 +22,9 @@ public static class Auth
     /// <summary>The request being answered, for the handlers that read or change its session.</summary>
     public static HttpContext Current => current.Value;
 
+    /// <summary>The customer the session acts for: the one it impersonates, else the user's own.</summary>
+    public static string CustomerOf(SeedUser user) => Current?.User?.FindFirst(ImpersonatedCustomer)?.Value ?? user?.CustomerId;
+
     public static void MapAuth(this WebApplication app)
     {
         app.Use((ctx, next) =>

@@ -5,7 +5,6 @@
 // declined and every App Store receipt refused, so invoices stay unpaid and the licence lock holds.
 // Only a test's own call may store an invoice otherwise. FreeAgent's contacts and projects are records
 // in seed.json.
-using System.Text;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Models;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Queries;
@@ -67,7 +66,7 @@ public class Billing(Store store) : IHandler
                 // The report that renders an invoice from its id: one of the server's own (system) reports.
                 if (store.Find(typeof(ResourceModel), InvoiceReport) == null)
                     store.Add(new ResourcesModel { Id = InvoiceReport, Name = "Invoice", Type = "report", IsSystem = true, Config = new() });
-                answer = Text(InvoiceReport);
+                answer = InvoiceReport;
                 return true;
             case GenerateInvoicesRequest:
                 answer = new ScalarResponse<int> { Value = Generate(Profiled()) == null ? 0 : 1 };
@@ -93,18 +92,18 @@ public class Billing(Store store) : IHandler
                 Invoice(lift.Id).HasRestriction = false;
                 return true;
             case VerifyAppleTokenRequest verify:
-                answer = Text($"The App Store receipt of invoice {Invoice(verify.InvoiceId).Reference} is refused: there is no App Store here to verify it with.");
+                answer = $"The App Store receipt of invoice {Invoice(verify.InvoiceId).Reference} is refused: there is no App Store here to verify it with.";
                 return true;
             case GetEmailTemplatesRequest:
-                answer = DefaultTemplates.ToDictionary(t => t.Key, t => Copy(_templates.GetValueOrDefault((CustomerAdministration.CustomerOf(user), t.Key)) ?? t.Value));
+                answer = DefaultTemplates.ToDictionary(t => t.Key, t => Copy(_templates.GetValueOrDefault((Auth.CustomerOf(user), t.Key)) ?? t.Value));
                 return true;
             case UpdateBillingEmailTemplateRequest template:
                 if (!DefaultTemplates.ContainsKey(template.Key ?? ""))
                     throw new ApiError(404, "NotFound", $"No billing e-mail template is named {template.Key}.");
                 if (template.Template == null)
-                    _templates.Remove((CustomerAdministration.CustomerOf(user), template.Key));
+                    _templates.Remove((Auth.CustomerOf(user), template.Key));
                 else
-                    _templates[(CustomerAdministration.CustomerOf(user), template.Key)] = Copy(template.Template);
+                    _templates[(Auth.CustomerOf(user), template.Key)] = Copy(template.Template);
                 return true;
             case TurnOffBillingRequest:
                 Close(Profiled());
@@ -131,7 +130,7 @@ public class Billing(Store store) : IHandler
     private BillingDetailsExtended Details(SeedUser user)
     {
         var details = store.Stored(typeof(BillingDetailsExtended)).OfType<BillingDetailsExtended>()
-            .FirstOrDefault(d => d.Customer?.CustomerId == CustomerAdministration.CustomerOf(user));
+            .FirstOrDefault(d => d.Customer?.CustomerId == Auth.CustomerOf(user));
         if (details == null)
             return null;
         details.Customer = store.Stored(typeof(CustomerModel)).Cast<CustomerModel>().FirstOrDefault(c => c.CustomerId == details.Customer.CustomerId) ?? details.Customer;
@@ -232,7 +231,6 @@ public class Billing(Store store) : IHandler
     private static EmailTemplate Copy(EmailTemplate template) => new() { Subject = template.Subject, Body = template.Body };
 
     /// <summary>A text answer, written as it is.</summary>
-    private static FileAnswer Text(string text) => new(Encoding.UTF8.GetBytes(text), "text/plain; charset=utf-8");
 
     /// <summary>
     /// The page the payment-method set-up leads to, with a link back to where it was asked from. The

@@ -107,7 +107,7 @@ public class Conventions(Store store)
             .All(p => m.GetProperty(p.Name)?.PropertyType == p.PropertyType) ? null : Values.IsDefault;
         if (key == null)
         {
-            var single = store.Single(m, user?.CustomerId, own: true);
+            var single = store.Single(m, Auth.CustomerOf(user), own: true);
             Values.Copy(record ?? request, single, record == null ? unset : null);
             return shape(single);
         }
@@ -261,7 +261,7 @@ public class Conventions(Store store)
             .Where(t => !Paging.Contains(t.Name) && (t.Set || !Values.IsEmpty(t.Value)));
 
         IEnumerable<object> rows = Store.KeyProperty(m) != null ? store.All(m)
-            : new[] { store.Single(m, user?.CustomerId) }.Where(e => e != null);
+            : new[] { store.Single(m, Auth.CustomerOf(user)) }.Where(e => e != null);
         foreach (var source in _handlers.OfType<IRows>())
             rows = source.Rows(request, user, m, rows);
         var or = request.GetType().GetCustomAttribute<QueryDataAttribute>(true)?.DefaultTerm == QueryTerm.Or;

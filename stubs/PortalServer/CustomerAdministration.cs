@@ -49,8 +49,7 @@ public class CustomerAdministration : IHandler
                     ".nav-tabs .nav-link.active { border-top: 2px solid var(--brand-foreground); }\n";
                 return true;
             case GetLogo:
-                var logo = Branding(user).Logo is { Length: > 0 } uploaded ? uploaded : Encoding.UTF8.GetBytes(Placeholder);
-                answer = new FileAnswer(logo, Api.ContentType(logo));
+                answer = Branding(user).Logo is { Length: > 0 } uploaded ? uploaded : Encoding.UTF8.GetBytes(Placeholder);
                 return true;
             case GetCustomerTranslations:
                 // The customer's rows are brought up to date; the conventions filter, sort and page them.
@@ -59,7 +58,7 @@ public class CustomerAdministration : IHandler
             case CreateUpdateCustomerTranslationCommand edit:
                 var row = Translations(user).FirstOrDefault(t => t.Key == edit.Key);
                 if (row == null)
-                    _store.Add(row = new CustomerTranslationsModel { Key = edit.Key, CustomerId = CustomerOf(user) });
+                    _store.Add(row = new CustomerTranslationsModel { Key = edit.Key, CustomerId = Auth.CustomerOf(user) });
                 (row.Id, row.Value, row.DisplayValue) = (edit.TranslationId, edit.Value, edit.Value);
                 return true;
             case DeleteCustomerTranslation reset:
@@ -77,13 +76,10 @@ public class CustomerAdministration : IHandler
         return false;
     }
 
-    /// <summary>The customer the session acts for: the one impersonated, else the user's own (as GetCustomer answers).</summary>
-    public static string CustomerOf(SeedUser user) => Auth.Current?.User?.FindFirst(Auth.ImpersonatedCustomer)?.Value ?? user?.CustomerId;
-
     private CustomerModel Customer(SeedUser user)
     {
         var customers = _store.All(typeof(CustomerModel)).Cast<CustomerModel>().ToList();
-        return customers.FirstOrDefault(c => c.CustomerId == CustomerOf(user)) ?? customers.FirstOrDefault();
+        return customers.FirstOrDefault(c => c.CustomerId == Auth.CustomerOf(user)) ?? customers.FirstOrDefault();
     }
 
     private CustomerBrandingModel Branding(SeedUser user) =>
@@ -99,13 +95,13 @@ public class CustomerAdministration : IHandler
     private List<CustomerTranslationsModel> Translations(SeedUser user)
     {
         var rows = _store.Stored(typeof(CustomerTranslationsModel)).OfType<CustomerTranslationsModel>()
-            .Where(r => r.CustomerId == CustomerOf(user)).ToList();
+            .Where(r => r.CustomerId == Auth.CustomerOf(user)).ToList();
         foreach (var key in _store.All(typeof(TranslationModel)).Cast<TranslationModel>().Where(t => t.Key?.Contains('_') == true))
         {
             var row = rows.FirstOrDefault(r => r.Key == key.Key);
             if (row == null)
             {
-                row = new CustomerTranslationsModel { Id = Guid.Empty.ToString(), Key = key.Key, CustomerId = CustomerOf(user) };
+                row = new CustomerTranslationsModel { Id = Guid.Empty.ToString(), Key = key.Key, CustomerId = Auth.CustomerOf(user) };
                 _store.Add(row);
                 rows.Add(row);
             }

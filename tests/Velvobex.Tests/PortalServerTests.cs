@@ -232,7 +232,7 @@ public class PortalServerTests : IDisposable
         await client.PostAsync(new UpdateBillingConfiguration { model = new BillingConfigurationModel { Id = "b1", Name = "Annual", Notes = "first" } });
         await client.PostAsync(new UpdateBillingConfiguration { model = new BillingConfigurationModel { Id = "b1", Name = "Annual" } });
 
-        var stored = Assert.Single((await client.GetAsync(new GetBillingConfigurations())).Results);
+        var stored = Assert.Single((await client.GetAsync(new GetBillingConfigurations())).Results, c => c.Id == "b1");
         Assert.Equal(("Annual", null), (stored.Name, stored.Notes));
     }
 

@@ -2,8 +2,6 @@ using Bunit;
 using Velvobex.Portal.Blazor.Components.Billing;
 using Velvobex.Portal.Blazor.Modals.Billing;
 using Velvobex.Portal.Blazor.Shared.Components.Modal;
-using Velvobex.Portal.ServiceModel.Domain.Billing.Commands;
-using Velvobex.Portal.ServiceModel.Domain.Billing.Models;
 using Velvobex.Portal.ServiceModel.Domain.Billing.Queries;
 
 namespace Velvobex.Tests.App.Customer;
@@ -15,9 +13,6 @@ public class BillingConfigurationTests : AppContext
     public async Task An_edited_row_is_saved_in_place_and_shown_in_the_list_beside_a_row_without_start_date()
     {
         await SignIn("admin@velvobex.test", "admin");
-        var contact = new FreeAgentContactModel { Id = "13a00000-0000-4000-8000-000000000011", OrgName = "Harbour Lane Estates Ltd" };
-        await Client.PostAsync(new UpdateBillingConfiguration { model = new() { Id = "13a0-bc1", Name = "Harbour Lane", StartDate = DateTimeOffset.Now, Contact = contact, ContactId = contact.Id } });
-        await Client.PostAsync(new UpdateBillingConfiguration { model = new() { Id = "13a0-bc2", Name = "Greyfield" } });
         var host = Render<Modal>();
         var page = Render<BillingConfigurationComponent>();
         page.WaitForAssertion(() => Assert.Contains("Greyfield", page.Markup));
