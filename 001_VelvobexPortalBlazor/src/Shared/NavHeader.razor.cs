@@ -96,8 +96,15 @@ public class NavHeader : ComponentBase
         _isAuthenticated = _authenticationState?.User.Identity != null &&
                            _authenticationState.User.Identity.IsAuthenticated;
 
-        // Fetched whether or not anyone is signed in. The render checks it for null before use.
-        _currentCustomer = await Client.GetAsync<CustomerModel>(new GetCustomer());
+        // Fetched whether or not anyone is signed in; null where there is no customer (the database
+        // update page opens without one). The render checks it for null before use.
+        try
+        {
+            _currentCustomer = await Client.GetAsync<CustomerModel>(new GetCustomer());
+        }
+        catch (ServiceStack.WebServiceException)
+        {
+        }
 
         if (_isAuthenticated)
         {

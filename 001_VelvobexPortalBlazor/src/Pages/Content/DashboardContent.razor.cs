@@ -52,7 +52,10 @@ namespace Velvobex.Portal.Blazor.Pages.Content
         /// Hand-written render tree. The sequence numbers only need to stay constant for each
         /// source position, so keep them fixed when adding elements.
         /// </summary>
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder) =>
+            ContentForm.Render(builder, Item, validator => webServiceValidator = validator, Fields);
+
+        private void Fields(RenderTreeBuilder builder)
         {
             // Nothing renders until the parent supplies Item, because every field below reads from
             // it or from TheContent.

@@ -66,7 +66,10 @@ namespace Velvobex.Portal.Blazor.Pages.Content
 
         #region Rendering
 
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder) =>
+            ContentForm.Render(builder, Item, validator => webServiceValidator = validator, Fields);
+
+        private void Fields(RenderTreeBuilder builder)
         {
             // Nothing renders until an item is set. Past this check, TheContent is dereferenced,
             // so an item must carry document content.
@@ -123,11 +126,12 @@ namespace Velvobex.Portal.Blazor.Pages.Content
             // numeric Document ID field can set DocumentId.
             if (_theExternalDocuments != null)
             {
-                builder.OpenComponent<InputSelect2<ExternalDocumentModel>>(30);
+                builder.OpenComponent<InputSelect2<int>>(30);
                 builder.AddAttribute(31, "class", "form-control");
-                builder.AddAttribute(32, "value", TheContent.DocumentId);
-                builder.AddAttribute(33, "valueChanged", EventCallback.Factory.Create<int>(this, (int value) => TheContent.DocumentId = value));
-                builder.AddAttribute(34, "ChildContent", (RenderFragment)(optionsBuilder =>
+                builder.AddAttribute(32, "Value", TheContent.DocumentId);
+                builder.AddAttribute(33, "ValueChanged", EventCallback.Factory.Create<int>(this, (int value) => TheContent.DocumentId = value));
+                builder.AddAttribute(34, "ValueExpression", (Expression<Func<int>>)(() => TheContent.DocumentId));
+                builder.AddAttribute(35, "ChildContent", (RenderFragment)(optionsBuilder =>
                 {
                     // The empty-valued first option lets the list show no selection when
                     // DocumentId matches none of the documents.

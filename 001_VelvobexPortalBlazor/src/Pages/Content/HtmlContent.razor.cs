@@ -63,7 +63,10 @@ namespace Velvobex.Portal.Blazor.Pages.Content
 
         #region Rendering
 
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder) =>
+            ContentForm.Render(builder, Item, validator => webServiceValidator = validator, Fields);
+
+        private void Fields(RenderTreeBuilder builder)
         {
             // Rendering waits for an item; beyond this point TheContent is used unchecked, so an
             // item must hold HTML content.

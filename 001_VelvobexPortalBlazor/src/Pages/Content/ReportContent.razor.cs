@@ -42,7 +42,10 @@ namespace Velvobex.Portal.Blazor.Pages.Content
             }
         }
 
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder) =>
+            ContentForm.Render(builder, Item, validator => webServiceValidator = validator, Fields);
+
+        private void Fields(RenderTreeBuilder builder)
         {
             // With no Item nothing renders, which also keeps the TheContent reads below from
             // running.

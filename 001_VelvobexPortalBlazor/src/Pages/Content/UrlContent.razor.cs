@@ -32,7 +32,10 @@ public class UrlContent : ComponentBase
     private WebServiceValidator webServiceValidator;
     private ContentRoleWidget RoleWidget { get; set; }
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder) =>
+        ContentForm.Render(__builder, Item, validator => webServiceValidator = validator, Fields);
+
+    private void Fields(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         // Nothing renders until Item is assigned, because the URL field reads TheContent and only
         // the Item setter fills it.

@@ -3,6 +3,9 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using ServiceStack;
+using Velvobex.Portal.Blazor.Shared.Components.Administration;
+using Velvobex.Portal.Blazor.Shared.Components.Modal;
+using Velvobex.Portal.ServiceModel.Attributes;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models.ContentTypes;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Models;
@@ -12,8 +15,8 @@ using Velvobex.Portal.ServiceModel.Infrastructure;
 namespace Velvobex.Portal.Blazor.Infrastructure
 {
     /// <summary>
-    /// The app's router: the pages of Assemblies by their [Route] templates, plus the content pages
-    /// of the user's menu. A page content is shown at its own Url by the page type it names, with its
+    /// The app's router: the pages of Assemblies by their [Route] templates, a modal's [ModelsModal] Url
+    /// as that modal's page, plus the content pages of the user's menu. A page content is shown at its own Url by the page type it names, with its
     /// parameters; a report or dashboard content at "Portal/Content/{ContentId}". The menu's contents
     /// are added when the router starts, and a page made in the editor through AddRoute.
     /// </summary>
@@ -108,6 +111,15 @@ namespace Velvobex.Portal.Blazor.Infrastructure
                     Navigation.NavigateTo(content.Url);
                     return;
                 }
+            }
+
+            // A modal's [ModelsModal] Url opens that modal as a page.
+            var modal = Assemblies.SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.GetCustomAttributes<ModelsModalAttribute>()
+                .Any(m => m.Url != null && string.Equals(Path(m.Url), path, StringComparison.OrdinalIgnoreCase)) && t.GetCustomAttribute<ModalAttribute>()?.Hide != true);
+            if (modal != null)
+            {
+                builder.AddContent(0, Found(new RouteData(typeof(ModalPage<>).MakeGenericType(modal), new Dictionary<string, object>())));
+                return;
             }
 
             var assemblies = Assemblies.ToList();

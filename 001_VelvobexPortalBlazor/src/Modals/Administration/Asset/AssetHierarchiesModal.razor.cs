@@ -33,7 +33,7 @@ using System.Threading.Tasks;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Asset
 {
-    [AdministrationModal("Asset Hierarchy", "Asset", "sitemap", ModalSize.ExtraLarge, true, new[] { "GodMode", "KingMode", "Administrator", "Asset Hierarchy" }, true, false)]
+    [AdministrationModal("Asset Hierarchy", "Asset", "sitemap", ModalSize.ExtraLarge, true, new[] { "GodMode", "KingMode", "Administrator", "Asset Hierarchy" }, true, false, HasSaveButton = false)]
     [StringLocalizerKey("AssetHierarchies")]
     [ModelsModal(typeof(AssetHierarchyModel), "/Settings/AssetHierarchies")]
     public class AssetHierarchiesModal : AdministrationComponent

@@ -24,7 +24,7 @@ using ServiceStack.Text;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Database;
 
-[AdministrationModal("Database Update", "Database", "database", ModalSize.ExtraLarge, true, new[] { "GodMode" }, true, false)]
+[AdministrationModal("Database Update", "Database", "database", ModalSize.ExtraLarge, true, new[] { "GodMode" }, true, false, HasSaveButton = false)]
 [ModelsModal(typeof(DatabaseStateModel), "/DatabaseUpdate")]
 public class DatabaseUpdateModal : AdministrationComponent
 {
@@ -246,6 +246,7 @@ public class DatabaseUpdateModal : AdministrationComponent
         // Forces a render now, so the stream and log box exist before the long-running post is
         // awaited.
         StateHasChanged();
+        _webServiceValidator.ClearErrors();
 
         try
         {

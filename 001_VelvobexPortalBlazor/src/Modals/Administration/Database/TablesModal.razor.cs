@@ -21,7 +21,7 @@ using ServiceModel.Domain.Database.Commands;
 using ServiceModel.Attributes;
 
 [Authorize(Roles = "GodMode")]
-[AdministrationModal("Tables", "Database", "table", ModalSize.ExtraLarge, true, new[] { "GodMode" }, true, false, Size = ModalSize.FullSize)]
+[AdministrationModal("Tables", "Database", "table", ModalSize.ExtraLarge, true, new[] { "GodMode" }, true, false, HasSaveButton = false, Size = ModalSize.FullSize)]
 [StringLocalizerKey("Tables")]
 [ModelsModal(typeof(TableModel),"/Settings/Tables")]
 public class TablesModal : AdministrationComponent

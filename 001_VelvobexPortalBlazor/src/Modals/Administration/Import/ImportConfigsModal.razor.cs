@@ -49,7 +49,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Import
 
 		[Inject]
 		private IStringLocalizer<ImportConfigsModal> T { get; set; } = null!;
-		private WebServiceValidator webServiceValidator = null!;
+		private ErrorSummary webServiceValidator = null!;
 
 		// Hand-written render tree. The sequence numbers inside each builder must stay constant
 		// and increasing, so that Blazor's diffing matches up the same nodes on every render.
@@ -61,7 +61,12 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Import
 			// relies on.
 			builder.AddComponentReferenceCapture(2, value => Block = (Block)value);
 			builder.CloseComponent();
-			builder.AddMarkupContent(3, "\r\n\r\n");
+			// The summary above the list shows what the server refuses (a delete).
+			builder.OpenRegion(3);
+			builder.OpenComponent<ErrorSummary>(0);
+			builder.AddComponentReferenceCapture(1, value => webServiceValidator = (ErrorSummary)value);
+			builder.CloseComponent();
+			builder.CloseRegion();
 			builder.OpenComponent<QueryGrid<ImportConfigsModel>>(4);
 			builder.AddAttribute(5, "Query", typeof(GetImportConfigs));
 			// The leading minus sorts by Created in descending order, so the newest configurations

@@ -402,7 +402,15 @@ public class SchedulesModal : AdministrationComponent
     private async Task SetScheduleStatus(ScheduleStatus status, string id) =>
         await ExecuteWithSpinner(async () =>
         {
-            await Client.PostAsync(new UpdateScheduleStatus { ScheduleId = id, Status = status });
+            _errorSummary.ClearErrors();
+            try
+            {
+                await Client.PostAsync(new UpdateScheduleStatus { ScheduleId = id, Status = status });
+            }
+            catch (WebServiceException ex)
+            {
+                _errorSummary.DisplayErrors(ex);
+            }
             await queryGrid.Refresh();
         });
 

@@ -606,7 +606,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
         private async Task OnCreateSurveyTemplate() {
 	        // A new template gets a GUID made here as its id. The editor also receives
 	        // productList, so it offers only the products enabled for this customer.
-	        var modalResult = await Modal.Show<SurveyTemplateModal>("SurveyTemplateCreateUpdate", new { Id = Guid.NewGuid().ToString(), Products = productList.ToDictionary(p => p, p => Enum.Parse<SurveyTemplateProduct>(p).ToDescription()) }, new ModalOptions { Size = ModalSize.FullSize }).Result;
+	        var modalResult = await Modal.Show<SurveyTemplateModal>("SurveyTemplateCreateUpdate", new { Id = Guid.NewGuid().ToString(), productList }, new ModalOptions { Size = ModalSize.FullSize }).Result;
 	        if (!modalResult.Cancelled) {
 		        // The grid is refreshed only when the dialog was not cancelled.
 		        await _queryGrid.Refresh();
@@ -615,7 +615,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
 
         private async Task OnEditSurveyTemplate(SurveyTemplatesModel model) {
 	        // Opens the same dialog as create, with the existing id in place of a new GUID.
-	        var modalResult = await Modal.Show<SurveyTemplateModal>("SurveyTemplateCreateUpdate", new { model.Id, Products = productList.ToDictionary(p => p, p => Enum.Parse<SurveyTemplateProduct>(p).ToDescription()) }, new ModalOptions { Size = ModalSize.FullSize }).Result;
+	        var modalResult = await Modal.Show<SurveyTemplateModal>("SurveyTemplateCreateUpdate", new { model.Id, productList }, new ModalOptions { Size = ModalSize.FullSize }).Result;
 	        if (!modalResult.Cancelled) {
 		        await _queryGrid.Refresh();
 	        }

@@ -17,7 +17,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Import.Queries
     [Authenticate]
     [RequiresAnyRole("GodMode")]
     [Route("/DataImport/GetImportConfigById/{ImportConfigId}", "GET")]
-    public class GetImportConfigById : QuerySingleton<ImportConfigModel>
+    public class GetImportConfigById : QuerySingleton<ImportConfigModel>, IQuery<QuerySingleton<ImportConfigModel>>
     {
         public string ImportConfigId { get; set; }
     }

@@ -6,5 +6,8 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
     public class SurveyApprovalTemplatesModel
     {
         public EmailTemplate SurveyApprovalEmail { get; set; } = new();
+
+        /// <summary>True for the approval e-mail, false for the rejection one, as GetSurveyApprovalTemplates was asked.</summary>
+        public bool ForApproval { get; set; }
     }
 }
