@@ -17,7 +17,7 @@ namespace Velvobex.PortalServer;
 public class DatabaseAdministration(Store store) : IHandler
 {
     /// <summary>How long the stand-in takes to run one upgrade script.</summary>
-    public static TimeSpan ScriptTime { get; set; } = TimeSpan.FromMilliseconds(500);
+    private static readonly TimeSpan ScriptTime = TimeSpan.FromMilliseconds(400);
 
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {
@@ -36,7 +36,7 @@ public class DatabaseAdministration(Store store) : IHandler
                 // The editor's values go into the definition of the content's type (a report or
                 // dashboard's ResourceId is its ReportId).
                 var definition = content.GetContent();
-                Values.Copy(update, definition, true, "Id");
+                Values.Copy(update, definition, v => v == null, "Id");
                 if (definition is ReportContent report && update.GetType().GetProperty("ResourceId")?.GetValue(update) is Guid resource)
                     report.ReportId = resource;
                 (content.Name, content.Url, content.Definition) = (update.Name, update.Url, JsonSerializer.SerializeToString(definition, definition.GetType()));

@@ -78,7 +78,7 @@ public class SurveyAdministration(Store store) : IHandler
                 var home = store.Find(typeof(HomeItemModel), item.Id) as HomeItemModel;
                 if (home == null)
                     store.Add(home = new HomeItemModel { Id = item.Id ?? Guid.NewGuid().ToString() });
-                Values.Copy(item, home, false, "Id");
+                Values.Copy(item, home, null, "Id");
                 home.Config = new HomeItemConfig
                 {
                     Function = item.ActionType, ConfirmationQuestion = item.ConfigConfirmationQuestion,

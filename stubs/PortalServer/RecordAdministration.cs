@@ -1,0 +1,78 @@
+// Part of the stand-in for the portal's API server: the Documents, Icon Register, Asset Hierarchy and
+// Import Configs entries of Administration where the conventions fall short — a document kept with its
+// file (its Document is the file's name, the version counts new files) and listed with the names of
+// its building, level and type; an icon's picture (kept as base64 text) served as the picture; the
+// asset fields a hierarchy flags, and a hierarchy saved with the flags its request wraps; and each
+// new record stamped Created.
+using Velvobex.Portal.ServiceModel.Domain.Asset.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Asset.Models;
+using Velvobex.Portal.ServiceModel.Domain.Asset.Queries;
+using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Commands;
+using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Models;
+using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Icon.Models;
+using Velvobex.Portal.ServiceModel.Domain.Icon.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Import.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Import.Models;
+using Velvobex.Portal.ServiceModel.Domain.Location.Models;
+using Velvobex.Portal.ServiceModel.Objects;
+using Velvobex.Portal.ServiceModel.Types;
+
+namespace Velvobex.PortalServer;
+
+public class RecordAdministration(Store store) : IHandler
+{
+    public bool TryAnswer(object request, SeedUser user, out object answer)
+    {
+        answer = null;
+        switch (request)
+        {
+            case CreateDocument or UpdateDocument:
+                var document = Save<DocumentsModel>(request, ((PortalCommand)request).Id);
+                if (Value(request, "NewDocument") is true)
+                    (document.Document, document.Version) = ((string)Value(request, "FileName"), document.Version + 1);
+                if (Value(request, "Document") is byte[] { Length: > 0 } file)
+                    store.KeepFile(document, file);
+                return true;
+            case GetDocuments:
+                // The names are joins in the real server: refresh them, then let the list rule answer.
+                foreach (var listed in store.Stored(typeof(DocumentsModel)).OfType<DocumentsModel>())
+                {
+                    var level = store.Find(typeof(LevelModel), listed.LevelId) as LevelModel;
+                    var type = store.Find(typeof(DocumentTypeModel), listed.DocumentTypeModelId) as DocumentTypeModel;
+                    (listed.BuildingName, listed.LevelCode, listed.LevelDescription) = ((store.Find(typeof(BuildingLookUpModel), listed.BuildingId) as BuildingLookUpModel)?.Name, level?.Code, level?.Description);
+                    (listed.DocumentTypeModelName, listed.DocumentTypeModelPinningSupported) = (type?.Name, type?.PinningSupported == true);
+                }
+                return false;
+            case GetCustomIconPicture picture:
+                var icon = store.Find(typeof(CustomIconModel), picture.Id) as CustomIconModel;
+                var bytes = string.IsNullOrEmpty(icon?.Picture) ? throw new ApiError(404, "NotFound", $"No picture is kept for {picture.Id}.") : Convert.FromBase64String(icon.Picture);
+                answer = new FileAnswer(bytes, Api.ContentType(bytes));
+                return true;
+            case GetAssetValidationFields:
+                // Key-less, yet a list (the rules keep one key-less record per customer).
+                var fields = store.Stored(typeof(AssetValidationFieldModel)).Cast<AssetValidationFieldModel>().ToList();
+                answer = new QueryList<AssetValidationFieldModel> { Results = fields, Total = fields.Count };
+                return true;
+            case CreateUpdateAssetHierarchy hierarchy:
+                Save<AssetHierarchyModel>(hierarchy, hierarchy.Id).CompulsoryFlags = hierarchy.Model?.CompulsoryFlags;
+                return true;
+            case CreateUpdateImportConfig config:
+                Save<ImportConfigModel>(config, config.Id);
+                return true;
+        }
+        return false;
+    }
+
+    /// <summary>The stored T with the id (a new one, stamped Created, where there is none), with the request's values.</summary>
+    private T Save<T>(object request, string id) where T : PortalModel, new()
+    {
+        if (store.Find(typeof(T), id) is not T entity)
+            store.Add(entity = new T { Id = id ?? Guid.NewGuid().ToString() });
+        Values.Copy(request, entity, null, "Id");
+        typeof(T).GetProperty("Created")?.SetValue(entity, typeof(T).GetProperty("Created").GetValue(entity) ?? DateTimeOffset.UtcNow);
+        return entity;
+    }
+
+    private static object Value(object request, string name) => request.GetType().GetProperty(name)?.GetValue(request);
+}

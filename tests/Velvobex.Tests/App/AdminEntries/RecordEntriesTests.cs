@@ -1,0 +1,125 @@
+using Bunit;
+using Microsoft.AspNetCore.Components.Forms;
+using Velvobex.Portal.Blazor.Modals.Administration.Asset;
+using Velvobex.Portal.Blazor.Modals.Administration.CustomIcon;
+using Velvobex.Portal.Blazor.Modals.Administration.Document;
+using Velvobex.Portal.Blazor.Modals.Administration.Import;
+using Velvobex.Portal.Blazor.Modals.Administration.Scheduling;
+using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Commands;
+using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Icon.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Icon.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Import.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Scheduling.Commands;
+using Velvobex.Portal.ServiceModel.Domain.Scheduling.Queries;
+using Velvobex.Portal.ServiceModel.Types.Scheduling;
+
+namespace Velvobex.Tests.App.AdminEntries;
+
+/// <summary>Administration / Icon Register, Documents, Scheduling, Asset Hierarchy and Import Configs.</summary>
+public class RecordEntriesTests : AdminEntryContext
+{
+    private static readonly byte[] Png = { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 1, 2, 3 };
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    [Fact]
+    public async Task An_icon_is_listed_with_its_picture_and_deleted_from_its_menu()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        await Client.PostAsync(new CreateCustomIcon { Id = Guid.NewGuid().ToString(), Code = "boiler", Name = "Boiler", Picture = Convert.ToBase64String(Png) });
+        await Open<CustomIconsModal>();
+        await Shows("Boiler");
+
+        Assert.Equal(Png, await Client.GetByteArrayAsync(Host.Find("td img").GetAttribute("src")));
+        await RowAction("Boiler", "Delete");
+        await Click("Yes");
+
+        await Hides("Boiler");
+        Assert.Empty((await Client.GetAsync(new GetCustomIcons())).Results);
+    }
+
+    [Fact]
+    public async Task A_drawing_is_listed_with_its_file_building_level_and_type_and_edited_without_a_new_file()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        await Client.PostAsync(new CreateDocumentType { Id = Guid.NewGuid().ToString(), Code = "PLAN", Name = "Floor plan", PinningSupported = true });
+        await Open<DocumentsModal>();
+        await Click("Add Document");
+        await Shows("Select Document Type...");
+        await Host.InvokeAsync(() => Host.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(Png, "plan.png")));
+        await Change("input.form-control:not([type=file])", 0, "Ground floor plan");
+        await Change("select", 0, Host.FindAll("option").First(o => o.TextContent == "Floor plan").GetAttribute("value"));
+        await Change("input[type=checkbox]", 0, true);
+        await Shows("Select Building...");
+        await Change("select", 1, "14a00000-0000-4000-8000-000000000041");
+        await Change("select", 2, "14a00000-0000-4000-8000-000000000051");
+        await Click("Save", ".modal-content button.btn-success");
+        await Shows("L0 | Ground floor");
+        Assert.Contains("Head office", Host.Markup);
+        Assert.Contains("plan.png", Host.Markup);
+
+        await RowAction("Ground floor plan", "Edit");
+        await Shows("Select Level...");
+        await Change("input.form-control:not([type=file])", 0, "Ground floor, east");
+        await Click("Save", ".modal-content button.btn-success");
+
+        await Shows("Ground floor, east");
+        var document = Assert.Single((await Client.GetAsync(new GetDocuments())).Results);
+        Assert.Equal(Png, (await Client.GetAsync(new GetDocument { DocumentId = document.Id })).Value);
+    }
+
+    [Fact]
+    public async Task A_schedule_is_suspended_from_its_menu()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        await Client.PostAsync(new CreateUpdateSchedule { Id = Guid.NewGuid().ToString(), Code = "SCH1", Description = "Weekly fire doors" });
+        await Open<SchedulesModal>();
+        await Shows("Weekly fire doors");
+
+        await RowAction("SCH1", "Set as Suspended");
+
+        await Host.WaitForAssertionAsync(async () => Assert.Equal(ScheduleStatus.Suspended, Assert.Single((await Client.GetAsync(new GetSchedules())).Results).Status), Wait);
+        await Shows("Suspended");
+    }
+
+    [Fact]
+    public async Task Each_hierarchy_opens_with_its_own_name_and_flags()
+    {
+        await Open<AssetHierarchiesModal>();
+        foreach (var (name, flag) in new[] { ("Mechanical", "Y"), ("Electrical", "O") })
+        {
+            await Click("Add Hierarchy");
+            await Shows("Serial Number");
+            await Change("input.form-control", 0, name);
+            await Change("select", 1, flag);
+            await Click("Save", ".modal-content button.btn-success");
+            await Hides("Serial Number");
+        }
+
+        await Host.WaitForAssertionAsync(() => Assert.Equal(2, Host.FindAll("tr").Count(r => r.TextContent.Contains("Mechanical") || r.TextContent.Contains("Electrical"))), Wait);
+        await RowAction("Mechanical", "Edit");
+        await Shows("Serial Number");
+
+        var dialog = Host.FindAll(".modal-content").Last();
+        Assert.Equal("Mechanical", dialog.QuerySelector("input").GetAttribute("value"));
+        Assert.Equal("Y", dialog.QuerySelectorAll("select")[1].GetAttribute("value"));
+    }
+
+    [Fact]
+    public async Task An_import_config_is_added_listed_cloned_and_deleted()
+    {
+        await Open<ImportConfigsModal>();
+        await Click("Add Config");
+        await Shows("Name");
+        await Change("input.form-control", 0, "Buildings import");
+        await Click("Save", ".modal-content button.btn-success");
+        await Shows(DateTime.UtcNow.ToString("dd/MM/yyyy"));
+
+        await RowAction("Buildings import", "Clone");
+        await Host.WaitForAssertionAsync(async () => Assert.Equal(2, (await Client.GetAsync(new GetImportConfigs())).Results.Count), Wait);
+        await RowAction("Buildings import", "Delete");
+        await Click("Yes");
+
+        await Host.WaitForAssertionAsync(async () => Assert.Single((await Client.GetAsync(new GetImportConfigs())).Results), Wait);
+    }
+}
