@@ -1,16 +1,14 @@
 // Part of the stand-in for the portal's API server: the Database entries of Administration that no
 // convention answers — a table's switches kept on the table, a content item saved by its editor
-// (name, definition and the roles it is shown to), and the database upgrade, which runs the
-// pending scripts one by one and tells its progress on the "DatabaseUpdate" event stream.
+// (name, definition and the roles it is shown to, which ContentPages lists), and the database
+// upgrade, which runs the pending scripts one by one and tells its progress on the "DatabaseUpdate"
+// event stream.
 using ServiceStack.Text;
-using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
-using Velvobex.Portal.ServiceModel.Domain.Authorisation.Models;
 using Velvobex.Portal.ServiceModel.Domain.Content.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models.ContentTypes;
 using Velvobex.Portal.ServiceModel.Domain.Database.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Database.Models;
-using Velvobex.Portal.ServiceModel.Objects;
 
 namespace Velvobex.PortalServer;
 
@@ -44,11 +42,6 @@ public class DatabaseAdministration(Store store) : IHandler
                     store.Remove(role);
                 foreach (var roleId in update.SelectedRoleIds ?? new())
                     store.Add(new ContentRoleModel { Id = Guid.NewGuid().ToString(), ContentId = Guid.Parse(content.Id), RoleId = Guid.Parse(roleId) });
-                return true;
-            case GetRolesByContent byContent:
-                var assigned = ContentRoles(byContent.SelectedContentId).Select(r => r.RoleId.ToString()).ToHashSet(StringComparer.OrdinalIgnoreCase);
-                var roles = store.All(typeof(RoleModel)).Cast<RoleModel>().Where(r => assigned.Contains(r.Id) == byContent.Assigned).ToList();
-                answer = new QueryList<RoleModel> { Results = roles, Total = roles.Count };
                 return true;
             case UpgradeDatabase:
                 var scripts = store.All(typeof(DatabaseScriptsModel)).Cast<DatabaseScriptsModel>().FirstOrDefault()
