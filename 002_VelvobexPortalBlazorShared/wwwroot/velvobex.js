@@ -370,7 +370,8 @@
             if (!s || !s.element) return;
             const head = s.element.querySelector('.dataTables_scrollHead');
             const body = s.element.querySelector('.dataTables_scrollBody, .dataTables_scrollBody_nopager');
-            if (!head || !body) return;
+            // The grid's body sits inside its head: clipping the head would clip the rows' menus.
+            if (!head || !body || head.contains(body)) return;
             head.style.overflow = 'hidden';
             head.style.paddingRight = (body.offsetWidth - body.clientWidth) + 'px'; // room for the body's scrollbar
             if (s.body !== body) {
@@ -965,6 +966,7 @@
         if (window.bootstrap || (window.jQuery && window.jQuery.fn && window.jQuery.fn.dropdown)) return;
         const t = e.target.closest && e.target.closest('[data-toggle="dropdown"], [data-toggle="collapse"]');
         for (const open of document.querySelectorAll('.dropdown-menu.show')) {
+            if (open.classList.contains('keepOpen') && open.contains(e.target)) continue; // closes only on a click outside
             if (!t || !open.parentElement.contains(t)) { open.classList.remove('show'); open.parentElement.classList.remove('show'); }
         }
         if (!t) return;
@@ -978,6 +980,11 @@
         if (!menu) return;
         const show = !menu.classList.contains('show');
         menu.classList.toggle('show', show);
+        // As Bootstrap's positioning would, a menu that sticks out of the window opens on the other side.
+        menu.style.left = menu.style.right = '';
+        const r = menu.getBoundingClientRect();
+        if (show && r.left < 0) { menu.style.left = '100%'; menu.style.right = 'auto'; }
+        else if (show && r.right > window.innerWidth) { menu.style.left = 'auto'; menu.style.right = '0'; }
         t.parentElement.classList.toggle('show', show);
         t.setAttribute('aria-expanded', String(show));
     });
