@@ -48,7 +48,10 @@ public class SurveyAdministration(Store store) : IHandler
                 }
                 return true;
             case CreateUpdateSurveyTemplate save:
-                // Keeps the project assignments; the template itself is stored by the rules.
+                // Keeps the project assignments; the template itself is stored by the rules, a new one
+                // stamped with the time it was created.
+                if (!Templates().Any(t => Same(t.Id, save.Id)))
+                    save.Created ??= DateTimeOffset.UtcNow;
                 var assigned = Assigned(save.Id);
                 assigned.UnionWith(save.ProjectsToAssign?.Select(p => p.Id) ?? []);
                 assigned.ExceptWith(save.ProjectsToUnassign?.Select(p => p.Id) ?? []);
