@@ -47,7 +47,7 @@ public class RecordEntriesTests : AdminEntryContext
         await Click("Add Document");
         await Shows("Select Document Type...");
         await Host.InvokeAsync(() => Host.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(Png, "plan.png")));
-        await Change("input.form-control:not([type=file])", 0, "Ground floor plan");
+        await Change("input.form-control:not([type=file])", 0, "Boiler room plan");
         await Change("select", 0, Host.FindAll("option").First(o => o.TextContent == "Floor plan").GetAttribute("value"));
         await Change("input[type=checkbox]", 0, true);
         await Shows("Select Building...");
@@ -58,13 +58,13 @@ public class RecordEntriesTests : AdminEntryContext
         Assert.Contains("Head office", Host.Markup);
         Assert.Contains("plan.png", Host.Markup);
 
-        await RowAction("Ground floor plan", "Edit");
+        await RowAction("Boiler room plan", "Edit");
         await Shows("Select Level...");
-        await Change("input.form-control:not([type=file])", 0, "Ground floor, east");
+        await Change("input.form-control:not([type=file])", 0, "Boiler room, east");
         await Click("Save", ".modal-content button.btn-success");
 
-        await Shows("Ground floor, east");
-        var document = Assert.Single((await Client.GetAsync(new GetDocuments())).Results);
+        await Shows("Boiler room, east");
+        var document = (await Client.GetAsync(new GetDocuments())).Results.Single(d => d.Name == "Boiler room, east");
         Assert.Equal(Png, (await Client.GetAsync(new GetDocument { DocumentId = document.Id })).Value);
     }
 
