@@ -28,7 +28,7 @@ public class RecordAdministration(Store store) : IHandler
         switch (request)
         {
             case CreateDocument or UpdateDocument:
-                var document = Save<DocumentsModel>(request, ((PortalCommand)request).Id);
+                var document = Save<DocumentsModel>(request, ((PortalCommand)request).Id ?? (string)Value(request, "DocumentId"));
                 if (Value(request, "NewDocument") is true)
                     (document.Document, document.Version) = ((string)Value(request, "FileName"), document.Version + 1);
                 if (Value(request, "Document") is byte[] { Length: > 0 } file)
