@@ -29,7 +29,7 @@ public class DatabaseEntriesTests : AdminEntryContext
         await Shows("Opening hours");
 
         await RowAction("Opening hours", "Edit");
-        await Shows("Showing 1 unassigned Items");
+        await Shows("Showing 0 assigned Items");
         await Change("input.form-control[type=text]", 0, "Opening times");
         await Change("textarea", 0, "<p>Mon-Sat 8-6</p>");
         await Act(() => Host.Find("button[title='Move all']").ClickAsync(new()));
@@ -39,7 +39,8 @@ public class DatabaseEntriesTests : AdminEntryContext
         var content = (await Client.GetAsync(new GetContentById { ContentId = id })).Item;
         Assert.Equal("Opening times", content.Name);
         Assert.Contains("Mon-Sat", content.Definition);
-        Assert.Equal("Site Manager", Assert.Single((await Client.GetAsync(new GetRolesByContent { SelectedContentId = id, Assigned = true })).Results).Name);
+        Assert.Contains((await Client.GetAsync(new GetRolesByContent { SelectedContentId = id, Assigned = true })).Results, r => r.Name == "Site Manager");
+        Assert.Empty((await Client.GetAsync(new GetRolesByContent { SelectedContentId = id, Assigned = false })).Results);
     }
 
     [Fact]

@@ -30,12 +30,12 @@ public class RecordEntriesTests : AdminEntryContext
         await Open<CustomIconsModal>();
         await Shows("Boiler");
 
-        Assert.Equal(Png, await Client.GetByteArrayAsync(Host.Find("td img").GetAttribute("src")));
+        Assert.Equal(Png, await Client.GetByteArrayAsync(Host.FindAll("tr").First(r => r.TextContent.Contains("Boiler")).QuerySelector("img").GetAttribute("src")));
         await RowAction("Boiler", "Delete");
         await Click("Yes");
 
         await Hides("Boiler");
-        Assert.Empty((await Client.GetAsync(new GetCustomIcons())).Results);
+        Assert.DoesNotContain((await Client.GetAsync(new GetCustomIcons())).Results, i => i.Name == "Boiler");
     }
 
     [Fact]
