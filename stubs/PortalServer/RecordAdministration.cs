@@ -20,7 +20,7 @@ using Velvobex.Portal.ServiceModel.Types;
 
 namespace Velvobex.PortalServer;
 
-public class RecordAdministration(Store store) : IHandler
+public class RecordAdministration(Store store) : IHandler, IRows
 {
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {
@@ -34,25 +34,10 @@ public class RecordAdministration(Store store) : IHandler
                 if (Value(request, "Document") is byte[] { Length: > 0 } file)
                     store.KeepFile(document, file);
                 return true;
-            case GetDocuments:
-                // The names are joins in the real server: refresh them, then let the list rule answer.
-                foreach (var listed in store.Stored(typeof(DocumentsModel)).OfType<DocumentsModel>())
-                {
-                    var level = store.Find(typeof(LevelModel), listed.LevelId) as LevelModel;
-                    var type = store.Find(typeof(DocumentTypeModel), listed.DocumentTypeModelId) as DocumentTypeModel;
-                    (listed.BuildingName, listed.LevelCode, listed.LevelDescription) = ((store.Find(typeof(BuildingLookUpModel), listed.BuildingId) as BuildingLookUpModel)?.Name, level?.Code, level?.Description);
-                    (listed.DocumentTypeModelName, listed.DocumentTypeModelPinningSupported) = (type?.Name, type?.PinningSupported == true);
-                }
-                return false;
             case GetCustomIconPicture picture:
                 var icon = store.Find(typeof(CustomIconModel), picture.Id) as CustomIconModel;
                 var bytes = string.IsNullOrEmpty(icon?.Picture) ? throw new ApiError(404, "NotFound", $"No picture is kept for {picture.Id}.") : Convert.FromBase64String(icon.Picture);
                 answer = new FileAnswer(bytes, Api.ContentType(bytes));
-                return true;
-            case GetAssetValidationFields:
-                // Key-less, yet a list (the rules keep one key-less record per customer).
-                var fields = store.Stored(typeof(AssetValidationFieldModel)).Cast<AssetValidationFieldModel>().ToList();
-                answer = new QueryList<AssetValidationFieldModel> { Results = fields, Total = fields.Count };
                 return true;
             case CreateUpdateAssetHierarchy hierarchy:
                 Save<AssetHierarchyModel>(hierarchy, hierarchy.Id).CompulsoryFlags = hierarchy.Model?.CompulsoryFlags;
@@ -62,6 +47,23 @@ public class RecordAdministration(Store store) : IHandler
                 return true;
         }
         return false;
+    }
+
+    /// <summary>The document list's rows joined with the names of their building, level and type; the asset fields (key-less, yet a list).</summary>
+    public IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows) => request switch
+    {
+        GetDocuments => rows.OfType<DocumentsModel>().Select(Join),
+        GetAssetValidationFields => store.Stored(typeof(AssetValidationFieldModel)),
+        _ => rows,
+    };
+
+    private DocumentsModel Join(DocumentsModel document)
+    {
+        var level = store.Find(typeof(LevelModel), document.LevelId) as LevelModel;
+        var type = store.Find(typeof(DocumentTypeModel), document.DocumentTypeModelId) as DocumentTypeModel;
+        (document.BuildingName, document.LevelCode, document.LevelDescription) = ((store.Find(typeof(BuildingLookUpModel), document.BuildingId) as BuildingLookUpModel)?.Name, level?.Code, level?.Description);
+        (document.DocumentTypeModelName, document.DocumentTypeModelPinningSupported) = (type?.Name, type?.PinningSupported == true);
+        return document;
     }
 
     /// <summary>The stored T with the id (a new one, stamped Created, where there is none), with the request's values.</summary>

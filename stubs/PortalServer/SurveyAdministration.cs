@@ -15,7 +15,7 @@ using Velvobex.Portal.ServiceModel.Types.Surveys;
 
 namespace Velvobex.PortalServer;
 
-public class SurveyAdministration(Store store) : IHandler
+public class SurveyAdministration(Store store) : IHandler, IRows
 {
     /// <summary>The projects each template is assigned to, by template id.</summary>
     private readonly Dictionary<string, HashSet<string>> _projects = new(StringComparer.OrdinalIgnoreCase);
@@ -25,12 +25,6 @@ public class SurveyAdministration(Store store) : IHandler
         answer = null;
         switch (request)
         {
-            case GetSurveyTemplates or GetSurveyTemplate:
-                // The flag is the customer's, per product: refresh it, then let the query rules answer.
-                var survey = store.All(typeof(CustomerModel)).Cast<CustomerModel>().FirstOrDefault(c => c.CustomerId == user?.CustomerId)?.Features?.Survey;
-                foreach (var template in Templates())
-                    template.IsSurveyDesignerEnabled = survey?.GetConfigForProduct(template.Product)?.DesignerEnabled == true;
-                return false;
             case CloneSurveyTemplate clone:
                 var original = Templates().FirstOrDefault(t => Same(t.Id, clone.Model?.Id))
                     ?? throw new ApiError(404, "NotFound", $"No survey template has the id {clone.Model?.Id}.");
@@ -90,6 +84,19 @@ public class SurveyAdministration(Store store) : IHandler
                 return true;
         }
         return false;
+    }
+
+    /// <summary>A template's rows say whether it may be designed: the customer's designer feature for its product.</summary>
+    public IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows)
+    {
+        if (request is not (GetSurveyTemplates or GetSurveyTemplate))
+            return rows;
+        var survey = store.All(typeof(CustomerModel)).Cast<CustomerModel>().FirstOrDefault(c => c.CustomerId == user?.CustomerId)?.Features?.Survey;
+        return rows.OfType<SurveyTemplateModel>().Select(t =>
+        {
+            t.IsSurveyDesignerEnabled = survey?.GetConfigForProduct(t.Product)?.DesignerEnabled == true;
+            return t;
+        });
     }
 
     private IEnumerable<SurveyTemplateModel> Templates() => store.Stored(typeof(SurveyTemplateModel)).Cast<SurveyTemplateModel>();

@@ -54,9 +54,8 @@ public class RecordEntriesTests : AdminEntryContext
         await Change("select", 1, "14a00000-0000-4000-8000-000000000041");
         await Change("select", 2, "14a00000-0000-4000-8000-000000000051");
         await Click("Save", ".modal-content button.btn-success");
-        await Shows("L0 | Ground floor");
-        Assert.Contains("Head office", Host.Markup);
-        Assert.Contains("plan.png", Host.Markup);
+        await Host.WaitForAssertionAsync(() => Assert.Contains(Host.FindAll("tr"), r => r.TextContent.Contains("Boiler room plan")
+            && r.TextContent.Contains("Head office") && r.TextContent.Contains("L0 | Ground floor") && r.TextContent.Contains("plan.png")), Wait);
 
         await RowAction("Boiler room plan", "Edit");
         await Shows("Select Level...");

@@ -38,6 +38,7 @@ public class SurveyEntriesTests : AdminEntryContext
     public async Task The_template_dialog_offers_the_customers_products()
     {
         await Open<SurveyTemplatesModal>();
+        await Shows("Add Survey Template");
         await Click("Add Survey Template");
 
         await Host.WaitForAssertionAsync(() => Assert.Contains("I", Host.FindComponent<SurveyTemplateModal>()
