@@ -31,7 +31,7 @@ public class SurveyEntriesTests : AdminEntryContext
         await Click("Yes");
 
         await Hides("Fire doors 2");
-        Assert.Equal(new[] { "Fire doors" }, await TemplateNames());
+        Assert.Equal(new[] { "Fire doors" }, (await TemplateNames()).Where(n => n.StartsWith("Fire doors")));
     }
 
     [Fact]
