@@ -1,6 +1,7 @@
 // Part of the stand-in for the portal's API server: the content pages a menu entry shows — saving a
-// widget page's parameters, roles and publish window (UpdatePageContentCommand), the roles a content
-// is assigned to, and a stored external document's bytes (a video page's clip), kept as an
+// widget page's parameters, roles and publish window (UpdatePageContentCommand), a content item saved
+// by its editor in Administration > Contents (name, definition and roles), the roles a content is
+// assigned to, and a stored external document's bytes (a video page's clip), kept as an
 // ImagesStoreModel row of table "ExternalDocument" under the document's id.
 using Microsoft.AspNetCore.StaticFiles;
 using ServiceStack.Text;
@@ -33,10 +34,19 @@ public class ContentPages(Store store) : IHandler
                 content.Definition = JsonSerializer.SerializeToString(page);
                 content.Name = save.Name ?? content.Name;
                 (content.Publish, content.Expires) = (save.PublishDate, save.ExpiryDate);
-                foreach (var link in Links(save.Id))
-                    store.Remove(link);
-                foreach (var roleId in save.SelectedRoleIds ?? new())
-                    store.Add(new ContentRoleModel { Id = Guid.NewGuid().ToString(), ContentId = Guid.Parse(save.Id), RoleId = Guid.Parse(roleId) });
+                Assign(save.Id, save.SelectedRoleIds);
+                return true;
+            case UpdateContentCommand update:
+                var edited = store.Find(typeof(ContentModel), update.Id) as ContentModel
+                    ?? throw new ApiError(404, "NotFound", $"No content has the id {update.Id}.");
+                // The editor's values go into the definition of the content's type (a report or
+                // dashboard's ResourceId is its ReportId).
+                var definition = edited.GetContent();
+                Values.Copy(update, definition, v => v == null, "Id");
+                if (definition is ReportContent report && update.GetType().GetProperty("ResourceId")?.GetValue(update) is Guid resource)
+                    report.ReportId = resource;
+                (edited.Name, edited.Url, edited.Definition) = (update.Name, update.Url, JsonSerializer.SerializeToString(definition, definition.GetType()));
+                Assign(edited.Id, update.SelectedRoleIds);
                 return true;
             case GetRolesByContent byContent:
                 var assigned = Links(byContent.SelectedContentId).Select(l => l.RoleId.ToString()).ToHashSet(StringComparer.OrdinalIgnoreCase);
@@ -53,6 +63,15 @@ public class ContentPages(Store store) : IHandler
                 return true;
         }
         return false;
+    }
+
+    /// <summary>The content is shown to these roles only.</summary>
+    private void Assign(string contentId, List<string> roleIds)
+    {
+        foreach (var link in Links(contentId))
+            store.Remove(link);
+        foreach (var roleId in roleIds ?? new())
+            store.Add(new ContentRoleModel { Id = Guid.NewGuid().ToString(), ContentId = Guid.Parse(contentId), RoleId = Guid.Parse(roleId) });
     }
 
     private List<ContentRoleModel> Links(string contentId) => store.Stored(typeof(ContentRoleModel)).Cast<ContentRoleModel>()

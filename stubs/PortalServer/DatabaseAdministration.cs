@@ -1,12 +1,7 @@
 // Part of the stand-in for the portal's API server: the Database entries of Administration that no
-// convention answers — a table's switches kept on the table, a content item saved by its editor
-// (name, definition and the roles it is shown to, which ContentPages lists), and the database
-// upgrade, which runs the pending scripts one by one and tells its progress on the "DatabaseUpdate"
-// event stream.
-using ServiceStack.Text;
-using Velvobex.Portal.ServiceModel.Domain.Content.Commands;
-using Velvobex.Portal.ServiceModel.Domain.Content.Models;
-using Velvobex.Portal.ServiceModel.Domain.Content.Models.ContentTypes;
+// convention answers — a table's switches kept on the table, and the database upgrade, which runs
+// the pending scripts one by one and tells its progress on the "DatabaseUpdate" event stream. (A
+// content item saved by its editor is ContentPages'.)
 using Velvobex.Portal.ServiceModel.Domain.Database.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Database.Models;
 
@@ -28,21 +23,6 @@ public class DatabaseAdministration(Store store) : IHandler
                 (table.EnableSharing, table.EnableAuditOverride, table.EnableAuditGateway, table.EnableIntegration) =
                     (switches.EnableSharing != 0, switches.EnableAudit, switches.EnableAuditGateway, switches.EnableIntegration);
                 return true;
-            case UpdateContentCommand update:
-                var content = store.Find(typeof(ContentModel), update.Id) as ContentModel
-                    ?? throw new ApiError(404, "NotFound", $"No content has the id {update.Id}.");
-                // The editor's values go into the definition of the content's type (a report or
-                // dashboard's ResourceId is its ReportId).
-                var definition = content.GetContent();
-                Values.Copy(update, definition, v => v == null, "Id");
-                if (definition is ReportContent report && update.GetType().GetProperty("ResourceId")?.GetValue(update) is Guid resource)
-                    report.ReportId = resource;
-                (content.Name, content.Url, content.Definition) = (update.Name, update.Url, JsonSerializer.SerializeToString(definition, definition.GetType()));
-                foreach (var role in ContentRoles(content.Id))
-                    store.Remove(role);
-                foreach (var roleId in update.SelectedRoleIds ?? new())
-                    store.Add(new ContentRoleModel { Id = Guid.NewGuid().ToString(), ContentId = Guid.Parse(content.Id), RoleId = Guid.Parse(roleId) });
-                return true;
             case UpgradeDatabase:
                 var scripts = store.All(typeof(DatabaseScriptsModel)).Cast<DatabaseScriptsModel>().FirstOrDefault()
                     ?? throw new ApiError(404, "NotFound", "The store holds no database scripts.");
@@ -59,7 +39,4 @@ public class DatabaseAdministration(Store store) : IHandler
         }
         return false;
     }
-
-    private List<ContentRoleModel> ContentRoles(string contentId) => store.Stored(typeof(ContentRoleModel)).Cast<ContentRoleModel>()
-        .Where(r => string.Equals(r.ContentId.ToString(), contentId, StringComparison.OrdinalIgnoreCase)).ToList();
 }
