@@ -121,10 +121,10 @@ public class Store
     public static System.Reflection.PropertyInfo KeyProperty(Type t) =>
         t.GetProperty("Id") ?? t.GetProperty(Stem(t) + "Id") ?? SingleId(t.GetProperties());
 
-    /// <summary>The one property of these named *Id, or null where there is none or more than one.</summary>
+    /// <summary>The one settable property of these named *Id, or null where there is none or more than one.</summary>
     public static System.Reflection.PropertyInfo SingleId(IEnumerable<System.Reflection.PropertyInfo> properties)
     {
-        var ids = properties.Where(p => p.Name.EndsWith("Id")).Take(2).ToList();
+        var ids = properties.Where(p => p.Name.EndsWith("Id") && p.CanWrite).Take(2).ToList();
         return ids.Count == 1 ? ids[0] : null;
     }
 

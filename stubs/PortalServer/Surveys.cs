@@ -33,12 +33,6 @@ public class Surveys(Store store) : IHandler, IRows
                         (SurveyHeaderModel)Store.As(surveyHeader, typeof(SurveyHeaderModel)), null, details.ParentAnswerId?.ToString()),
                 };
                 return true;
-            case GetSurveyAuthorisationTrail trail:
-                // The trail of one survey, newest first (the general ItemId rule finds two ids here: PortalModel's StringId too).
-                var steps = store.All(typeof(SurveyAuthorisationTrailModel)).Cast<SurveyAuthorisationTrailModel>()
-                    .Where(t => Same(t.SurveyHeaderId, trail.ItemId)).OrderByDescending(t => t.Date).ToList();
-                answer = new QueryList<SurveyAuthorisationTrailModel> { Results = steps, Total = steps.Count };
-                return true;
             case AssignSurveyCommand assign:
                 var assigned = store.Find(typeof(SurveyHeadersModel), assign.Id) as SurveyHeadersModel
                     ?? throw new ApiError(404, "NotFound", $"No survey has the id {assign.Id}.");
