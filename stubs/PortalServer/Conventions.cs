@@ -201,7 +201,7 @@ public class Conventions(Store store)
         if (element != null && element.IsClass && element.Assembly == Store.Model && typeof(IList).IsAssignableFrom(response))
         {
             var collection = (IList)Activator.CreateInstance(response);
-            foreach (var row in Select(element, request, query, user))
+            foreach (var row in Select(element, request, query, user, true))
                 collection.Add(row);
             return collection;
         }
@@ -216,8 +216,9 @@ public class Conventions(Store store)
         if (!IsModel(m) && !(m.IsAbstract && m.IsClass && m.Assembly == Store.Model))
             throw ApiError.NotImplemented(request.GetType(), $"its answer {Name(response)} holds no model");
 
-        var rows = Select(m, request, query, user);
-        if (generic == typeof(QueryList<>) || generic == typeof(List<>) || generic == typeof(IList<>) || generic == typeof(IEnumerable<>))
+        var listed = generic == typeof(QueryList<>) || generic == typeof(List<>) || generic == typeof(IList<>) || generic == typeof(IEnumerable<>);
+        var rows = Select(m, request, query, user, listed);
+        if (listed)
         {
             var skip = Arg(request, query, "skip") is { } s ? int.Parse(s) : 0;
             var take = Arg(request, query, "take") is { } t ? int.Parse(t) : int.MaxValue;
@@ -248,10 +249,10 @@ public class Conventions(Store store)
     /// X equal, XContains, XIn (a list or comma-joined), XBetween, {Model}Id as the model's key, and the
     /// request's own filters that name a property in another spelling. Under [QueryData] with the
     /// Or term the plain terms are ORed; the model's Ensure/And fields and the own filters stay ANDed.
-    /// The rows are the store's (for a model without a key the customer's one record), as the
-    /// IRows classes narrow or replace them.
+    /// The rows are the store's (for a single answer of a model without a key the customer's one
+    /// record), as the IRows classes narrow or replace them.
     /// </summary>
-    private List<object> Select(Type m, object request, IQueryCollection query, SeedUser user)
+    private List<object> Select(Type m, object request, IQueryCollection query, SeedUser user, bool list = false)
     {
         // A nullable value the request sets is a term even where it is its type's default (WorkOrderType=PM, ScopedFilter=false).
         var carried = Values.Carried(request.GetType()).ToList();
@@ -260,7 +261,7 @@ public class Conventions(Store store)
                 .Select(q => (Name: q.Key, Value: (object)string.Join(",", q.Value.ToArray()), Set: false)))
             .Where(t => !Paging.Contains(t.Name) && (t.Set || !Values.IsEmpty(t.Value)));
 
-        IEnumerable<object> rows = Store.KeyProperty(m) != null ? store.All(m)
+        IEnumerable<object> rows = Store.KeyProperty(m) != null || list ? store.All(m)
             : new[] { store.Single(m, Auth.CustomerOf(user)) }.Where(e => e != null);
         foreach (var source in _handlers.OfType<IRows>())
             rows = source.Rows(request, user, m, rows);
@@ -377,7 +378,7 @@ public class Conventions(Store store)
         if (element != null && element.IsClass && element.Assembly == Store.Model)
         {
             var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-            foreach (var row in Select(element, request, query, user))
+            foreach (var row in Select(element, request, query, user, true))
                 list.Add(row);
             return list;
         }

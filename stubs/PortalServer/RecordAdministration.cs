@@ -1,12 +1,10 @@
 // Part of the stand-in for the portal's API server: the Documents, Icon Register, Asset Hierarchy and
 // Import Configs entries of Administration where the conventions fall short — a document kept with its
 // file (its Document is the file's name, the version counts new files) and listed with the names of
-// its building, level and type; an icon's picture (kept as base64 text) served as the picture; the
-// asset fields a hierarchy flags, and a hierarchy saved with the flags its request wraps; and each
-// new record stamped Created.
+// its building, level and type; an icon's picture (kept as base64 text) served as the picture; a
+// hierarchy saved with the flags its request wraps; and each new record stamped Created.
 using Velvobex.Portal.ServiceModel.Domain.Asset.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Asset.Models;
-using Velvobex.Portal.ServiceModel.Domain.Asset.Queries;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Commands;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Models;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Queries;
@@ -49,11 +47,10 @@ public class RecordAdministration(Store store) : IHandler, IRows
         return false;
     }
 
-    /// <summary>The document list's rows joined with the names of their building, level and type; the asset fields (key-less, yet a list).</summary>
+    /// <summary>The document list's rows joined with the names of their building, level and type.</summary>
     public IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows) => request switch
     {
         GetDocuments => rows.OfType<DocumentsModel>().Select(Join),
-        GetAssetValidationFields => store.Stored(typeof(AssetValidationFieldModel)),
         _ => rows,
     };
 
