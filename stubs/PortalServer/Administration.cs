@@ -74,11 +74,11 @@ public class Administration : IHandler
                 answer = Split(All<DataGroupModel>().Where(g => g.Id != children.DataGroupId), g => Links(Children, children.DataGroupId).Contains(g.Id), children.Assigned);
                 return true;
             case GetBuildingsByAreas buildings:
-                answer = List(All<BuildingModel>().Where(b => buildings.AreaIds?.Count is null or 0 || buildings.AreaIds.Contains(b.AreaId)));
+                answer = Answers.List(All<BuildingModel>().Where(b => buildings.AreaIds?.Count is null or 0 || buildings.AreaIds.Contains(b.AreaId)));
                 return true;
             case GetLevelsByBuildings levels:
                 var linked = All<LevelBuildingModel>().Where(l => levels.BuildingIds?.Contains(l.BuildingId) == true).Select(l => l.LevelId).ToHashSet();
-                answer = List(All<LevelModel>().Where(l => linked.Contains(l.Id)));
+                answer = Answers.List(All<LevelModel>().Where(l => linked.Contains(l.Id)));
                 return true;
             case CreateAllCountries:
                 foreach (var region in Regions())
@@ -176,13 +176,8 @@ public class Administration : IHandler
 
     /// <summary>The items on one side of an assignment tab: those linked, or those not.</summary>
     private static QueryList<T> Split<T>(IEnumerable<T> items, Func<T, bool> linked, bool assigned) =>
-        List(items.Where(i => linked(i) == assigned));
+        Answers.List(items.Where(i => linked(i) == assigned));
 
-    private static QueryList<T> List<T>(IEnumerable<T> items)
-    {
-        var results = items.ToList();
-        return new QueryList<T> { Results = results, Total = results.Count };
-    }
 
     /// <summary>Every country the framework's cultures name, once each.</summary>
     private static IEnumerable<RegionInfo> Regions() => CultureInfo.GetCultures(CultureTypes.SpecificCultures)

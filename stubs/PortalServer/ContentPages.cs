@@ -51,7 +51,7 @@ public class ContentPages(Store store) : IHandler
             case GetRolesByContent byContent:
                 var assigned = Links(byContent.SelectedContentId).Select(l => l.RoleId.ToString()).ToHashSet(StringComparer.OrdinalIgnoreCase);
                 var roles = store.All(typeof(RoleModel)).Cast<RoleModel>().Where(r => assigned.Contains(r.Id) == byContent.Assigned).ToList();
-                answer = new QueryList<RoleModel> { Results = roles, Total = roles.Count };
+                answer = Answers.List(roles);
                 return true;
             case GetExternalDocumentData data:
                 var document = store.Find(typeof(ExternalDocumentModel), data.Id) as ExternalDocumentModel;

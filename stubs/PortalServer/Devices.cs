@@ -23,10 +23,10 @@ public class Devices(Store store) : IHandler, IRows
             case GetDevicesTracking all:
                 var last = Points().GroupBy(p => p.DeviceIdentifier).Select(g => g.Last()).Select(Described)
                     .Where(p => all.SelectedUserId == null || p.DefaultUser?.Id == all.SelectedUserId || p.LastLoggedUser?.Id == all.SelectedUserId);
-                answer = List(last);
+                answer = Answers.List(last);
                 return true;
             case GetDeviceTracking one:
-                answer = List(Points().Where(p => string.Equals(p.DeviceIdentifier, one.DeviceIdentifier, StringComparison.OrdinalIgnoreCase)
+                answer = Answers.List(Points().Where(p => string.Equals(p.DeviceIdentifier, one.DeviceIdentifier, StringComparison.OrdinalIgnoreCase)
                     && (one.StartDate == null || p.TimeStamp >= one.StartDate) && (one.EndDate == null || p.TimeStamp <= one.EndDate)));
                 return true;
         }
@@ -97,10 +97,4 @@ public class Devices(Store store) : IHandler, IRows
     };
 
     private UserModel User(string id) => (UserModel)store.Find(typeof(UserModel), id);
-
-    private static QueryList<GeoPositionModel> List(IEnumerable<GeoPositionModel> points)
-    {
-        var results = points.ToList();
-        return new QueryList<GeoPositionModel> { Results = results, Total = results.Count };
-    }
 }

@@ -27,6 +27,17 @@ public interface IRows
     IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows);
 }
 
+/// <summary>The answers handlers build.</summary>
+public static class Answers
+{
+    /// <summary>The rows as a whole list: all of them, with their count.</summary>
+    public static Velvobex.Portal.ServiceModel.Objects.QueryList<T> List<T>(IEnumerable<T> rows)
+    {
+        var results = rows.ToList();
+        return new() { Results = results, Total = results.Count };
+    }
+}
+
 /// <summary>An answer sent as the file's own bytes (a picture, a document) rather than as JSON.</summary>
 public record FileAnswer(byte[] Bytes, string ContentType, string FileName = null);
 

@@ -23,10 +23,10 @@ public class NavigationEditing(Store store) : IHandler
                 answer = Navigation(navigation.CustomerId ?? user?.CustomerId);
                 return true;
             case GetNavigationFull or GetNavigationRoots:
-                answer = List(tree());
+                answer = Answers.List(tree());
                 return true;
             case GetNavigationChildren children:
-                answer = List(Flatten(tree()).FirstOrDefault(n => n.Id == children.Id)?.Children ?? new());
+                answer = Answers.List(Flatten(tree()).FirstOrDefault(n => n.Id == children.Id)?.Children ?? new());
                 return true;
             case GetAddContentOptions:
                 answer = new QueryList<ContentModel> { Results = store.All(typeof(ContentModel)).Cast<ContentModel>().ToList() };
@@ -69,8 +69,6 @@ public class NavigationEditing(Store store) : IHandler
             ContentItems = store.All(typeof(ContentModel)).Cast<ContentModel>().ToList(),
         };
     }
-
-    private static QueryList<NavigationModel> List(List<NavigationModel> items) => new() { Results = items, Total = items.Count };
 
     private static IEnumerable<NavigationModel> Flatten(IEnumerable<NavigationModel> items) =>
         items.SelectMany(n => new[] { n }.Concat(Flatten(n.Children ?? new())));

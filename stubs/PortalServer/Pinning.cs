@@ -68,10 +68,10 @@ public class Pinning : IHandler, IRows
                 return true;
             case GetUsersWithPinningWorkOrders users:
                 var owners = PinningOrders(users.BuildingId).Select(w => w.UserId).ToHashSet(StringComparer.OrdinalIgnoreCase);
-                answer = List(store.All(typeof(UserModel)).Cast<UserModel>().Where(u => owners.Contains(u.Id)));
+                answer = Answers.List(store.All(typeof(UserModel)).Cast<UserModel>().Where(u => owners.Contains(u.Id)));
                 return true;
             case GetPinningWorkOrdersByUsers byUsers:
-                answer = List(PinningOrders(byUsers.BuildingId).Where(w => byUsers.Users?.Contains(w.UserId, StringComparer.OrdinalIgnoreCase) == true));
+                answer = Answers.List(PinningOrders(byUsers.BuildingId).Where(w => byUsers.Users?.Contains(w.UserId, StringComparer.OrdinalIgnoreCase) == true));
                 return true;
         }
         return false;
@@ -104,9 +104,4 @@ public class Pinning : IHandler, IRows
     private DocumentModel Document(string id) => store.Find(typeof(DocumentModel), id) as DocumentModel
         ?? throw new ApiError(404, "NotFound", $"No document has the id {id}.");
 
-    private static QueryList<T> List<T>(IEnumerable<T> rows)
-    {
-        var results = rows.ToList();
-        return new QueryList<T> { Results = results, Total = results.Count };
-    }
 }

@@ -51,7 +51,7 @@ public class ReportsAndDashboards(Store store) : IHandler, IRows
             case GetRolesByResource byResource:
                 var assigned = Roles(byResource.SelectedResourceId).Select(r => r.RoleId).ToHashSet();
                 var roles = store.All(typeof(RoleModel)).Cast<RoleModel>().Where(r => assigned.Contains(r.Id) == byResource.Assigned).ToList();
-                answer = new QueryList<RoleModel> { Results = roles, Total = roles.Count };
+                answer = Answers.List(roles);
                 return true;
             case UpdateReportRequest design:
                 Resource(design.Id);

@@ -26,13 +26,13 @@ public class SurveyAdministration(Store store) : IHandler, IRows
         switch (request)
         {
             case CloneSurveyTemplate clone:
-                var original = Templates().FirstOrDefault(t => Same(t.Id, clone.Model?.Id))
+                var original = Templates().FirstOrDefault(t => Values.Same(t.Id, clone.Model?.Id))
                     ?? throw new ApiError(404, "NotFound", $"No survey template has the id {clone.Model?.Id}.");
                 var copy = Copy(original);
                 (copy.Id, copy.Name, copy.Status, copy.Created, copy.Updated) = (clone.NewId, clone.NewName, SurveyTemplateStatus.Draft, DateTimeOffset.UtcNow, null);
                 store.Add(copy);
                 // The questions are copied under new ids, each under the copy of its parent.
-                var questions = store.Stored(typeof(SurveyQuestionModel)).Cast<SurveyQuestionModel>().Where(q => Same(q.SurveyTemplateId, original.Id)).ToList();
+                var questions = store.Stored(typeof(SurveyQuestionModel)).Cast<SurveyQuestionModel>().Where(q => Values.Same(q.SurveyTemplateId, original.Id)).ToList();
                 var ids = questions.ToDictionary(q => q.Id, _ => Guid.NewGuid().ToString(), StringComparer.OrdinalIgnoreCase);
                 foreach (var question in questions.Select(q => Copy(q)))
                 {
@@ -44,7 +44,7 @@ public class SurveyAdministration(Store store) : IHandler, IRows
             case CreateUpdateSurveyTemplate save:
                 // Keeps the project assignments; the template itself is stored by the rules, a new one
                 // stamped with the time it was created.
-                if (!Templates().Any(t => Same(t.Id, save.Id)))
+                if (!Templates().Any(t => Values.Same(t.Id, save.Id)))
                     save.Created ??= DateTimeOffset.UtcNow;
                 var assigned = Assigned(save.Id);
                 assigned.UnionWith(save.ProjectsToAssign?.Select(p => p.Id) ?? []);
@@ -53,12 +53,12 @@ public class SurveyAdministration(Store store) : IHandler, IRows
             case GetProjectsBySurveyTemplate byTemplate:
                 var projects = store.All(typeof(ProjectModel)).Cast<ProjectModel>()
                     .Where(p => Assigned(byTemplate.SurveyTemplateId).Contains(p.Id) == byTemplate.Assigned).ToList();
-                answer = new QueryList<ProjectModel> { Results = projects, Total = projects.Count };
+                answer = Answers.List(projects);
                 return true;
             case GetSurveyTemplatesLight light:
                 var named = Templates().Where(t => (t.Deleted != null) == light.Deleted)
                     .Select(t => new ReferenceObject { Id = Guid.Parse(t.Id), Name = t.Name }).ToList();
-                answer = new QueryList<ReferenceObject> { Results = named, Total = named.Count };
+                answer = Answers.List(named);
                 return true;
             case GetSurveyApprovalTemplates read:
                 answer = new QuerySingleton<SurveyApprovalTemplatesModel> { Item = Email(read.ForApproval) ?? new SurveyApprovalTemplatesModel { ForApproval = read.ForApproval } };
@@ -114,5 +114,4 @@ public class SurveyAdministration(Store store) : IHandler, IRows
     private static T Copy<T>(T entity) =>
         (T)JsonSerializer.DeserializeFromString(JsonSerializer.SerializeToString(entity, entity.GetType()), entity.GetType());
 
-    private static bool Same(string a, string b) => string.Equals(a ?? "", b ?? "", StringComparison.OrdinalIgnoreCase);
 }

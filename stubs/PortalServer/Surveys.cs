@@ -23,7 +23,7 @@ public class Surveys(Store store) : IHandler, IRows
             case GetSurveyDetails details when store.Find(typeof(SurveyHeadersModel), details.SurveyHeaderId.ToString()) is SurveyHeadersModel surveyHeader:
                 var questions = Questions(surveyHeader.SurveyTemplateId.ToString());
                 var answers = store.Stored(typeof(SurveyAnswerModel)).Cast<SurveyAnswerModel>()
-                    .Where(a => Same(a.SurveyHeaderId, surveyHeader.Id)).ToList();
+                    .Where(a => Values.Same(a.SurveyHeaderId, surveyHeader.Id)).ToList();
                 // An answer shows its question's label, number and template (a join in the real server).
                 foreach (var (a, q) in answers.Join(questions, a => a.SurveyQuestionId.ToString(), q => q.Id, (a, q) => (a, q), StringComparer.OrdinalIgnoreCase))
                     (a.Label, a.QuestionNumber, a.QuestionTemplate) = (q.Label, q.QuestionNumber, q.Template.ToString());
@@ -45,13 +45,13 @@ public class Surveys(Store store) : IHandler, IRows
             case GetUsersWithRoles withRoles:
                 var users = store.All(typeof(UserModel)).Cast<UserModel>()
                     .Where(u => withRoles.RoleNames is not { Count: > 0 } || u.Roles?.Intersect(withRoles.RoleNames, StringComparer.OrdinalIgnoreCase).Any() == true)
-                    .Where(u => !Same(u.Id, withRoles.ExcludeUserId?.ToString())).ToList();
-                answer = new QueryList<UserModel> { Results = users, Total = users.Count };
+                    .Where(u => !Values.Same(u.Id, withRoles.ExcludeUserId?.ToString())).ToList();
+                answer = Answers.List(users);
                 return true;
             case GetBuildingsByAreas byAreas:
                 var buildings = store.All(typeof(BuildingModel)).Cast<BuildingModel>()
                     .Where(b => byAreas.AreaIds is not { Count: > 0 } || byAreas.AreaIds.Contains(b.AreaId, StringComparer.OrdinalIgnoreCase)).ToList();
-                answer = new QueryList<BuildingModel> { Results = buildings, Total = buildings.Count };
+                answer = Answers.List(buildings);
                 return true;
             case GetSurveyQuestionTemplates templates:
                 // The built-in templates are the questions of no survey template.
@@ -82,17 +82,16 @@ public class Surveys(Store store) : IHandler, IRows
         : rows;
 
     private List<SurveyQuestionModel> Questions(string surveyTemplateId) => store.Stored(typeof(SurveyQuestionModel))
-        .Cast<SurveyQuestionModel>().Where(q => Same(q.SurveyTemplateId, surveyTemplateId)).ToList();
+        .Cast<SurveyQuestionModel>().Where(q => Values.Same(q.SurveyTemplateId, surveyTemplateId)).ToList();
 
     /// <summary>The questions under the parent in their order, each that can hold children with its own.</summary>
     private static SurveyQuestionModelCollection Tree(List<SurveyQuestionModel> questions, string parentId)
     {
-        var level = new SurveyQuestionModelCollection(questions.Where(q => Same(q.ParentSurveyQuestionId, parentId)).OrderBy(q => q.SortOrder));
+        var level = new SurveyQuestionModelCollection(questions.Where(q => Values.Same(q.ParentSurveyQuestionId, parentId)).OrderBy(q => q.SortOrder));
         foreach (var question in level.Where(q => q.CanHaveChildren))
             question.Children = Tree(questions, question.Id);
         return level;
     }
 
     /// <summary>Ids compare without case; no id and an empty one are the same.</summary>
-    private static bool Same(string a, string b) => string.Equals(a ?? "", b ?? "", StringComparison.OrdinalIgnoreCase);
 }

@@ -23,6 +23,9 @@ public static class Values
         _ => value.ToString(),
     };
 
+    /// <summary>Two ids or names alike, ignoring case; null as empty.</summary>
+    public static bool Same(string a, string b) => string.Equals(a ?? "", b ?? "", StringComparison.OrdinalIgnoreCase);
+
     /// <summary>A query string or route value as the type; JSV for what is not plain text.</summary>
     public static object Parse(string text, Type type)
     {
