@@ -12,6 +12,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
     public class Modal : ComponentBase, IDisposable
     {
         private readonly List<ModalReference> _modals = new();
+        private string _address;
 
         [Inject] private IModalService ModalService { get; set; }
         [Inject] private NavigationManager Navigation { get; set; }
@@ -27,12 +28,19 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
                 service.OnModalInstanceAdded += OnModalInstanceAdded;
                 service.OnModalCloseRequested += OnModalCloseRequested;
             }
+            _address = Navigation.Uri;
             Navigation.LocationChanged += OnLocationChanged;
         }
 
-        /// <summary>A dialog that navigates to a page is not left open over it.</summary>
+        /// <summary>
+        /// A dialog that navigates to another page is not left open over it; the same address set
+        /// again (as the older site's frame does when it loads) leaves the dialogs open.
+        /// </summary>
         private void OnLocationChanged(object sender, Microsoft.AspNetCore.Components.Routing.LocationChangedEventArgs e)
         {
+            if (e.Location == _address)
+                return;
+            _address = e.Location;
             foreach (var modal in _modals.ToList())
                 OnModalCloseRequested(modal, ModalResult.Cancel());
         }

@@ -98,8 +98,15 @@ public class PasswordTests : ShellContext
         Render<CascadingEditor>(p => p.AddChildContent<MainLayout>());
 
         await Shows("Your password has expired and requires changing");
+        // The home page's frame of the older site sets the same address again once it loads.
+        Nav.NavigateTo(Nav.Uri);
+        await Type(Host, "NewPass12!", "Other12!");
+        await Shows("do not match");
         await Type(Host, "NewPass12!", "NewPass12!");
         await Hides("Your password has expired");
         Assert.False((await CurrentUser()).PasswordChangeRequired);
+        await Assert.ThrowsAsync<WebServiceException>(() => SignIn("webclient@velvobex.test", "webclient"));
+        await SignIn("webclient@velvobex.test", "NewPass12!");
+        Assert.Equal("webclient@velvobex.test", (await CurrentUser()).UserName);
     }
 }
