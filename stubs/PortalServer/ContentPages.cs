@@ -1,10 +1,14 @@
 // Part of the stand-in for the portal's API server: the content pages a menu entry shows — saving a
 // widget page's parameters, roles and publish window (UpdatePageContentCommand), a content item saved
 // by its editor in Administration > Contents (name, definition and roles), the roles a content is
-// assigned to, and a stored external document's bytes (a video page's clip), kept as an
-// ImagesStoreModel row of table "ExternalDocument" under the document's id.
+// assigned to, a stored external document's bytes (a video page's clip), kept as an
+// ImagesStoreModel row of table "ExternalDocument" under the document's id, and the AutoQuery
+// metadata a widget's editor reads (the ServiceModel's QueryData operations and the models they list).
+using System.Reflection;
 using Microsoft.AspNetCore.StaticFiles;
+using ServiceStack;
 using ServiceStack.Text;
+using ServiceStack.Velvobex;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Authorisation.Models;
@@ -19,6 +23,10 @@ namespace Velvobex.PortalServer;
 
 public class ContentPages(Store store) : IHandler
 {
+    /// <summary>The request types deriving from QueryData&lt;T&gt;, each with its T.</summary>
+    private static readonly List<(Type Request, Type Model)> Queries = Api.Requests
+        .Select(t => (Request: t, Model: Listed(t))).Where(q => q.Model != null).ToList();
+
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {
         answer = null;
@@ -61,6 +69,24 @@ public class ContentPages(Store store) : IHandler
                 answer = new FileAnswer(file.Picture, new FileExtensionContentTypeProvider().TryGetContentType(document?.Filename ?? "", out var type)
                     ? type : "application/octet-stream", document?.Filename);
                 return true;
+            case AutoQueryMetadata:
+                answer = new AutoQueryMetadataResponse
+                {
+                    // An operation's path is read below the client's own service root.
+                    Config = new AutoQueryViewerConfig { ServiceBaseUrl = "" },
+                    Operations = Queries.Select(q => new AutoQueryOperation
+                    {
+                        Request = q.Request.Name, From = q.Model.Name, To = q.Model.Name,
+                        Routes = q.Request.GetCustomAttributes<RouteAttribute>(true).Select(r => new MetadataRoute { Path = r.Path, Verbs = r.Verbs }).ToList(),
+                    }).ToList(),
+                    Types = Queries.Select(q => q.Model).Distinct().Select(m => new MetadataType
+                    {
+                        Name = m.Name,
+                        Properties = m.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                            .Select(p => new MetadataPropertyType { Name = p.Name, Type = p.PropertyType.Name }).ToList(),
+                    }).ToList(),
+                };
+                return true;
         }
         return false;
     }
@@ -73,6 +99,10 @@ public class ContentPages(Store store) : IHandler
         foreach (var roleId in roleIds ?? new())
             store.Add(new ContentRoleModel { Id = Guid.NewGuid().ToString(), ContentId = Guid.Parse(contentId), RoleId = Guid.Parse(roleId) });
     }
+
+    /// <summary>The T of the QueryData&lt;T&gt; a type derives from, or null.</summary>
+    private static Type Listed(Type t) =>
+        t == null ? null : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(QueryData<>) ? t.GetGenericArguments()[0] : Listed(t.BaseType);
 
     private List<ContentRoleModel> Links(string contentId) => store.Stored(typeof(ContentRoleModel)).Cast<ContentRoleModel>()
         .Where(l => string.Equals(l.ContentId.ToString(), contentId, StringComparison.OrdinalIgnoreCase)).ToList();

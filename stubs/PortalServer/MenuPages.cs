@@ -2,6 +2,7 @@
 // changing a page or folder (UpdatePageCommand), deleting one with what lies under it, and moving
 // one to another place among its siblings or under another folder (ReorderPageCommand).
 using ServiceStack.Text;
+using Velvobex.Portal.Blazor.Pages.Viewers;
 using Velvobex.Portal.ServiceModel.Domain.Content.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Models;
@@ -62,13 +63,17 @@ public class MenuPages(Store store) : IHandler
             };
             if (!page.IsFolder)
             {
-                var type = page.PageType == PageType.Widget ? ContentModelType.Page : page.PageType?.ToString() ?? ContentModelType.Url;
+                // A widget, report or dashboard page is a page content naming its viewer, as the seeded pages are.
+                var type = page.PageType is PageType.Widget or PageType.Report or PageType.Dashboard ? ContentModelType.Page : page.PageType?.ToString() ?? ContentModelType.Url;
                 entry.ContentId = Guid.NewGuid().ToString();
                 store.Add(new ContentModel
                 {
                     Id = entry.ContentId, Name = page.Name, Type = type,
                     Definition = JsonSerializer.SerializeToString(new Dictionary<string, object>
-                        { ["TypeName"] = type, ["Url"] = page.Url, ["Parameters"] = new Dictionary<string, string> { ["ReportId"] = page.ResourceId } }),
+                    {
+                        ["TypeName"] = type == ContentModelType.Page ? $"{typeof(WidgetViewer).Namespace}.{page.PageType}Viewer" : type,
+                        ["Url"] = page.Url, ["Parameters"] = new Dictionary<string, string> { ["ReportId"] = page.ResourceId },
+                    }),
                 });
             }
             store.Add(entry);

@@ -2,25 +2,29 @@
 // requests (roots, children, full tree, add, rename, move, content options), which no convention answers.
 using ServiceStack.Text;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models;
+using Velvobex.Portal.ServiceModel.Domain.Content.Models.ContentTypes;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Models;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Portal.Models;
 using Velvobex.Portal.ServiceModel.Domain.Portal.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Resources.Models;
 using Velvobex.Portal.ServiceModel.Objects;
 
 namespace Velvobex.PortalServer;
 
 public class NavigationEditing(Store store) : IHandler
 {
+    private readonly ReportsAndDashboards _reports = new(store);
+
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {
         answer = null;
-        List<NavigationModel> tree() => Navigation(user?.CustomerId).NavigationItems;
+        List<NavigationModel> tree() => Navigation(user?.CustomerId, user).NavigationItems;
         switch (request)
         {
             case GetUserNavigation navigation:
-                answer = Navigation(navigation.CustomerId ?? user?.CustomerId);
+                answer = Navigation(navigation.CustomerId ?? user?.CustomerId, user);
                 return true;
             case GetNavigationFull or GetNavigationRoots:
                 answer = Answers.List(tree());
@@ -56,18 +60,35 @@ public class NavigationEditing(Store store) : IHandler
         return false;
     }
 
-    /// <summary>The side menu: the top entries with their children below them, and the pages they lead to.</summary>
-    private UserNavigationModel Navigation(string customerId)
+    /// <summary>
+    /// The side menu: the top entries with their children below them, and the pages they lead to;
+    /// without the report and dashboard pages the user may not open, nor their entries.
+    /// </summary>
+    private UserNavigationModel Navigation(string customerId, SeedUser user)
     {
+        var contents = store.All(typeof(ContentModel)).Cast<ContentModel>().ToLookup(c => Opens(user, c));
         var entries = JsonSerializer.DeserializeFromString<List<NavigationModel>>(JsonSerializer.SerializeToString(
-            store.All(typeof(NavigationModel)).Cast<NavigationModel>().Where(n => n.CustomerId == null || n.CustomerId == customerId).ToList()));
+            store.All(typeof(NavigationModel)).Cast<NavigationModel>()
+                .Where(n => (n.CustomerId == null || n.CustomerId == customerId) && !contents[false].Any(c => c.Id == n.ContentId)).ToList()));
         foreach (var entry in entries)
             entry.Children = entries.Where(c => c.ParentNavigationId != null && c.ParentNavigationId == entry.Id).OrderBy(c => c.Order).ToList();
         return new UserNavigationModel
         {
             NavigationItems = entries.Where(n => string.IsNullOrEmpty(n.ParentNavigationId)).OrderBy(n => n.Order).ToList(),
-            ContentItems = store.All(typeof(ContentModel)).Cast<ContentModel>().ToList(),
+            ContentItems = contents[true].ToList(),
         };
+    }
+
+    /// <summary>A page naming a report or dashboard (its ReportId) opens for a user who may open that resource, as the reports list rules; others for everyone.</summary>
+    private bool Opens(SeedUser user, ContentModel content)
+    {
+        var reportId = content.GetContent() switch
+        {
+            ReportContent report => report.ReportId.ToString(),
+            PageContent page => Values.Text((object)page.Parameters?.GetValueOrDefault("ReportId")),
+            _ => null,
+        };
+        return store.Find(typeof(ResourceModel), reportId) is not ResourceModel resource || _reports.MayOpen(user, resource);
     }
 
     private static IEnumerable<NavigationModel> Flatten(IEnumerable<NavigationModel> items) =>

@@ -73,15 +73,21 @@ public class ReportsAndDashboards(Store store) : IHandler, IRows
         return false;
     }
 
-    /// <summary>The reports and dashboards list: only what the user may open.</summary>
+    /// <summary>
+    /// The reports and dashboards list: only what the user may open, and under the System / Non
+    /// System filter ("True", "False" or both) those whose stored IsSystem it names.
+    /// </summary>
     public IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows) =>
-        request is GetReportsAndDashboardsView ? rows.Where(r => MayOpen(user, (ResourceModel)r)) : rows;
+        request is GetReportsAndDashboardsView view
+            ? rows.Where(r => MayOpen(user, (ResourceModel)r) && (string.IsNullOrEmpty(view.SystemResourceFilter) || view.SystemResourceFilter.Split(',')
+                .Contains(((store.Find(typeof(ResourcesModel), ((ResourceModel)r).Id) as ResourcesModel)?.IsSystem == true).ToString(), StringComparer.OrdinalIgnoreCase)))
+            : rows;
 
     /// <summary>
     /// A user may open a report when they hold a role the report requests require, and are an
     /// administrator or hold a role the report is assigned to.
     /// </summary>
-    private bool MayOpen(SeedUser user, ResourceModel report)
+    public bool MayOpen(SeedUser user, ResourceModel report)
     {
         var userRoles = user?.Roles ?? new();
         return typeof(GetReportParameters).GetCustomAttribute<RequiresAnyRoleAttribute>().RequiredRoles.Intersect(userRoles).Any()

@@ -5,7 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace Velvobex.Tests.App.Reports;
 
-/// <summary>The reports page (/Reports): search, type toggles and opening a report, against the stand-in server.</summary>
+/// <summary>The reports page (/Reports): search, type and system toggles and opening a report, against the stand-in server.</summary>
 public class ReportsTests : AppContext
 {
     private async Task<IRenderedComponent<Velvobex.Portal.Blazor.Pages.Reports.Reports>> Page()
@@ -61,6 +61,16 @@ public class ReportsTests : AppContext
         Toggle(page, "Report", 3);
         Open(page, "Estate overview");
         Assert.EndsWith("/Dashboards/e0000000-0000-4000-8000-000000000003", Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public async Task The_system_toggles_list_only_system_or_non_system_resources()
+    {
+        var page = await Page();
+
+        Toggle(page, "System Resource", 0);
+        Toggle(page, "System Resource", 3);
+        Toggle(page, "Non System Resource", 3);
     }
 
     [Fact]
