@@ -90,7 +90,7 @@ public class Devices(Store store) : IHandler, IRows
     }
 
     /// <summary>The device's assigned user and its last signed-in user (null where there is none).</summary>
-    private UserModel[] UsersOf(DeviceModel device) => new[]
+    public UserModel[] UsersOf(DeviceModel device) => new[]
     {
         User(device?.AutoLoginUserId?.ToString()),
         store.All(typeof(UserModel)).Cast<UserModel>().FirstOrDefault(u => device?.LastLoginUserName != null && u.Name == device.LastLoginUserName),
