@@ -333,8 +333,9 @@ namespace Velvobex.Portal.Blazor.Shared.Domain.Surveys.Components.ReadOnly
 				Question = question,
 				DefaultTab = defaultTab,
 				ComponentFactory = componentFactory,
-				ShowApproverNotes = false,
-				Header = SurveyHeader
+				Customer,
+				SurveyConfig,
+				SurveyHeader
 			});
 			StateHasChanged();
 		}
