@@ -60,7 +60,8 @@ public class RolesTests : AssignmentContext
 
         await Hides("Assigned Reports");
         var users = await Client.GetAsync(new GetUsersByRole { Assigned = true, RoleId = SiteManager });
-        Assert.Equal("Wes Client", Assert.Single(users.Results).FullName);
+        // The seeded approver holds the role already.
+        Assert.Equal(new[] { "Amy Approver", "Wes Client" }, users.Results.Select(u => u.FullName).Order());
         var reports = await Client.GetAsync(new GetReportsByRole { Assigned = true, RoleId = SiteManager });
         Assert.Equal("Open work orders", Assert.Single(reports.Results).Name);
         var roles = await Client.GetAsync(new GetRolesByResource { Assigned = true, SelectedResourceId = reports.Results[0].Id });
