@@ -99,8 +99,18 @@ public class Administration : IHandler
                 if (create.Id != null && store.Find(typeof(UserModel), create.Id) == null)
                     store.Add(new UserModel { Id = create.Id });
                 Assign(create.Id, create.RolesToAssign, create.RolesToUnassign, create.DataGroupsToAssign, create.DataGroupsToUnassign);
+                // The credentials sign-in and the account actions read: the password given, the record's roles.
+                store.Users.Add(new SeedUser
+                {
+                    UserId = create.Id, UserName = create.EmailAddress, Email = create.EmailAddress, Password = create.Password, CustomerId = create.CustomerId,
+                    FullName = create.FullName, FirstName = create.FirstName, LastName = create.LastName, Roles = Links(Roles, create.Id),
+                });
                 return false;
             case UpdateUserRequest update:
+                // A password typed in the dialog (not the one it was loaded with) is the user's new one.
+                if (!string.IsNullOrEmpty(update.Password) && update.Password != (store.Find(typeof(UserModel), update.Id) as UserModel)?.Password)
+                    foreach (var account in store.Users.Where(u => u.UserId == update.Id))
+                        account.Password = update.Password;
                 Assign(update.Id, update.RolesToAssign, update.RolesToUnassign, update.DataGroupsToAssign, update.DataGroupsToUnassign);
                 return false;
             case CreateUpdateRole save:

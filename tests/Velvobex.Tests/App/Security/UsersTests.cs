@@ -28,7 +28,7 @@ public class UsersTests : AssignmentContext
     }
 
     [Fact]
-    public async Task A_new_user_is_saved_and_listed()
+    public async Task A_new_user_is_saved_listed_and_signs_in_with_its_password()
     {
         await Open<UsersModal>();
         await Click("Add User");
@@ -43,6 +43,7 @@ public class UsersTests : AssignmentContext
         await Hides("Confirm Password");
         await Shows("Nia New");
         Assert.Equal("Nia New", (await Stored("new@velvobex.test"))?.FullName);
+        await SignIn("new@velvobex.test", "Secret12!");
     }
 
     [Fact]
@@ -61,7 +62,7 @@ public class UsersTests : AssignmentContext
     }
 
     [Fact]
-    public async Task An_edited_name_is_saved()
+    public async Task An_edited_name_and_password_are_saved()
     {
         await Open<UsersModal>();
         await Shows("Wes Client");
@@ -69,11 +70,14 @@ public class UsersTests : AssignmentContext
         await Act(() => Row("Wes Client").DoubleClickAsync(new()));
         await Shows("Confirm Password");
         await Fill("Full Name", "Wes Renamed");
+        await Fill("Password", "Changed12!");
+        await Fill("Confirm Password", "Changed12!");
         await Click("Save", "button.btn-success");
 
         await Hides("Confirm Password");
         await Shows("Wes Renamed");
         Assert.NotNull(await Stored("webclient@velvobex.test") is { FullName: "Wes Renamed" } user ? user : null);
+        await SignIn("webclient@velvobex.test", "Changed12!");
     }
 
     [Fact]
