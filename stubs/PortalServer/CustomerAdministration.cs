@@ -1,7 +1,7 @@
 // Part of the stand-in for the portal's API server: the customer's administration entries that no
 // convention answers — the admin view of the customer record, the branding's theme stylesheet and
-// logo, the customer's own translations, and the Customer Features tools (reset content and
-// navigation, schedule a test job).
+// logo, the customer's own translations (also in the texts the app starts with), and the Customer
+// Features tools (reset content and navigation, schedule a test job).
 using System.Text;
 using ServiceStack.Text;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models;
@@ -51,6 +51,12 @@ public class CustomerAdministration : IHandler
             case GetLogo:
                 answer = Branding(user).Logo is { Length: > 0 } uploaded ? uploaded : Encoding.UTF8.GetBytes(Placeholder);
                 return true;
+            case GetTranslations:
+                // The texts the app starts with: the defaults, in the acting customer's own words where it has them.
+                var mine = Own(user).Where(t => t.Value != null).ToDictionary(t => t.Key, t => t.Value);
+                answer = Answers.List(_store.All(typeof(TranslationModel)).Cast<TranslationModel>().Select(t => !mine.TryGetValue(t.Key, out var value) ? t
+                    : new TranslationModel { Id = t.Id, TranslationGroupId = t.TranslationGroupId, Key = t.Key, Value = value, IsOverridden = true }));
+                return true;
             case GetCustomerTranslations:
                 // The customer's rows are brought up to date; the conventions filter, sort and page them.
                 Translations(user);
@@ -94,8 +100,7 @@ public class CustomerAdministration : IHandler
     /// </summary>
     private List<CustomerTranslationsModel> Translations(SeedUser user)
     {
-        var rows = _store.Stored(typeof(CustomerTranslationsModel)).OfType<CustomerTranslationsModel>()
-            .Where(r => r.CustomerId == Auth.CustomerOf(user)).ToList();
+        var rows = Own(user);
         foreach (var key in _store.All(typeof(TranslationModel)).Cast<TranslationModel>().Where(t => t.Key?.Contains('_') == true))
         {
             var row = rows.FirstOrDefault(r => r.Key == key.Key);
@@ -110,6 +115,10 @@ public class CustomerAdministration : IHandler
         }
         return rows;
     }
+
+    /// <summary>The stored translation rows of the customer the session acts for.</summary>
+    private List<CustomerTranslationsModel> Own(SeedUser user) =>
+        _store.Stored(typeof(CustomerTranslationsModel)).OfType<CustomerTranslationsModel>().Where(r => r.CustomerId == Auth.CustomerOf(user)).ToList();
 
     private void Restore<T>(Type type, List<T> seeded)
     {

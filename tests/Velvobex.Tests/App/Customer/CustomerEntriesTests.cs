@@ -13,6 +13,10 @@ public class CustomerEntriesTests : CustomerContext
 {
     private string Value(string selector, int at = 0) => Host.FindAll(selector)[at].GetAttribute("value");
 
+    /// <summary>The text of the key among those the app loads as it starts (Program's GetTranslations).</summary>
+    private async Task<string> StartText(string key) =>
+        (await Client.GetAsync(new GetTranslations())).Results.Single(t => t.Key == key).Value;
+
     /// <summary>Opens the features dialog once its loads (fields, translation group, roles) have shown.</summary>
     private async Task OpenFeatures()
     {
@@ -119,7 +123,7 @@ public class CustomerEntriesTests : CustomerContext
     }
 
     [Fact]
-    public async Task A_translation_found_by_its_key_is_set_shown_again_and_reset()
+    public async Task A_translation_found_by_its_key_is_set_shown_again_started_with_and_reset()
     {
         AngleSharp.Dom.IElement Input() => Host.FindAll("tr").First(r => r.TextContent.Contains("SignIn")).QuerySelector("input");
         await Open<TranslationModal>();
@@ -128,6 +132,7 @@ public class CustomerEntriesTests : CustomerContext
         await Host.WaitForAssertionAsync(() => Assert.Equal("Sign In", Input().GetAttribute("value")));
         await Act(() => Input().ChangeAsync(new() { Value = "Log in" }));
         await Until(async () => (await Client.GetAsync(new GetCustomerTranslations())).Results.Any(t => t.Value == "Log in"));
+        Assert.Equal("Log in", await StartText("NavHeader_SignIn"));
 
         await Open<TranslationModal>();
         await Host.WaitForAssertionAsync(() => Assert.Equal("Log in", Input().GetAttribute("value")));
@@ -135,5 +140,6 @@ public class CustomerEntriesTests : CustomerContext
 
         await Host.WaitForAssertionAsync(() => Assert.Equal("Sign In", Input().GetAttribute("value")));
         Assert.DoesNotContain((await Client.GetAsync(new GetCustomerTranslations())).Results, t => t.HasCustomerTranslation);
+        Assert.Equal("Sign In", await StartText("NavHeader_SignIn"));
     }
 }
