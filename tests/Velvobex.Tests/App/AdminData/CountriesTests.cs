@@ -53,7 +53,7 @@ public class CountriesTests : AdminModalContext
     }
 
     [Fact]
-    public async Task Populating_an_empty_list_adds_the_framework_s_countries()
+    public async Task Populating_an_empty_list_adds_the_framework_s_countries_which_the_filter_finds()
     {
         await Open<CountriesModal>();
 
@@ -62,5 +62,10 @@ public class CountriesTests : AdminModalContext
         See("Afghanistan");
         var countries = (await Client.GetAsync(new GetCountries())).Results;
         Assert.Contains(countries, c => c.ISOAlpha3Code == "GBR" && c.CurrencyCode == "GBP" && c.EnglishName == "United Kingdom");
+        await Host.InvokeAsync(() => Host.Find("input[type=search]").Input("norway"));
+        See("Norway");
+        await Host.InvokeAsync(() => Host.Find("input[type=search]").Input("deu"));
+        See("Germany");
+        Assert.DoesNotContain("Afghanistan", Host.Markup);
     }
 }

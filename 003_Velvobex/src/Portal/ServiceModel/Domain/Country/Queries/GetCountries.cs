@@ -9,7 +9,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Country.Queries;
 
 [Authenticate]
 [Route("/Country/GetCountries", Verbs.GET)]
-[QueryData(DefaultTerm = QueryTerm.And)]
+[QueryData(DefaultTerm = QueryTerm.Or)]
 [RequiresAnyRole("Administrator", "Data Administrator", "GodMode", "KingMode")]
 public class GetCountries : QueryData<CountryModel>, IQuery<QueryList<CountryModel>>, IUserBoundMessage
 {
