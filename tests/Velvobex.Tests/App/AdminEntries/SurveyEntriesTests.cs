@@ -46,15 +46,18 @@ public class SurveyEntriesTests : AdminEntryContext
     }
 
     [Fact]
-    public async Task The_approval_email_is_saved_as_the_approval_one()
+    public async Task The_approval_email_is_saved_as_the_approval_one_and_shown_again()
     {
         await Open<SurveyApprovalTemplatesModal>();
         await Shows("Subject");
 
         await Act(() => Host.Find("input.form-control").ChangeAsync(new() { Value = "Survey approved" }));
+        await Act(() => Host.Find("textarea").ChangeAsync(new() { Value = "<p>Well done</p>" }));
         await Click("Save", "button.btn-success");
 
         await Hides("Subject");
+        await Open<SurveyApprovalTemplatesModal>();
+        await Host.WaitForAssertionAsync(() => Assert.Equal("<p>Well done</p>", Host.Find("textarea").GetAttribute("value")), TimeSpan.FromSeconds(10));
         Assert.Equal("Survey approved", (await Client.GetAsync(new GetSurveyApprovalTemplates { ForApproval = true })).Item.SurveyApprovalEmail.Subject);
         Assert.Null((await Client.GetAsync(new GetSurveyApprovalTemplates { ForApproval = false })).Item.SurveyApprovalEmail.Subject);
     }
