@@ -2,7 +2,8 @@
 // convention answers — resetting a user's failed sign-ins and deleting a user, who belongs to what
 // (users' roles and data groups, child data groups, a role's reports) as the assignment tabs read and
 // save it, the data groups' Not Scoped filter, the location pickers' buildings of areas and levels of
-// buildings, and the countries the framework knows.
+// buildings, and the countries the framework knows. A building's levels and pinning projects as its tabs
+// read and save them, and the Pin Explorer's buildings of the picked projects.
 using System.Globalization;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
@@ -13,8 +14,11 @@ using Velvobex.Portal.ServiceModel.Domain.Country.Models;
 using Velvobex.Portal.ServiceModel.Domain.DataGroup.Commands;
 using Velvobex.Portal.ServiceModel.Domain.DataGroup.Models;
 using Velvobex.Portal.ServiceModel.Domain.DataGroup.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Location.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Location.Models;
 using Velvobex.Portal.ServiceModel.Domain.Location.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Projects.Models;
+using Velvobex.Portal.ServiceModel.Domain.Projects.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Report.Models;
 using Velvobex.Portal.ServiceModel.Domain.Report.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Resources.Models;
@@ -24,11 +28,11 @@ namespace Velvobex.PortalServer;
 
 public class Administration : IHandler
 {
-    private const string Roles = "roles", Groups = "groups", Children = "children";
+    private const string Roles = "roles", Groups = "groups", Children = "children", Projects = "projects";
 
     private readonly Store store;
 
-    /// <summary>What each id is linked to where no model holds it: a user's data groups, a group's child groups.</summary>
+    /// <summary>What each id is linked to where no model holds it: a user's data groups, a group's child groups, a building's pinning projects.</summary>
     private readonly Dictionary<string, List<string>> _links = new();
 
     public Administration(Store store)
@@ -74,11 +78,28 @@ public class Administration : IHandler
                 answer = Split(All<DataGroupModel>().Where(g => g.Id != children.DataGroupId), g => Links(Children, children.DataGroupId).Contains(g.Id), children.Assigned);
                 return true;
             case GetBuildingsByAreas buildings:
-                answer = Answers.List(All<BuildingModel>().Where(b => buildings.AreaIds?.Count is null or 0 || buildings.AreaIds.Contains(b.AreaId)));
+                answer = Buildings(buildings.AreaIds, b => b.AreaId);
+                return true;
+            case GetBuildingsByProjects buildings:
+                answer = Buildings(buildings.ProjectIds, b => b.ProjectId);
                 return true;
             case GetLevelsByBuildings levels:
                 var linked = All<LevelBuildingModel>().Where(l => levels.BuildingIds?.Contains(l.BuildingId) == true).Select(l => l.LevelId).ToHashSet();
                 answer = Answers.List(All<LevelModel>().Where(l => linked.Contains(l.Id)));
+                return true;
+            case GetLevelsByBuilding levels:
+                answer = Split(All<LevelModel>(), l => LevelsOf(levels.BuildingId).Any(b => b.LevelId == l.Id), levels.Assigned);
+                return true;
+            case GetLevelBuildings pairs:
+                answer = Answers.List(All<LevelBuildingsModel>().Where(l => pairs.BuildingIds?.Contains(l.BuildingId) == true).Select(l =>
+                {
+                    l.Level = store.Find(typeof(LevelModel), l.LevelId) as LevelModel;
+                    l.LevelCode = l.Level?.Code;
+                    return l;
+                }));
+                return true;
+            case GetProjectsByBuilding projects:
+                answer = Split(All<ProjectModel>().Where(p => p.IsPinning || !projects.Pinning), p => Links(Projects, projects.BuildingId).Contains(p.Id), projects.Assigned);
                 return true;
             case CreateAllCountries:
                 foreach (var region in Regions())
@@ -119,6 +140,13 @@ public class Administration : IHandler
                 Members(Groups, group.Id, group.UsersToAssign, group.UsersToUnassign);
                 Change(Links(Children, group.Id), group.ChildDataGroupsToAssign?.Select(g => g.Id), group.ChildDataGroupsToUnassign?.Select(g => g.Id));
                 return false;
+            case CreateUpdateBuilding building:
+                foreach (var link in LevelsOf(building.Id).Where(l => building.LevelsToUnassign?.Any(u => u.Id == l.LevelId) == true))
+                    store.Remove(link);
+                foreach (var level in (building.LevelsToAssign ?? new()).Where(a => !LevelsOf(building.Id).Any(l => l.LevelId == a.Id)))
+                    store.Add(new LevelBuildingModel { Id = Guid.NewGuid().ToString(), LevelId = level.Id, BuildingId = building.Id });
+                Change(Links(Projects, building.Id), building.ProjectsToAssign?.Select(p => p.Id), building.ProjectsToUnassign?.Select(p => p.Id));
+                return false;
         }
         return false;
     }
@@ -126,6 +154,14 @@ public class Administration : IHandler
     /// <summary>The reports a role is assigned to: the same rows as the roles of a report (ReportsAndDashboards).</summary>
     private List<ResourceRole> ReportsOf(string roleId) =>
         store.Stored(typeof(ResourceRole)).Cast<ResourceRole>().Where(l => l.RoleId == roleId).ToList();
+
+    /// <summary>The level links of a building: the rows its Level Details tab lists.</summary>
+    private List<LevelBuildingModel> LevelsOf(string buildingId) =>
+        store.Stored(typeof(LevelBuildingModel)).Cast<LevelBuildingModel>().Where(l => Values.Same(l.BuildingId, buildingId)).ToList();
+
+    /// <summary>The buildings of the picked areas or projects: every building where none is picked.</summary>
+    private QueryList<BuildingModel> Buildings(List<string> picked, Func<BuildingModel, string> of) =>
+        Answers.List(All<BuildingModel>().Where(b => picked?.Count is null or 0 || picked.Contains(of(b))));
 
     private List<T> All<T>() => store.All(typeof(T)).Cast<T>().ToList();
 

@@ -73,6 +73,25 @@ public class PinningTests : AppContext
     }
 
     [Fact]
+    public async Task The_explorer_s_project_building_and_level_pickers_each_narrow_the_next_and_the_list()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        var page = Render<PinExplorerPage>();
+        page.WaitForAssertion(() => Assert.Contains("Harbour Point first floor", page.Markup), TimeSpan.FromSeconds(10));
+        string[] Offered() => page.FindAll(".dropdown-menu button").Select(b => b.TextContent.Trim()).ToArray();
+        void Pick(string name) => page.WaitForAssertion(() => page.FindAll(".dropdown-menu button").Single(b => b.TextContent.Trim() == name).Click(), TimeSpan.FromSeconds(10));
+
+        Pick("Riverside Campus");
+        page.WaitForAssertion(() => Assert.DoesNotContain("Harbour Point first floor", page.Markup), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.DoesNotContain("Harbour Point", Offered()), TimeSpan.FromSeconds(10));
+        Pick("Riverside House");
+        Pick("L0 | Ground floor");
+
+        page.WaitForAssertion(() => Assert.Contains("Riverside House ground floor", page.Markup), TimeSpan.FromSeconds(10));
+        Assert.DoesNotContain("L1 | First floor", Offered());
+    }
+
+    [Fact]
     public async Task A_pinning_work_order_is_created_on_the_drawing_and_a_placed_pin_is_saved()
     {
         var viewer = await Viewer(create: true);

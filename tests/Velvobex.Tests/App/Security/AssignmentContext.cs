@@ -6,15 +6,15 @@ namespace Velvobex.Tests.App.Security;
 /// <summary>An admin entry whose dialogs assign items with a dual list box, and whose saves are checked on the server.</summary>
 public abstract class AssignmentContext : AdminModalContext
 {
-    /// <summary>Moves the item across the dialog's dual list box of T, as picking it in the left list and clicking the arrow does.</summary>
-    protected async Task Assign<T>(string name)
+    /// <summary>Moves the item across the dialog's dual list box of T (back: from the right), as picking it in its list and clicking the arrow does.</summary>
+    protected async Task Assign<T>(string name, bool back = false)
     {
         await Shows(name);
         var box = Host.FindComponent<DualListbox<T>>();
         var option = box.FindAll("option").First(o => o.TextContent.Trim() == name);
         JSInterop.Setup<List<string>>("VelvobexGetSelectedValues", _ => true).SetResult(new() { option.GetAttribute("value") });
-        await Act(() => box.FindAll("select")[0].ChangeAsync(new()));
-        await Act(() => box.FindAll("button")[1].ClickAsync(new()));
+        await Act(() => box.FindAll("select")[back ? 1 : 0].ChangeAsync(new()));
+        await Act(() => box.FindAll("button")[back ? 2 : 1].ClickAsync(new()));
     }
 
     /// <summary>Waits until the server answers as the job should have left it.</summary>
