@@ -2,7 +2,8 @@
 // Import Configs entries of Administration where the conventions fall short — a document kept with its
 // file (its Document is the file's name, the version counts new files) and listed with the names of
 // its building, level and type; an icon's picture (kept as base64 text) served as the picture; a
-// hierarchy saved with the flags its request wraps; and each new record stamped Created.
+// hierarchy saved with the flags its request wraps; and each new record stamped Created. The document
+// list's own filters (Anchor Points Set, the type buttons) narrow its rows.
 using Velvobex.Portal.ServiceModel.Domain.Asset.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Asset.Models;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Commands;
@@ -47,10 +48,15 @@ public class RecordAdministration(Store store) : IHandler, IRows
         return false;
     }
 
-    /// <summary>The document list's rows joined with the names of their building, level and type.</summary>
+    /// <summary>
+    /// The document list's rows joined with the names of their building, level and type; with its own
+    /// filters, only the anchored drawings and the documents of the picked types.
+    /// </summary>
     public IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows) => request switch
     {
-        GetDocuments => rows.OfType<DocumentsModel>().Select(Join),
+        GetDocuments documents => rows.OfType<DocumentsModel>()
+            .Where(d => !Values.Same(documents.AnchorPointSet, "true") || !string.IsNullOrEmpty(d.DrawingMetadata))
+            .Where(d => documents.SelectedDocumentType?.Split(',').Contains(Values.Text(d.DocumentType)) != false).Select(Join),
         _ => rows,
     };
 

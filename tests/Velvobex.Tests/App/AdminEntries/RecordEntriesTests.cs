@@ -68,6 +68,31 @@ public class RecordEntriesTests : AdminEntryContext
     }
 
     [Fact]
+    public async Task The_anchor_points_filter_lists_only_the_anchored_drawing_and_each_type_button_only_its_type()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        await Client.PostAsync(new UpdateDrawingAnchor { DocumentId = "17a00000-0000-4000-8000-000000000051", AnchorPoints = "{}" });
+        await Open<DocumentsModal>();
+        await Shows("Harbour Point first floor");
+        Task Toggle(string label) => Act(() => Host.FindAll("button").First(b => b.TextContent.Trim() == label).ClickAsync(new()));
+
+        await Toggle("Anchor Points Set");
+        await Hides("Harbour Point first floor");
+        Assert.Contains("Riverside House ground floor", Host.Markup);
+        Assert.DoesNotContain("Ground floor plan", Host.Markup);
+        await Toggle("Anchor Points Set");
+        await Shows("Ground floor plan");
+        await Toggle("Document");
+        await Hides("Ground floor plan");
+        Assert.Contains("Harbour Point first floor", Host.Markup);
+        await Toggle("Document");
+        await Toggle("None");
+
+        await Hides("Harbour Point first floor");
+        await Shows("Ground floor plan");
+    }
+
+    [Fact]
     public async Task A_schedule_is_suspended_from_its_menu()
     {
         await SignIn("admin@velvobex.test", "admin");
