@@ -2,7 +2,8 @@
 // widget page's parameters, roles and publish window (UpdatePageContentCommand), a content item saved
 // by its editor in Administration > Contents (name, definition and roles), the roles a content is
 // assigned to, and a stored external document's bytes (a video page's clip), kept as an
-// ImagesStoreModel row of table "ExternalDocument" under the document's id.
+// ImagesStoreModel row of table "ExternalDocument" under the document's file name (its id is a whole
+// number, which no Guid key holds).
 using Microsoft.AspNetCore.StaticFiles;
 using ServiceStack.Text;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
@@ -56,7 +57,7 @@ public class ContentPages(Store store) : IHandler
             case GetExternalDocumentData data:
                 var document = store.Find(typeof(ExternalDocumentModel), data.Id) as ExternalDocumentModel;
                 var file = store.All(typeof(ImagesStoreModel)).Cast<ImagesStoreModel>()
-                    .FirstOrDefault(f => f.TableName == "ExternalDocument" && f.KeyGuid?.ToString() == data.Id?.ToLowerInvariant())
+                    .FirstOrDefault(f => f.TableName == "ExternalDocument" && document != null && f.PictureDetails == document.Filename)
                     ?? throw new ApiError(404, "NotFound", $"No document is stored under {data.Id}.");
                 answer = new FileAnswer(file.Picture, new FileExtensionContentTypeProvider().TryGetContentType(document?.Filename ?? "", out var type)
                     ? type : "application/octet-stream", document?.Filename);

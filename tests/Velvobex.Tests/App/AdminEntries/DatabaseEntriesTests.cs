@@ -44,6 +44,23 @@ public class DatabaseEntriesTests : AdminEntryContext
     }
 
     [Fact]
+    public async Task A_document_picked_for_a_document_content_is_saved_and_shown_on_reopening()
+    {
+        await Open<ContentsModal>();
+        await Shows("Fire policy");
+
+        await RowAction("Fire policy", "Edit");
+        await Shows("Site induction");
+        await Change("select", 0, Host.FindAll("option").First(o => o.TextContent == "Site induction").GetAttribute("value"));
+        await Click("Save Changes");
+        await Hides("Save Changes");
+        await RowAction("Fire policy", "Edit");
+
+        await Host.WaitForAssertionAsync(() => Assert.Equal("1", Host.FindAll(".modal-content").Last().QuerySelector("select")?.GetAttribute("value")), Wait);
+        Assert.Contains("\"DocumentId\":1", (await Client.GetAsync(new GetContentById { ContentId = "14a00000-0000-4000-8000-000000000032" })).Item.Definition);
+    }
+
+    [Fact]
     public async Task The_upgrade_refuses_an_empty_code_then_runs_the_scripts_and_clears_the_error()
     {
         await Open<DatabaseUpdateModal>();
