@@ -524,6 +524,8 @@ public partial class MobImageViewer : VelvobexComponentBase
         // Leaving preview allows clicks to place pins.
         preview = false;
         Invalidate();
+        // Invalidate repaints only the canvas: the panel shows the loaded layers after a render.
+        StateHasChanged();
         block?.Hide();
     }
 
@@ -842,11 +844,12 @@ public partial class MobImageViewer : VelvobexComponentBase
 
             var svg = await GetSvgForIcon("solid", point.PinTemplate.Icon.Id, point.PinTemplate.Icon.Source);
             // GetSvgForIcon returns null when an icon cannot be loaded: that point is skipped and
-            // the later points are still drawn.
-            if (svg == null) continue;
+            // the later points are still drawn, but for an anchor point, whose cross needs no icon.
+            if (svg == null && !AnchoringMode) continue;
             // This key must match the one GetSvgForIcon builds ("solid-" plus the icon id). Both
             // caches are filled together, so a hit in _iconCache implies an entry here.
-            var iconScale = _iconScaleCache["solid-" + point.PinTemplate.Icon.Id];
+            var iconScale = svg == null ? 1 : _iconScaleCache["solid-" + point.PinTemplate.Icon.Id];
+            SKRect iconRect = svg?.CullRect ?? default;
 
             // This divides out the per-icon normalisation, so custom SVGs with large viewBoxes are
             // drawn at a size comparable to the standard 512-unit sprites.
@@ -855,8 +858,8 @@ public partial class MobImageViewer : VelvobexComponentBase
 
             // Half the drawn icon size is subtracted so that the icon is centred on the point, not
             // hung from its top-left corner.
-            float svgXAdjust = ScaleIcons ? svg.CullRect.Width * pointScaleX / 2 : svg.CullRect.Width * pointScaleX / 2;
-            float svgYAdjust = ScaleIcons ? svg.CullRect.Height * pointScaleY / 2 : svg.CullRect.Height * pointScaleX / 2;
+            float svgXAdjust = ScaleIcons ? iconRect.Width * pointScaleX / 2 : iconRect.Width * pointScaleX / 2;
+            float svgYAdjust = ScaleIcons ? iconRect.Height * pointScaleY / 2 : iconRect.Height * pointScaleX / 2;
 
             float x = ScaleIcons ? point.X : point.AlternateX;
             float y = ScaleIcons ? point.Y : point.AlternateY;
@@ -943,11 +946,11 @@ public partial class MobImageViewer : VelvobexComponentBase
                 {
                     Style = SKPaintStyle.Stroke,
                     Color = SKColors.Lime,
-                    BlendMode = SKBlendMode.ColorDodge,
                     StrokeWidth = 50 * baseScale / point.Scale,
                 };
                 // In anchoring mode a lime cross is drawn instead of the icon, centred where the
-                // icon would sit.
+                // icon would sit. It is drawn plainly: lime colour-dodged over a white or black
+                // drawing leaves the drawing unchanged.
                 canvas.DrawLine(transformMatrix.TransX + svgXAdjust - AnchorPointLine(point.Scale), transformMatrix.TransY + svgYAdjust, transformMatrix.TransX + svgXAdjust + AnchorPointLine(point.Scale), transformMatrix.TransY + svgYAdjust, anchorPointline);
                 canvas.DrawLine(transformMatrix.TransX + svgXAdjust, transformMatrix.TransY + svgYAdjust - AnchorPointLine(point.Scale), transformMatrix.TransX + svgXAdjust, transformMatrix.TransY + svgYAdjust + AnchorPointLine(point.Scale), anchorPointline);
             }
@@ -1178,6 +1181,8 @@ public partial class MobImageViewer : VelvobexComponentBase
 
                 _iconCache.Add(key, picture);
                 _iconScaleCache.Add(key, Convert.ToSingle(scale));
+                // A paint that awaited this icon has already been shown without it: paint again.
+                Invalidate();
                 // Add the icon to the cache only if it doesn't exist
                 return picture;
             }

@@ -3,9 +3,13 @@ using Microsoft.AspNetCore.Components.Web;
 using Newtonsoft.Json;
 using Velvobex.Portal.Blazor.Pages;
 using Velvobex.Portal.Blazor.Pages.Pinning;
+using Velvobex.Portal.Blazor.Shared.Components.ContextMenu;
 using Velvobex.Portal.Blazor.Shared.Components.ImageViewer;
+using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Navigation.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Pinning.Models;
+using Velvobex.Portal.ServiceModel.Domain.WorkOrder.Commands;
 using Velvobex.Portal.ServiceModel.Domain.WorkOrder.Queries;
 
 namespace Velvobex.Tests.App.Pinning;
@@ -49,12 +53,46 @@ public class PinningTests : AppContext
     }
 
     [Fact]
-    public async Task A_loaded_work_orders_pin_is_painted_into_the_pages_svg()
+    public async Task Loaded_work_orders_show_every_pin_and_their_layers_at_once()
     {
+        // A second work order on the drawing, whose pin has the project's custom icon (fetched while painting).
+        await SignIn("admin@velvobex.test", "admin");
+        var second = (await Client.GetAsync(new CreatePinningWorkOrder { ProjectId = Project, BuildingId = Building, LevelId = Level, DocumentId = Drawing })).Value;
+        var layer = new ImageLayer { Name = "Survey" };
+        layer.Points.Add(new ImagePoint(450, 300) { Text = "SP:1", PinTemplate = new() { Id = "17a00000-0000-4000-8000-000000000063", Code = "SP",
+            Icon = new() { Id = "17a00000-0000-4000-8000-000000000062", Source = IconSource.Custom } } });
+        await Client.PostAsync(new UpdatePinningData { WorkOrderId = second, ProjectId = Project, PinningData = new ImageLayerCollection { Layers = { layer } } });
         var viewer = await Viewer();
 
-        // The drawing's image, then the pin's Font Awesome icon (fire-extinguisher) drawn over it.
+        // The drawing's image, the seeded pin's Font Awesome icon (fire-extinguisher), then the custom icon; both layers listed.
         viewer.WaitForAssertion(() => Assert.Matches("<svg [^>]*viewBox.*<image [^>]*data:image/png;base64,.*<path d=\"M434.027 26.329", viewer.Markup), TimeSpan.FromSeconds(10));
+        viewer.WaitForAssertion(() => Assert.Contains("<circle cx=\"150\" cy=\"150\" r=\"40\"", viewer.Markup));
+        Assert.Contains("<span>Survey</span>", viewer.Markup);
+        Assert.Contains("<span>Layer 1</span>", viewer.Markup);
+    }
+
+    [Fact]
+    public async Task A_pins_dialog_opens_from_its_menu_with_its_details_and_a_name_changed_there_is_saved()
+    {
+        var viewer = await Viewer();
+        var menu = Render<CascadingContextMenu>();
+        var dialogs = Render<Modal>();
+        viewer.WaitForAssertion(() => Assert.Contains("M434.027", viewer.Markup), TimeSpan.FromSeconds(10));
+
+        // The seeded pin (300,120 on the 600x400 drawing) sits at (310,144) of the 800x600 canvas: right-click it, then Edit (the menu's first item).
+        viewer.Find("div[tabindex='0']").MouseDown(new MouseEventArgs { OffsetX = 310, OffsetY = 144, Button = 2 });
+        viewer.Find("div[tabindex='0']").ContextMenu(new MouseEventArgs { PageX = 310, PageY = 144 });
+        menu.WaitForElement(".dropdown-item").Click();
+        dialogs.WaitForAssertion(() => Assert.Contains("title=\"FE:1\"", dialogs.Markup));
+        Assert.Contains("Layer 1", dialogs.Markup);
+
+        dialogs.Find(".card-body input.form-control").Change("Hall extinguisher");
+        dialogs.FindAll("button").First(b => b.TextContent.Trim() == "Close").Click();
+        viewer.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
+        await Eventually(async () => Assert.Equal("Hall extinguisher", JsonConvert.DeserializeObject<ImageLayerCollection>(
+            (await Client.GetAsync(new GetWorkOrderPinningData { Id = "17a00000-0000-4000-8000-000000000074" })).Value).Layers.Single().Points.Single().Text));
+        var reopened = await Viewer();
+        reopened.WaitForAssertion(() => Assert.Contains(">Hall extinguisher</text>", reopened.Markup), TimeSpan.FromSeconds(10));
     }
 
     [Fact]
@@ -98,13 +136,20 @@ public class PinningTests : AppContext
         foreach (var (x, y) in new[] { (200, 200), (200, 200), (500, 400) })
             Click(viewer, x, y);
         viewer.WaitForAssertion(() => Assert.Equal("2", viewer.Find("button.bg-warning .badge").TextContent.Trim()));
+        Assert.Equal(4, Crosses(viewer));
         viewer.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
 
         await Eventually(async () => Assert.Equal(2,
             JsonConvert.DeserializeObject<ImageLayerCollection>((await Client.GetAsync(new GetDrawingMetadata { DocumentId = Drawing })).Value).Layers.Single().Points.Count));
         var reopened = Render<MobImageViewer>(p => p.Add(v => v.DrawingId, Drawing).Add(v => v.AnchoringMode, true));
         reopened.WaitForAssertion(() => Assert.Equal("2", reopened.Find("button.bg-warning .badge").TextContent.Trim()), TimeSpan.FromSeconds(10));
+        reopened.WaitForAssertion(() => Assert.Equal(4, Crosses(reopened)));
+        reopened.Find("button.bg-warning").Click();
+        Assert.Equal(0, Crosses(reopened));
     }
+
+    /// <summary>The lime lines drawn plainly (colour-dodged, they would leave the black and white drawing unchanged): two for each anchor point's cross.</summary>
+    private static int Crosses(IRenderedComponent<MobImageViewer> viewer) => viewer.FindAll("line[stroke='rgba(0,255,0,1)']:not([style*=dodge])").Count;
 
     [Fact]
     public async Task The_component_test_page_shows_the_viewer()
