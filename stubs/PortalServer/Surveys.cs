@@ -164,6 +164,4 @@ public class Surveys(Store store) : IHandler, IRows
             question.Children = Tree(questions, question.Id);
         return level;
     }
-
-    /// <summary>Ids compare without case; no id and an empty one are the same.</summary>
 }

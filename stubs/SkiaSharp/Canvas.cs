@@ -58,7 +58,7 @@ public class SKCanvas
             _svg.Append(paint.ColorFilter.ToSvg(id));
             filter = $" filter=\"url(#{id})\"";
         }
-        _svg.Append(open).Append($" transform=\"{matrix.ToSvg()}\"").Append(filter).Append(paint?.Blend()).Append(close);
+        _svg.Append(open).Append($" transform=\"{matrix.ToSvg()}\"").Append(filter).Append(close);
     }
 
     private static string N(float value) => SkiaSharp.Svg.N(value);

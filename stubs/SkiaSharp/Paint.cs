@@ -12,7 +12,7 @@ public enum SKStrokeCap { Butt, Round }
 
 public enum SKTextAlign { Left, Center }
 
-public enum SKBlendMode { SrcOver, Modulate, ColorDodge }
+public enum SKBlendMode { SrcOver, Modulate }
 
 public readonly struct SKColor(byte red, byte green, byte blue, byte alpha = 255)
 {
@@ -90,7 +90,6 @@ public class SKPaint : IDisposable
     public SKTextAlign TextAlign { get; set; }
     public SKColorFilter ColorFilter { get; set; }
     public SKPathEffect PathEffect { get; set; }
-    public SKBlendMode BlendMode { get; set; }
 
     public void Dispose()
     {
@@ -109,7 +108,4 @@ public class SKPaint : IDisposable
 
     /// <summary>The attributes that paint a shape's inside or outline, as Style says.</summary>
     internal string Fill() => Style == SKPaintStyle.Stroke ? " fill=\"none\"" + Stroke() : $" fill=\"{Color.ToSvg()}\"";
-
-    /// <summary>The blend mode as the CSS mix-blend-mode it is (source-over draws plainly; the project blends only by colour dodge).</summary>
-    internal string Blend() => BlendMode == SKBlendMode.ColorDodge ? " style=\"mix-blend-mode:color-dodge\"" : "";
 }

@@ -33,12 +33,12 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
         }
 
         /// <summary>
-        /// A dialog that navigates to another page is not left open over it; the same address set
-        /// again (as the older site's frame does when it loads) leaves the dialogs open.
+        /// A dialog that navigates to a page is not left open over it; the same address set again
+        /// from outside the app (as the older site's frame does when it loads) leaves the dialogs open.
         /// </summary>
         private void OnLocationChanged(object sender, Microsoft.AspNetCore.Components.Routing.LocationChangedEventArgs e)
         {
-            if (e.Location == _address)
+            if (e.IsNavigationIntercepted && e.Location == _address)
                 return;
             _address = e.Location;
             foreach (var modal in _modals.ToList())

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
@@ -98,8 +99,8 @@ public class PasswordTests : ShellContext
         Render<CascadingEditor>(p => p.AddChildContent<MainLayout>());
 
         await Shows("Your password has expired and requires changing");
-        // The home page's frame of the older site sets the same address again once it loads.
-        Nav.NavigateTo(Nav.Uri);
+        // The home page's frame of the older site sets the same address again once it loads, as an intercepted change.
+        typeof(NavigationManager).GetMethod("NotifyLocationChanged", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(Nav, new object[] { true });
         await Type(Host, "NewPass12!", "Other12!");
         await Shows("do not match");
         await Type(Host, "NewPass12!", "NewPass12!");

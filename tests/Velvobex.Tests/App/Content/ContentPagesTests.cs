@@ -109,6 +109,7 @@ public class ContentPagesTests : ShellContext
         await Act(() => host.Find("input[type=text]").ChangeAsync(new() { Value = "Notices" }));
         await Act(() => host.Find("textarea").ChangeAsync(new() { Value = "<p>Fire drill on Friday</p>" }));
         await Act(() => host.FindAll("button").First(b => b.TextContent == "Close").ClickAsync(new()));
+        page.Settle();
         page.Find("input[id='7e000000-0000-4000-8000-000000000001']").Change(true);
         var dates = page.FindAll("input[type=date]");
         dates[0].Change("2024-01-01");
