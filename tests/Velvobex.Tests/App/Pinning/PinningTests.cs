@@ -116,6 +116,8 @@ public class PinningTests : AppContext
         await SignIn("admin@velvobex.test", "admin");
         var page = Render<PinExplorerPage>();
         page.WaitForAssertion(() => Assert.Contains("Harbour Point first floor", page.Markup), TimeSpan.FromSeconds(10));
+        // The pickers load their lists in the background: a pick before they arrive is overwritten by them.
+        page.Settle();
         string[] Offered() => page.FindAll(".dropdown-menu button").Select(b => b.TextContent.Trim()).ToArray();
         void Pick(string name) => page.WaitForAssertion(() => page.FindAll(".dropdown-menu button").Single(b => b.TextContent.Trim() == name).Click(), TimeSpan.FromSeconds(10));
 
