@@ -88,7 +88,8 @@ public class Administration : IHandler
                 answer = Answers.List(All<LevelModel>().Where(l => linked.Contains(l.Id)));
                 return true;
             case GetLevelsByBuilding levels:
-                answer = Split(All<LevelModel>(), l => LevelsOf(levels.BuildingId).Any(b => b.LevelId == l.Id), levels.Assigned);
+                var ofBuilding = LevelsOf(levels.BuildingId).Select(b => b.LevelId).ToHashSet();
+                answer = Split(All<LevelModel>(), l => ofBuilding.Contains(l.Id), levels.Assigned);
                 return true;
             case GetLevelBuildings pairs:
                 answer = Answers.List(All<LevelBuildingsModel>().Where(l => pairs.BuildingIds?.Contains(l.BuildingId) == true).Select(l =>
