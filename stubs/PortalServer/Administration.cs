@@ -133,6 +133,9 @@ public class Administration : IHandler
                 if (!string.IsNullOrEmpty(update.Password) && update.Password != (store.Find(typeof(UserModel), update.Id) as UserModel)?.Password)
                     foreach (var account in store.Users.Where(u => u.UserId == update.Id))
                         account.Password = update.Password;
+                // The address is the user's sign-in name, as CreateUserRequest sets it.
+                foreach (var account in store.Users.Where(u => u.UserId == update.Id && !string.IsNullOrEmpty(update.EmailAddress)))
+                    (account.UserName, account.Email) = (update.EmailAddress, update.EmailAddress);
                 Assign(update.Id, update.RolesToAssign, update.RolesToUnassign, update.DataGroupsToAssign, update.DataGroupsToUnassign);
                 return false;
             case CreateUpdateRole save:

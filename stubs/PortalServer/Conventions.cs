@@ -61,6 +61,9 @@ public class Conventions(Store store)
                 var disabled = (Velvobex.Portal.ServiceModel.Domain.Authentication.Models.UserModel)store.Find(typeof(Velvobex.Portal.ServiceModel.Domain.Authentication.Models.UserModel), account.SelectedUserId)
                     ?? throw new ApiError(404, "NotFound", $"No user has the id {account.SelectedUserId}.");
                 disabled.Disabled = account.Disable ? DateTimeOffset.UtcNow : null;
+                // Sign-in reads the credentials: they are disabled with the record.
+                foreach (var credentials in store.Users.Where(u => u.UserId == account.SelectedUserId))
+                    credentials.Disabled = disabled.Disabled?.UtcDateTime;
                 return null;
             case GetTranslationPages:
                 // A translation key is "{page}_{name}": the pages are the keys' first parts.

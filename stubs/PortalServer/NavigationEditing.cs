@@ -1,6 +1,7 @@
 // Part of the stand-in for the portal's API server: the side menu and the navigation editor's tree
 // requests (roots, children, full tree, add, rename, move, content options), which no convention answers.
 using ServiceStack.Text;
+using Velvobex.Portal.ServiceModel.Domain.Authorisation.Models;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models.ContentTypes;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Commands;
@@ -62,7 +63,7 @@ public class NavigationEditing(Store store) : IHandler
 
     /// <summary>
     /// The side menu: the top entries with their children below them, and the pages they lead to;
-    /// without the report and dashboard pages the user may not open, nor their entries.
+    /// without the pages the user may not open (Opens), nor their entries.
     /// </summary>
     private UserNavigationModel Navigation(string customerId, SeedUser user)
     {
@@ -79,9 +80,17 @@ public class NavigationEditing(Store store) : IHandler
         };
     }
 
-    /// <summary>A page naming a report or dashboard (its ReportId) opens for a user who may open that resource, as the reports list rules; others for everyone.</summary>
+    /// <summary>
+    /// A content given roles opens for an administrator or a user holding one of them; a page naming a
+    /// report or dashboard (its ReportId) for a user who may open that resource, as the reports list
+    /// rules; others for everyone.
+    /// </summary>
     private bool Opens(SeedUser user, ContentModel content)
     {
+        var roles = store.Stored(typeof(ContentRoleModel)).Cast<ContentRoleModel>().Where(l => Values.Same(l.ContentId.ToString(), content.Id))
+            .Select(l => (store.Find(typeof(RoleModel), l.RoleId.ToString()) as RoleModel)?.Name).ToList();
+        if (roles.Count > 0 && !roles.Concat(ReportsAndDashboards.Administrators).Intersect(user?.Roles ?? new()).Any())
+            return false;
         var reportId = content.GetContent() switch
         {
             ReportContent report => report.ReportId.ToString(),

@@ -21,8 +21,8 @@ public record ResourceRole(string ResourceId, string RoleId);
 
 public class ReportsAndDashboards(Store store) : IHandler, IRows
 {
-    /// <summary>Roles that see every report; others see those assigned to one of their roles.</summary>
-    private static readonly string[] Administrators = { "GodMode", "KingMode", "Administrator" };
+    /// <summary>Roles that see every report (and every content given roles); others see those assigned to one of their roles.</summary>
+    public static readonly string[] Administrators = { "GodMode", "KingMode", "Administrator" };
 
     public bool TryAnswer(object request, SeedUser user, out object answer)
     {

@@ -27,7 +27,7 @@ public class AdministrationTests : AppContext
                 .Add(c => c.Value, Task.FromResult(state))
                 .AddChildContent<Administration>()));
         var page = hub.FindComponent<Administration>();
-        page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll("btn")), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll(".col-md-4")), TimeSpan.FromSeconds(10));
         return page;
     }
 
@@ -40,6 +40,7 @@ public class AdministrationTests : AppContext
         var entries = Entries(await Hub("admin@velvobex.test", "admin"));
 
         Assert.Contains("Users", entries);
+        Assert.Contains("Countries", entries);
         Assert.Contains("Customer Features", entries);
         Assert.Equal(entries.Count, entries.Distinct().Count());
     }
@@ -50,5 +51,6 @@ public class AdministrationTests : AppContext
         var entries = Entries(await Hub("webclient@velvobex.test", "webclient"));
 
         Assert.DoesNotContain("Users", entries);
+        Assert.DoesNotContain("Countries", entries);
     }
 }

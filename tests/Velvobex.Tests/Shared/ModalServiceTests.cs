@@ -61,6 +61,7 @@ public class ModalServiceTests : SharedLibraryContext
     {
         var (host, modal) = Open();
 
+        host.Find("div.modal").MouseDown();
         host.Find("div.modal").Click();
 
         Assert.True((await modal.Result).Cancelled);
@@ -71,6 +72,7 @@ public class ModalServiceTests : SharedLibraryContext
     {
         var (host, modal) = Open(new ModalOptions { DisableBackgroundCancel = true });
 
+        host.Find("div.modal").MouseDown();
         host.Find("div.modal").Click();
 
         Assert.False(modal.Result.IsCompleted);

@@ -73,8 +73,21 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
             return Task.CompletedTask;
         }
 
-        private Task OnBackgroundClick() =>
-            Options?.DisableBackgroundCancel ?? Host?.DisableBackgroundCancel ?? false ? Task.CompletedTask : CancelAsync();
+        /// <summary>True while the press of the coming click began beside the dialog, not in it.</summary>
+        private bool _pressedOnBackground;
+
+        private void OnBackgroundPress() => _pressedOnBackground = true;
+
+        /// <summary>
+        /// A click lands on the background also when it was pressed in the dialog and released beside
+        /// it (a button that moved under the pointer): only one pressed on the background cancels.
+        /// </summary>
+        private Task OnBackgroundClick()
+        {
+            var pressed = _pressedOnBackground;
+            _pressedOnBackground = false;
+            return !pressed || (Options?.DisableBackgroundCancel ?? Host?.DisableBackgroundCancel ?? false) ? Task.CompletedTask : CancelAsync();
+        }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -87,10 +100,12 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
             builder.AddAttribute(3, "tabindex", "-1");
             builder.AddAttribute(4, "role", "dialog");
             builder.AddAttribute(5, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnBackgroundClick));
+            builder.AddAttribute(5, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, OnBackgroundPress));
             builder.OpenElement(6, "div");
             builder.AddAttribute(7, "class", $"modal-dialog {size} {scrollable}".Trim());
             builder.AddAttribute(8, "role", "document");
             builder.AddEventStopPropagationAttribute(9, "onclick", true);
+            builder.AddEventStopPropagationAttribute(9, "onmousedown", true);
             builder.OpenComponent<CascadingValue<ModalInstance>>(10);
             builder.AddAttribute(11, "Value", this);
             builder.AddAttribute(12, "IsFixed", true);

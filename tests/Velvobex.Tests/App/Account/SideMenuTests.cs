@@ -57,6 +57,8 @@ public class SideMenuTests : ShellContext
         await Press("Save", "button.btn-success");
         await Shown("must not be empty");
         _shell.FindAll(".modal-body input.form-control").First().Change("Tools");
+        // Save moved up as the messages cleared: the click pressed on it lands beside the dialog, which stays.
+        _shell.Find("div.modal").Click();
         await Press("Save", "button.btn-success");
 
         await Reloads(_shell);

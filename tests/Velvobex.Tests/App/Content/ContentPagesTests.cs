@@ -11,6 +11,7 @@ using Velvobex.Portal.Blazor.Shared.Components.Modal;
 using Velvobex.Portal.Blazor.Shared.Components.Widgets;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
+using Velvobex.Portal.ServiceModel.Domain.Content.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models.ContentTypes;
 using Velvobex.Portal.ServiceModel.Domain.Content.Queries;
@@ -60,14 +61,19 @@ public class ContentPagesTests : ShellContext
     }
 
     [Fact]
-    public async Task The_side_menu_leaves_out_the_reports_a_user_may_not_open()
+    public async Task The_side_menu_leaves_out_the_reports_and_the_pages_of_roles_a_user_may_not_open()
     {
+        // The Contents dialog gives the older site's page the Site Manager role; the seed gives the navigation editor GodMode.
+        await SignIn("admin@velvobex.test", "admin");
+        await Client.PostAsync(new UpdateUrlContentCommand { Id = "c0000000-0000-4000-8000-000000000002", Name = "Older site", Url = "/home", SelectedRoleIds = ["7e000000-0000-4000-8000-000000000001"] });
         await SignIn("webclient@velvobex.test", "webclient");
         var menu = Render<CascadingEditor>(p => p.AddChildContent<NavMenu>());
 
         menu.WaitForAssertion(() => Assert.Contains("Site noticeboard", menu.Markup));
         Assert.DoesNotContain("Fire door inspections", menu.Markup);
         Assert.DoesNotContain("Estate overview", menu.Markup);
+        Assert.DoesNotContain("Navigation editor", menu.Markup);
+        Assert.DoesNotContain("Older site", menu.Markup);
     }
 
     [Fact]

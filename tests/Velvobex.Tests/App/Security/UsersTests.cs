@@ -62,13 +62,14 @@ public class UsersTests : AssignmentContext
     }
 
     [Fact]
-    public async Task An_edited_name_and_password_are_saved()
+    public async Task An_edited_name_address_and_password_are_saved_and_sign_in_takes_the_new_address()
     {
         await Open<UsersModal>();
         await Shows("Wes Client");
 
         await Act(() => Row("Wes Client").DoubleClickAsync(new()));
         await Shows("Confirm Password");
+        await Fill("Email Address", "wes@velvobex.test");
         await Fill("Full Name", "Wes Renamed");
         await Fill("Password", "Changed12!");
         await Fill("Confirm Password", "Changed12!");
@@ -76,12 +77,13 @@ public class UsersTests : AssignmentContext
 
         await Hides("Confirm Password");
         await Shows("Wes Renamed");
-        Assert.NotNull(await Stored("webclient@velvobex.test") is { FullName: "Wes Renamed" } user ? user : null);
-        await SignIn("webclient@velvobex.test", "Changed12!");
+        Assert.NotNull(await Stored("wes@velvobex.test") is { FullName: "Wes Renamed" } user ? user : null);
+        await Assert.ThrowsAsync<ServiceStack.WebServiceException>(() => SignIn("webclient@velvobex.test", "Changed12!"));
+        await SignIn("wes@velvobex.test", "Changed12!");
     }
 
     [Fact]
-    public async Task A_disabled_user_leaves_the_list_of_enabled_users()
+    public async Task A_disabled_user_leaves_the_list_of_enabled_users_and_signs_in_again_once_enabled()
     {
         await Open<UsersModal>();
         await Shows("Wes Client");
@@ -90,6 +92,12 @@ public class UsersTests : AssignmentContext
 
         await Hides("Wes Client");
         Assert.NotNull((await Stored("webclient@velvobex.test")).Disabled);
+        await Assert.ThrowsAsync<ServiceStack.WebServiceException>(() => SignIn("webclient@velvobex.test", "webclient"));
+        await Click("Disabled");
+        await Shows("Wes Client");
+        await RowAction("Wes Client", "Enable");
+        await Hides("Wes Client");
+        await SignIn("webclient@velvobex.test", "webclient");
     }
 
     [Fact]

@@ -23,7 +23,7 @@ using System.Security.Claims;
 
 namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 {
-    [AdministrationModal("Countries", "Configuration", "fa fa-flag", Size = ModalSize.ExtraLarge, HasSaveButton = false)]
+    [AdministrationModal("Countries", "Configuration", "fa fa-flag", roles: new[] { "Administrator", "Data Administrator", "GodMode", "KingMode" }, Size = ModalSize.ExtraLarge, HasSaveButton = false)]
     [ModelsModal(typeof(CountryModel), "/Settings/Countries")]
     [StringLocalizerKey("Countries")]
     public partial class CountriesModal : AdministrationComponent
