@@ -51,7 +51,7 @@ public partial class MobImageViewer : VelvobexComponentBase
     protected JsonHttpClient Client { get; set; }
     private Block block { get; set; }
 
-    private bool _mouseMoving = true;
+    private bool _mouseMoving = false;
 
     private Dictionary<string, SKPicture> _iconCache = new();
     private Dictionary<string, float> _iconScaleCache = new();

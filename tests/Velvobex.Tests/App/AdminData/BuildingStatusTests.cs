@@ -7,10 +7,12 @@ namespace Velvobex.Tests.App.AdminData;
 public class BuildingStatusTests : AdminModalContext
 {
     [Fact]
-    public async Task A_decommissioned_building_is_listed_only_under_its_status()
+    public async Task The_seeded_buildings_are_listed_at_first_and_a_decommissioned_one_only_under_its_status()
     {
         await Open<BuildingsModal>();
         See("Library");
+        See("Riverside House");
+        See("Harbour Point");
         Assert.DoesNotContain("Workshop", Host.Markup);
 
         Click("Decommissioned");

@@ -28,7 +28,7 @@ public class PinningTests : AppContext
             : p.Add(v => v.DrawingId, Drawing).Add(v => v.BuildingId, Building).Add(v => v.LevelId, Level).Add(v => v.ProjectId, Project).Add(v => v.CreateWorkOrder, create));
     }
 
-    /// <summary>Presses and releases on the canvas at a point of the page (the viewer takes its very first release for the end of a drag).</summary>
+    /// <summary>Presses and releases on the canvas at a point of the page.</summary>
     private static void Click(IRenderedComponent<MobImageViewer> viewer, double x, double y)
     {
         viewer.Find("div[tabindex='0']").MouseDown(new MouseEventArgs { OffsetX = x, OffsetY = y });
@@ -137,15 +137,34 @@ public class PinningTests : AppContext
         var viewer = await Viewer(create: true);
         viewer.WaitForAssertion(() => Assert.Contains("Layer 1", viewer.Markup), TimeSpan.FromSeconds(10));
 
-        Click(viewer, 400, 300);
-        Click(viewer, 400, 300);
-        viewer.WaitForAssertion(() => Assert.Contains("1 Point(s)", viewer.Markup));
+        foreach (var (x, y) in new[] { (400, 300), (450, 320), (500, 340) })
+            Click(viewer, x, y);
+        // A drag pans the drawing and adds no pin.
+        viewer.Find("div[tabindex='0']").MouseDown(new MouseEventArgs { OffsetX = 300, OffsetY = 200 });
+        viewer.Find("div[tabindex='0']").MouseMove(new MouseEventArgs { OffsetX = 340, OffsetY = 230 });
+        viewer.Find("div[tabindex='0']").MouseUp(new MouseEventArgs { OffsetX = 340, OffsetY = 230 });
+        viewer.WaitForAssertion(() => Assert.Contains("3 Point(s)", viewer.Markup));
         viewer.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
 
         var created = (await Client.GetAsync(new GetPinningWorkOrdersByUsers { ProjectId = Project, BuildingId = Building, LevelId = Level, DocumentId = Drawing, Users = new() { "5a1e0c3e-0000-4000-8000-000000000001" } }))
             .Results.Single(w => w.Id != "17a00000-0000-4000-8000-000000000074");
-        await Eventually(async () => Assert.Single(JsonConvert.DeserializeObject<ImageLayerCollection>(
-            (await Client.GetAsync(new GetWorkOrderPinningData { Id = created.Id })).Value).Layers.Single().Points));
+        await Eventually(async () => Assert.Equal(3, JsonConvert.DeserializeObject<ImageLayerCollection>(
+            (await Client.GetAsync(new GetWorkOrderPinningData { Id = created.Id })).Value).Layers.Single().Points.Count));
+    }
+
+    [Fact]
+    public async Task Layers_added_and_deleted_in_the_layers_panel_are_saved()
+    {
+        var viewer = await Viewer();
+        viewer.WaitForAssertion(() => Assert.Contains("<span>Layer 1</span>", viewer.Markup), TimeSpan.FromSeconds(10));
+
+        viewer.Find("button[title='Add Layer']").Click();
+        viewer.Find("button[title='Add Layer']").Click();
+        viewer.FindAll("i[title='Delete Layer']").Last().Click();
+        viewer.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
+
+        await Eventually(async () => Assert.Equal(new[] { "Layer 1", "Layer 2" }, JsonConvert.DeserializeObject<ImageLayerCollection>(
+            (await Client.GetAsync(new GetWorkOrderPinningData { Id = "17a00000-0000-4000-8000-000000000074" })).Value).Layers.Where(l => l.Deleted == null).Select(l => l.Name)));
     }
 
     [Fact]
@@ -154,8 +173,9 @@ public class PinningTests : AppContext
         var viewer = await Viewer(anchoring: true);
         viewer.WaitForAssertion(() => Assert.Contains("<image", viewer.Markup), TimeSpan.FromSeconds(10));
 
-        foreach (var (x, y) in new[] { (200, 200), (200, 200), (500, 400) })
-            Click(viewer, x, y);
+        // Anchoring takes two points (PointLimit): two clicks make them.
+        Click(viewer, 200, 200);
+        Click(viewer, 500, 400);
         viewer.WaitForAssertion(() => Assert.Equal("2", viewer.Find("button.bg-warning .badge").TextContent.Trim()));
         Assert.Equal(4, Crosses(viewer));
         viewer.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();

@@ -45,16 +45,18 @@ public class SurveyActionsTests : SurveyListContext
         Screen.Settle();
         Screen.Find(".modal-body input.form-control").Change("Ian Insight");
         Screen.Find(".modal-body textarea").Change("Checked twice");
+        Screen.Find(".modal-body input[type=date]").Change("2025-11-03");
         for (var i = 0; i < 50 && (await Client.GetAsync(new GetSurveyDetails { SurveyHeaderId = Guid.Parse(MillLane) }))
-            .Item.Answers.Count(a => a.Value is "Ian Insight" or "Checked twice") < 2; i++)
+            .Item.Answers.Count(a => a.Value is "Ian Insight" or "Checked twice" || a.Value_DateTimeOffset?.Year == 2025) < 3; i++)
             await Task.Delay(100);
         Screen.Find(".modal-header button.close").Click();
         // The list counts the answers given.
-        Screen.WaitForAssertion(() => Assert.Contains("2 / 4", Row("S-1603").TextContent));
+        Screen.WaitForAssertion(() => Assert.Contains("3 / 5", Row("S-1603").TextContent));
 
         Menu("S-1603", "View");
         Shows("value=\"Ian Insight\"");
         Shows("Checked twice");
+        Shows("2025");
     }
 
     [Fact]

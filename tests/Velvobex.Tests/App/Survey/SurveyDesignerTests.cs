@@ -53,7 +53,7 @@ public class SurveyDesignerTests : AppContext
         page.WaitForAssertion(() => Assert.Contains("disabled", page.Find("button[type=submit]").ClassName));
 
         var reloaded = await Designer();
-        Assert.Equal(new[] { "1. Lights working", "2. Inspector name", "3. Water temperature", "4. Valves operate freely", "5. Remarks", "6. Findings" },
+        Assert.Equal(new[] { "1. Lights working", "2. Inspector name", "3. Water temperature", "4. Valves operate freely", "5. Remarks", "6. Last serviced", "7. Findings" },
             reloaded.FindAll(".survey-questions [id^=question_] .nav-link").Select(q => string.Join(" ", q.TextContent.Split(default(char[]), StringSplitOptions.RemoveEmptyEntries))));
     }
 

@@ -513,6 +513,8 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
             ShowViewedTimestamp = GetConfigValue(nameof(ShowViewedTimestamp), string.Empty).ToLowerInvariant() ==
                                   "true";
 
+            DateFormat = GetConfigValue(nameof(DateFormat));
+
             ItemsRequired = GetConfigValueInt(nameof(ItemsRequired)) ?? 0;
 
             Type = GetConfigValue(nameof(Type));
