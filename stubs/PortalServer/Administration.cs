@@ -134,7 +134,7 @@ public class Administration : IHandler
                     foreach (var account in store.Users.Where(u => u.UserId == update.Id))
                         account.Password = update.Password;
                 // The address is the user's sign-in name, as CreateUserRequest sets it.
-                foreach (var account in store.Users.Where(u => u.UserId == update.Id && !string.IsNullOrEmpty(update.EmailAddress)))
+                foreach (var account in store.Users.Where(u => u.UserId == update.Id))
                     (account.UserName, account.Email) = (update.EmailAddress, update.EmailAddress);
                 Assign(update.Id, update.RolesToAssign, update.RolesToUnassign, update.DataGroupsToAssign, update.DataGroupsToUnassign);
                 return false;
