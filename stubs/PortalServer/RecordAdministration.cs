@@ -1,11 +1,15 @@
 // Part of the stand-in for the portal's API server: the Documents, Icon Register, Asset Hierarchy and
 // Import Configs entries of Administration where the conventions fall short — a document kept with its
 // file (its Document is the file's name, the version counts new files) and listed with the names of
-// its building, level and type; an icon's picture (kept as base64 text) served as the picture; a
-// hierarchy saved with the flags its request wraps; and each new record stamped Created. The document
-// list's own filters (Anchor Points Set, the type buttons) narrow its rows.
+// its building, level and type; the Buildings, Locations, Areas and Data Groups lists with the names
+// of the records their rows refer to, as read then; an icon's picture (kept as base64 text) served as
+// the picture; a hierarchy saved with the flags its request wraps; and each new record stamped
+// Created. The document list's own filters (Anchor Points Set, the type buttons) narrow its rows.
 using Velvobex.Portal.ServiceModel.Domain.Asset.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Asset.Models;
+using Velvobex.Portal.ServiceModel.Domain.Country.Models;
+using Velvobex.Portal.ServiceModel.Domain.DataGroup.Models;
+using Velvobex.Portal.ServiceModel.Domain.DataGroup.Queries;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Commands;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Models;
 using Velvobex.Portal.ServiceModel.Domain.DocumentStorage.Queries;
@@ -14,8 +18,11 @@ using Velvobex.Portal.ServiceModel.Domain.Icon.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Import.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Import.Models;
 using Velvobex.Portal.ServiceModel.Domain.Location.Models;
+using Velvobex.Portal.ServiceModel.Domain.Location.Queries;
+using Velvobex.Portal.ServiceModel.Domain.LookUps.Models;
 using Velvobex.Portal.ServiceModel.Objects;
 using Velvobex.Portal.ServiceModel.Types;
+using ProjectModel = Velvobex.Portal.ServiceModel.Domain.Projects.Models.ProjectModel;
 
 namespace Velvobex.PortalServer;
 
@@ -50,13 +57,19 @@ public class RecordAdministration(Store store) : IHandler, IRows
 
     /// <summary>
     /// The document list's rows joined with the names of their building, level and type; with its own
-    /// filters, only the anchored drawings and the documents of the picked types.
+    /// filters, only the anchored drawings and the documents of the picked types. The building,
+    /// location, area and data group lists' rows joined with the names of the records they refer to,
+    /// before the search terms match them.
     /// </summary>
     public IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows) => request switch
     {
         GetDocuments documents => rows.OfType<DocumentsModel>()
             .Where(d => !Values.Same(documents.AnchorPointSet, "true") || !string.IsNullOrEmpty(d.DrawingMetadata))
             .Where(d => documents.SelectedDocumentType?.Split(',').Contains(Values.Text(d.DocumentType)) != false).Select(Join),
+        GetBuildings => rows.OfType<BuildingsModel>().Select(Join),
+        GetLocations => rows.OfType<LocationsModel>().Select(Join),
+        GetAreas => rows.OfType<AreasModel>().Select(Join),
+        GetDataGroups => rows.OfType<DataGroupsModel>().Select(Join),
         _ => rows,
     };
 
@@ -68,6 +81,36 @@ public class RecordAdministration(Store store) : IHandler, IRows
         (document.DocumentTypeModelName, document.DocumentTypeModelPinningSupported) = (type?.Name, type?.PinningSupported == true);
         return document;
     }
+
+    private BuildingsModel Join(BuildingsModel building)
+    {
+        (building.AreaName, building.DataGroupName) = (Find<AreaModel>(building.AreaId)?.Name, Find<DataGroupModel>(building.DataGroupId)?.Name);
+        return building;
+    }
+
+    private LocationsModel Join(LocationsModel location)
+    {
+        var level = Find<LevelModel>(location.LevelId);
+        var department = Find<LookUpModel>(location.DepartmentId);
+        (location.AreaName, location.BuildingName, location.DataGroupName) = (Find<AreaModel>(location.AreaId)?.Name, Find<BuildingLookUpModel>(location.BuildingId)?.Name, Find<DataGroupModel>(location.DataGroupId)?.Name);
+        (location.LevelCode, location.LevelDescription, location.LevelDisplayName) = (level?.Code, level?.Description, level?.DisplayName);
+        (location.RiskCode, location.DepartmentCode, location.DepartmentName) = (Find<LookUpModel>(location.RiskId)?.Code, department?.Code, department?.Name);
+        return location;
+    }
+
+    private AreasModel Join(AreasModel area)
+    {
+        (area.CountryEnglishName, area.ProjectName, area.DataGroupName) = (Find<CountryModel>(area.CountryId)?.EnglishName, Find<ProjectModel>(area.ProjectId)?.Name, Find<DataGroupModel>(area.DataGroupId)?.Name);
+        return area;
+    }
+
+    private DataGroupsModel Join(DataGroupsModel group)
+    {
+        group.TypeName = Find<DataGroupTypeModel>(group.DataGroupTypeId)?.Name;
+        return group;
+    }
+
+    private T Find<T>(string id) where T : class => store.Find(typeof(T), id) as T;
 
     /// <summary>The stored T with the id (a new one, stamped Created, where there is none), with the request's values.</summary>
     private T Save<T>(object request, string id) where T : PortalModel, new()

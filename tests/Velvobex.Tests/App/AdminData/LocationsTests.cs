@@ -3,7 +3,10 @@ using Velvobex.Portal.Blazor.Modals.Administration.Settings;
 
 namespace Velvobex.Tests.App.AdminData;
 
-/// <summary>Locations: the area, building and level filters narrow the list, each picker offering what the one before allows.</summary>
+/// <summary>
+/// Locations: the area, building and level filters narrow the list, each picker offering what the one
+/// before allows; each location with the names of its area, building and level, found by them.
+/// </summary>
 public class LocationsTests : AdminModalContext
 {
     private void Pick(string name) =>
@@ -23,5 +26,18 @@ public class LocationsTests : AdminModalContext
 
         Host.WaitForAssertion(() => Assert.DoesNotContain("Reading room", Host.Markup), Wait);
         See("Archive");
+    }
+
+    [Fact]
+    public async Task A_location_is_listed_with_its_area_building_and_level_and_found_by_its_building()
+    {
+        await Open<LocationsModal>();
+        See("Paint shop");
+
+        Host.WaitForAssertion(() => Host.Find("input[placeholder='Type to filter...']").Input("Library"), Wait);
+
+        Host.WaitForAssertion(() => Assert.DoesNotContain("Paint shop", Host.Markup), Wait);
+        var archive = Host.FindAll("tbody tr").Single(r => r.TextContent.Contains("Archive")).TextContent;
+        Assert.All(new[] { "North campus", "Library", "1 | First floor" }, name => Assert.Contains(name, archive));
     }
 }

@@ -2,12 +2,13 @@ using Bunit;
 using Velvobex.Portal.Blazor.Modals.Administration.Security;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
+using Velvobex.Portal.ServiceModel.Domain.DataGroup.Commands;
 using Velvobex.Portal.ServiceModel.Domain.DataGroup.Models;
 using Velvobex.Portal.ServiceModel.Domain.DataGroup.Queries;
 
 namespace Velvobex.Tests.App.Security;
 
-/// <summary>Administration / Data Groups: a group's users and child groups.</summary>
+/// <summary>Administration / Data Groups: a group's users and child groups, and its type by its present name.</summary>
 public class DataGroupsTests : AssignmentContext
 {
     private const string North = "18a08000-0000-4000-8000-000000000001";
@@ -43,5 +44,21 @@ public class DataGroupsTests : AssignmentContext
 
         await Hides("North region");
         await Shows("South region");
+    }
+
+    [Fact]
+    public async Task A_group_is_listed_with_its_type_s_present_name_and_found_by_it()
+    {
+        await Open<DataGroupsModal>();
+        var type = Guid.NewGuid().ToString();
+        await Client.PostAsync(new CreateUpdateDataGroupType { Id = type, Name = "Coastal" });
+        await Client.PostAsync(new CreateUpdateDataGroup { Id = North, Name = "North region", DataGroupTypeId = type });
+        await Client.PostAsync(new CreateUpdateDataGroupType { Id = type, Name = "Seaboard" });
+        await Shows("South region");
+
+        await Act(() => Host.Find("input[placeholder='Type to filter...']").InputAsync(new() { Value = "Seaboard" }));
+
+        await Hides("South region");
+        Assert.Contains("Seaboard", Assert.Single(Host.FindAll("tbody tr")).TextContent);
     }
 }
