@@ -68,6 +68,18 @@ public class ModalServiceTests : SharedLibraryContext
     }
 
     [Fact]
+    public void A_press_in_the_dialog_clears_an_earlier_press_beside_it()
+    {
+        var (host, modal) = Open();
+
+        host.Find("div.modal").MouseDown();
+        host.FindAll("button").Single(b => b.TextContent.StartsWith("No")).MouseDown();
+        host.Find("div.modal").Click();
+
+        Assert.False(modal.Result.IsCompleted);
+    }
+
+    [Fact]
     public void A_click_beside_the_dialog_is_ignored_when_background_cancel_is_disabled()
     {
         var (host, modal) = Open(new ModalOptions { DisableBackgroundCancel = true });

@@ -73,10 +73,10 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
             return Task.CompletedTask;
         }
 
-        /// <summary>True while the press of the coming click began beside the dialog, not in it.</summary>
+        /// <summary>True while the last press was the primary button's beside the dialog, not in it.</summary>
         private bool _pressedOnBackground;
 
-        private void OnBackgroundPress() => _pressedOnBackground = true;
+        private void OnBackgroundPress(MouseEventArgs e) => _pressedOnBackground = e.Button == 0;
 
         /// <summary>
         /// A click lands on the background also when it was pressed in the dialog and released beside
@@ -105,6 +105,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
             builder.AddAttribute(7, "class", $"modal-dialog {size} {scrollable}".Trim());
             builder.AddAttribute(8, "role", "document");
             builder.AddEventStopPropagationAttribute(9, "onclick", true);
+            builder.AddAttribute(9, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () => _pressedOnBackground = false));
             builder.AddEventStopPropagationAttribute(9, "onmousedown", true);
             builder.OpenComponent<CascadingValue<ModalInstance>>(10);
             builder.AddAttribute(11, "Value", this);

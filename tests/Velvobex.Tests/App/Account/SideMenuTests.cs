@@ -54,10 +54,12 @@ public class SideMenuTests : ShellContext
         await Press("Add Page", "a");
         await Shown("Sub Menu");
         _shell.Find("#checkbox_isfolder").Change(true);
+        _shell.Find("div.modal").MouseDown(new MouseEventArgs { Button = 2 });
         await Press("Save", "button.btn-success");
         await Shown("must not be empty");
         _shell.FindAll(".modal-body input.form-control").First().Change("Tools");
-        // Save moved up as the messages cleared: the click pressed on it lands beside the dialog, which stays.
+        // Save moved up as the messages cleared: the click pressed on it lands beside the dialog, which
+        // stays, though a right-click beside it came before.
         _shell.Find("div.modal").Click();
         await Press("Save", "button.btn-success");
 
