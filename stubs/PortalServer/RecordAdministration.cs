@@ -75,9 +75,9 @@ public class RecordAdministration(Store store) : IHandler, IRows
 
     private DocumentsModel Join(DocumentsModel document)
     {
-        var level = store.Find(typeof(LevelModel), document.LevelId) as LevelModel;
-        var type = store.Find(typeof(DocumentTypeModel), document.DocumentTypeModelId) as DocumentTypeModel;
-        (document.BuildingName, document.LevelCode, document.LevelDescription) = ((store.Find(typeof(BuildingLookUpModel), document.BuildingId) as BuildingLookUpModel)?.Name, level?.Code, level?.Description);
+        var level = Find<LevelModel>(document.LevelId);
+        var type = Find<DocumentTypeModel>(document.DocumentTypeModelId);
+        (document.BuildingName, document.LevelCode, document.LevelDescription) = (Find<BuildingLookUpModel>(document.BuildingId)?.Name, level?.Code, level?.Description);
         (document.DocumentTypeModelName, document.DocumentTypeModelPinningSupported) = (type?.Name, type?.PinningSupported == true);
         return document;
     }
