@@ -13,7 +13,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
     /// asks before unsaved changes are dropped (see SetHasChanges); ForceCloseAsync does not ask.
     /// A click beside the dialog cancels it unless DisableBackgroundCancel is set.
     /// </summary>
-    public class ModalInstance : ComponentBase
+    public class ModalInstance : ComponentBase, IHandleEvent
     {
         private EditContext _editContext;
 
@@ -88,6 +88,12 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Modal
             _pressedOnBackground = false;
             return !pressed || (Options?.DisableBackgroundCancel ?? Host?.DisableBackgroundCancel ?? false) ? Task.CompletedTask : CancelAsync();
         }
+
+        /// <summary>
+        /// Its handlers only mark a press or close through the host, which renders: an event redraws
+        /// neither the dialog nor, through it, its content (which would be handed its parameters again).
+        /// </summary>
+        Task IHandleEvent.HandleEventAsync(EventCallbackWorkItem callback, object arg) => callback.InvokeAsync(arg);
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
