@@ -1,5 +1,6 @@
 // Part of the stand-in for the portal's API server: the side menu and the navigation editor's tree
-// requests (roots, children, full tree, add, rename, move, content options), which no convention answers.
+// requests (roots, children, full tree, add, rename, move, content options), and each user's own
+// customisations (a grid's layout), which no convention answers.
 using ServiceStack.Text;
 using Velvobex.Portal.ServiceModel.Domain.Authorisation.Models;
 using Velvobex.Portal.ServiceModel.Domain.Content.Models;
@@ -49,6 +50,14 @@ public class NavigationEditing(Store store) : IHandler
             case UpdateSubmenuNavigationCommand submenu:
                 Entry(submenu.Id).Name = submenu.Name;
                 return true;
+            case CreateUserCustomisationCommand saved:
+                // A user has one customisation under a Key, whose id names both: a save replaces it.
+                store.Remove(Customisation(user, saved.Key));
+                store.Add(new UserCustomisationModel { Id = user.UserId + "/" + saved.Key, Key = saved.Key, Customisation = saved.Customisation });
+                return true;
+            case GetUserCustomisation customisation:
+                answer = new QuerySingleton<UserCustomisationModel> { Item = Customisation(user, customisation.Key) };
+                return true;
             case MoveNavigationUpCommand up:
                 Move(up.Id, -1);
                 answer = new object();
@@ -60,6 +69,9 @@ public class NavigationEditing(Store store) : IHandler
         }
         return false;
     }
+
+    private UserCustomisationModel Customisation(SeedUser user, string key) =>
+        store.Find(typeof(UserCustomisationModel), user.UserId + "/" + key) as UserCustomisationModel;
 
     /// <summary>
     /// The side menu: the top entries with their children below them, and the pages they lead to;

@@ -2,9 +2,10 @@
 // Import Configs entries of Administration where the conventions fall short — a document kept with its
 // file (its Document is the file's name, the version counts new files) and listed with the names of
 // its building, level and type; the Buildings, Locations, Areas and Data Groups lists with the names
-// of the records their rows refer to, as read then; an icon's picture (kept as base64 text) served as
-// the picture; a hierarchy saved with the flags its request wraps; and each new record stamped
-// Created. The document list's own filters (Anchor Points Set, the type buttons) narrow its rows.
+// of the records their rows refer to, as read then; the look-ups of departments and of risks; an
+// icon's picture (kept as base64 text) served as the picture; a hierarchy saved with the flags its
+// request wraps; and each new record stamped Created. The document list's own filters (Anchor Points
+// Set, the type buttons) narrow its rows.
 using Velvobex.Portal.ServiceModel.Domain.Asset.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Asset.Models;
 using Velvobex.Portal.ServiceModel.Domain.Country.Models;
@@ -59,7 +60,8 @@ public class RecordAdministration(Store store) : IHandler, IRows
     /// The document list's rows joined with the names of their building, level and type; with its own
     /// filters, only the anchored drawings and the documents of the picked types. The building,
     /// location, area and data group lists' rows joined with the names of the records they refer to,
-    /// before the search terms match them.
+    /// before the search terms match them. The Department and Risk pickers' look-ups, told apart by
+    /// their PrimaryFilter.
     /// </summary>
     public IEnumerable<object> Rows(object request, SeedUser user, Type m, IEnumerable<object> rows) => request switch
     {
@@ -70,6 +72,8 @@ public class RecordAdministration(Store store) : IHandler, IRows
         GetLocations => rows.OfType<LocationsModel>().Select(Join),
         GetAreas => rows.OfType<AreasModel>().Select(Join),
         GetDataGroups => rows.OfType<DataGroupsModel>().Select(Join),
+        GetDepartments => rows.OfType<LookUpModel>().Where(l => l.PrimaryFilter == "Department"),
+        GetRisk => rows.OfType<LookUpModel>().Where(l => l.PrimaryFilter == "Risk"),
         _ => rows,
     };
 

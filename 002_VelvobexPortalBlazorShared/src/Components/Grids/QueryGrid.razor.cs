@@ -115,7 +115,7 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
     {
         QuerySingleton<UserCustomisationModel>? customisation = await Client.GetAsync<QuerySingleton<UserCustomisationModel>>(new GetUserCustomisation
         {
-            Key = "QueryGrid-" + (Query is null ? typeof(TModel).FullName : Query.GetType().FullName)
+            Key = "QueryGrid-" + (Query is null ? typeof(TModel).FullName : (Query as Type ?? Query.GetType()).FullName)
         }, null);
         if (customisation is null) return;
         if (customisation.Item is null) return;
@@ -172,7 +172,7 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
 
         await Client.PostAsync(new CreateUserCustomisationCommand
         {
-            Key = "QueryGrid-" + (Query is null ? typeof(TModel).FullName : Query.GetType().FullName),
+            Key = "QueryGrid-" + (Query is null ? typeof(TModel).FullName : (Query as Type ?? Query.GetType()).FullName),
             Customisation = config
         });
     }
