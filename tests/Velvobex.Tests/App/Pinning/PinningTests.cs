@@ -157,10 +157,15 @@ public class PinningTests : AppContext
     {
         var viewer = await Viewer();
         viewer.WaitForAssertion(() => Assert.Contains("<span>Layer 1</span>", viewer.Markup), TimeSpan.FromSeconds(10));
+        viewer.Settle();
 
+        // Each step waits for the one before to show: a click on markup a later render replaced is lost.
         viewer.Find("button[title='Add Layer']").Click();
+        viewer.WaitForAssertion(() => Assert.Contains("<span>Layer 2</span>", viewer.Markup));
         viewer.Find("button[title='Add Layer']").Click();
+        viewer.WaitForAssertion(() => Assert.Contains("<span>Layer 3</span>", viewer.Markup));
         viewer.FindAll("i[title='Delete Layer']").Last().Click();
+        viewer.WaitForAssertion(() => Assert.DoesNotContain("<span>Layer 3</span>", viewer.Markup));
         viewer.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
 
         await Eventually(async () => Assert.Equal(new[] { "Layer 1", "Layer 2" }, JsonConvert.DeserializeObject<ImageLayerCollection>(
