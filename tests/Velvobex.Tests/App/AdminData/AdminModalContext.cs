@@ -73,4 +73,7 @@ public abstract class AdminModalContext : AppContext
             string.Join(" / ", Host.FindAll(".validation-message").Select(e => e.TextContent))), Wait);
 
     protected void See(string text) => Host.WaitForAssertion(() => Assert.Contains(text, Host.Markup), Wait);
+
+    /// <summary>Types the text into the grid's search box, once it shows.</summary>
+    protected void Search(string text) => Host.WaitForAssertion(() => Host.Find("input[placeholder='Type to filter...']").Input(text), Wait);
 }

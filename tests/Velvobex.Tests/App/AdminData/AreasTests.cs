@@ -18,7 +18,7 @@ public class AreasTests : AdminModalContext
             ProjectId = Guid.Parse("17a00000-0000-4000-8000-000000000001"), DataGroupId = Guid.Parse("18a08000-0000-4000-8000-000000000002") });
         See("South campus");
 
-        Host.WaitForAssertion(() => Host.Find("input[placeholder='Type to filter...']").Input("Riverside Campus"), Wait);
+        Search("Riverside Campus");
 
         Host.WaitForAssertion(() => Assert.Contains("West yard", Host.Markup), Wait);
         Assert.Contains("Norway", Assert.Single(Host.FindAll("tbody tr")).TextContent);

@@ -28,7 +28,7 @@ public class BuildingStatusTests : AdminModalContext
         await Client.PostAsync(new CreateUpdateArea { Id = "18a0a000-0000-4000-8000-000000000001", Code = "N", Name = "North quad" });
         See("Harbour Point");
 
-        Host.WaitForAssertion(() => Host.Find("input[placeholder='Type to filter...']").Input("North quad"), Wait);
+        Search("North quad");
 
         Host.WaitForAssertion(() => Assert.DoesNotContain("Harbour Point", Host.Markup), Wait);
         Assert.Contains("North quad", Assert.Single(Host.FindAll("tbody tr")).TextContent);

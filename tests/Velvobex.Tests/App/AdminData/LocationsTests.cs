@@ -42,7 +42,7 @@ public class LocationsTests : AdminModalContext
         await Open<LocationsModal>();
         See("Paint shop");
 
-        Host.WaitForAssertion(() => Host.Find("input[placeholder='Type to filter...']").Input("Library"), Wait);
+        Search("Library");
 
         Host.WaitForAssertion(() => Assert.DoesNotContain("Paint shop", Host.Markup), Wait);
         var archive = Host.FindAll("tbody tr").Single(r => r.TextContent.Contains("Archive")).TextContent;
@@ -75,7 +75,7 @@ public class LocationsTests : AdminModalContext
             await Switch(typeof(GetLocations), column);
 
         // Each refresh applies the layout the server holds again.
-        Host.WaitForAssertion(() => Host.Find("input[placeholder='Type to filter...']").Input("Library"), Wait);
+        Search("Library");
         Host.WaitForAssertion(() => Assert.DoesNotContain("Paint shop", Host.Markup), Wait);
         Host.Settle();
 
