@@ -2,6 +2,7 @@ using Bunit;
 using Velvobex.Portal.Blazor.Components.Administration;
 using Velvobex.Portal.Blazor.Modals.Administration.Surveys;
 using Velvobex.Portal.Blazor.Shared.Components.Inputs;
+using Velvobex.Portal.Blazor.Shared.Components.Menus;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Survey.Queries;
 
@@ -39,6 +40,7 @@ public class SurveyEntriesTests : AdminEntryContext
     {
         await Open<SurveyTemplatesModal>();
         await Shows("Add Survey Template");
+        await Host.WaitForAssertionAsync(() => Assert.Contains("I", Host.FindComponent<FilterButtonDropdownItems<string>>().Instance.Items), TimeSpan.FromSeconds(10));
         await Click("Add Survey Template");
 
         await Host.WaitForAssertionAsync(() => Assert.Contains("I", Host.FindComponent<SurveyTemplateModal>()
