@@ -111,11 +111,14 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
         }
     }
 
+    /// <summary>The key of the grid's column layout: its request type's name, or its model's without one.</summary>
+    private string CustomisationKey => "QueryGrid-" + (Query is null ? typeof(TModel).FullName : (Query as Type ?? Query.GetType()).FullName);
+
     private async Task LoadConfig()
     {
         QuerySingleton<UserCustomisationModel>? customisation = await Client.GetAsync<QuerySingleton<UserCustomisationModel>>(new GetUserCustomisation
         {
-            Key = "QueryGrid-" + (Query is null ? typeof(TModel).FullName : (Query as Type ?? Query.GetType()).FullName)
+            Key = CustomisationKey
         }, null);
         if (customisation is null) return;
         if (customisation.Item is null) return;
@@ -172,7 +175,7 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
 
         await Client.PostAsync(new CreateUserCustomisationCommand
         {
-            Key = "QueryGrid-" + (Query is null ? typeof(TModel).FullName : (Query as Type ?? Query.GetType()).FullName),
+            Key = CustomisationKey,
             Customisation = config
         });
     }
