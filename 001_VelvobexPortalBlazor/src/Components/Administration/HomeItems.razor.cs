@@ -361,9 +361,9 @@ namespace Velvobex.Portal.Blazor.Components.Administration
                 UseStandardModal = true
             }).Result;
 
-            // The confirm dialog's Data is cast straight to bool; any result other than true stops
+            // The confirm dialog's Data is checked against true; any result other than true stops
             // the deletion.
-            if (!(bool)modalResult.Data) return;
+            if (modalResult.Data is not true) return;
 
             // The grid is refreshed only after a successful delete; a service error is shown
             // through the validator and the list is left unchanged.
