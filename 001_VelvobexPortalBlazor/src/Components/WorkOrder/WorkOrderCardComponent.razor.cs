@@ -212,7 +212,7 @@ public class WorkOrderCardComponent : VelvobexComponentBase
         builder.OpenElement(94, "span");
         builder.AddAttribute(95, "class", "fw-semibold");
         // Humanizer renders the nullable date as relative text, such as "2 hours ago".
-        builder.AddContent(96, model.DateLogged.Humanize());
+        builder.AddContent(96, model.DueDate.Humanize());
         builder.CloseElement();
         builder.CloseElement();
         builder.AddMarkupContent(97, "\n            ");
