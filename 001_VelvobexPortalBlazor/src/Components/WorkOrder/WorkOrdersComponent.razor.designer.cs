@@ -357,14 +357,14 @@ namespace Velvobex.Portal.Blazor.Components.WorkOrder
                 __builder2.AddMarkupContent(245, "\r\n            ");
                 __builder2.OpenElement(246, "td");
                 __builder2.AddAttribute(247, "class", "cw-8 text-left text-truncate");
-                __builder2.AddAttribute(248, "title", context.Location != null ? context.Location.RoomNumber : "");
-                __builder2.AddContent(249, context.Location != null ? context.Location.RoomNumber : "");
+                __builder2.AddAttribute(248, "title", context.Location != null ? context.Location.Name : "");
+                __builder2.AddContent(249, context.Location != null ? context.Location.Name : "");
                 __builder2.CloseElement();
                 __builder2.AddMarkupContent(250, "\r\n            ");
                 __builder2.OpenElement(251, "td");
                 __builder2.AddAttribute(252, "class", "cw-8 text-left text-truncate");
-                __builder2.AddAttribute(253, "title", context.Location != null ? context.Location.Barcode : "");
-                __builder2.AddContent(254, context.Location != null ? context.Location.Barcode : "");
+                __builder2.AddAttribute(253, "title", context.Location != null ? context.Location.RoomNumber : "");
+                __builder2.AddContent(254, context.Location != null ? context.Location.RoomNumber : "");
                 __builder2.CloseElement();
                 __builder2.AddMarkupContent(255, "\r\n            ");
                 __builder2.OpenElement(256, "td");
