@@ -225,7 +225,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
                 builder.AddAttribute(22, "id", pictureId);
                 // The bytes are inlined as a data URI, so the preview shows the upload at once
                 // without a round trip to the server.
-                builder.AddAttribute(23, "src", "data:image/png;base64," + pictureBase64);
+                builder.AddAttribute(23, "src", (pictureBase64.StartsWith("iVBOR") ? "data:image/png;base64," : "data:image/svg+xml;base64,") + pictureBase64);
                 builder.AddAttribute(24, "style", pictureStyle);
                 builder.CloseElement();
                 builder.CloseElement();
