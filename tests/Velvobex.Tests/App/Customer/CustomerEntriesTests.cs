@@ -1,6 +1,7 @@
 using Bunit;
 using Microsoft.AspNetCore.Components.Forms;
 using Velvobex.Portal.Blazor.Modals.Administration.Customer;
+using Velvobex.Portal.ServiceModel.Domain.Customer.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Customer.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Queries;
@@ -60,6 +61,18 @@ public class CustomerEntriesTests : CustomerContext
         await Type("textarea", 0, "");
         await Press("Save");
         await Until(async () => (await Client.GetAsync(new GetCustomerSettings())).Results.Count == 0);
+    }
+
+    [Fact]
+    public async Task A_client_setting_whose_customer_type_is_gone_leaves_the_type_to_pick()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        await Client.PostAsync(new CreateUpdateCustomerSetting { Key = "Retired", Value = "Old" });
+        await Open<ClientSettingModal>();
+        await Pick(0, "Healthcare");
+        await Type("textarea", 0, "Hospitals and clinics");
+        await Press("Save");
+        await Until(async () => (await Client.GetAsync(new GetCustomerSettings())).Results.Any(s => s.Value == "Hospitals and clinics"));
     }
 
     [Fact]

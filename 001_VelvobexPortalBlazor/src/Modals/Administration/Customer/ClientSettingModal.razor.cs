@@ -260,10 +260,13 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Customer
             if(customerSetting != null && customerSetting.Results.Any())
             {
                 // Picks the type whose Code equals the first stored setting's Key. If no type
-                // matches, the value passed is null, and OnSelectedType then reads model.Code on
-                // null. The call is not awaited, so the selection may finish after
-                // OnParametersSetAsync continues.
-                OnSelectedType(customerTypes.Results.Where(type => type.Code == customerSetting.Results.FirstOrDefault().Key).FirstOrDefault());
+                // matches, nothing is preselected and the placeholder shows. The call is not
+                // awaited, so the selection may finish after OnParametersSetAsync continues.
+                var defaultType = customerTypes.Results.Where(type => type.Code == customerSetting.Results.FirstOrDefault().Key).FirstOrDefault();
+                if (defaultType != null)
+                {
+                    OnSelectedType(defaultType);
+                }
   
             }       
         }
