@@ -146,10 +146,9 @@ public class IconModal : VelvobexComponentBase
     {
         using var stream = new MemoryStream();
 
-        // Only the first file is read, matching MaxAllowedFiles of 1. The 512000-byte read limit
-        // is far below the component's 10485760 MaxFileSize, so a file between the two passes the
-        // picker but makes OpenReadStream throw here.
-        await upload.First().OpenReadStream(maxAllowedSize: 512000).CopyToAsync(stream);
+        // Only the first file is read, matching MaxAllowedFiles of 1. The read limit matches the
+        // component's 10485760 MaxFileSize, so any file the picker accepts can be read here.
+        await upload.First().OpenReadStream(maxAllowedSize: 10485760).CopyToAsync(stream);
 
         iconModel.Picture = Convert.ToBase64String(stream.ToArray());
 
