@@ -284,10 +284,8 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Import
 			builder.AddAttribute(26, "class", "text-muted text-truncate");
 			builder.AddAttribute(27, "title", (object)model.Created);
 			builder.AddContent(28, "Created: ");
-			// Unlike the grid column, this line reads Created.Value with no HasValue check, so a
-			// configuration with a null Created throws InvalidOperationException while its card is
-			// rendered.
-			builder.AddContent(29, model.Created.Value.DateTime.ToString("dd/MM/yyyy HH:mm"));
+			// Like the grid column, a configuration with a null Created shows no date.
+			builder.AddContent(29, model.Created.HasValue ? model.Created.Value.DateTime.ToString("dd/MM/yyyy HH:mm") : string.Empty);
 			builder.CloseElement();
 
 			builder.CloseElement();
