@@ -268,6 +268,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Report
                         new GetResourceById { ResourceId = Id });
 
                         _resourceModel = getResource.Item;
+                        _resourceModel.Config ??= new ResourceConfigModel { Icon = string.Empty };
                         // The type string is compared exactly, so any value other than "dashboard"
                         // is shown as a report.
                         _isDashboard = _resourceModel.Type == "dashboard";
