@@ -40,7 +40,7 @@ public class SchedulesModal : AdministrationComponent
     private List<AssetModel>? _assets { get; set; }
     private List<ScheduleStatus> statusFilters = new();
     private string StatusFilters { get; set; } = "Active,Draft,Suspended";
-    private ScheduleItemTypes? selectedScheduleType { get; set; } = ScheduleItemTypes.Building;
+    private ScheduleItemTypes? selectedScheduleType { get; set; } = null;
     private GetSchedules _query = new();
 
     [Inject] INotificationService NotificationService { get; set; } = null!;
@@ -536,5 +536,6 @@ public class SchedulesModal : AdministrationComponent
     private void OnResetFilters()
     {
        selectedScheduleType = null;
+       _query.itemType = null;
     }
 }
