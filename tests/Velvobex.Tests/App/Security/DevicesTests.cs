@@ -72,6 +72,8 @@ public class DevicesTests : AssignmentContext
         await Open<DevicesModal>();
         await Shows("Site tablet");
 
+        // The Devices tab, clicked before the map was ever shown, has no map to clear.
+        await Click("Devices", "a.nav-link");
         await Click("Location", "a.nav-link");
 
         await Host.WaitForAssertionAsync(() => Assert.Equal(3, Markers(Host.FindComponent<DevicesModal>()).Count), TimeSpan.FromSeconds(10));

@@ -137,7 +137,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
 
         private Task ClearMap()
         {
-            return _map.Clear();
+            return _map?.Clear() ?? Task.CompletedTask;
         }
 
         private async Task LoadDeviceLocations(string selectedUserId = null)
