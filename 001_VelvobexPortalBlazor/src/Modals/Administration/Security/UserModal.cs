@@ -163,11 +163,12 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Security
             {
                 await ExecuteWithSpinner(async () =>
                 {
-                    // For an existing user nothing is posted unless the admin or user-manager flag
-                    // is set. The modal still closes with Ok in that case.
+                    // For an existing user nothing is posted unless the admin, user-manager,
+                    // role-manager or data-group-manager flag is set. The modal still closes with
+                    // Ok in that case.
                     if (!userModel.IsNew)
                     {
-                        if (isAdminAuthorized || isUserManagerAuthorized)
+                        if (isAdminAuthorized || isUserManagerAuthorized || isRoleManagerAuthorized || isDataGroupManagerAuthorized)
                         {
                             // Disabled is sent as a bool taken from whether the model has a
                             // disabled date. The date itself is never sent.
