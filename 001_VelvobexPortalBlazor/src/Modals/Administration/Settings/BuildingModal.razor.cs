@@ -501,9 +501,8 @@ public class BuildingModal : VelvobexComponentBase
         {
             // The selected item is swapped for the matching instance in the current list, so
             // DynamicSelect can find it by reference. If there is no match, for example a deleted
-            // area, the result is null, and the validation lambda below would then throw on
-            // _areaModel.Id.
-            _areaModel = _areaList.Results.FirstOrDefault(c => c.Id == _areaModel?.Id);
+            // area, the current selection is kept, or the placeholder when there is none.
+            _areaModel = _areaList.Results.FirstOrDefault(c => c.Id == _areaModel?.Id) ?? _areaModel;
 
             builder.OpenComponent<DynamicSelect<AreaModel>>(7);
             builder.AddAttribute(8, "FieldName", "AreaId");
@@ -522,9 +521,9 @@ public class BuildingModal : VelvobexComponentBase
         builder.AddContent(17, ModelListModalLink<ProjectModel>(T["ProjectLabel|Project:"]));
         if (_projectList is not null)
         {
-            // The same re-resolution by Id is done for the project, with the same null case when
+            // The same re-resolution by Id is done for the project, with the same fallback when
             // there is no match.
-            _projectModel = _projectList.Results.FirstOrDefault(c => c.Id == _projectModel?.Id);
+            _projectModel = _projectList.Results.FirstOrDefault(c => c.Id == _projectModel?.Id) ?? _projectModel;
 
             builder.OpenComponent<DynamicSelect<ProjectModel>>(18);
             builder.AddAttribute(19, "FieldName", "ProjectId");
@@ -719,7 +718,7 @@ public class BuildingModal : VelvobexComponentBase
 
         builder.OpenComponent<QueryGrid<LevelBuildingsModel>>(1);
         // This must not be null. The new-building path sets an empty QueryList for this reason.
-        builder.AddAttribute(2, "DataSource", _levelBuildingsQuery.Results);
+        builder.AddAttribute(2, "DataSource", _levelBuildingsQuery.Results.Where(lb => lb.LevelCode is not null).ToList());
         builder.AddAttribute(3, "PagerStyle", PagerStyle.Small);
         builder.AddAttribute(4, "CssStyle", "height: 400px;");
         builder.AddAttribute(5, "DefaultPageSize", 25);
