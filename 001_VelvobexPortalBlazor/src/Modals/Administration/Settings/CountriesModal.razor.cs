@@ -112,9 +112,16 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
         }
         async Task PopulateGridWithCountriesFromFramework()
         { 
-            // A WebServiceException from here is not caught, so the grid refresh after it is
-            // skipped.
-            await Client.PostAsync(new CreateAllCountries());
+            // A WebServiceException from here is shown in the error summary, and the grid is
+            // refreshed either way.
+            try
+            {
+                await Client.PostAsync(new CreateAllCountries());
+            }
+            catch (WebServiceException ex)
+            {
+                _errorSummary.DisplayErrors(ex);
+            }
             await queryGrid.Refresh();
         }  
     }
