@@ -275,8 +275,14 @@ public partial class HomeItemModal : VelvobexComponentBase
             await LoadSurveyTemplates();
         }
 
-        // Hiding the survey fields leaves SurveyTemplateId and the other survey values in the
+        // Hiding the survey fields clears SurveyTemplateId; the other survey values stay in the
         // request as they are.
+        if (!actionType.ShowSurvey)
+        {
+            _selectedSurveyTemplate = null;
+            _updateHomeItemRequest.SurveyTemplateId = null;
+        }
+
         _showSurveyProperties = actionType.ShowSurvey;
     }
 
