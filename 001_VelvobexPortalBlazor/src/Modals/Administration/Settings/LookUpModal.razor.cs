@@ -189,8 +189,8 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
                 // Re-resolves the selection against the freshly loaded list by Id, so SelectedItem
                 // is the same instance as one of the Items. The placeholder at index 0 has a null
                 // Id. A null selection therefore matches it, since null?.Id is null, and so does
-                // the placeholder itself. A project missing from the list resolves to null.
-                _projectModel = _projectList.Results.FirstOrDefault(c => c.Id == _projectModel?.Id);
+                // the placeholder itself. A project missing from the list keeps the fetched one.
+                _projectModel = _projectList.Results.FirstOrDefault(c => c.Id == _projectModel?.Id) ?? _projectModel;
                 builder.OpenComponent<DynamicSelect<ProjectModel>>(3);
                 builder.AddAttribute(4, "FieldName", "ProjectId");
                 builder.AddAttribute(5, "SelectedItem", _projectModel);
@@ -219,7 +219,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
             builder.AddContent(2, ModelListModalLink<AssetHierarchyModel>((string)T["HierarchyLabel|Hierarchy"] + ":"));
             if (_hierarchyList != null)
             {
-                _hierarchyModel = _hierarchyList.Results.FirstOrDefault(c => c.Id == _hierarchyModel?.Id);
+                _hierarchyModel = _hierarchyList.Results.FirstOrDefault(c => c.Id == _hierarchyModel?.Id) ?? _hierarchyModel;
                 builder.OpenComponent<DynamicSelect<AssetHierarchyModel>>(3);
                 builder.AddAttribute(4, "FieldName", "HierarchyId");
                 builder.AddAttribute(5, "SelectedItem", _hierarchyModel);
