@@ -269,7 +269,7 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
         {
             // Errors from an earlier failed save are cleared first, so only the latest response is
             // shown.
-            _webServiceValidator.ClearErrors();
+            _webServiceValidator?.ClearErrors();
             // With all three switches off there is nothing to apply. The click returns without
             // posting and the modal stays open.
             if (!_assignSurveyCommand.SendToDevice
@@ -330,8 +330,11 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
         /// </summary>
         private Task OnSelectUser(UserModel user)
         {
-            _selectedUser = user;
-            _assignSurveyCommand.UserId = user.Id.AsGuid();
+            _selectedUser = user?.Id == null ? null : user;
+            if (_selectedUser != null)
+            {
+                _assignSurveyCommand.UserId = user.Id.AsGuid();
+            }
             return Task.CompletedTask;
         }
 
@@ -402,9 +405,8 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Surveys
                                      {
                                          _userList = await Client.GetAsync<QueryList<UserModel>>(getUsersCommand);
                                          // A placeholder entry with no Id is put at index 0. If it
-                                         // is picked, OnSelectUser converts its Id and the result
-                                         // is sent as UserId, so the picker's default row can
-                                         // reach the command.
+                                         // is picked, OnSelectUser treats it as no selection, so
+                                         // the picker's default row never reaches the command.
                                          _userList.Results.Insert(0, new UserModel()
                                                                      {
                                                                          FullName = T[ "SelectUser|Select User..."]
