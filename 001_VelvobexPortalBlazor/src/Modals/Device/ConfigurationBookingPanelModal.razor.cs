@@ -437,9 +437,9 @@ namespace Velvobex.Portal.Blazor.Modals.Device
                 return;
             }
 
-            // This looks up the chosen id in the currently loaded list. It relies on LocationId
-            // being one of those entries.
-            configuration.LocationText = locations.Where(x => x.Id == configuration.LocationId).FirstOrDefault().RoomNumber;
+            // This looks up the chosen id in the currently loaded list. If LocationId is not one
+            // of those entries, LocationText keeps its value.
+            configuration.LocationText = locations.Where(x => x.Id == configuration.LocationId).FirstOrDefault()?.RoomNumber ?? configuration.LocationText;
         }
     }
 }
