@@ -9,8 +9,11 @@ namespace Velvobex.Portal.Blazor.Pages.Portal
     /// </summary>
     public class Error : ComponentBase
     {
+        [Parameter]
         public string ErrorMessage { get; set; }
+        [Parameter]
         public string NavigationId { get; set; }
+        [Parameter]
         public string ContentId { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
