@@ -125,8 +125,6 @@ namespace Velvobex.Portal.Blazor.Pages.Survey.Templates
 
 			AddTextRow(builder, 106, "QuestionCode|Code:", "QuestionCodePlaceholder|Code",
 				Question.Code, v => Question.Code = v, () => Question.Code);
-			AddTextRow(builder, 122, "QuestionDefaultValue|Default Value:", "QuestionDefaultValuePlaceholder|NULL",
-				Configuration.DefaultValue, v => Configuration.DefaultValue = v, () => Configuration.DefaultValue);
 			AddSwitchRow(builder, 138, "QuestionDisableAutoNumber|Disable Number:",
 				Question.DisableAutoNumber, v => Question.DisableAutoNumber = v, () => Question.DisableAutoNumber);
 			AddTextRow(builder, 157, "QuestionNumber|Question Number:", "QuestionNumberPlaceholder|Auto",
