@@ -63,10 +63,10 @@ public partial class QuestionOptions
 
 		var options = Question.Configuration.Options;
 
-		// Numbering is count plus one, so with 3 options the new one is "Option 4" with value "4".
-		// After a removal this can repeat an existing value: remove "2" from 1,2,3 and the next
-		// add gives another "3".
-		var max = options.Count + 1;
+		// Numbering is the highest numeric value plus one, so with values 1,2,3 the new one is
+		// "Option 4" with value "4". Non-numeric values count as 0, so the new value is never
+		// one of the existing numeric values.
+		var max = options.Select(o => int.TryParse(o.Value, out var v) ? v : 0).DefaultIfEmpty(0).Max() + 1;
 
 		options.Add(new QuestionOption { Text = $"Option {max}", Value = max.ToString() });
 
@@ -312,6 +312,8 @@ public partial class QuestionOptions
 		if(modal?.Data is IconModel icon)
 		{
 			option.Text = icon.Attributes.Unicode;
+
+			MarkHasChanges();
 
 			StateHasChanged();
 		}
