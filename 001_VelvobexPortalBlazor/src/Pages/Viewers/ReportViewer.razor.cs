@@ -79,6 +79,8 @@ namespace Velvobex.Portal.Blazor.Pages.Viewers
                 // With no parameters the PDF shows at once, without pressing Render.
                 if (!parameters.Any())
                     reportId = this.ReportId;
+                else if (reportId != this.ReportId)
+                    reportId = null;
 
                 await base.OnParametersSetAsync();
             }
@@ -128,6 +130,10 @@ namespace Velvobex.Portal.Blazor.Pages.Viewers
                 // This method is async void and nothing awaits it, so the page must be told to
                 // redraw with the new List.
                 StateHasChanged();
+            }
+            catch (Exception)
+            {
+                // The data could not be loaded; the page stays as it is.
             }
             finally
             {
