@@ -284,7 +284,7 @@ namespace Velvobex.Portal.Blazor.Pages.Viewers
         protected override void OnInitialized()
         {
             base.OnInitialized();
-            // Dispose also runs on every navigation, so it can run more than once for the same
+            // CleanUp also runs on every navigation, so it can run more than once for the same
             // component.
             Navigation.LocationChanged += Navigation_LocationChanged;
         }
@@ -299,7 +299,7 @@ namespace Velvobex.Portal.Blazor.Pages.Viewers
         /// <param name="e"></param>
         private void Navigation_LocationChanged(object sender, Microsoft.AspNetCore.Components.Routing.LocationChangedEventArgs e)
         {
-            Dispose();
+            CleanUp();
         }
 
 
@@ -425,6 +425,7 @@ namespace Velvobex.Portal.Blazor.Pages.Viewers
 
                 builder.AddAttribute(index++, "ChildContent", (RenderFragment)((builder2) =>
                 {
+                    index = 0;
                     var type = instance.Instance.GetType();
                     // GetProperties does not return private members declared on base classes, so
                     // every base type is walked as well. Without this, non-public parameters or
@@ -536,6 +537,12 @@ namespace Velvobex.Portal.Blazor.Pages.Viewers
         /// Automatically cleans up the grid instance when switching pages.
         /// </summary>
         public void Dispose()
+        {
+            Navigation.LocationChanged -= Navigation_LocationChanged;
+            CleanUp();
+        }
+
+        private void CleanUp()
         {
             // The grid is cleaned up only if it has been rendered. Every instance is then flagged
             // with MakeWidget, including on navigation away from edit mode.
