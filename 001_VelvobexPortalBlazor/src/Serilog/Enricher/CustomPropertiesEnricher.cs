@@ -23,8 +23,8 @@ namespace Velvobex.Portal.Blazor.Serilog.Enricher
 
             var authenticationStateProvider = (AuthenticationStateProvider)Program.Host.Services.GetService(typeof(AuthenticationStateProvider));
             var task = authenticationStateProvider.GetAuthenticationStateAsync();
-            // Blocks until the authentication state is available, because Enrich is synchronous.
-            task.Wait();
+            // Enrich is synchronous and cannot block on this runtime, so the user properties are added only once the state is available.
+            if (!task.IsCompletedSuccessfully) return;
 
             logEvent.AddPropertyIfAbsent(propertyFactory.CreateProperty("IsAuthenticated", task.Result.User.Identity.IsAuthenticated));
             // A missing claim yields a null property value instead of a skipped property.
