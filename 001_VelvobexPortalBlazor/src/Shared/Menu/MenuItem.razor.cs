@@ -57,6 +57,7 @@ namespace Velvobex.Portal.Blazor.Shared.Menu
             builder.AddAttribute(6, "ondrop", EventCallback.Factory.Create<DragEventArgs>(this, e => HandleDrop(e, NavigationItem, false)));
             builder.AddAttribute(7, "ondragenter", EventCallback.Factory.Create<DragEventArgs>(this, e => HandleDragEnter(e, NavigationItem, false)));
             builder.AddAttribute(8, "ondragleave", EventCallback.Factory.Create<DragEventArgs>(this, e => HandleDragLeave(e, NavigationItem)));
+            builder.AddAttribute(59, "ondragend", EventCallback.Factory.Create<DragEventArgs>(this, e => HandleDragEnd(e)));
             builder.OpenComponent<UrlWidget>(9);
             builder.AddAttribute(10, "NavigationItem", NavigationItem);
             builder.AddAttribute(11, "ContentItem", ContentItem);
@@ -186,6 +187,12 @@ namespace Velvobex.Portal.Blazor.Shared.Menu
             {
                 draggedModel = target;
             }
+        }
+
+        private void HandleDragEnd(DragEventArgs e)
+        {
+            // A drag that ends without a drop in this menu must not leave its entry behind.
+            draggedModel = null;
         }
 
         private void HandleDragEnter(DragEventArgs e, NavigationModel drop, bool isChild = false)
