@@ -980,7 +980,9 @@ namespace Velvobex.Portal.Blazor.Shared
 			{
 				return;
 			}
-			await HandleSettingsValidSubmit();
+			termsAndConditions = (await Client.GetAsync(new GetTermsAndConditions()))?.TermsAndConditions;
+			StateHasChanged();
+			await modalTermsAndConditions.OpenDialog();
 		}
 
 
