@@ -195,7 +195,7 @@ public class AutoFormModal<TModel> : VelvobexComponentBase where TModel : class,
 
         // Built after the model is settled and grouped by the attribute's Row value.
         properties = typeof(TModel).GetAllProperties().Where(p => p.GetCustomAttribute<AutoFormPropertyAttribute>() is not null)
-                .ToDictionary(p => p.GetCustomAttribute<AutoFormPropertyAttribute>(), p => p).GroupBy(p => p.Key.Row, p => p);
+                .Select(p => new KeyValuePair<AutoFormPropertyAttribute, PropertyInfo>(p.GetCustomAttribute<AutoFormPropertyAttribute>(), p)).GroupBy(p => p.Key.Row, p => p);
 
         // The EditContext must be recreated whenever setRequest is replaced, since the expressions
         // and fields refer to the current instance.
