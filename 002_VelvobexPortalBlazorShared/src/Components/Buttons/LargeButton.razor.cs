@@ -36,7 +36,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Buttons
 
         public void OnClick()
         {
-            if (Clicked.HasDelegate)
+            if (!Disabled && Clicked.HasDelegate)
                 Clicked.InvokeAsync();
         }
 
