@@ -66,6 +66,11 @@ public class MapView : ComponentBase
         return base.SetParametersAsync(parameters);
     }
 
+    protected override void OnInitialized()
+    {
+        SetCenter(Center ?? _center);
+    }
+
     public async Task AddMarker(string key, LatLng latLng, MarkerOptions? options = null)
     {
         // Shapes go onto whatever _map holds. The reference capture in BuildRenderTree swaps the
