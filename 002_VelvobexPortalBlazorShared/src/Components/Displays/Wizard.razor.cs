@@ -85,7 +85,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Displays
         IStringLocalizer<Wizard> T { get; set; }
 
         /// <summary>
-        /// Assigned during rendering, and only when one of Step2 to Step8 is supplied. The
+        /// Set to 1 at the start of each render, then raised for each of Step2 to Step8 supplied. The
         /// Next/Submit toggle below reads it later in the same render.
         /// </summary>
         public int TotalSteps { get; set; }
@@ -104,6 +104,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Displays
         /// </summary>
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
+            TotalSteps = 1;
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "steps-basic wizard clearfix");
             builder.OpenElement(2, "div");
