@@ -21,6 +21,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components
         /// </summary>
         private readonly string uid = Guid.NewGuid().ToString().ToLower().Replace("-", "");
         private string? _id;
+        private DotNetObjectReference<Editor>? _objRef;
         [Inject] private IJSRuntime JSRuntime { get; set; }
         /// <summary>
         /// An explicit Id overrides the generated one. The script finds the textarea by this value.
@@ -42,7 +43,8 @@ namespace Velvobex.Portal.Blazor.Shared.Components
             // Runs once, after the textarea exists in the DOM.
             if (firstRender)
             {
-                await JSRuntime.InvokeVoidAsync("CKEditorInterop.init", Id, DotNetObjectReference.Create(this));
+                _objRef = DotNetObjectReference.Create(this);
+                await JSRuntime.InvokeVoidAsync("CKEditorInterop.init", Id, _objRef);
             }
             await base.OnAfterRenderAsync(firstRender);
         }
@@ -61,6 +63,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components
         {
             // Dispose is synchronous, so the destroy call is started and not awaited.
             _ = JSRuntime.InvokeVoidAsync("CKEditorInterop.destroy", Id);
+            _objRef?.Dispose();
             base.Dispose(disposing);
         }
     }
