@@ -13,7 +13,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Grids.Columns
     /// Grid column whose cells hold caller-supplied content; the header can sort on click and be
     /// widened by dragging its inner handle.
     /// </summary>
-    public class CustomColumn<TModel, TProperty> : CustomColumnType<TModel, TProperty>
+    public class CustomColumn<TModel, TProperty> : CustomColumnType<TModel, TProperty>, IDisposable
     {
         private readonly Guid _id = Guid.NewGuid();
         private DotNetObjectReference<CustomColumn<TModel, TProperty>> _instance;
