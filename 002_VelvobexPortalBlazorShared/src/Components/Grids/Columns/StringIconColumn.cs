@@ -13,7 +13,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Grids.Columns
     /// Column showing a Font Awesome icon per row, taken from a string property, with a sortable
     /// and resizable header.
     /// </summary>
-    public class StringIconColumn<TModel> : StringIconColumnType<TModel>
+    public class StringIconColumn<TModel> : StringIconColumnType<TModel>, IDisposable
     {
         private readonly Guid _id = Guid.NewGuid();
         private DotNetObjectReference<StringIconColumn<TModel>> _instance;
@@ -65,8 +65,8 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Grids.Columns
                 return;
             }
 
-            // Keyed by GetName here, whereas the header class looks up GetPropertyName.
-            await this.QueryGrid.HeaderContext[this.GetName()].OnClick();
+            // Keyed by GetPropertyName, matching the header class lookup.
+            await this.QueryGrid.HeaderContext[this.GetPropertyName()].OnClick();
         }
 
         private async Task StartResize(MouseEventArgs e)
