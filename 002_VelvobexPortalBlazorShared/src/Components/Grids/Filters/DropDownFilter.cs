@@ -231,12 +231,16 @@ public class DropDownFilter<TModel, TGridModel> : VelvobexComponentBase, IDropDo
     /// </summary>
     private async void OnModelFilterSelected(TModel model)
     {
-        await QueryGrid.FilterContext[$"{Name}IdIn"].ToggleFilter(GetId(model), true);
+        await QueryGrid.FilterContext[$"{Name}IdIn"].ToggleFilter(GetId(model), false);
 
         _selectedIds = GetSelectedIds();
 
         // Children reload straight away with the new selection before OnSelect is told.
         await RefreshChildren();
+
+        // The grid is queried only once the children have dropped ids they no longer offer.
+        await QueryGrid.FilterContext[$"{Name}IdIn"].ToggleFilter(GetId(model), false);
+        await QueryGrid.FilterContext[$"{Name}IdIn"].ToggleFilter(GetId(model), true);
         
         if (OnSelect != null)
         {
