@@ -54,9 +54,13 @@ public class PropertyColumnType<TModel, TPropertyType> : ColumnBase<TModel>,
         // Traverse the expression tree to get the property access
         var propertyAccessors = new List<MemberExpression>();
         Expression expr = property.Body;
+        while (expr is UnaryExpression { NodeType: ExpressionType.Convert or ExpressionType.ConvertChecked } unary)
+        {
+            expr = unary.Operand;
+        }
 
         // The loop stops at the first non-member node (normally the lambda parameter), so a
-        // converted or method-call body leaves the chain empty or partial.
+        // method-call body leaves the chain empty or partial.
         while (expr is MemberExpression member)
         {
             propertyAccessors.Add(member);
