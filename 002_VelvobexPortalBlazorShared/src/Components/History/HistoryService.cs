@@ -11,13 +11,14 @@ namespace Velvobex.Portal.Blazor.Shared.Components.History
     {
         private IJSRuntime runtime;
         private IJSObjectReference module;
+        private Task configureTask;
         private IWebAssemblyHostEnvironment hostEnvironment;
 
         public HistoryService(IJSRuntime runtime, IWebAssemblyHostEnvironment hostEnvironment)
         {
             this.runtime = runtime;
             this.hostEnvironment = hostEnvironment;
-            Configure();
+            configureTask = Configure();
         }
 
         public async Task Configure()
@@ -29,6 +30,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.History
 
         public async Task SetPreventNavigation(bool preventNavigation)
         {
+            await configureTask;
             await module.InvokeVoidAsync("setShouldPreventNavigation", preventNavigation);
         }
     }
