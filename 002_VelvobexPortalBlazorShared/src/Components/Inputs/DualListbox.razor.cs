@@ -229,8 +229,7 @@ public class DualListbox<TValue> : ComponentBase
 	{
 		// Pending unassignments are discarded below. This is because after "move all" every
 		// visible item is on the assigned side.
-		_toAssignList.Clear();
-		_toAssignList = RemoveHiddenItems(UnassignedList, true);
+		_toAssignList.AddRange(RemoveHiddenItems(UnassignedList, true).Where(item => !_readOnlyItems.Contains(ItemId(item))));
 		foreach (var item in _toAssignList)
 		{
 			if (!AssignedList.Any(m => IsInstance(m, item)) && !_readOnlyItems.Contains(ItemId(item)))
@@ -303,8 +302,7 @@ public class DualListbox<TValue> : ComponentBase
 	/// </summary>
 	private async Task UnassignAllItems()
 	{
-		_toUnassignList.Clear();
-		_toUnassignList = RemoveHiddenItems(AssignedList, false);
+		_toUnassignList.AddRange(RemoveHiddenItems(AssignedList, false).Where(item => !_readOnlyItems.Contains(ItemId(item))));
 		foreach (var item in _toUnassignList)
 		{
 			if (!UnassignedList.Any(m => IsInstance(m, item)) && !_readOnlyItems.Contains(ItemId(item)))

@@ -1,5 +1,6 @@
 using Bunit;
 using Velvobex.Portal.Blazor.Modals.Administration.Security;
+using Velvobex.Portal.Blazor.Shared.Components.Inputs;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Models;
 using Velvobex.Portal.ServiceModel.Domain.Authentication.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Authorisation.Queries;
@@ -66,6 +67,24 @@ public class RolesTests : AssignmentContext
         Assert.Equal("Open work orders", Assert.Single(reports.Results).Name);
         var roles = await Client.GetAsync(new GetRolesByResource { Assigned = true, SelectedResourceId = reports.Results[0].Id });
         Assert.Equal("Site Manager", Assert.Single(roles.Results).Name);
+    }
+
+    [Fact]
+    public async Task A_user_moved_before_move_all_stays_assigned()
+    {
+        await Open<RolesModal>();
+        await Shows("Site Manager");
+
+        await Act(() => Host.FindAll("tr").First(r => r.TextContent.Contains("Site Manager")).DoubleClickAsync(new()));
+        await Shows("Assigned Users");
+        await Click("Assigned Users", "a.nav-link");
+        await Assign<UserModel>("Wes Client [webclient@velvobex.test]");
+        await Act(() => Host.FindComponent<DualListbox<UserModel>>().Find("button[title='Move all']").ClickAsync(new()));
+        await Click("Save", "button.btn-success");
+
+        await Hides("Assigned Users");
+        var users = await Client.GetAsync(new GetUsersByRole { Assigned = true, RoleId = SiteManager });
+        Assert.Contains("Wes Client", users.Results.Select(u => u.FullName));
     }
 
     [Fact]
