@@ -154,6 +154,12 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Inputs
                     return;
                 }
 
+                if (file.Size > MaxFileSize)
+                {
+                    _errors.Add($"Error: File too large, maximum upload size is {MaxFileSize / 1000f / 1000f} Mb");
+                    return;
+                }
+
                 // _ImageExtensions is upper case because it is compared with the upper-cased
                 // extension.
                 if (_ImageExtensions.Contains(Path.GetExtension(file.Name).ToUpper()))
