@@ -224,8 +224,8 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Inputs
             get => FormatValueAsString(CurrentEndDate)!;
             set
             {
-                // This clears messages for both fields, including a start-date error.
-                _parsingValidationMessages?.Clear();
+                // This clears only the end-date messages, so a start-date error stays.
+                _parsingValidationMessages?.Clear(EndDateFieldIdentifier);
 
                 bool parsingFailed;
 
@@ -408,6 +408,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Inputs
             {
                 EditContext.OnValidationStateChanged -= _validationStateChangedHandler;
             }
+            _this?.Dispose();
             Dispose(true);
         }
 
