@@ -41,8 +41,11 @@ public class InputHtml : InputTextArea
     /// </summary>
     protected override void Dispose(bool disposing)
     {
-        JsRuntime.InvokeVoidAsync("CKEditorInterop.destroy", _ref);
-        _ref.Dispose();
+        if (_ref != null)
+        {
+            JsRuntime.InvokeVoidAsync("CKEditorInterop.destroy", _ref);
+            _ref.Dispose();
+        }
 
         base.Dispose(disposing);
     }
