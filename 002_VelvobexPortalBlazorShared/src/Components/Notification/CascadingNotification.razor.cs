@@ -113,11 +113,13 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Notification
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread every 100 ms: it starts bar animations, drops expired
-        /// pop-ups and rescales the rest.
+        /// Fires on a thread-pool thread every 100 ms and runs its work on the renderer's
+        /// dispatcher: it starts bar animations, drops expired pop-ups and rescales the rest.
         /// </summary>
         private async void TimerEvent(object stateInfo)
         {
+            await InvokeAsync(async () =>
+            {
             var render = false;
             var reset = false;
 
@@ -159,11 +161,12 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Notification
                 StateHasChanged();
 
             // The timer is dropped once the queue is empty; the next pop-up creates a new one.
-            if (_notifications.Any() == false)
+            if (_notifications.Any() == false && timer != null)
             {
                 await timer.DisposeAsync();
                 timer = null;
             }
+            });
         }
     }
 }
