@@ -47,17 +47,19 @@ namespace Velvobex.Portal.Blazor.Shared.Components.RootComponent
             await InvokeAsync(StateHasChanged);
         }
 
-        private int index = 0;
         private async Task<RenderFragment> RootComponent_OnInstanceAddedAsync(Type obj, object parameters)
         {
+            // The key keeps each hosted component's instance when an earlier one is removed.
+            var key = new object();
             RenderFragment modalContent = new RenderFragment(builder =>
             {
-                builder.OpenComponent(index++, obj);
+                builder.OpenComponent(0, obj);
+                builder.SetKey(key);
                 // Each public property of parameters becomes a component parameter with the same
                 // name. A null parameters throws when the fragment renders.
                 foreach (PropertyInfo property in parameters.GetType().GetProperties())
                 {
-                    builder.AddAttribute(index++, property.Name, property.GetValue(parameters));
+                    builder.AddAttribute(1, property.Name, property.GetValue(parameters));
                 }
                 builder.CloseComponent();
             });
