@@ -178,6 +178,8 @@ namespace Velvobex.Portal.Blazor.Shared.Components.TourGuide
 
         public async ValueTask DisposeAsync()
         {
+            ((Services.TourGuideService)TourGuideService).OnTourInstanceAdded -= Update;
+            ((Services.TourGuideService)TourGuideService).OnTourStarted -= Start;
             if (module is not null)
             {
                 await module.DisposeAsync();
@@ -222,10 +224,10 @@ namespace Velvobex.Portal.Blazor.Shared.Components.TourGuide
             if (horizontal_scrollsize > 0)
             {
                 // determine scroll speed
-                var scrollspeed = Convert.ToInt32(tour.Position.ViewHeight / tour.Position.Top);
+                var scrollspeed = tour.Position.ViewHeight / tour.Position.Top;
                 // Example: scroll size 600 with ratio 3 gives a yOffset of 200, which becomes 170
                 // after the 30 px gap is taken off.
-                yOffset = horizontal_scrollsize / scrollspeed;
+                yOffset = Convert.ToInt32(horizontal_scrollsize / scrollspeed);
                 if (yOffset > breathspace && yOffset != horizontal_scrollsize)
                 {
                     yOffset = yOffset - breathspace;
