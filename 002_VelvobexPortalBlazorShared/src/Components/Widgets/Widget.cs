@@ -17,6 +17,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Widgets
     public class Widget : ComponentBase
     {
         private bool loaded;
+        private bool registered;
         private bool shouldRender = true;
         private DotNetObjectReference<Widget> _this;
 
@@ -154,8 +155,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Widgets
         {
             this.authenticationState = await this.AuthenticationStateProvider.GetAuthenticationStateAsync();
             // Reading .Value on the nullable result throws if User is null. IsAuthenticated is set
-            // only here; the state-changed handler below updates authenticationState but not this
-            // flag.
+            // here and updated again by the state-changed handler below.
             IsAuthenticated = (this.authenticationState.User?.Identity.IsAuthenticated).Value;
             this.AuthenticationStateProvider.AuthenticationStateChanged += AuthenticationStateProvider_AuthenticationStateChanged;
         }
@@ -194,7 +194,8 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Widgets
         private async void AuthenticationStateProvider_AuthenticationStateChanged(Task<AuthenticationState> task)
         {
             this.authenticationState = await task;
-            this.StateHasChanged();
+            IsAuthenticated = this.authenticationState.User?.Identity?.IsAuthenticated ?? false;
+            await this.InvokeAsync(this.StateHasChanged);
         }
 
         public async Task OnRefreshAsync(bool stateHasChanged = true)
@@ -227,11 +228,12 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Widgets
             // without rendering.
             if (Element.Id != null)
             {
-                // Registration runs on the first render and again whenever the instance asks for
-                // it through MakeWidget. The flag is cleared before the await so a render
-                // triggered during the call does not register the widget twice.
-                if (firstRender || this.WidgetInstance.MakeWidget)
+                // Registration runs on the first render that captures the element and again
+                // whenever the instance asks for it through MakeWidget. The flag is cleared before
+                // the await so a render triggered during the call does not register the widget twice.
+                if (!registered || this.WidgetInstance.MakeWidget)
                 {
+                    registered = true;
                     _this = DotNetObjectReference.Create(this);
                     this.WidgetInstance.MakeWidget = false;
                     await this.GridStack.MakeWidget(id, _this, true, Element);
