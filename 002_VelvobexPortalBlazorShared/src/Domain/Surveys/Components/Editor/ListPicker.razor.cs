@@ -50,7 +50,7 @@ public class ListPicker : SurveyEditingBase
                     content.CloseComponent();
                 }
             }
-            else if (answer.Value_Int.HasValue)
+            else
             {
                 content.OpenComponent<DynamicSelect<QuestionOption>>(21);
                 content.AddAttribute(22, "FieldName", "selectedParsedOption");
@@ -132,7 +132,7 @@ public class ListPicker : SurveyEditingBase
         // Value becomes e.g. "a,b" for two items; Value_Guid takes the first item's Guid, which
         // SetDataBountListItem then checks against the list.
         this.answer.Value = items.Select(x => x.Value).Join(",");
-        this.answer.Value_Guid = Guid.Parse(items.FirstOrDefault().Value);
+        this.answer.Value_Guid = items.Count > 0 ? (Guid?)Guid.Parse(items[0].Value) : null;
         SetDataBountListItem();
 
         UpdateAnswer(answer);
