@@ -77,13 +77,18 @@ public class Rad : SurveyEditingBase
         else
         {
             answer.Value = selectedOption.Value;
-            // Non-numeric option values set only Value and leave the numeric fields holding their
-            // previous values.
+            // Non-numeric option values set only Value and clear the numeric fields.
             if (int.TryParse(this.answer.Value, out int value))
             {
                 answer.Value_Decimal = value;
                 answer.Value_Int = value;
                 answer.Value_Long = value;
+            }
+            else
+            {
+                answer.Value_Decimal = null;
+                answer.Value_Int = null;
+                answer.Value_Long = null;
             }
         }
 
