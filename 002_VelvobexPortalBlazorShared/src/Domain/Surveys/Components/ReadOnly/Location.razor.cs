@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -75,8 +76,8 @@ namespace Velvobex.Portal.Blazor.Shared.Domain.Surveys.Components.ReadOnly
                 // fewer than three parts throws an IndexOutOfRangeException, and non-numeric parts
                 // throw a FormatException.
                 var splits = answer.Value.Split('|');
-                latitude = (float)Convert.ToDouble(splits[0]);
-                longitude = (float)Convert.ToDouble(splits[1]);
+                latitude = (float)Convert.ToDouble(splits[0], CultureInfo.InvariantCulture);
+                longitude = (float)Convert.ToDouble(splits[1], CultureInfo.InvariantCulture);
                 dateTime = splits[2];
             }
             base.OnInitialized();
