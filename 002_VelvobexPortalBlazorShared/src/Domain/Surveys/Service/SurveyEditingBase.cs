@@ -28,16 +28,23 @@ public class SurveyEditingBase : VelvobexComponentBase
 
     public async void UpdateAnswer(SurveyAnswerModel answer)
     {
-        await Console.Out.WriteLineAsync(answer.Id + " Updated");
-        await Client.PostAsync(new UpdateSurveyAnswer
+        try
         {
-            Answer = answer,
-            Question = question,
-        });
-        // Recomputed after the post so the required flags follow the value just saved.
-        SetNotesRequired();
-        SetPictureRequired();
-        StateHasChanged();
+            await Console.Out.WriteLineAsync(answer.Id + " Updated");
+            await Client.PostAsync(new UpdateSurveyAnswer
+            {
+                Answer = answer,
+                Question = question,
+            });
+            // Recomputed after the post so the required flags follow the value just saved.
+            SetNotesRequired();
+            SetPictureRequired();
+            StateHasChanged();
+        }
+        catch (Exception ex)
+        {
+            await Console.Out.WriteLineAsync(answer?.Id + " Update failed: " + ex.Message);
+        }
     }
 
     public async void UpdatePicture(string surveyAnswerId, string surveyHeaderId, byte[] picture)
