@@ -211,7 +211,7 @@ namespace Velvobex.Portable.Database
             _serviceProvider.GetService<IBlobRepository>().SetTemporaryBlob(connection, tempKey, stream);
             // Only seekable streams are cached. The position is saved and restored so the caller's
             // read position does not change.
-            if (stream != null && stream.Length < _cachedSize && stream.CanSeek)
+            if (stream != null && stream.CanSeek && stream.Length < _cachedSize)
             {
                 using (var memStream = new MemoryStream())
                 {
