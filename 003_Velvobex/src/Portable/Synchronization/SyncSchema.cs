@@ -151,7 +151,7 @@ public class SyncSchemaColumn
         {
             if (Relationship == ColumnRelationship.Parent)
             {
-                if (InternalDataType.ToUpper() == "ONE" && ReferenceTableId != null)
+                if (InternalDataType?.ToUpper() == "ONE" && ReferenceTableId != null)
                 {
                     return true;
                 }
