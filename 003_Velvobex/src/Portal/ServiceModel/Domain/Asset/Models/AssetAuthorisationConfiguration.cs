@@ -57,7 +57,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Asset.Models
                     Transitions = new AssetStatusTransition[]
                     {
                         new AssetStatusTransition { AvailableToRole = "Asset Authorisation Primary Contractor", TargetStatus = AssetStatus.Accepted, Name = "Accept Changes", Approval = true, Decommission = AssetDecommission.NonDecommissionOnly },
-                        new AssetStatusTransition { AvailableToRole = "Asset Authorisation Primary Contractor", TargetStatus = AssetStatus.Accepted, Name = "Approve Decommission", Decommission = AssetDecommission.DecommissionOnly },
+                        new AssetStatusTransition { AvailableToRole = "Asset Authorisation Primary Contractor", TargetStatus = AssetStatus.Accepted, Name = "Approve Decommission", Approval = true, Decommission = AssetDecommission.DecommissionOnly },
                         new AssetStatusTransition { AvailableToRole = "Asset Authorisation Primary Contractor", TargetStatus = AssetStatus.Active, Name = "Reject and Assign to Mobile Device", Approval = false, Hidden = true }
                     }
                 },
