@@ -10,6 +10,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.ExternalDocument.Queries;
 /// ServiceStack binds the {id} route variable to Id case-insensitively. The response is a raw HTTP
 /// result rather than a query wrapper.
 /// </summary>
+[ServiceStack.Velvobex.Authenticate]
 [Route("/ExternalDocument/Download/{id}", "GET")]
 public class DownloadExternalDocument : IReturn<IHttpResult>
 {
