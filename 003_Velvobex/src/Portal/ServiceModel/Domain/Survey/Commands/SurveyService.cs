@@ -132,10 +132,10 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Commands
     [RequiresAnyRole("GodMode", "KingMode", "Administrator", "Portal Designer")]
     public class CreateUpdateHomeItem : UserBoundPortalCommand
     {
-        [ValidateNotEmpty, ValidateMinimumLength(1), ValidateMaximumLength(256), ValidateRegularExpression(@"[\w\d\s]*$", Message = "'Title' contains invalid characters.")]
+        [ValidateNotEmpty, ValidateMinimumLength(1), ValidateMaximumLength(256), ValidateRegularExpression(@"^[\w\d\s]*$", Message = "'Title' contains invalid characters.")]
         public string Title { get; set; }
 
-        [DisplayName("Help Text"), ValidateMaximumLength(256), ValidateRegularExpression(@"[\w\d\s]*$", Message = "'Help Text' contains invalid characters.")]
+        [DisplayName("Help Text"), ValidateMaximumLength(256), ValidateRegularExpression(@"^[\w\d\s]*$", Message = "'Help Text' contains invalid characters.")]
         public string HelpText { get; set; }
 
         public Guid? SurveyTemplateId { get; set; }
