@@ -37,8 +37,8 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
         public string FontFamily { get; set; }
 
         /// <summary>
-        /// Changing the flag in either direction sets FontFamily to "icomoon", including when it is
-        /// switched off. Setting it to its current value leaves FontFamily as it is.
+        /// Switching the flag on sets FontFamily to "icomoon", and switching it off clears that
+        /// value. Setting it to its current value leaves FontFamily as it is.
         /// </summary>
         public bool IsFontIcon
         {
@@ -47,7 +47,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
             {
                 if (value != _isFontIcon)
                 {
-                    FontFamily = "icomoon";
+                    FontFamily = value ? "icomoon" : (FontFamily == "icomoon" ? string.Empty : FontFamily);
                 }
 
                 _isFontIcon = value;
@@ -268,7 +268,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
 
             // Property names become the keys. Renaming a property changes the key it is written
             // under, while Deserialize still reads the names passed to GetConfigValue, which for
-            // WPLabelOnTop differs from LabelOnTopWp.
+            // LabelOnTopWp include the older key WPLabelOnTop.
             var allProperties = GetType()
                 .GetProperties()
                 .Where(p => p.CanWrite && !p.GetCustomAttributes(typeof(IgnoreAttribute), true).Any())
@@ -375,7 +375,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
             // Booleans parse as true only for a case-insensitive "true". Anything else, including
             // a missing key, gives false.
             LabelOnTop = GetConfigValue(nameof(LabelOnTop)).ToLowerInvariant() == "true";
-            LabelOnTopWp = GetConfigValue("WPLabelOnTop").ToLowerInvariant() == "true";
+            LabelOnTopWp = GetConfigValue("WPLabelOnTop", GetConfigValue(nameof(LabelOnTopWp))).ToLowerInvariant() == "true";
 
             TableName = GetConfigValue(nameof(TableName));
             // Data binding depends on TableName, so this must run before the IsDataBound block
@@ -524,16 +524,15 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
             var options = GetOptions(GetConfigValue(nameof(Options)));
             if (options != null)
             {
-                // Each option is "text|value|colour|addNew|confirmation". Empty fields are removed
-                // before positions are read, so an empty value shifts the colour into the value
-                // slot. The addNew flag is stored by appending " and Create New" to the value,
+                // Each option is "text|value|colour|addNew|confirmation". Empty fields keep their
+                // positions, so an empty colour does not shift later fields.
+                // The addNew flag is stored by appending " and Create New" to the value,
                 // which QuestionOption.Serialize strips back off. For example, "Yes|Y||True" gives
                 // Value "Y and Create New".
                 Options = options.Select(o =>
                     {
-                        // An option that is only "|" splits to an empty array, and indexing [0]
-                        // then throws.
-                        var optionsArray = o.Split('|', StringSplitOptions.RemoveEmptyEntries);
+                        // An option that is only "|" gives empty text and value.
+                        var optionsArray = o.Split('|');
                         string optionText = optionsArray[0];
                         string optionValue = optionsArray.Length > 1 ? optionsArray[1] : null;
                         string colour = optionsArray.Length > 2 ? optionsArray[2] : null;
