@@ -66,9 +66,9 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
             // not searched.
             foreach (var child in this)
             {
-                // Throws if a child's Children is null; FixRelationships fills it only for
+                // A child with null Children is skipped; FixRelationships fills it only for
                 // questions that can have children.
-                var result = child.Children.FindQuestion(id);
+                var result = child.Children?.FindQuestion(id);
 
                 if (result != null)
                 {
@@ -267,14 +267,15 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
         public IEnumerable<SurveyQuestionModel> GetChanges(bool copy = true)
         {
             // Union removes duplicates by reference equality unless the type overrides Equals.
-            // Child changes are always copies, because GetChangedChildren calls GetChanges with
-            // its default.
+            // Child changes are gathered as live questions and copied here with the direct
+            // members when copy is set.
             var changes = this.Where(q => q.Deleted || q.HasChanges)
+                .Union(this.SelectMany(q => GetChangedChildren(q)))
                 .Select(q => copy ? q.CreateCopy() : q)
-                .Union(this.SelectMany(q => GetChangedChildren(q)));
+                .ToList();
 
-            // The query is lazy, so each enumeration builds fresh copies. Nulling Children here
-            // affects only that pass, not the copies a caller later enumerates.
+            // The result is built once, so the copies a caller receives are the ones whose
+            // Children are nulled here.
             if (copy)
             {
                 foreach (var change in changes.Where(q => q.Children != null))
@@ -362,7 +363,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
             // A null question or null Children counts as having no changes.
             return q == null || q.Children == null
                 ? new List<SurveyQuestionModel>()
-                : q.Children.GetChanges();
+                : q.Children.GetChanges(false);
         }
 
         /// <summary>
