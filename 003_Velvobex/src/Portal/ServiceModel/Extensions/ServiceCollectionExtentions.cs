@@ -45,15 +45,19 @@ public static class ServiceCollectionExtentions
         bool additionalRegisterTypesByThemself = false,
         ServiceLifetime lifetime = ServiceLifetime.Transient)
     {
-        // Unlike AddAllTypes there is no abstract check here, so an abstract implementer would
-        // also be registered.
+        // As in AddAllTypes, abstract implementers are skipped because the container cannot
+        // construct them.
         var allTypes = assemblies
             .SelectMany(a => a.DefinedTypes
-                .Where(x => x.GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == t)));
+                .Where(x => !x.IsAbstract && x.GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == t)));
 
         foreach (var type in allTypes)
         {
-            services.Add(new ServiceDescriptor(t, type, lifetime));
+            if (type.IsGenericTypeDefinition)
+                services.Add(new ServiceDescriptor(t, type, lifetime));
+            else
+                foreach (var i in type.GetInterfaces().Where(i => i.IsGenericType && i.GetGenericTypeDefinition() == t))
+                    services.Add(new ServiceDescriptor(i, type, lifetime));
 
             if (additionalRegisterTypesByThemself)
                 services.Add(new ServiceDescriptor(type, type, lifetime));
