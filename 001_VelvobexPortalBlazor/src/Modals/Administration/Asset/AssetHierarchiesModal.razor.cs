@@ -230,9 +230,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Asset
                   UseStandardModal = true
               }).Result;
 
-            // The dialog result is cast straight to bool. The delete only runs when the user
+            // The dialog result is checked against true. The delete only runs when the user
             // confirmed.
-            if ((bool)prompt.Data)
+            if (prompt.Data is true)
             {
                 // Earlier messages are cleared first, so the summary only shows the errors from
                 // this delete attempt.

@@ -248,9 +248,8 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Document
             });
             var result = await confirmation.Result;
 
-            // result.Data is cast straight to bool, so the confirm modal must always return a
-            // bool; null or another type throws here.
-            if ((bool)result.Data)
+            // result.Data is checked against true, so a dismissed confirm modal counts as No.
+            if (result.Data is true)
             {
                 // Clears errors from an earlier attempt so the summary shows only the outcome of
                 // this delete.

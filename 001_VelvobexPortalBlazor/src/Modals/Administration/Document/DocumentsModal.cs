@@ -540,10 +540,10 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Document
         private async Task OnDeleteDocument(DocumentsModel document)
         {
             // ConfirmModal asks the question with Yes and No.
-            // The result's Data is then read as a bool, so the modal must return one.
+            // The result's Data is then checked against true, so a dismissed modal counts as No.
             var modal = Modal.Show<ConfirmModal>("Confirm Cancellation", new { Message = T["DeleteDocumentWarning|Are you sure you want to delete this document?"].Value, UseStandardModal = true });
 
-            if ((bool)(await modal.Result).Data)
+            if ((await modal.Result).Data is true)
             {
                 // Errors from a previous action are cleared before the new attempt, so only this
                 // delete's errors remain visible.

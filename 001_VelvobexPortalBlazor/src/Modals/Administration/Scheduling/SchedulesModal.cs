@@ -424,7 +424,7 @@ public class SchedulesModal : AdministrationComponent
             Message = (string)T["DeleteScheduleWarningMessage|This will be permanently deleted and cannot be recovered"],
             UseStandardModal = true
         }).Result;
-        if (!(bool)result.Data) return;
+        if (result.Data is not true) return;
         // Errors from an earlier delete are cleared first, so the summary only shows the outcome
         // of this attempt.
         _errorSummary.ClearErrors();

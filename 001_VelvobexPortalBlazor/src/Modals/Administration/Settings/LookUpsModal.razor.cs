@@ -78,9 +78,8 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
 
             var result = await modal.Result;
 
-            // Data is cast straight to bool, so the confirm dialog must always return a bool
-            // result.
-            if ((bool)result.Data)
+            // Data is checked against true, so a dismissed confirm dialog counts as No.
+            if (result.Data is true)
             {
                 // Earlier errors are cleared before the attempt, so only the outcome of this
                 // delete is shown.

@@ -533,9 +533,9 @@ namespace Velvobex.Portal.Blazor.Modals.Administration.Settings
                     UseStandardModal = true
                 }).Result;
 
-                // Data is cast straight to bool, so the confirm modal must always return a boolean
-                // result. Saving goes ahead only when the user confirms.
-                if ((bool)result.Data)
+                // Data is checked against true, so a dismissed confirm modal counts as No. Saving
+                // goes ahead only when the user confirms.
+                if (result.Data is true)
                 {
                     ValidSubmit = true;
                 }
