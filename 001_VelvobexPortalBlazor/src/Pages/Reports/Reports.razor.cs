@@ -227,11 +227,11 @@ namespace Velvobex.Portal.Blazor.Pages.Reports
                     builder.AddAttribute(82, "class", "text-center");
 
                     // Font Awesome is used when there is no icon or it is not an IcoMoon icon.
-                    // With no icon the class becomes "far fa-4x fa-file mb-3".
-                    if (report.Config.Icon == null || !report.Config.IsIcoMoon)
+                    // With no icon, or no Config, the class becomes "far fa-4x fa-file mb-3".
+                    if (report.Config?.Icon == null || !report.Config.IsIcoMoon)
                     {
                         builder.OpenElement(83, "i");
-                        builder.AddAttribute(84, "class", "far fa-4x fa-" + (report.Config.Icon ?? "file") + " mb-3");
+                        builder.AddAttribute(84, "class", "far fa-4x fa-" + (report.Config?.Icon ?? "file") + " mb-3");
                         builder.CloseElement();
                     }
                     else
