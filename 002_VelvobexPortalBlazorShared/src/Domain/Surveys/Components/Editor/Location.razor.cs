@@ -1,3 +1,4 @@
+using System.Globalization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -68,8 +69,8 @@ public class Location : VelvobexComponentBase
         if (answer != null && answer != null && !string.IsNullOrWhiteSpace(answer.Value))
         {
             var arr = answer.Value.Split('|');
-            latitude = (float)Convert.ToDouble(arr[0]);
-            longitude = (float)Convert.ToDouble(arr[1]);
+            latitude = (float)Convert.ToDouble(arr[0], CultureInfo.InvariantCulture);
+            longitude = (float)Convert.ToDouble(arr[1], CultureInfo.InvariantCulture);
             dateTime = arr[2];
         }
         base.OnInitialized();
