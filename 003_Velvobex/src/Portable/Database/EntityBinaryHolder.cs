@@ -167,8 +167,8 @@ namespace Velvobex.Portable.Database
                 return blobRepo.GetTemporaryBlobStream(connection, tempKey);
 
             var stream = blobRepo.GetEntityBlobStream(connection, id, tableName, columnName);
-            log.Verbose("Blob loaded with length of {0} and temp key {1}.", stream == null ? "null" : stream.Length.ToString(), tempKey ?? "null");
-            if (stream != null && stream.Length < _cachedSize)
+            log.Verbose("Blob loaded with length of {0} and temp key {1}.", stream == null ? "null" : stream.CanSeek ? stream.Length.ToString() : "unknown", tempKey ?? "null");
+            if (stream != null && stream.CanSeek && stream.Length < _cachedSize)
             {
                 using (var memStream = new MemoryStream())
                 {
