@@ -139,11 +139,7 @@ namespace Velvobex.Portal.ServiceModel.Synchronization
 
         public bool IsPrimaryKey => PrimaryKeyOrdinal.HasValue;
 
-        /// <summary>
-        /// ToUpper throws when InternalDataType is null and the column is a Parent, since the check
-        /// runs before IsDynamicOne.
-        /// </summary>
-        public bool IsParent => Relationship == ColumnRelationship.Parent && (InternalDataType.ToUpper() == "ONE" && ReferenceTableId.HasValue || IsDynamicOne);
+        public bool IsParent => Relationship == ColumnRelationship.Parent && (InternalDataType?.ToUpper() == "ONE" && ReferenceTableId.HasValue || IsDynamicOne);
 
         /// <summary>
         /// An 8-byte binary column is handled as a row version, like timestamp, and so is
