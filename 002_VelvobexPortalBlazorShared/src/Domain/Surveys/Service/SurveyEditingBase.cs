@@ -49,13 +49,20 @@ public class SurveyEditingBase : VelvobexComponentBase
 
     public async void UpdatePicture(string surveyAnswerId, string surveyHeaderId, byte[] picture)
     {
-        await Console.Out.WriteLineAsync(surveyAnswerId + " Updated");
-        await Client.PostAsync(new CreateUpdateSurveyAnswerPicture
+        try
         {
-            SurveyAnswerId = surveyAnswerId,
-            SurveyHeaderId = surveyHeaderId,
-            Picture = picture
-        });
+            await Console.Out.WriteLineAsync(surveyAnswerId + " Updated");
+            await Client.PostAsync(new CreateUpdateSurveyAnswerPicture
+            {
+                SurveyAnswerId = surveyAnswerId,
+                SurveyHeaderId = surveyHeaderId,
+                Picture = picture
+            });
+        }
+        catch (Exception ex)
+        {
+            await Console.Out.WriteLineAsync(surveyAnswerId + " Update failed: " + ex.Message);
+        }
     }
 
     /// <summary>
