@@ -23,8 +23,8 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Buttons
 
         public void OnClick()
         {
-            // Without a handler, a click does nothing.
-            if (Clicked.HasDelegate)
+            // Without a handler, or while disabled, a click does nothing.
+            if (!Disabled && Clicked.HasDelegate)
                 Clicked.InvokeAsync();
         }
 
@@ -33,7 +33,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Buttons
             builder.OpenElement(0, "span");
             builder.AddAttribute(1, "type", "button");
             builder.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClick()));
-            // Disabled is only passed as an attribute on the span; clicks still reach OnClick.
+            // Disabled is passed as an attribute on the span; OnClick ignores clicks while it is set.
             builder.AddAttribute(3, "disabled", Disabled);
             builder.AddAttribute(4, "class", $"badge badge-{Colour}");
             builder.AddContent(5, ChildContent);
