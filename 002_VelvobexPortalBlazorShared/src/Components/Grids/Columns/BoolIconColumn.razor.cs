@@ -13,7 +13,7 @@ using ServiceStack;
 
 namespace Velvobex.Portal.Blazor.Shared.Components.Grids.Columns;
 
-public class BoolIconColumn<TModel> : BoolIconColumnType<TModel>
+public class BoolIconColumn<TModel> : BoolIconColumnType<TModel>, IDisposable
 {
     private DotNetObjectReference<BoolIconColumn<TModel>>? _instance;
     private bool _resized;
