@@ -66,7 +66,7 @@ public class Location : VelvobexComponentBase
     /// </summary>
     protected override void OnInitialized()
     {
-        if (answer != null && answer != null && !string.IsNullOrWhiteSpace(answer.Value))
+        if (answer != null && !string.IsNullOrWhiteSpace(answer.Value))
         {
             var arr = answer.Value.Split('|');
             latitude = (float)Convert.ToDouble(arr[0], CultureInfo.InvariantCulture);

@@ -70,7 +70,7 @@ namespace Velvobex.Portal.Blazor.Shared.Domain.Surveys.Components.ReadOnly
         /// </summary>
         protected override void OnInitialized()
         {
-            if (answer != null && answer != null && !string.IsNullOrWhiteSpace(answer.Value))
+            if (answer != null && !string.IsNullOrWhiteSpace(answer.Value))
             {
                 // Expects the format "lat|lon|datetime", for example "51.5|-0.12|…". A value with
                 // fewer than three parts throws an IndexOutOfRangeException, and non-numeric parts
