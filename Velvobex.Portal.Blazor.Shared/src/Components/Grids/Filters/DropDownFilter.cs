@@ -239,8 +239,7 @@ public class DropDownFilter<TModel, TGridModel> : VelvobexComponentBase, IDropDo
         await RefreshChildren();
 
         // The grid is queried only once the children have dropped ids they no longer offer.
-        await QueryGrid.FilterContext[$"{Name}IdIn"].ToggleFilter(GetId(model), false);
-        await QueryGrid.FilterContext[$"{Name}IdIn"].ToggleFilter(GetId(model), true);
+        await QueryGrid.FilterContext.Refresh();
         
         if (OnSelect != null)
         {
