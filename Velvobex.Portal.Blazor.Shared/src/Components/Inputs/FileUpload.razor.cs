@@ -154,6 +154,9 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Inputs
                     return;
                 }
 
+                // The size is checked before reading because OpenReadStream throws on a file larger
+                // than the limit it is given. The message divides by 1000, so the default limit
+                // reads as 26.2144 Mb.
                 if (file.Size > MaxFileSize)
                 {
                     _errors.Add($"Error: File too large, maximum upload size is {MaxFileSize / 1000f / 1000f} Mb");
@@ -166,14 +169,6 @@ namespace Velvobex.Portal.Blazor.Shared.Components.Inputs
                 {
                     using (var ms = new MemoryStream())
                     {
-                        // The size is checked before reading because OpenReadStream throws on a
-                        // file larger than the limit it is given. The message divides by 1000, so
-                        // the default limit reads as 26.2144 Mb.
-                        if (file.Size > MaxFileSize)
-                        {
-                            _errors.Add($"Error: File too large, maximum upload size is {MaxFileSize / 1000f / 1000f} Mb");
-                            return;
-                        }
                         await file.OpenReadStream(MaxFileSize).CopyToAsync(ms);
                         var _image = Convert.ToBase64String(ms.ToArray());
                         _previewPhotos.Add("data:" + file.ContentType + ";base64," + _image);
