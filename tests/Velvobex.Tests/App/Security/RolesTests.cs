@@ -14,6 +14,16 @@ public class RolesTests : AssignmentContext
 {
     private const string SiteManager = "7e000000-0000-4000-8000-000000000001";
 
+    /// <summary>Opens the Site Manager role's dialog on its Assigned Users tab.</summary>
+    private async Task OpenSiteManagerUsers()
+    {
+        await Open<RolesModal>();
+        await Shows("Site Manager");
+        await Act(() => Host.FindAll("tr").First(r => r.TextContent.Contains("Site Manager")).DoubleClickAsync(new()));
+        await Shows("Assigned Users");
+        await Click("Assigned Users", "a.nav-link");
+    }
+
     private async Task<List<string>> RoleNames() => (await Client.GetAsync(new GetRoles())).Results.Select(r => r.Name).ToList();
 
     [Fact]
@@ -48,12 +58,7 @@ public class RolesTests : AssignmentContext
     [Fact]
     public async Task A_role_s_assigned_user_and_report_are_kept()
     {
-        await Open<RolesModal>();
-        await Shows("Site Manager");
-
-        await Act(() => Host.FindAll("tr").First(r => r.TextContent.Contains("Site Manager")).DoubleClickAsync(new()));
-        await Shows("Assigned Users");
-        await Click("Assigned Users", "a.nav-link");
+        await OpenSiteManagerUsers();
         await Assign<UserModel>("Wes Client [webclient@velvobex.test]");
         await Click("Assigned Reports", "a.nav-link");
         await Assign<ReportModel>("Open work orders");
@@ -72,12 +77,7 @@ public class RolesTests : AssignmentContext
     [Fact]
     public async Task A_user_moved_before_move_all_stays_assigned()
     {
-        await Open<RolesModal>();
-        await Shows("Site Manager");
-
-        await Act(() => Host.FindAll("tr").First(r => r.TextContent.Contains("Site Manager")).DoubleClickAsync(new()));
-        await Shows("Assigned Users");
-        await Click("Assigned Users", "a.nav-link");
+        await OpenSiteManagerUsers();
         await Assign<UserModel>("Wes Client [webclient@velvobex.test]");
         await Act(() => Host.FindComponent<DualListbox<UserModel>>().Find("button[title='Move all']").ClickAsync(new()));
         await Click("Save", "button.btn-success");
