@@ -711,7 +711,8 @@ namespace Velvobex.Portal.Blazor.Components.WorkOrder
         /// <summary>
         /// Building, level and location are applied in that order because each load reads the
         /// previous choice. GetLevels uses request.BuildingId and GetLocations uses
-        /// selectedlevelId. A matched id selects and locks the field. A blank id hides the field.
+        /// selectedlevelId. A matched id selects and locks the field. A hidden field loads no list,
+        /// so the asset's id is taken as it is. A blank id hides the field.
         /// An unknown id sets errorMessage, which also removes the submit button.
         /// </summary>
         private async Task InheritAssetFields(AssetModel asset)
@@ -724,7 +725,7 @@ namespace Velvobex.Portal.Blazor.Components.WorkOrder
                     // GetBuildings clears selectedlevelId and request.LocationId, so it has to run
                     // before the level and location steps.
                     await GetBuildings();
-                    if (buildings.Any(b => b.Id == asset.BuildingId))
+                    if (buildings == null || buildings.Any(b => b.Id == asset.BuildingId))
                     {
                         await OnBuildingChanged(asset.BuildingId);
                         readOnlyFields.Add("BuildingId");
@@ -744,7 +745,7 @@ namespace Velvobex.Portal.Blazor.Components.WorkOrder
                 if (!string.IsNullOrWhiteSpace(asset.LevelId))
                 {
                     await GetLevels();
-                    if (Levels.Results.Any(b => b.Id == asset.LevelId))
+                    if (Levels == null || Levels.Results.Any(b => b.Id == asset.LevelId))
                     {
                         await OnlevelChanged(asset.LevelId);
                         readOnlyFields.Add("LevelId");
@@ -764,7 +765,7 @@ namespace Velvobex.Portal.Blazor.Components.WorkOrder
                 if (!string.IsNullOrWhiteSpace(asset.LocationId))
                 {
                     await GetLocations();
-                    if (locations.Any(b => b.Id == asset.LocationId))
+                    if (locations == null || locations.Any(b => b.Id == asset.LocationId))
                     {
                         request.LocationId = asset.LocationId;
                         readOnlyFields.Add("LocationId");

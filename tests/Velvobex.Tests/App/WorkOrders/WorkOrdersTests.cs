@@ -31,13 +31,17 @@ public class WorkOrdersTests : AppContext
         Assert.DoesNotContain("WO-0702", planned);
     }
 
+    /// <summary>Renders the work order form for the asset, with these fields hidden.</summary>
+    private IRenderedComponent<CreateWorkOrderComponent> Form(Action<string> created, string hideFields = null) =>
+        Render<CreateWorkOrderComponent>(p => p.Add(c => c.AssetId, Asset).Add(c => c.Contract, "TEST").Add(c => c.HideFields, hideFields)
+            .Add(c => c.OnTaskCreated, EventCallback.Factory.Create<string>(this, created)));
+
     [Fact]
     public async Task A_work_order_raised_for_the_asset_gets_a_number_and_dates()
     {
         await SignIn("admin@velvobex.test", "admin");
         string created = null;
-        var form = Render<CreateWorkOrderComponent>(p => p.Add(c => c.AssetId, Asset).Add(c => c.Contract, "TEST")
-            .Add(c => c.OnTaskCreated, EventCallback.Factory.Create<string>(this, number => created = number)));
+        var form = Form(number => created = number);
 
         // The asset's building and location are taken over; the first category is preset, so its problems are offered.
         form.WaitForAssertion(() => Assert.Contains("Plant room", form.Markup), TimeSpan.FromSeconds(10));
@@ -51,6 +55,15 @@ public class WorkOrdersTests : AppContext
         var order = (await Client.GetAsync(new GetWorkOrdersByAssetId { AssetId = Asset })).Results.Single(w => w.WorkOrderNo == created);
         Assert.NotNull(order.Created);
         Assert.Equal("Mechanical", order.Category);
+    }
+
+    [Fact]
+    public async Task With_the_building_and_level_hidden_the_form_still_takes_the_assets_location()
+    {
+        await SignIn("admin@velvobex.test", "admin");
+        var form = Form(_ => { }, "BuildingId,LevelId");
+
+        form.WaitForAssertion(() => Assert.Contains("Plant room", form.Markup), TimeSpan.FromSeconds(10));
     }
 
     [Fact]
