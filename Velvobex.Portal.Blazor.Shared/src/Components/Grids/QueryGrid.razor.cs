@@ -137,7 +137,7 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
             // becomes the display order, and Visible and OverrideSize are copied from the first
             // entry with that name.
             IEnumerable<IColumn<TModel>> configuredColumns = _customisation.Columns.SelectMany(c =>
-                _columns.Where(hc => hc.GetPropertyName() == c.Column));
+                _columns.Where(hc => hc.GetPropertyName() == c.Column)).ToList();
 
             foreach (IColumn<TModel> configuredColumn in configuredColumns)
             {
@@ -147,7 +147,7 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
                 configuredColumn.OverrideSize = config.Size;
             }
 
-            IEnumerable<IColumn<TModel>> leftOver = _columns.Where(hc => !configuredColumns.Contains(hc));
+            IEnumerable<IColumn<TModel>> leftOver = _columns.Where(hc => !configuredColumns.Contains(hc)).ToList();
             _columns.Clear();
             _columns.AddRange(configuredColumns);
 

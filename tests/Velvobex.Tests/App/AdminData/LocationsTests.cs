@@ -1,11 +1,14 @@
 using Bunit;
+using ServiceStack;
 using Velvobex.Portal.Blazor.Modals.Administration.Security;
 using Velvobex.Portal.Blazor.Modals.Administration.Settings;
+using Velvobex.Portal.Blazor.Shared.Components.Grids;
 using Velvobex.Portal.Blazor.Shared.Components.Inputs;
 using Velvobex.Portal.ServiceModel.Domain.DataGroup.Queries;
 using Velvobex.Portal.ServiceModel.Domain.Location.Queries;
 using Velvobex.Portal.ServiceModel.Domain.LookUps.Commands;
 using Velvobex.Portal.ServiceModel.Domain.LookUps.Models;
+using Velvobex.Portal.ServiceModel.Domain.Navigation.Commands;
 using Velvobex.Portal.ServiceModel.Domain.Navigation.Queries;
 
 namespace Velvobex.Tests.App.AdminData;
@@ -80,6 +83,21 @@ public class LocationsTests : AdminModalContext
         Host.Settle();
 
         Assert.Equal(new[] { "Edit", "Room Number", "Name", "Location Type", "Level" }, Headers()[..5]);
+    }
+
+    [Fact]
+    public async Task A_saved_column_order_is_the_order_shown()
+    {
+        await Open<LocationsModal>();
+        See("Paint shop");
+        var layout = new QueryGridCustomisation { Columns = new() { new() { Column = "Name", Visible = true }, new() { Column = "RoomNumber", Visible = true } } };
+        await Client.PostAsync(new CreateUserCustomisationCommand { Key = "QueryGrid-" + typeof(GetLocations).FullName, Customisation = layout.ToJson() });
+
+        Search("Library");
+        Host.WaitForAssertion(() => Assert.DoesNotContain("Paint shop", Host.Markup), Wait);
+        Host.Settle();
+
+        Assert.Equal(new[] { "Name", "Room Number" }, Headers().Where(h => h is "Name" or "Room Number"));
     }
 
     [Fact]
