@@ -48,6 +48,30 @@ public class SurveyEntriesTests : AdminEntryContext
     }
 
     [Fact]
+    public async Task A_new_templates_location_autofill_typed_then_switched_off_is_not_saved()
+    {
+        await Open<SurveyTemplatesModal>();
+        await Host.WaitForAssertionAsync(() => Assert.Contains("I", Host.FindComponent<FilterButtonDropdownItems<string>>().Instance.Items), TimeSpan.FromSeconds(10));
+        await Click("Add Survey Template");
+        await Host.WaitForAssertionAsync(() => Assert.Contains("I", Host.FindComponent<SurveyTemplateModal>()
+            .FindComponents<DynamicSelect<string>>().Single(s => s.Instance.FieldName == "Product").Instance.Items), TimeSpan.FromSeconds(10));
+        await Change("input.form-control", 0, "Lift check");
+        await Change("textarea", 0, "Monthly lift check");
+        var product = Host.FindComponent<SurveyTemplateModal>().FindComponents<DynamicSelect<string>>().Single(s => s.Instance.FieldName == "Product");
+        await Host.InvokeAsync(() => product.Instance.OnSelectedItemChanged.InvokeAsync("I"));
+
+        await Click("Template Properties", "a");
+        await Change("#LocationAutofillEnabled", 0, true);
+        await Change("input[placeholder='Enter auto fill key expression']", 0, "Site");
+        await Change("#LocationAutofillEnabled", 0, false);
+        await Click("Save", "button.btn-success");
+
+        await Hides("Monthly lift check");
+        var saved = (await Client.GetAsync(new GetSurveyTemplates())).Results.Single(t => t.Name == "Lift check");
+        Assert.Null((await Client.GetAsync(new GetSurveyTemplate { SurveyTemplateId = saved.Id })).Item.TemplateConfig.LocationAutofill);
+    }
+
+    [Fact]
     public async Task The_approval_email_is_saved_as_the_approval_one_and_shown_again()
     {
         await Open<SurveyApprovalTemplatesModal>();

@@ -299,8 +299,8 @@ public class SurveyTemplateModal : VelvobexComponentBase
         builder.OpenComponent<InputText>(135);
         builder.AddAttribute(136, "type", "text");
         builder.AddAttribute(137, "class", "form-control");
-        // The expression input stays bound while it is disabled. Its text is kept until save, when
-        // an existing template clears it if the checkbox is off.
+        // The expression input stays bound while it is disabled. Its text is kept until save, which
+        // clears it if the checkbox is off.
         builder.AddAttribute(138, "disabled", !_updateSurveyTemplate.LocationAutofillEnabled);
         builder.AddAttribute(139, "placeholder", !_updateSurveyTemplate.LocationAutofillEnabled ? "Manual Entry" : "Enter auto fill key expression");
         // Reads come from the local templateConfig and writes go through _updateSurveyTemplate.
@@ -808,30 +808,27 @@ public class SurveyTemplateModal : VelvobexComponentBase
         {
             await ExecuteWithSpinner(async () =>
             {
-                if (!_updateSurveyTemplate.IsNew)
+                // turn email address strings into a list
+                foreach (var level in _updateSurveyTemplate.TemplateConfig.ApprovalConfig.Levels)
                 {
-                    // turn email address strings into a list
-                    foreach (var level in _updateSurveyTemplate.TemplateConfig.ApprovalConfig.Levels)
+                    if (!level.NotifyEmails.IsNullOrEmpty())
                     {
-                        if (!level.NotifyEmails.IsNullOrEmpty())
-                        {
-                            level.NotifyEmailList = level.NotifyEmails.Split(',').ToList();
-                        }
-                        else
-                        {
-                            // An empty notify field sends no list, instead of a list holding one
-                            // empty string.
-                            level.NotifyEmailList = null!;
-                        }
+                        level.NotifyEmailList = level.NotifyEmails.Split(',').ToList();
                     }
+                    else
+                    {
+                        // An empty notify field sends no list, instead of a list holding one
+                        // empty string.
+                        level.NotifyEmailList = null!;
+                    }
+                }
 
-                    // Remove LocationAutofill if turned off
-                    if (!_updateSurveyTemplate.LocationAutofillEnabled)
-                    {
-                        // When the checkbox is off, the expression text is dropped so it is not
-                        // saved.
-                        _updateSurveyTemplate.TemplateConfig.LocationAutofill = null!;
-                    }
+                // Remove LocationAutofill if turned off
+                if (!_updateSurveyTemplate.LocationAutofillEnabled)
+                {
+                    // When the checkbox is off, the expression text is dropped so it is not
+                    // saved.
+                    _updateSurveyTemplate.TemplateConfig.LocationAutofill = null!;
                 }
 
                 // Project Assignments
