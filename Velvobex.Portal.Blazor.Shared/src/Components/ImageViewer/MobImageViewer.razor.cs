@@ -1302,7 +1302,7 @@ public partial class MobImageViewer : VelvobexComponentBase
         _yGestureStart = Convert.ToSingle(e.OffsetY * dpi);
 
         //Check Overlap
-        var point = IsPointCloseToAnyInList(FromSKPoint(_clickedPoint), LayerCollection.Layers.Where(l => l.Visible).SelectMany(l => l.Points), 256 * baseScale / Scale);
+        var point = IsPointCloseToAnyInList(FromSKPoint(_clickedPoint), LayerCollection.Layers.Where(l => l.Visible && !l.Deleted.HasValue).SelectMany(l => l.Points.Where(x => !x.Deleted.HasValue)), 256 * baseScale / Scale);
 
         if (_selectedPoint != null && point == _selectedPoint)
         {
@@ -1648,7 +1648,7 @@ public partial class MobImageViewer : VelvobexComponentBase
     private void SetPointPinTemplate(PinTemplateModel model)
     {
         _selectedPoint.PinTemplate = model;
-        LayerCollection.GetLayer(Layer).Points.Where(x => x.Id == _selectedPoint.Id).FirstOrDefault().PinTemplate = model;
+        LayerCollection.GetLayerFromPoint(_selectedPoint.Id).Points.Where(x => x.Id == _selectedPoint.Id).FirstOrDefault().PinTemplate = model;
     }
 
     private void SetPinTemplate(PinTemplateModel model, bool UpdateLayer)

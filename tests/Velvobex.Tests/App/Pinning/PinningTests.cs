@@ -173,6 +173,25 @@ public class PinningTests : AppContext
     }
 
     [Fact]
+    public async Task A_click_where_a_deleted_layers_pin_lay_places_a_new_pin()
+    {
+        var viewer = await Viewer();
+        viewer.WaitForAssertion(() => Assert.Contains("M434.027", viewer.Markup), TimeSpan.FromSeconds(10));
+        viewer.Settle();
+        viewer.Find("button[title='Add Layer']").Click();
+        viewer.WaitForAssertion(() => Assert.Contains("<span>Layer 2</span>", viewer.Markup));
+        viewer.FindAll("i[title='Delete Layer']").First().Click();
+        viewer.WaitForAssertion(() => Assert.DoesNotContain("<span>Layer 1</span>", viewer.Markup));
+
+        // The seeded pin of the deleted Layer 1 lay at (310,144).
+        Click(viewer, 310, 144);
+        viewer.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
+
+        await Eventually(async () => Assert.Equal(new[] { "Layer 2" }, JsonConvert.DeserializeObject<ImageLayerCollection>(
+            (await Client.GetAsync(new GetWorkOrderPinningData { Id = "17a00000-0000-4000-8000-000000000074" })).Value).Layers.Where(l => l.Deleted == null).SelectMany(l => l.Points.Select(_ => l.Name))));
+    }
+
+    [Fact]
     public async Task Anchor_points_set_on_the_drawing_are_saved_and_shown_on_reopening()
     {
         var viewer = await Viewer(anchoring: true);
