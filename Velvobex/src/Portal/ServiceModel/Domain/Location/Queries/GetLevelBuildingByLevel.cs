@@ -14,7 +14,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Location.Queries
     /// honours.
     /// </summary>
     [Authenticate]
-    [Route("/Location/GetLevelBuilding", "GET")]
+    [Route("/Location/GetLevelBuildingByLevel", "GET")]
     [RequiresAnyRole("Administrator", "Data Administrator", "GodMode", "Location Editor")]
     public class GetLevelBuildingByLevel : QueryList<LevelBuildingModel>, IQuery<QuerySingleton<LevelBuildingModel>>
     {
