@@ -54,7 +54,23 @@ public class SurveyDesignerTests : AppContext
 
         var reloaded = await Designer();
         Assert.Equal(new[] { "1. Lights working", "2. Inspector name", "3. Water temperature", "4. Valves operate freely", "5. Remarks", "6. Last serviced", "7. Findings" },
-            reloaded.FindAll(".survey-questions [id^=question_] .nav-link").Select(q => string.Join(" ", q.TextContent.Split(default(char[]), StringSplitOptions.RemoveEmptyEntries))));
+            Listed(reloaded));
+    }
+
+    /// <summary>The questions' numbers and labels as the designer lists them.</summary>
+    private static string[] Listed(IRenderedComponent<SurveyDesigner> page) =>
+        page.FindAll(".survey-questions [id^=question_] .nav-link").Select(q => string.Join(" ", q.TextContent.Split(default(char[]), StringSplitOptions.RemoveEmptyEntries))).ToArray();
+
+    [Fact]
+    public async Task A_question_taken_out_of_the_numbering_shows_its_own_number_and_the_next_closes_the_gap()
+    {
+        var page = await Designer();
+
+        Set(page, "Remarks", "Auto", "R.");
+        page.FindAll(".form-group").Last(g => g.TextContent.Contains("Disable Number:")).QuerySelector(".bootstrap-switch-label")!.Click();
+        page.Settle();
+
+        Assert.Equal(new[] { "R. Remarks", "4. Last serviced" }, Listed(page)[3..]);
     }
 
     [Fact]

@@ -202,10 +202,10 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models
         public bool CanHaveChildren => Template == SurveyQuestionTemplate.Tabbed || Template == SurveyQuestionTemplate.Repeat;
 
         /// <summary>
-        /// A manual number takes priority over the auto number, and disabling numbering hides both.
-        /// For example, ManualNumber null and AutoNumber "1.2" gives "1.2".
+        /// A manual number takes priority over the auto number, and disabling auto numbering hides
+        /// only the auto number. For example, ManualNumber null and AutoNumber "1.2" gives "1.2".
         /// </summary>
-        public string QuestionNumber => DisableAutoNumber ? null : ManualNumber ?? AutoNumber;
+        public string QuestionNumber => ManualNumber ?? (DisableAutoNumber ? null : AutoNumber);
 
         public bool ShowHorizontalAlignment => Template != SurveyQuestionTemplate.Repeat &&
                                          Template != SurveyQuestionTemplate.Label && Template != SurveyQuestionTemplate.Tabbed;
