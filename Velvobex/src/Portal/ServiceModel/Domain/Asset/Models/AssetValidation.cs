@@ -55,11 +55,11 @@ namespace Velvobex.Portal.ServiceModel.Domain.Asset.Models
             get => IsValidationSet( index, option );
             set
             {
-                // Setting a flag that is already present does nothing. Setting any value, even
-                // false, writes option at index, and an index past the end throws.
-                if (IsValidationSet(index, option) && value) return;
+                // Setting a flag to what it already is does nothing. True writes option at index,
+                // false clears it to 'N', and an index past the end throws.
+                if (IsValidationSet(index, option) == value) return;
                 var sb = new StringBuilder( CompulsoryFlags );
-                sb[index] = option;
+                sb[index] = value ? option : 'N';
                 CompulsoryFlags = sb.ToString();
             }
         }
