@@ -31,8 +31,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models.Questions
         {
             get
             {
-                // This template name is the same one the time question uses.
-                return "Time Picker";
+                return "Date Picker";
             }
         }
 

@@ -9,8 +9,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.Survey.Models.Questions
         {
             get
             {
-                // Shares the textbox view and the "Time Picker" template name with the date
-                // question.
+                // Shares the textbox view with the date question.
                 return "AnswerTextboxTemplate";
             }
         }
