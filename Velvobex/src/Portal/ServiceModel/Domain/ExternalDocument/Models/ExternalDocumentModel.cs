@@ -12,7 +12,7 @@ public class ExternalDocumentModel : PortalModel
 
 	public ExternalDocumentType Type { get; set; }
 
-	public bool IsImage => Type == ExternalDocumentType.Jpeg || Type == ExternalDocumentType.Jpeg;
+	public bool IsImage => Type == ExternalDocumentType.Jpeg || Type == ExternalDocumentType.Png;
 
 	/// <summary>
 	/// True only for Word, Powerpoint and Unknown. The value is computed from Type and cannot be

@@ -9,7 +9,7 @@ namespace Velvobex.Portal.ServiceModel.Domain.ExternalDocument.Models
 
         Jpeg = 1,
 
-        Png = 1,
+        Png = 5,
 
         Pdf = 2,
 
