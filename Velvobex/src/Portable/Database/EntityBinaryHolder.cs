@@ -149,7 +149,7 @@ namespace Velvobex.Portable.Database
             if (!string.IsNullOrWhiteSpace(tempKey))
                 return blobRepo.GetTemporaryBlob(connection, tempKey);
 
-            byte[] blob = null;
+            byte[] blob = blobRepo.GetEntityBlob(connection, id, tableName, columnName);
             log.Verbose("Blob loaded with length of {0} and temp key {1}.", blob == null ? "null" : blob.Length.ToString(), tempKey ?? "null");
             if (blob != null && blob.Length < _cachedSize)
                 _smallBlobCache = blob;
