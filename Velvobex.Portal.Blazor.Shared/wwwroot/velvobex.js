@@ -702,6 +702,9 @@
         Load(id, reportId) {
             const s = reportDesigners.get(key(id));
             if (s) loadDesign(s, reportId);
+        },
+        Dispose(id) {
+            reportDesigners.delete(key(id));
         }
     };
 

@@ -9,7 +9,7 @@ namespace Velvobex.Portal.Blazor.Shared.Components;
 /// Hosts the script report designer. A definition saved in the script comes back as XML through
 /// OnSaving and is passed to Save.
 /// </summary>
-public class ReportDesigner : ComponentBase
+public class ReportDesigner : ComponentBase, IDisposable
 {
     DotNetObjectReference<ReportDesigner> _this;
     readonly Guid _id = Guid.NewGuid();
@@ -115,4 +115,10 @@ public class ReportDesigner : ComponentBase
 
     [Parameter]
     public EventCallback<string> Save { get; set; }
+
+    public void Dispose()
+    {
+        JsRuntime.InvokeVoidAsync("VelvobexReportDesigner.Dispose", _id.ToString());
+        _this?.Dispose();
+    }
 }
