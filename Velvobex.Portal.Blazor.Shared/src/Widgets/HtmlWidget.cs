@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
@@ -8,6 +9,8 @@ using Velvobex.Portal.Blazor.Shared.Components.Widgets.Interfaces;
 using Velvobex.Portal.Blazor.Shared.Infrastructure;
 using Velvobex.Portal.ServiceModel;
 using Scriban;
+using Scriban.Parsing;
+using Scriban.Runtime;
 
 namespace Velvobex.Portal.Blazor.Shared.Widgets
 {
@@ -49,7 +52,12 @@ namespace Velvobex.Portal.Blazor.Shared.Widgets
                     return;
                 }
 
-                HtmlContents = templ.Render(queryData);
+                // The records' values are inserted HTML-encoded; the template's own markup stays.
+                var context = new HtmlEncodingContext();
+                var globals = new ScriptObject();
+                globals.Import(queryData);
+                context.PushGlobal(globals);
+                HtmlContents = templ.Render(context);
 
             }
             else
@@ -75,6 +83,13 @@ namespace Velvobex.Portal.Blazor.Shared.Widgets
                 html = Regex.Replace(html, @"<(/?)/navlink((?:[^>""']|""[^""]*""|'[^']*')*)>", "<$1/a$2>", RegexOptions.None, TimeSpan.FromSeconds(5));
             }
             Html = html;
+        }
+
+        /// <summary>Writes each value that a template inserts HTML-encoded.</summary>
+        private class HtmlEncodingContext : TemplateContext
+        {
+            public override TemplateContext Write(SourceSpan span, object textAsObject) =>
+                base.Write(span, textAsObject == null ? null : WebUtility.HtmlEncode(ObjectToString(textAsObject)));
         }
     }
 }
