@@ -35,30 +35,34 @@ public class SurveyEntriesTests : AdminEntryContext
         Assert.Equal(new[] { "Fire doors" }, (await TemplateNames()).Where(n => n.StartsWith("Fire doors")));
     }
 
-    [Fact]
-    public async Task The_template_dialog_offers_the_customers_products()
+    /// <summary>Opens the list and its Add dialog once the page's Product filter lists "I", as a user sees the filter's entries first.</summary>
+    private async Task AddTemplate()
     {
         await Open<SurveyTemplatesModal>();
         await Shows("Add Survey Template");
         await Host.WaitForAssertionAsync(() => Assert.Contains("I", Host.FindComponent<FilterButtonDropdownItems<string>>().Instance.Items), TimeSpan.FromSeconds(10));
         await Click("Add Survey Template");
+    }
 
-        await Host.WaitForAssertionAsync(() => Assert.Contains("I", Host.FindComponent<SurveyTemplateModal>()
-            .FindComponents<DynamicSelect<string>>().Single(s => s.Instance.FieldName == "Product").Instance.Items), TimeSpan.FromSeconds(10));
+    private DynamicSelect<string> ProductPicker() =>
+        Host.FindComponent<SurveyTemplateModal>().FindComponents<DynamicSelect<string>>().Single(s => s.Instance.FieldName == "Product").Instance;
+
+    [Fact]
+    public async Task The_template_dialog_offers_the_customers_products()
+    {
+        await AddTemplate();
+
+        await Host.WaitForAssertionAsync(() => Assert.Contains("I", ProductPicker().Items), TimeSpan.FromSeconds(10));
     }
 
     [Fact]
     public async Task A_new_templates_location_autofill_typed_then_switched_off_is_not_saved()
     {
-        await Open<SurveyTemplatesModal>();
-        await Host.WaitForAssertionAsync(() => Assert.Contains("I", Host.FindComponent<FilterButtonDropdownItems<string>>().Instance.Items), TimeSpan.FromSeconds(10));
-        await Click("Add Survey Template");
-        await Host.WaitForAssertionAsync(() => Assert.Contains("I", Host.FindComponent<SurveyTemplateModal>()
-            .FindComponents<DynamicSelect<string>>().Single(s => s.Instance.FieldName == "Product").Instance.Items), TimeSpan.FromSeconds(10));
+        await AddTemplate();
+        await Host.WaitForAssertionAsync(() => Assert.Contains("I", ProductPicker().Items), TimeSpan.FromSeconds(10));
         await Change("input.form-control", 0, "Lift check");
         await Change("textarea", 0, "Monthly lift check");
-        var product = Host.FindComponent<SurveyTemplateModal>().FindComponents<DynamicSelect<string>>().Single(s => s.Instance.FieldName == "Product");
-        await Host.InvokeAsync(() => product.Instance.OnSelectedItemChanged.InvokeAsync("I"));
+        await Host.InvokeAsync(() => ProductPicker().OnSelectedItemChanged.InvokeAsync("I"));
 
         await Click("Template Properties", "a");
         await Change("#LocationAutofillEnabled", 0, true);

@@ -52,6 +52,10 @@ public class PinningTests : AppContext
         }
     }
 
+    /// <summary>The layers the server holds for the seeded work order on the drawing.</summary>
+    private async Task<IList<ImageLayer>> SavedLayers() => JsonConvert.DeserializeObject<ImageLayerCollection>(
+        (await Client.GetAsync(new GetWorkOrderPinningData { Id = "17a00000-0000-4000-8000-000000000074" })).Value).Layers;
+
     [Fact]
     public async Task Loaded_work_orders_show_every_pin_and_their_layers_at_once()
     {
@@ -89,8 +93,7 @@ public class PinningTests : AppContext
         dialogs.Find(".card-body input.form-control").Change("Hall extinguisher");
         dialogs.FindAll("button").First(b => b.TextContent.Trim() == "Close").Click();
         viewer.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
-        await Eventually(async () => Assert.Equal("Hall extinguisher", JsonConvert.DeserializeObject<ImageLayerCollection>(
-            (await Client.GetAsync(new GetWorkOrderPinningData { Id = "17a00000-0000-4000-8000-000000000074" })).Value).Layers.Single().Points.Single().Text));
+        await Eventually(async () => Assert.Equal("Hall extinguisher", (await SavedLayers()).Single().Points.Single().Text));
         var reopened = await Viewer();
         reopened.WaitForAssertion(() => Assert.Contains(">Hall extinguisher</text>", reopened.Markup), TimeSpan.FromSeconds(10));
     }
@@ -168,8 +171,7 @@ public class PinningTests : AppContext
         viewer.WaitForAssertion(() => Assert.DoesNotContain("<span>Layer 3</span>", viewer.Markup));
         viewer.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
 
-        await Eventually(async () => Assert.Equal(new[] { "Layer 1", "Layer 2" }, JsonConvert.DeserializeObject<ImageLayerCollection>(
-            (await Client.GetAsync(new GetWorkOrderPinningData { Id = "17a00000-0000-4000-8000-000000000074" })).Value).Layers.Where(l => l.Deleted == null).Select(l => l.Name)));
+        await Eventually(async () => Assert.Equal(new[] { "Layer 1", "Layer 2" }, (await SavedLayers()).Where(l => l.Deleted == null).Select(l => l.Name)));
     }
 
     [Fact]
@@ -187,8 +189,7 @@ public class PinningTests : AppContext
         Click(viewer, 310, 144);
         viewer.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
 
-        await Eventually(async () => Assert.Equal(new[] { "Layer 2" }, JsonConvert.DeserializeObject<ImageLayerCollection>(
-            (await Client.GetAsync(new GetWorkOrderPinningData { Id = "17a00000-0000-4000-8000-000000000074" })).Value).Layers.Where(l => l.Deleted == null).SelectMany(l => l.Points.Select(_ => l.Name))));
+        await Eventually(async () => Assert.Equal(new[] { "Layer 2" }, (await SavedLayers()).Where(l => l.Deleted == null).SelectMany(l => l.Points.Select(_ => l.Name))));
     }
 
     [Fact]
