@@ -970,10 +970,8 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
             builder.AddAttribute(132, "ondblclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnDefaultAction(model)));
             if (HasColumnConfig())
             {
-                builder.OpenElement(133, "tr");
                 foreach (IColumn<TModel> column in _columns.Where(c => c.Visible))
                     builder.AddContent(134, column.GridRow(model));
-                builder.CloseElement();
             }
             else if (Row != null)
             {

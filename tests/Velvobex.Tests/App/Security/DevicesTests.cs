@@ -26,8 +26,8 @@ public class DevicesTests : AssignmentContext
         await Open<DevicesModal>();
         await Shows("Site tablet");
 
-        // The grid's selectable row wraps the row of cells; the test's HTML parser makes them siblings.
-        await Act(() => Host.FindAll("tr").First(r => r.TextContent.Contains("Site tablet")).PreviousElementSibling.MouseDownAsync(new()));
+        // The selectable row is the row of cells.
+        await Act(() => Host.FindAll("tr").First(r => r.TextContent.Contains("Site tablet")).MouseDownAsync(new()));
         await Click("Force System Sync", "button.dropdown-item");
 
         await Host.WaitForAssertionAsync(() => Assert.NotNull(Host.FindAll("tr").First(r => r.TextContent.Contains("Site tablet")).QuerySelector(".fa-sync")), TimeSpan.FromSeconds(10));
