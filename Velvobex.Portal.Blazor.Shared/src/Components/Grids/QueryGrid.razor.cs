@@ -874,7 +874,7 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
 
         builder.OpenElement(98, "div");
         builder.AddAttribute(99, "class", "query-grid-container query-card mb-3 mr-0 " + (ShowGridView && Card != null ? "d-md-none" : "") + " query-grid-pager-" + PagerStyle.ToString().ToLower());
-        if (Data != null && Data.Results.Any())
+        if (Data?.Results != null && Data.Results.Any())
         {
             builder.OpenElement(100, "div");
             builder.AddAttribute(101, "class", "h-auto w-100 row");
@@ -882,7 +882,7 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
                 builder.AddContent(102, Card(item));
             builder.CloseElement();
         }
-        else if (Data != null && Data.Results.Count == 0)
+        else if (Data != null && (Data.Results == null || Data.Results.Count == 0))
         {
             builder.OpenElement(103, "div");
             builder.AddAttribute(104, "class", "col-sm-12 h-100 d-table");
@@ -923,7 +923,7 @@ public class QueryGrid<TModel> : ComponentBase, IAsyncDisposable
         builder.CloseElement();
         builder.CloseElement();
 
-        if (Data != null && Data.Results.Any())
+        if (Data?.Results != null && Data.Results.Any())
         {
             builder.OpenElement(122, "div");
             builder.AddAttribute(123, "class", PagerStyle != default(PagerStyle) ? "dataTables_scrollBody" : "dataTables_scrollBody_nopager");
