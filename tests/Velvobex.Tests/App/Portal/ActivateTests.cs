@@ -24,13 +24,15 @@ public class ActivateTests : AppContext
     [Fact]
     public async Task A_valid_link_activates_the_account_once_and_restarts_the_app()
     {
-        var host = Open(Link);
+        var host = Render<Modal>();
+        var page = Render<Activate>(p => p.Add(a => a.ActivationId, Link));
 
         host.WaitForAssertion(() => Assert.Contains("You account has been activated.", host.Markup), TimeSpan.FromSeconds(10));
         host.FindAll("button").First(b => b.TextContent.StartsWith("Yes") || b.TextContent.StartsWith("OK")).Click();
 
         var nav = (BunitNavigationManager)Services.GetRequiredService<NavigationManager>();
-        host.WaitForAssertion(() => Assert.Contains(nav.History, h => h.Options.ForceLoad && h.Uri == ""));
+        // The page renders once its activation has run to the end; the dialog host may not render again.
+        page.WaitForAssertion(() => Assert.Contains(nav.History, h => h.Options.ForceLoad && h.Uri == ""), TimeSpan.FromSeconds(10));
         Assert.Null(await Client.GetAsync<ActivationLinkModel>(new GetActivationLink { ActivationId = Link }));
     }
 
